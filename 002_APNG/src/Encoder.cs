@@ -446,7 +446,7 @@ namespace APNG
             {
                 if (m_frames.Count == 0)
                     return 100; //fcTL default value : 1/100 (01/ff)
-                return m_frames[0].m_frameControl.DelayDen;
+                return m_frames[0].m_frameControl.DelayDen / m_frames[0].m_frameControl.DelayNum;
             }
             set
             {
