@@ -1,0 +1,59 @@
+// Stand-in for Unity's engine (UnityEngine): not Unity, only what the game calls.
+// No sound is made: Play only marks the source as playing.
+
+namespace UnityEngine
+{
+    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
+
+    public sealed class AudioClip : Object
+    {
+        public float length { get; private set; }
+        public int samples { get; private set; }
+        public int channels { get; private set; }
+        public int frequency { get; private set; }
+        public AudioDataLoadState loadState { get; private set; } = AudioDataLoadState.Loaded;
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+
+        public bool LoadAudioData()
+        {
+            loadState = AudioDataLoadState.Loaded;
+            return true;
+        }
+
+        public bool UnloadAudioData()
+        {
+            loadState = AudioDataLoadState.Unloaded;
+            return true;
+        }
+    }
+
+    public sealed class AudioSource : Behaviour
+    {
+        bool playing;
+
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float spatialBlend { get; set; }
+        public float time { get; set; }
+        public bool isPlaying => playing && isActiveAndEnabled;
+
+        public void Play() { playing = true; time = 0f; }
+        public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        public void Stop() { playing = false; time = 0f; }
+        public void Pause() => playing = false;
+        public void UnPause() => playing = true;
+    }
+
+    public sealed class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+        public static bool pause { get; set; }
+    }
+}

@@ -1,0 +1,54 @@
+// Stand-in for Unity's engine (UnityEngine): not Unity, only what the game calls.
+// The host rebuilds a scene in LoadRequested; LoadScene is finished at the end of the frame, as in Unity.
+using System;
+using System.Linq;
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        public string name { get; internal set; }
+        public int buildIndex { get; internal set; }
+        public bool isLoaded => true;
+        public bool IsValid() => true;
+    }
+
+    public enum LoadSceneMode { Single, Additive }
+
+    public static class SceneManager
+    {
+        static Scene active = new Scene { name = "", buildIndex = 0 };
+        static Scene? pending;
+
+        public static Action<string> LoadRequested;
+
+        public static Scene GetActiveScene() => active;
+
+        public static void LoadScene(int sceneBuildIndex) => Load(new Scene { name = sceneBuildIndex.ToString(), buildIndex = sceneBuildIndex });
+
+        public static void LoadScene(string sceneName) => Load(new Scene { name = sceneName, buildIndex = -1 });
+
+        static void Load(Scene scene)
+        {
+            pending = scene;
+            if (!PlayerLoop.inStep) FinishLoad();
+        }
+
+        internal static void FinishLoad()
+        {
+            if (pending == null) return;
+            active = pending.Value;
+            pending = null;
+            foreach (GameObject go in PlayerLoop.gameObjects.Where(g => g.transform.parent == null && !g.dontDestroyOnLoad).ToArray())
+                go.DestroyNow();
+            Time.timeSinceLevelLoad = 0f;
+            LoadRequested?.Invoke(active.name);
+        }
+
+        internal static void Reset()
+        {
+            active = new Scene { name = "", buildIndex = 0 };
+            pending = null;
+        }
+    }
+}
