@@ -14,8 +14,6 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount => touchList.Length;
         public static Touch[] touches => (Touch[])touchList.Clone();
-        public static bool anyKey => keys.Count > 0 || buttons[0] || buttons[1] || buttons[2];
-        public static bool anyKeyDown => keysDown.Count > 0 || buttonsDown[0] || buttonsDown[1] || buttonsDown[2];
 
         public static Touch GetTouch(int index) => touchList[index];
         public static bool GetMouseButton(int button) => buttons[button];

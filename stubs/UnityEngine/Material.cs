@@ -72,13 +72,10 @@ namespace UnityEngine
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
-        public bool HasProperty(string name) => values.ContainsKey(Shader.PropertyToID(name));
-        public bool HasProperty(int nameID) => values.ContainsKey(nameID);
         public void SetColor(string name, Color value) => values[Shader.PropertyToID(name)] = value;
         public void SetColor(int nameID, Color value) => values[nameID] = value;
         public void SetFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
         public void SetFloat(int nameID, float value) => values[nameID] = value;
-        public void SetInt(string name, int value) => values[Shader.PropertyToID(name)] = (float)value;
         public void SetVector(string name, Vector4 value) => values[Shader.PropertyToID(name)] = value;
         public void SetVector(int nameID, Vector4 value) => values[nameID] = value;
         public void SetTexture(string name, Texture value) => values[Shader.PropertyToID(name)] = value;
@@ -87,14 +84,12 @@ namespace UnityEngine
         public Color GetColor(int nameID) => Get<Color>(nameID);
         public float GetFloat(string name) => Get<float>(Shader.PropertyToID(name));
         public float GetFloat(int nameID) => Get<float>(nameID);
-        public int GetInt(string name) => (int)GetFloat(name);
         public Vector4 GetVector(string name) => Get<Vector4>(Shader.PropertyToID(name));
         public Vector4 GetVector(int nameID) => Get<Vector4>(nameID);
         public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name));
         public Texture GetTexture(int nameID) => Get<Texture>(nameID);
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
 
         public void CopyPropertiesFromMaterial(Material mat)
         {
@@ -107,16 +102,12 @@ namespace UnityEngine
         internal override Object CloneAsset() => new Material(this);
     }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public sealed class Texture2D : Texture

@@ -64,7 +64,6 @@ namespace UnityEngine
 
         public void SetTriangles(List<int> triangles, int submesh) => SetTriangles(triangles.ToArray(), submesh, true);
         public void SetVertices(List<Vector3> inVertices) => verts = inVertices.ToArray();
-        public void SetNormals(List<Vector3> inNormals) => norms = inNormals.ToArray();
         public void SetColors(List<Color> inColors) => cols = inColors.ToArray();
         public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) this.uvs = uvs.ToArray(); }
 

@@ -109,8 +109,6 @@ namespace UnityEngine
             foreach (Coroutine c in PlayerLoop.coroutines)
                 if (c.owner == this) c.done = true;
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }

@@ -130,15 +130,18 @@ namespace UnityEngine
             return to;
         }
 
-        // Copies what Unity would serialize: public and [SerializeField] fields, lists, arrays and
-        // [Serializable] classes deep; references to objects inside the cloned tree point at the clones.
+        // Copies what Unity would serialize: public and [SerializeField] fields (every field of the engine's
+        // own components), lists, arrays and [Serializable] classes deep; references to objects inside the
+        // cloned tree point at the clones.
         static void CopyFields(object from, object to, Dictionary<Object, Object> map, Type type, int depth)
         {
             for (Type t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
             {
+                if (t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) continue;
+                bool engine = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!IsSerialized(f)) continue;
+                    if (f.IsInitOnly || !(engine || IsSerialized(f))) continue;
                     if (CopyValue(f.GetValue(from), f.FieldType, map, depth, out object value)) f.SetValue(to, value);
                 }
             }
@@ -146,7 +149,7 @@ namespace UnityEngine
 
         static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
+            if (f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
         }
 

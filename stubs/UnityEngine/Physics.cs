@@ -12,7 +12,6 @@ namespace UnityEngine
     }
 
     public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
     public sealed class Rigidbody : Component
@@ -26,15 +25,10 @@ namespace UnityEngine
         public float angularDrag { get; set; } = 0.05f;
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
-        public bool detectCollisions { get; set; } = true;
         public RigidbodyConstraints constraints { get; set; }
         public RigidbodyInterpolation interpolation { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
-        public float maxAngularVelocity { get; set; } = 7f;
         public float maxDepenetrationVelocity { get; set; } = 1e32f;
-        public int solverIterations { get; set; } = 6;
         public Vector3 centerOfMass { get; set; }
-        public Vector3 inertiaTensor { get; set; } = Vector3.one;
         public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
@@ -42,16 +36,12 @@ namespace UnityEngine
         public void MovePosition(Vector3 position) => transform.position = position;
         public void MoveRotation(Quaternion rot) => transform.rotation = rot;
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { }
         public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) { }
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
         public void Sleep() => sleeping = true;
         public void WakeUp() => sleeping = false;
         public bool IsSleeping() => sleeping;
-        public void ResetCenterOfMass() => centerOfMass = Vector3.zero;
-        public void ResetInertiaTensor() => inertiaTensor = Vector3.one;
     }
 
     public enum PhysicMaterialCombine { Average, Multiply = 2, Minimum = 1, Maximum = 3 }
@@ -73,7 +63,6 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public PhysicMaterial material { get; set; }
         public PhysicMaterial sharedMaterial { get => material; set => material = value; }
-        public float contactOffset { get; set; } = 0.01f;
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         public Bounds bounds => Renderer.WorldBounds(transform, LocalBounds);
         internal virtual Bounds LocalBounds => new Bounds();
@@ -143,7 +132,6 @@ namespace UnityEngine
         public const int IgnoreRaycastLayer = 4;
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-        public static int defaultSolverIterations { get; set; } = 6;
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => new Collider[0];
         public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layermask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;

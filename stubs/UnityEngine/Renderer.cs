@@ -16,8 +16,6 @@ namespace UnityEngine
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
-        public int sortingOrder { get; set; }
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
 
         public Material sharedMaterial
         {
@@ -58,8 +56,6 @@ namespace UnityEngine
             dest.values = block == null ? new Dictionary<int, object>() : new Dictionary<int, object>(block);
         }
 
-        public bool HasPropertyBlock() => block != null && block.Count > 0;
-
         internal virtual Mesh RenderedMesh => null;
 
         public Bounds bounds
@@ -90,8 +86,6 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh { get; set; }
-        public Transform[] bones { get; set; } = new Transform[0];
-        public Transform rootBone { get; set; }
         internal override Mesh RenderedMesh => sharedMesh;
     }
 
@@ -146,8 +140,6 @@ namespace UnityEngine
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
 
-        public void ResetAspect() => aspectValue = -1f;
-
         // Camera space: x right, y up, z forward, with half extents of the view at distance 1 (or the ortho size).
         Vector2 HalfExtent(float distance)
         {
@@ -182,27 +174,19 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 pos) => ViewportPointToRay(ToViewport(pos));
         public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ToViewport(position));
         public Vector3 WorldToScreenPoint(Vector3 position) => ToScreen(WorldToViewportPoint(position));
-        public Vector3 ScreenToViewportPoint(Vector3 position) => ToViewport(position);
-        public Vector3 ViewportToScreenPoint(Vector3 position) => ToScreen(position);
     }
-
-    public enum LightType { Spot, Directional, Point, Area }
 
     public sealed class Light : Behaviour
     {
-        public LightType type { get; set; } = LightType.Point;
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
     }
-
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
 
     public static class RenderSettings
     {
         public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
         public static bool fog { get; set; }
         public static Color fogColor { get; set; } = Color.gray;
-        public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
         public static float fogDensity { get; set; } = 0.01f;
         public static float fogStartDistance { get; set; }
         public static float fogEndDistance { get; set; } = 300f;
