@@ -1,0 +1,43 @@
+using UnityEngine;
+
+/// <summary>
+/// The project's render/physics layers by name, so code never writes a layer number.
+/// </summary>
+public static class Layers
+{
+    public struct Layer
+    {
+        public readonly int Index;
+
+        public Layer(int index)
+        {
+            Index = index;
+        }
+
+        public int Mask
+        {
+            get { return 1 << Index; }
+        }
+
+        public void ApplyToObject(GameObject go, bool applyToChildren)
+        {
+            go.layer = Index;
+            if (applyToChildren)
+            {
+                foreach (Transform child in go.transform)
+                {
+                    ApplyToObject(child.gameObject, true);
+                }
+            }
+        }
+
+        public static implicit operator int(Layer layer)
+        {
+            return layer.Index;
+        }
+    }
+
+    public static readonly Layer UI = new Layer(5);
+    public static readonly Layer World = new Layer(8);
+    public static readonly Layer UI_World3D = new Layer(9);
+}

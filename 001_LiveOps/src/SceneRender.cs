@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.Rendering;
+
+/// <summary>
+/// The game's one way to draw a mesh this frame; hands the draw to Graphics.DrawMesh.
+/// </summary>
+public static class SceneRender
+{
+    public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera = null, int submeshIndex = 0, MaterialPropertyBlock materialPropertyBlock = null, bool castShadows = true, bool receiveShadows = true)
+    {
+        Graphics.DrawMesh(mesh, matrix, material, layer, camera, submeshIndex, materialPropertyBlock, castShadows, receiveShadows);
+    }
+
+    public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera, int submeshIndex, MaterialPropertyBlock materialPropertyBlock, ShadowCastingMode castShadows, bool receiveShadows)
+    {
+        Graphics.DrawMesh(mesh, matrix, material, layer, camera, submeshIndex, materialPropertyBlock, castShadows, receiveShadows);
+    }
+}
