@@ -17,7 +17,7 @@ public class TranslationReference : ISerializationCallbackReceiver
     {
     }
 
-    public TranslationReference(string key, bool allowCreation)
+    public TranslationReference(string key, bool allowCreation = false)
     {
         this.key = key;
         this.allowCreation = allowCreation;
