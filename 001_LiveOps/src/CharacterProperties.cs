@@ -1,0 +1,104 @@
+using System;
+using System.Text.Json;
+using UnityEngine;
+
+/// <summary>
+/// One character of the game: its name, its three slices' data, its shop products, how it is
+/// unlocked and its rarity. The list is the data file Resources/CharacterProperties, read once;
+/// a character's index is its place in that list.
+/// </summary>
+[Serializable]
+public class CharacterProperties
+{
+    /// <summary>
+    /// Rarity is a number: 0 the commonest, each higher value rarer. invalid marks a character
+    /// that has no rarity (never given by the launcher).
+    /// </summary>
+    public static class Rarity
+    {
+        public const int invalid = -1;
+    }
+
+    public string name;
+    public LegsSliceProperties legs;
+    public BodySliceProperties body;
+    public HeadSliceProperties head;
+    public string baseProductName;
+    public string premiumProductName;
+    public bool unlockedByDefault;
+    public bool hasBeenPurchased;
+    public bool canBeUnlockedInLauncher = true;
+    public int rarity;
+    [NonSerialized]
+    public int characterIndex;
+
+    static CharacterProperties[] characters;
+
+    static CharacterProperties[] all
+    {
+        get
+        {
+            if (characters == null)
+            {
+                TextAsset data = Resources.Load<TextAsset>("CharacterProperties");
+                characters = JsonSerializer.Deserialize<CharacterProperties[]>(data.text, new JsonSerializerOptions { IncludeFields = true });
+                for (int i = 0; i < characters.Length; i++)
+                {
+                    characters[i].characterIndex = i;
+                    for (int type = 0; type < CharacterSlice.NumSliceTypes; type++)
+                    {
+                        characters[i].GetPropertiesForSliceType((CharacterSlice.Type)type).characterProperties = characters[i];
+                    }
+                }
+            }
+            return characters;
+        }
+    }
+
+    public static int NumCharacters
+    {
+        get { return all.Length; }
+    }
+
+    public static CharacterProperties GetCharacterProperties(int characterIndex)
+    {
+        return characterIndex >= 0 && characterIndex < all.Length ? all[characterIndex] : null;
+    }
+
+    public static CharacterProperties GetCharacterProperties(string characterName)
+    {
+        return Array.Find(all, character => character.name == characterName);
+    }
+
+    public CharacterSliceProperties GetPropertiesForSliceType(CharacterSlice.Type type)
+    {
+        if (type == CharacterSlice.Type.Legs)
+        {
+            return legs;
+        }
+        if (type == CharacterSlice.Type.Body)
+        {
+            return body;
+        }
+        return head;
+    }
+
+    /// <summary>
+    /// How many of the three slices the player has.
+    /// </summary>
+    public int numSlicesUnlocked
+    {
+        get
+        {
+            int count = 0;
+            for (int type = 0; type < CharacterSlice.NumSliceTypes; type++)
+            {
+                if (GetPropertiesForSliceType((CharacterSlice.Type)type).isUnlocked)
+                {
+                    count++;
+                }
+            }
+            return count;
+        }
+    }
+}
