@@ -16,7 +16,7 @@ public class LiveOpsDelegateControllerBase
         {
             OnWaiting();
         }
-        else if (status == LiveOpsConstants.Event.Success)
+        else if (status == LiveOpsConstants.Event.Successed)
         {
             // Data is kept only on Success, so Waiting or Fail leave the previous event data in
             // place.

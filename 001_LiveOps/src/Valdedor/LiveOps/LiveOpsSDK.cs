@@ -57,6 +57,7 @@ namespace Valdedor.LiveOps
            // Replaces any earlier module; Create returns null when setup fails, which leaves every
            // request below a no-op.
            networkModule = Valdedor.LiveOps.Module.Network.NetworkModule.Create(config);
+           analysisModule = new AnalysisModule(networkModule);
         }
 
         public void RequestNormalEventData()
@@ -102,8 +103,6 @@ namespace Valdedor.LiveOps
 
         public void LiveOpsIAPClickEvent(string eventId, string iapId, string requestId = "1")
         {
-            // Nothing in this class assigns analysisModule, so these events are dropped unless it
-            // is set elsewhere.
             if(analysisModule!=null)
             {
                 analysisModule.CustomEvent("clickEvent", eventId, iapId, requestId);
