@@ -1,0 +1,48 @@
+using UnityEngine;
+
+/// <summary>
+/// The main menu's buttons, shown between runs: the prize machine, the world (mode) select and the
+/// free gift.
+/// </summary>
+public class MainButtons : MonoBehaviour
+{
+    public static MainButtons Instance { get; private set; }
+
+    public Transform mainMenuCanvas;
+    // Coins in a free gift, and the wait until the next one.
+    public int freeGiftCoins = 100;
+    public float hoursBetweenFreeGifts = 6f;
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    public void WinAPrizeButtonPressed()
+    {
+        Game.Instance.IsInLauncherSelect = true;
+    }
+
+    public void ModeSelectButtonPressed()
+    {
+        Game.Instance.IsInWorldSelect = true;
+    }
+
+    /// <summary>
+    /// Pays the free gift's coins once its wait is over and starts the next wait; a gift from
+    /// elsewhere (ignoreWait, the holiday gifts) is paid at once and leaves the wait alone.
+    /// </summary>
+    public void OpenFreeGift(bool ignoreWait = false)
+    {
+        if (!ignoreWait)
+        {
+            if (!Inventory.CanOpenNextFreeGift)
+            {
+                return;
+            }
+            Inventory.Instance.NextFreeGiftTime.TimeUntil = System.TimeSpan.FromHours(hoursBetweenFreeGifts);
+        }
+        Inventory.Instance.Coins.Value += freeGiftCoins;
+        Debug.Log("Free gift: " + freeGiftCoins + " coins");
+    }
+}
