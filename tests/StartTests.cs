@@ -1,0 +1,129 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// J7, J8, J11, J12, J13 and the host's commands, through Game in the host's scene.
+public class StartTests
+{
+    static string NewSaveFile()
+    {
+        return Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
+    }
+
+    // A fresh start of the game on the given save file: a new scene, every item read from storage.
+    static Game NewRun(string saveFile)
+    {
+        PlayerLoop.Reset();
+        PlayerPrefs.FilePath = saveFile;
+        Inventory.currentGenerationId++;
+        Game game = HostScene.Build();
+        HostScene.Step();
+        return game;
+    }
+
+    [Fact]
+    public void J7_SavedValuesComeBackInTheNextRun()
+    {
+        string save = NewSaveFile();
+        NewRun(save);
+        Inventory inventory = Inventory.Instance;
+        inventory.Coins.Value = 250;
+        inventory.BeFemale.Bool = true;
+        Assert.Equal(5, inventory.GetItem("BestScore").SetMax(5));
+        Assert.Equal(5, inventory.GetItem("BestScore").SetMax(3));
+        SavedDate gift = new SavedDate { name = "TimeOfNextGift" };
+        Assert.False(gift.HasBeenPassed);
+        gift.TimeUntil = TimeSpan.FromHours(1);
+        Assert.InRange(gift.TimeUntil.TotalMinutes, 59.9, 60);
+        Assert.False(gift.HasBeenPassed);
+        gift.TimeSince = TimeSpan.FromMinutes(1);
+        Assert.InRange(gift.TimeSince.TotalSeconds, 60, 60.1);
+        Assert.True(gift.HasBeenPassed);
+
+        NewRun(NewSaveFile());
+        Assert.Equal(0, Inventory.Instance.Coins.Value);
+
+        NewRun(save);
+        Assert.Equal(250, (int)Inventory.Instance.Coins);
+        Assert.True(Inventory.Instance.BeFemale.Bool);
+        Assert.Equal(5, Inventory.Instance.GetItem("BestScore").Value);
+        Assert.True(new SavedDate { name = "TimeOfNextGift" }.HasBeenPassed);
+    }
+
+    [Fact]
+    public void J8_KeysGiveChineseTextEnglishOnRequestAndUnknownKeysTheFallback()
+    {
+        NewRun(NewSaveFile());
+        Assert.Equal("剩余{0}天", new TranslationReference("LeftDays").Translation);
+        Assert.Equal("{0} days left", Strings.LeftDays.GetTranslationForLanguage(Translations.SupportedLanguage.English));
+        Assert.Equal("剩余3天", Strings.LeftDays.Formated(3));
+        Assert.Equal("", new TranslationReference("NoSuchKey").Translation);
+    }
+
+    [Fact]
+    public void J11_ReplayResetsTheRunsStats()
+    {
+        Game game = NewRun(NewSaveFile());
+        PerGameStats played = game.thisGame;
+        played.coinsCollected += 3;
+        played.checkpointsCleared++;
+        Assert.Equal(3, played.coinsCollected);
+
+        game.ReloadScene();
+        HostScene.Step();
+        Assert.Equal(0, played.coinsCollected);
+        Assert.Equal(0, played.checkpointsCleared);
+        Assert.NotSame(game, Game.Instance);
+        Assert.True(game == null);
+    }
+
+    [Fact]
+    public void J12_GameplayTimeScaleFollowsRemoteSettings()
+    {
+        NewRun(NewSaveFile());
+        // PlayerLoop.Reset drops RemoteSettings handlers: hook the one the static constructor added.
+        RemoteSettings.Updated += SteppyRemoteSettings.HandleSettingChange;
+        Assert.Equal(1f, SteppyRemoteSettings.gameplayTimeScale);
+        RemoteSettings.SetValue("gameplayTimeScale", 0.5f);
+        HostScene.Step();
+        Assert.Equal(0.5f, SteppyRemoteSettings.gameplayTimeScale);
+        Assert.Equal(0.5f, Time.timeScale);
+        RemoteSettings.SetValue("gameplayTimeScale", 1f);
+    }
+
+    [Fact]
+    public void J13_AScreenSizeChangeCallsEachListenerOnce()
+    {
+        NewRun(NewSaveFile());
+        int a = 0, b = 0;
+        ScreenChangeReciever first = new ScreenChangeReciever();
+        ScreenChangeReciever second = new ScreenChangeReciever();
+        first.Register(() => a++);
+        second.Register(() => b++);
+        HostScene.Step();
+        Assert.Equal(0, a + b);
+
+        Screen.SetResolution(800, 600, false);
+        HostScene.Step();
+        HostScene.Step();
+        first.UnRegister();
+        second.UnRegister();
+        Screen.SetResolution(1920, 1080, false);
+        Assert.Equal(1, a);
+        Assert.Equal(1, b);
+    }
+
+    [Fact]
+    public void HostCommandsStepTheGameAndEscapeReachesGame()
+    {
+        NewRun(NewSaveFile());
+        int frame = Time.frameCount;
+        Assert.True(HostCommands.Run("frames 30"));
+        Assert.Equal(frame + 30, Time.frameCount);
+        Assert.True(HostCommands.Run("key Escape"));
+        Assert.True(Game.Instance.escapePressed);
+        Assert.StartsWith("state: Gameplay", HostCommands.State());
+        Assert.False(HostCommands.Run("quit"));
+    }
+}
