@@ -8,150 +8,150 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class Game : MonoBehaviour
 {
-	public static Game Instance { get; private set; }
+    public static Game Instance { get; private set; }
 
-	// Menus animate on unscaled time, so they keep their speed whatever the gameplay time scale.
-	public static float unscaledTime { get { return Time.unscaledTime; } }
-	public static float unscaledDeltaTime { get { return Time.unscaledDeltaTime; } }
-	public static float aspectRatio { get { return (float)Screen.width / Screen.height; } }
-	public static bool isTV { get { return Application.platform == RuntimePlatform.tvOS; } }
-	// The full game, not the demo build.
-	public static bool IsDemo { get { return false; } }
+    // Menus animate on unscaled time, so they keep their speed whatever the gameplay time scale.
+    public static float unscaledTime { get { return Time.unscaledTime; } }
+    public static float unscaledDeltaTime { get { return Time.unscaledDeltaTime; } }
+    public static float aspectRatio { get { return (float)Screen.width / Screen.height; } }
+    public static bool isTV { get { return Application.platform == RuntimePlatform.tvOS; } }
+    // The full game, not the demo build.
+    public static bool IsDemo { get { return false; } }
 
-	public Transform rootTransform;
-	// How much the menu in and out amounts move per second.
-	public float menuTransitionSpeed = 2f;
+    public Transform rootTransform;
+    // How much the menu in and out amounts move per second.
+    public float menuTransitionSpeed = 2f;
 
-	public PerGameStats thisGame = new PerGameStats();
+    public PerGameStats thisGame = new PerGameStats();
 
-	// True for the frame in which Escape (Android back) was pressed.
-	public bool escapePressed { get; private set; }
-	// A button activated by its key; pressed on the next Update.
-	public ISubmitHandler activateButtonNextUpdate;
+    // True for the frame in which Escape (Android back) was pressed.
+    public bool escapePressed { get; private set; }
+    // A button activated by its key; pressed on the next Update.
+    public ISubmitHandler activateButtonNextUpdate;
 
-	private MenuState m_menuState = MenuState.Gameplay;
-	public MenuState previousMenuState { get; private set; }
+    private MenuState m_menuState = MenuState.Gameplay;
+    public MenuState previousMenuState { get; private set; }
 
-	public MenuState menuState
-	{
-		get
-		{
-			return m_menuState;
-		}
-		set
-		{
-			if (value != m_menuState)
-			{
-				previousMenuState = m_menuState;
-				m_menuState = value;
-			}
-		}
-	}
+    public MenuState menuState
+    {
+        get
+        {
+            return m_menuState;
+        }
+        set
+        {
+            if (value != m_menuState)
+            {
+                previousMenuState = m_menuState;
+                m_menuState = value;
+            }
+        }
+    }
 
-	/// <summary>
-	/// Entering a state leaves the current one; leaving the current state goes back to Gameplay.
-	/// Leaving a state the game is not in does nothing.
-	/// </summary>
-	public void SetIsInState(MenuState state, bool value)
-	{
-		if (value)
-		{
-			menuState = state;
-		}
-		else if (menuState == state)
-		{
-			menuState = MenuState.Gameplay;
-		}
-	}
+    /// <summary>
+    /// Entering a state leaves the current one; leaving the current state goes back to Gameplay.
+    /// Leaving a state the game is not in does nothing.
+    /// </summary>
+    public void SetIsInState(MenuState state, bool value)
+    {
+        if (value)
+        {
+            menuState = state;
+        }
+        else if (menuState == state)
+        {
+            menuState = MenuState.Gameplay;
+        }
+    }
 
-	public bool IsInGameplay { get { return menuState == MenuState.Gameplay; } set { SetIsInState(MenuState.Gameplay, value); } }
-	public bool IsInCharacterSelect { get { return menuState == MenuState.CharacterSelect; } set { SetIsInState(MenuState.CharacterSelect, value); } }
-	public bool IsInWorldSelect { get { return menuState == MenuState.WorldSelect; } set { SetIsInState(MenuState.WorldSelect, value); } }
-	public bool IsInLauncherSelect { get { return menuState == MenuState.LauncherSelect; } set { SetIsInState(MenuState.LauncherSelect, value); } }
-	public bool IsInYodo1ShopSelect { get { return menuState == MenuState.Yodo1ShopSelect; } set { SetIsInState(MenuState.Yodo1ShopSelect, value); } }
-	public bool IsInStickerEditor { get { return menuState == MenuState.StickerEditor; } set { SetIsInState(MenuState.StickerEditor, value); } }
-	public bool IsInBadgeSelect { get { return menuState == MenuState.BadgeSelect; } set { SetIsInState(MenuState.BadgeSelect, value); } }
-	public bool IsInChallengePrepare { get { return menuState == MenuState.ChallengePrepare; } set { SetIsInState(MenuState.ChallengePrepare, value); } }
-	public bool IsInHolidayMenu { get { return menuState == MenuState.HolidayMenu; } set { SetIsInState(MenuState.HolidayMenu, value); } }
+    public bool IsInGameplay { get { return menuState == MenuState.Gameplay; } set { SetIsInState(MenuState.Gameplay, value); } }
+    public bool IsInCharacterSelect { get { return menuState == MenuState.CharacterSelect; } set { SetIsInState(MenuState.CharacterSelect, value); } }
+    public bool IsInWorldSelect { get { return menuState == MenuState.WorldSelect; } set { SetIsInState(MenuState.WorldSelect, value); } }
+    public bool IsInLauncherSelect { get { return menuState == MenuState.LauncherSelect; } set { SetIsInState(MenuState.LauncherSelect, value); } }
+    public bool IsInYodo1ShopSelect { get { return menuState == MenuState.Yodo1ShopSelect; } set { SetIsInState(MenuState.Yodo1ShopSelect, value); } }
+    public bool IsInStickerEditor { get { return menuState == MenuState.StickerEditor; } set { SetIsInState(MenuState.StickerEditor, value); } }
+    public bool IsInBadgeSelect { get { return menuState == MenuState.BadgeSelect; } set { SetIsInState(MenuState.BadgeSelect, value); } }
+    public bool IsInChallengePrepare { get { return menuState == MenuState.ChallengePrepare; } set { SetIsInState(MenuState.ChallengePrepare, value); } }
+    public bool IsInHolidayMenu { get { return menuState == MenuState.HolidayMenu; } set { SetIsInState(MenuState.HolidayMenu, value); } }
 
-	// 0 when the screen is out, 1 when it is fully in; each eases toward its state every frame.
-	public float characterSelectMenuAmount { get; private set; }
-	public float worldSelectMenuAmount { get; private set; }
-	public float launcherInAmount { get; private set; }
-	public float shopSelectMenuAmount { get; private set; }
-	public float stickerEditorMenuAmount { get; private set; }
-	public float challengePrepareMenuAmount { get; private set; }
-	public float anySelectionMenuInAmount { get; private set; }
-	public float anySelectionMenuWithCharacterInAmount { get; private set; }
+    // 0 when the screen is out, 1 when it is fully in; each eases toward its state every frame.
+    public float characterSelectMenuAmount { get; private set; }
+    public float worldSelectMenuAmount { get; private set; }
+    public float launcherInAmount { get; private set; }
+    public float shopSelectMenuAmount { get; private set; }
+    public float stickerEditorMenuAmount { get; private set; }
+    public float challengePrepareMenuAmount { get; private set; }
+    public float anySelectionMenuInAmount { get; private set; }
+    public float anySelectionMenuWithCharacterInAmount { get; private set; }
 
-	/// <summary>
-	/// Eased 0..1 progress of a move that speeds up, then slows down, over t in 0..1.
-	/// </summary>
-	public static float GetDistanceForTime(float t)
-	{
-		t = Mathf.Clamp01(t);
-		return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
-	}
+    /// <summary>
+    /// Eased 0..1 progress of a move that speeds up, then slows down, over t in 0..1.
+    /// </summary>
+    public static float GetDistanceForTime(float t)
+    {
+        t = Mathf.Clamp01(t);
+        return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
+    }
 
-	/// <summary>
-	/// The speeding-up half alone: starts slow, ends fast.
-	/// </summary>
-	public static float GetDistanceForTimeHalf(float t)
-	{
-		t = Mathf.Clamp01(t);
-		return t * t;
-	}
+    /// <summary>
+    /// The speeding-up half alone: starts slow, ends fast.
+    /// </summary>
+    public static float GetDistanceForTimeHalf(float t)
+    {
+        t = Mathf.Clamp01(t);
+        return t * t;
+    }
 
-	/// <summary>
-	/// The slowing-down half alone: starts fast, ends slow.
-	/// </summary>
-	public static float GetDistanceForTimeHalfInverted(float t)
-	{
-		t = 1f - Mathf.Clamp01(t);
-		return 1f - t * t;
-	}
+    /// <summary>
+    /// The slowing-down half alone: starts fast, ends slow.
+    /// </summary>
+    public static float GetDistanceForTimeHalfInverted(float t)
+    {
+        t = 1f - Mathf.Clamp01(t);
+        return 1f - t * t;
+    }
 
-	void Awake()
-	{
-		Instance = this;
-	}
+    void Awake()
+    {
+        Instance = this;
+    }
 
-	void Update()
-	{
-		escapePressed = Input.GetKeyDown(KeyCode.Escape);
-		if (activateButtonNextUpdate != null)
-		{
-			ISubmitHandler button = activateButtonNextUpdate;
-			activateButtonNextUpdate = null;
-			button.OnSubmit(null);
-		}
+    void Update()
+    {
+        escapePressed = Input.GetKeyDown(KeyCode.Escape);
+        if (activateButtonNextUpdate != null)
+        {
+            ISubmitHandler button = activateButtonNextUpdate;
+            activateButtonNextUpdate = null;
+            button.OnSubmit(null);
+        }
 
-		Time.timeScale = SteppyRemoteSettings.gameplayTimeScale;
-		ScreenChangeReciever.Update();
+        Time.timeScale = SteppyRemoteSettings.gameplayTimeScale;
+        ScreenChangeReciever.Update();
 
-		bool withCharacter = IsInCharacterSelect || IsInStickerEditor || IsInBadgeSelect;
-		bool anySelection = withCharacter || IsInWorldSelect || IsInLauncherSelect || IsInYodo1ShopSelect || IsInChallengePrepare;
-		characterSelectMenuAmount = EaseToward(characterSelectMenuAmount, IsInCharacterSelect);
-		worldSelectMenuAmount = EaseToward(worldSelectMenuAmount, IsInWorldSelect);
-		launcherInAmount = EaseToward(launcherInAmount, IsInLauncherSelect);
-		shopSelectMenuAmount = EaseToward(shopSelectMenuAmount, IsInYodo1ShopSelect);
-		stickerEditorMenuAmount = EaseToward(stickerEditorMenuAmount, IsInStickerEditor);
-		challengePrepareMenuAmount = EaseToward(challengePrepareMenuAmount, IsInChallengePrepare);
-		anySelectionMenuInAmount = EaseToward(anySelectionMenuInAmount, anySelection);
-		anySelectionMenuWithCharacterInAmount = EaseToward(anySelectionMenuWithCharacterInAmount, withCharacter);
-	}
+        bool withCharacter = IsInCharacterSelect || IsInStickerEditor || IsInBadgeSelect;
+        bool anySelection = withCharacter || IsInWorldSelect || IsInLauncherSelect || IsInYodo1ShopSelect || IsInChallengePrepare;
+        characterSelectMenuAmount = EaseToward(characterSelectMenuAmount, IsInCharacterSelect);
+        worldSelectMenuAmount = EaseToward(worldSelectMenuAmount, IsInWorldSelect);
+        launcherInAmount = EaseToward(launcherInAmount, IsInLauncherSelect);
+        shopSelectMenuAmount = EaseToward(shopSelectMenuAmount, IsInYodo1ShopSelect);
+        stickerEditorMenuAmount = EaseToward(stickerEditorMenuAmount, IsInStickerEditor);
+        challengePrepareMenuAmount = EaseToward(challengePrepareMenuAmount, IsInChallengePrepare);
+        anySelectionMenuInAmount = EaseToward(anySelectionMenuInAmount, anySelection);
+        anySelectionMenuWithCharacterInAmount = EaseToward(anySelectionMenuWithCharacterInAmount, withCharacter);
+    }
 
-	float EaseToward(float amount, bool isIn)
-	{
-		return Mathf.MoveTowards(amount, isIn ? 1f : 0f, unscaledDeltaTime * menuTransitionSpeed);
-	}
+    float EaseToward(float amount, bool isIn)
+    {
+        return Mathf.MoveTowards(amount, isIn ? 1f : 0f, unscaledDeltaTime * menuTransitionSpeed);
+    }
 
-	/// <summary>
-	/// Starts a new run: this run's stats are reset and the scene is loaded afresh.
-	/// </summary>
-	public void ReloadScene()
-	{
-		thisGame.Reset();
-		SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
-	}
+    /// <summary>
+    /// Starts a new run: this run's stats are reset and the scene is loaded afresh.
+    /// </summary>
+    public void ReloadScene()
+    {
+        thisGame.Reset();
+        SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
+    }
 }

@@ -6,50 +6,50 @@ using System.Collections.Generic;
 /// </summary>
 public class Inventory
 {
-	// Items start at generation 0, so a non-zero id makes their first read load from storage.
-	public static int currentGenerationId = 1;
+    // Items start at generation 0, so a non-zero id makes their first read load from storage.
+    public static int currentGenerationId = 1;
 
-	private static Inventory s_instance;
+    private static Inventory s_instance;
 
-	public static Inventory Instance
-	{
-		get
-		{
-			if (s_instance == null)
-			{
-				s_instance = new Inventory();
-			}
-			return s_instance;
-		}
-	}
+    public static Inventory Instance
+    {
+        get
+        {
+            if (s_instance == null)
+            {
+                s_instance = new Inventory();
+            }
+            return s_instance;
+        }
+    }
 
-	private Dictionary<string, InventoryItem> items = new Dictionary<string, InventoryItem>();
-	private Dictionary<string, SavedString> strings = new Dictionary<string, SavedString>();
+    private Dictionary<string, InventoryItem> items = new Dictionary<string, InventoryItem>();
+    private Dictionary<string, SavedString> strings = new Dictionary<string, SavedString>();
 
-	public InventoryItem GetItem(string name, int defaultValue = 0)
-	{
-		InventoryItem item;
-		if (!items.TryGetValue(name, out item))
-		{
-			item = new InventoryItem { name = name, defaultValue = defaultValue };
-			items.Add(name, item);
-		}
-		return item;
-	}
+    public InventoryItem GetItem(string name, int defaultValue = 0)
+    {
+        InventoryItem item;
+        if (!items.TryGetValue(name, out item))
+        {
+            item = new InventoryItem { name = name, defaultValue = defaultValue };
+            items.Add(name, item);
+        }
+        return item;
+    }
 
-	public SavedString GetString(string name)
-	{
-		SavedString item;
-		if (!strings.TryGetValue(name, out item))
-		{
-			item = new SavedString { name = name };
-			strings.Add(name, item);
-		}
-		return item;
-	}
+    public SavedString GetString(string name)
+    {
+        SavedString item;
+        if (!strings.TryGetValue(name, out item))
+        {
+            item = new SavedString { name = name };
+            strings.Add(name, item);
+        }
+        return item;
+    }
 
-	public InventoryItem Coins { get { return GetItem("Coins"); } }
-	public InventoryItem Games { get { return GetItem("Games"); } }
-	public InventoryItem SelectedWorldType { get { return GetItem("SelectedWorldType"); } }
-	public InventoryItem BeFemale { get { return GetItem("BeFemale"); } }
+    public InventoryItem Coins { get { return GetItem("Coins"); } }
+    public InventoryItem Games { get { return GetItem("Games"); } }
+    public InventoryItem SelectedWorldType { get { return GetItem("SelectedWorldType"); } }
+    public InventoryItem BeFemale { get { return GetItem("BeFemale"); } }
 }

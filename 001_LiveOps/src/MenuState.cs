@@ -3,13 +3,13 @@
 /// </summary>
 public enum MenuState
 {
-	Gameplay,
-	CharacterSelect,
-	WorldSelect,
-	LauncherSelect,
-	Yodo1ShopSelect,
-	StickerEditor,
-	BadgeSelect,
-	ChallengePrepare,
-	HolidayMenu,
+    Gameplay,
+    CharacterSelect,
+    WorldSelect,
+    LauncherSelect,
+    Yodo1ShopSelect,
+    StickerEditor,
+    BadgeSelect,
+    ChallengePrepare,
+    HolidayMenu,
 }

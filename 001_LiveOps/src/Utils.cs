@@ -3,8 +3,8 @@
 /// </summary>
 public static class Utils
 {
-	public static bool IsNotNullOrEmpty(this string s)
-	{
-		return !string.IsNullOrEmpty(s);
-	}
+    public static bool IsNotNullOrEmpty(this string s)
+    {
+        return !string.IsNullOrEmpty(s);
+    }
 }

@@ -4,5 +4,5 @@ using System;
 
 public static class UnbiasedTime
 {
-	public static DateTime Now { get { return DateTime.Now; } }
+    public static DateTime Now { get { return DateTime.Now; } }
 }
