@@ -19,7 +19,7 @@ public class GlobalReferences : MonoBehaviour
     public Color disabledButtonColour = Color.gray;
     public Color defaultButtonBorderColour = Color.black;
     public Color disabledButtonBorderColour = Color.gray;
-    public Color flashingButtonBorderColor = Color.yellow;
+    public Color flashingButtonBorderColor = Color.white;
 
     public Mesh UIButtonLeft;
     public Mesh UIButtonMiddle;

@@ -8,7 +8,7 @@ public static class SceneRender
 {
     public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera = null, int submeshIndex = 0, MaterialPropertyBlock materialPropertyBlock = null, bool castShadows = true, bool receiveShadows = true)
     {
-        Graphics.DrawMesh(mesh, matrix, material, layer, camera, submeshIndex, materialPropertyBlock, castShadows, receiveShadows);
+        DrawMesh(mesh, matrix, material, layer, camera, submeshIndex, materialPropertyBlock, castShadows ? ShadowCastingMode.On : ShadowCastingMode.Off, receiveShadows);
     }
 
     public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera, int submeshIndex, MaterialPropertyBlock materialPropertyBlock, ShadowCastingMode castShadows, bool receiveShadows)

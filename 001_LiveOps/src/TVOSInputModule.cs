@@ -6,9 +6,10 @@ using UnityEngine.UI;
 /// <summary>
 /// Input from the TV remote: present only on TV (current is null elsewhere). Gives the touch
 /// surface offset that selected buttons lean toward, the push-press state, and remembers when each
-/// Selectable was last selected so a panel can focus its last used control again.
+/// Selectable was last selected so a panel can focus its last used control again. Sits on the
+/// EventSystem object, which runs Process each frame.
 /// </summary>
-public class TVOSInputModule : MonoBehaviour
+public class TVOSInputModule : BaseInputModule
 {
     public class PreviouslySelectedItem
     {
@@ -29,20 +30,22 @@ public class TVOSInputModule : MonoBehaviour
     List<PreviouslySelectedItem> history = new List<PreviouslySelectedItem>();
     GameObject lastSelected;
 
-    void OnEnable()
+    protected override void OnEnable()
     {
+        base.OnEnable();
         current = this;
     }
 
-    void OnDisable()
+    protected override void OnDisable()
     {
         if (current == this)
         {
             current = null;
         }
+        base.OnDisable();
     }
 
-    void Update()
+    public override void Process()
     {
         Vector2 offset = Vector2.zero;
         if (Input.touchCount > 0)
@@ -52,7 +55,7 @@ public class TVOSInputModule : MonoBehaviour
         }
         uiMovementOffset = offset;
 
-        GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+        GameObject selected = eventSystem.currentSelectedGameObject;
         if (selected != null && selected != lastSelected)
         {
             PreviouslySelectedItem item = GetPreviouslySelectedItem(selected.GetComponent<Selectable>(), true);
@@ -125,9 +128,9 @@ public class TVOSInputModule : MonoBehaviour
         {
             found = children[0];
         }
-        if (found != null && EventSystem.current != null)
+        if (found != null)
         {
-            EventSystem.current.SetSelectedGameObject(found.gameObject);
+            eventSystem.SetSelectedGameObject(found.gameObject);
         }
         return found;
     }

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using UnityEngine.Analytics;
+
+/// <summary>
+/// The game's analytics events: their names, and customEvent that sends one with its values.
+/// </summary>
+public static class Yodo1CurrentAnalytics
+{
+    public const string Yodo1Swrve_Setting = "Yodo1Swrve_Setting";
+
+    public static void customEvent(string eventName, Dictionary<string, string> values)
+    {
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        foreach (KeyValuePair<string, string> value in values)
+        {
+            eventData[value.Key] = value.Value;
+        }
+        Analytics.CustomEvent(eventName, eventData);
+    }
+}
