@@ -29,7 +29,22 @@ public static class HostScene
         GameObject root = new GameObject("Game");
         Game game = root.AddComponent<Game>();
         game.rootTransform = root.transform;
+
+        // Shared assets, the main camera and the settings screen's sound toggles.
+        new GameObject("GlobalReferences").AddComponent<GlobalReferences>();
+        new GameObject("Main Camera", typeof(Camera), typeof(MainCamera));
+        Transform settings = new GameObject("SettingsMenu").transform;
+        SoundToggle(settings, "SFXToggle", "SFXVolume", KeyCode.None);
+        SoundToggle(settings, "MusicToggle", "MusicVolume", KeyCode.M);
         return game;
+    }
+
+    static void SoundToggle(Transform screen, string name, string item, KeyCode key)
+    {
+        MeshButton button = new GameObject(name, typeof(RectTransform)).AddComponent<MeshButton>();
+        button.transform.SetParent(screen, false);
+        button.toggleInventoryItem = item;
+        button.respondToKey = key;
     }
 
     /// <summary>

@@ -82,6 +82,10 @@ namespace UnityEngine
                 return rt;
             }
             var c = (Component)Activator.CreateInstance(componentType, true);
+            // As Unity's serializer does, a serialized UnityEvent field is never null.
+            foreach (FieldInfo f in componentType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) && f.GetValue(c) == null)
+                    f.SetValue(c, Activator.CreateInstance(f.FieldType));
             c.gameObject = this;
             c.name = name;
             components.Add(c);

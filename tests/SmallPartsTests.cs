@@ -1,0 +1,168 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+// J10, J14, J15, J16: buttons, text and the small screen parts, in the host's scene.
+public class SmallPartsTests
+{
+    static void NewRun(string saveFile)
+    {
+        PlayerLoop.Reset();
+        PlayerPrefs.FilePath = saveFile;
+        Inventory.currentGenerationId++;
+        HostScene.Build();
+        HostScene.Step();
+    }
+
+    static string NewSaveFile()
+    {
+        return Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
+    }
+
+    static int Item(string name)
+    {
+        return Inventory.Instance.GetItem(name, 0).Value;
+    }
+
+    [Fact]
+    public void J15_SoundTogglesFlipTheirItemsAndKeepThem()
+    {
+        string save = NewSaveFile();
+        NewRun(save);
+        int sfx = Item("SFXVolume");
+        HostCommands.Run("click SFXToggle");
+        Assert.Equal(sfx == 0 ? 1 : 0, Item("SFXVolume"));
+
+        NewRun(save);
+        Assert.Equal(sfx == 0 ? 1 : 0, Item("SFXVolume"));
+        HostCommands.Run("click SFXToggle");
+        Assert.Equal(sfx, Item("SFXVolume"));
+
+        MeshButton music = GameObject.Find("MusicToggle").GetComponent<MeshButton>();
+        int clicks = 0;
+        music.onClick.AddListener(() => clicks++);
+        int volume = Item("MusicVolume");
+        HostCommands.Run("frames 10");
+        HostCommands.Run("key M");
+        HostCommands.Run("frames 1");
+        Assert.Equal(1, clicks);
+        Assert.Equal(volume == 0 ? 1 : 0, Item("MusicVolume"));
+
+        music.interactable = false;
+        HostCommands.Run("click MusicToggle");
+        Assert.Equal(1, clicks);
+        Assert.Equal(volume == 0 ? 1 : 0, Item("MusicVolume"));
+    }
+
+    [Fact]
+    public void J15_ShopSwitchShowsTheOtherPagesButtonAndCallsBack()
+    {
+        NewRun(NewSaveFile());
+        Yodo1ShopSwtich shopSwitch = new GameObject("ShopSwitch").AddComponent<Yodo1ShopSwtich>();
+        shopSwitch.coinButton = new GameObject("Coin", typeof(RectTransform)).AddComponent<MeshButton>();
+        shopSwitch.giftButton = new GameObject("Gift", typeof(RectTransform)).AddComponent<MeshButton>();
+        shopSwitch.giftButton.onClick.AddListener(shopSwitch.OnGiftPressed);
+        int calls = 0;
+        shopSwitch.onLaterExecuteCallBack.AddListener(() => calls++);
+        HostScene.Step();
+        Assert.False(shopSwitch.coinButton.gameObject.activeSelf);
+
+        HostCommands.Run("click Gift");
+        Assert.Equal(1, calls);
+        Assert.True(shopSwitch.IsShopType(Yodo1ShopSwtich.Yodo1ShopType.Gift));
+        Assert.True(shopSwitch.coinButton.gameObject.activeSelf);
+        Assert.False(shopSwitch.giftButton.gameObject.activeSelf);
+
+        shopSwitch.OnCoinPressed();
+        HostScene.Step();
+        Assert.Equal(2, calls);
+        Assert.True(shopSwitch.giftButton.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void J14_SmallScreenParts()
+    {
+        NewRun(NewSaveFile());
+        StretchableUIElement stretch = new GameObject("Stretch").AddComponent<StretchableUIElement>();
+        stretch.left = new GameObject("Left").transform;
+        stretch.mid = new GameObject("Mid").transform;
+        stretch.right = new GameObject("Right").transform;
+        stretch.middleWidth = 4;
+        Assert.Equal(-2f, stretch.left.localPosition.x);
+        Assert.Equal(2f, stretch.right.localPosition.x);
+        Assert.Equal(4f, stretch.mid.localScale.x);
+
+        GameObject upsell = new GameObject("Upsell");
+        FontRenderer text = new GameObject("Text").AddComponent<FontRenderer>();
+        text.transform.SetParent(upsell.transform, false);
+        RandomStringOnEnable random = upsell.AddComponent<RandomStringOnEnable>();
+        Assert.StartsWith("CharacterUpsell_", text.translationKey.Key);
+        Assert.NotEqual("", text.translationKey.Translation);
+        random.keyMustStartWith = "NoSuchPrefix_";
+        upsell.SetActive(false);
+        upsell.SetActive(true);
+        Assert.Null(text.translationKey.Key);
+
+        GameObject strip = new GameObject("Strip");
+        SkinnedMeshRenderer skin = strip.AddComponent<SkinnedMeshRenderer>();
+        strip.AddComponent<AnimationEvent>().skinnedMeshRenderer = skin;
+        AnimationClip clip = new AnimationClip();
+        clip.AddEvent(0f, "ShowString", 4);
+        Animator.RegisterClip("ShowFourthString", clip);
+        strip.AddComponent<Animator>().Play("ShowFourthString");
+        HostCommands.Run("frames 2");
+        MaterialPropertyBlock block = new MaterialPropertyBlock();
+        skin.GetPropertyBlock(block);
+        Assert.Equal(0.125f, block.GetVector("_MainTex_ST").w);
+
+        NativeReviewRequest.RequestReview();
+        Assert.Equal(Vector3.zero, new GameObject("Camera").AddComponent<RandomCameraPosition>().defaultPosition);
+
+        RandomSoundCollectionHelper.PlayNextSound(null, AudioMixerType.UI);
+        RandomSoundCollectionHelper.PreloadNextClip(null);
+        Assert.Null(RandomSoundCollectionHelper.NextSound(null));
+        RandomSoundCollection sounds = ScriptableObject.CreateInstance<RandomSoundCollection>();
+        sounds.clips = new[] { AudioClip.Create("a", 10, 1, 1000, false), AudioClip.Create("b", 10, 1, 1000, false) };
+        Array.ForEach(sounds.clips, c => c.UnloadAudioData());
+        sounds.PreloadNextClip();
+        AudioClip next = Array.Find(sounds.clips, c => c.loadState == AudioDataLoadState.Loaded);
+        Assert.Same(next, sounds.NextSound());
+        sounds.PlayNextSound(AudioMixerType.UI);
+    }
+
+    [Fact]
+    public void J16_PanelFocusesItsInitialChildOnceOnTV()
+    {
+        NewRun(NewSaveFile());
+        GameObject panel = new GameObject("Panel");
+        GameObject first = new GameObject("First");
+        GameObject second = new GameObject("Second");
+        first.transform.SetParent(panel.transform, false);
+        second.transform.SetParent(panel.transform, false);
+        first.AddComponent<Button>();
+        second.AddComponent<Button>();
+        panel.AddComponent<FocusChildSelectableWhenEnabled>().initial = second;
+        HostScene.Step();
+        Assert.Null(EventSystem.current.currentSelectedGameObject);
+
+        EventSystem.current.gameObject.AddComponent<TVOSInputModule>();
+        HostScene.Step();
+        Assert.Same(second, EventSystem.current.currentSelectedGameObject);
+    }
+
+    [Fact]
+    public void J10_AchievementsAreFoundByIdAndReadTheirItems()
+    {
+        NewRun(NewSaveFile());
+        Inventory.Instance.GetItem("TotalDistanceReached", 0).Value = 1200;
+        Achievement walk = Achievements.Instance.GetAchievementById("WalkFarAway");
+        Assert.Equal(1200, walk.requirements[0].inventoryItem.Value);
+        Assert.True(walk.requirements[0].inventoryItem.Value >= walk.requirements[0].minimumValue);
+        Assert.Null(Achievements.Instance.GetAchievementById("NoSuchAchievement"));
+        walk.unlockedSaveValue.Bool = true;
+        Assert.Equal(1, PlayerPrefs.GetInt("Achievement_WalkFarAway", 0));
+    }
+}
