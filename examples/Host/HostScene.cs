@@ -1,0 +1,62 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Builds the game's scene in code, as the scene file does in Unity. A scene load destroys every
+/// object at the end of that frame and builds the scene again, as in Unity.
+/// </summary>
+public static class HostScene
+{
+    static bool reloadRequested;
+
+    public static Game Build()
+    {
+        SceneManager.LoadRequested = scene =>
+        {
+            foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
+            {
+                if (go.transform.parent == null)
+                {
+                    Object.Destroy(go);
+                }
+            }
+            reloadRequested = true;
+        };
+
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+
+        GameObject root = new GameObject("Game");
+        Game game = root.AddComponent<Game>();
+        game.rootTransform = root.transform;
+
+        // Shared assets, the main camera and the settings screen's sound toggles.
+        new GameObject("GlobalReferences").AddComponent<GlobalReferences>();
+        new GameObject("Main Camera", typeof(Camera), typeof(MainCamera));
+        Transform settings = new GameObject("SettingsMenu").transform;
+        SoundToggle(settings, "SFXToggle", "SFXVolume", KeyCode.None);
+        SoundToggle(settings, "MusicToggle", "MusicVolume", KeyCode.M);
+        return game;
+    }
+
+    static void SoundToggle(Transform screen, string name, string item, KeyCode key)
+    {
+        MeshButton button = new GameObject(name, typeof(RectTransform)).AddComponent<MeshButton>();
+        button.transform.SetParent(screen, false);
+        button.toggleInventoryItem = item;
+        button.respondToKey = key;
+    }
+
+    /// <summary>
+    /// One frame of the player loop at a fixed 1/60 s.
+    /// </summary>
+    public static void Step()
+    {
+        PlayerLoop.Step(1f / 60f);
+        if (reloadRequested)
+        {
+            reloadRequested = false;
+            Build();
+        }
+    }
+}
