@@ -154,4 +154,8 @@ public class Game : MonoBehaviour
         thisGame.Reset();
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
+
+    // The publisher's side (activity settings, ad service) and the main menu's buttons.
+    public Yodo1Control yodo1Control;
+    public MainButtons mainButtons;
 }

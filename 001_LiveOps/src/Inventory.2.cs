@@ -52,4 +52,11 @@ public class Inventory
     public InventoryItem Games { get { return GetItem("Games"); } }
     public InventoryItem SelectedWorldType { get { return GetItem("SelectedWorldType"); } }
     public InventoryItem BeFemale { get { return GetItem("BeFemale"); } }
+
+    // The activity's plays left today, and the wait for the main menu's free gift.
+    public InventoryItem Yodo1ActivityPlayCounts { get { return GetItem("Yodo1ActivityPlayCounts"); } }
+    public SavedDate NextFreeGiftTime = new SavedDate { name = "NextFreeGiftTime" };
+
+    // The first free gift needs no wait.
+    public static bool CanOpenNextFreeGift { get { return !Instance.NextFreeGiftTime.HasBeenSet || Instance.NextFreeGiftTime.HasBeenPassed; } }
 }

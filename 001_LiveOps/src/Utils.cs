@@ -49,4 +49,32 @@ public static class Utils
         position.z = z;
         transform.localPosition = position;
     }
+
+    public static int CeilToInt(this float f)
+    {
+        return UnityEngine.Mathf.CeilToInt(f);
+    }
+
+    public static int RoundToInt(this float f)
+    {
+        return UnityEngine.Mathf.RoundToInt(f);
+    }
+
+    public static int FloorToInt(this float f)
+    {
+        return UnityEngine.Mathf.FloorToInt(f);
+    }
+
+    /// <summary>
+    /// Where value lies from a (0) to b (1), not clamped: beyond b gives more than 1.
+    /// </summary>
+    public static float InverseLerpUnclamped(float a, float b, float value)
+    {
+        return a == b ? 0f : (value - a) / (b - a);
+    }
+
+    public static void PlayUI(UnityEngine.AudioClip clip, float volume)
+    {
+        MainCamera.PlaySound(clip, AudioMixerType.UI, volume);
+    }
 }
