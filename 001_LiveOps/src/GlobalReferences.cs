@@ -29,6 +29,18 @@ public class GlobalReferences : MonoBehaviour
     public Mesh UIButtonBorderRight;
     public Mesh UIButtonTVOSMenu;
 
+    // The timed activity's buttons: icons, colours, the revive countdown's tick.
+    public Mesh Yodo1ActivityCharacterSelect;
+    public Mesh Yodo1ActivityPresentSingle;
+    public Mesh Yodo1UIButtonIconVIP;
+    public Mesh Yodo1UIButtonIconAdForRevive;
+    public Mesh Yodo1UIButtonIconAdForPresent;
+    public Color Yodo1ActivityCostumeColor = new Color(0.9f, 0.2f, 0.2f);
+    public Color Yodo1ActivityButtonMainColor = new Color(0.2f, 0.7f, 0.3f);
+    public Color Yodo1SubscriptionButtonMainColor = new Color(1f, 0.8f, 0.2f);
+    public Color Yodo1SubscriptionButtonBorderColor = new Color(0.6f, 0.4f, 0.1f);
+    public AudioClip reviveCountDownSound;
+
     void Awake()
     {
         Instance = this;

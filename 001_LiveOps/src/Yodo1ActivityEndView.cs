@@ -120,7 +120,7 @@ public class Yodo1ActivityEndView : MonoBehaviour
         }
 
         // Only a won Step mission during gameplay marks the daily mission progress.
-        if(isWon && Game.Instance.IsInGameplay && Yodo1ActivityControl.Instance.currentMissionInfo.action==ActivityMissionAction.Step)
+        if(isWon && Game.Instance.IsInGameplay && Yodo1ActivityControl.Instance.currentMissionInfo.action==Yodo1ChallengeMissionInfo.ActionType.Step)
         {
             Yodo1ActivityControl.Instance.RefreshMissionDisplay(true); // 游戏胜利 每天任务完成
         }
@@ -286,7 +286,7 @@ public class Yodo1ActivityEndView : MonoBehaviour
                     reviveTitle.translationKey = Strings.ActivityReviveTitle_Dead;
                     reviveContent.translationKey = Strings.ReviveTitle; 
                 }
-                else if (Yodo1ActivityControl.Instance.currentMissionInfo.action == ActivityMissionAction.Step) // 每日任务
+                else if (Yodo1ActivityControl.Instance.currentMissionInfo.action == Yodo1ChallengeMissionInfo.ActionType.Step) // 每日任务
                 {
                     reviveTitle.translationKey= Strings.ActivityReviveTitle_Step;
                     reviveContent.SetActualText(string.Format(Strings.ActivityReviveContent_Step.Translation, Yodo1ActivityControl.Instance.getMoreForRevive().ToString()));
