@@ -107,6 +107,8 @@ public class BiPed : CharacterSlice
         Instance.desiredBodySlice.forcedBiPedConnection = Instance;
         Instance.desiredHeadSlice.forcedBiPedConnection = Instance;
         Instance.ground = Ground.MainPlayerInstance;
+        // It stands at the start of the ground, facing along it.
+        Instance.Rebase(Vector3.zero, Quaternion.identity);
         return Instance;
     }
 

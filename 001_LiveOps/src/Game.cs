@@ -154,4 +154,45 @@ public class Game : MonoBehaviour
         thisGame.Reset();
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
+
+    // The walking character's world: the turntable and sticker editor screens, how far the level
+    // has flown back and the player faded out (0 none, 1 full), the footprint colour per combo.
+    public CharacterTurnTable characterTurnTable;
+    public StickerEditorMenu stickerEditorMenu;
+    public float levelBackAmount;
+    public float playerFadeAmount;
+    public Color[] comboColours = { Color.white, new Color(1f, 0.9f, 0.2f), new Color(0.3f, 1f, 0.3f), new Color(0.2f, 0.8f, 1f), new Color(1f, 0.4f, 1f) };
+
+    public bool IsInputHeld { get { return Input.GetMouseButton(0) || Input.touchCount > 0; } }
+
+    public bool HasPlayerDied { get { return BiPed.Instance != null && BiPed.Instance.hasFallenOver; } }
+
+    /// <summary>
+    /// The colour of a combo of that many steps; long combos keep the last colour.
+    /// </summary>
+    public Color GetColorForCombo(int combo)
+    {
+        return comboColours[Mathf.Clamp(combo, 0, comboColours.Length - 1)];
+    }
+
+    void Start()
+    {
+        BiPed.SpawnPlayer();
+    }
+
+    void FixedUpdate()
+    {
+        if (BiPed.Instance != null)
+        {
+            BiPed.Instance.FixedUpdate();
+        }
+    }
+
+    void LateUpdate()
+    {
+        if (BiPed.Instance != null)
+        {
+            BiPed.Instance.UpdateWholeBody();
+        }
+    }
 }

@@ -29,6 +29,13 @@ public class GlobalReferences : MonoBehaviour
     public Mesh UIButtonBorderRight;
     public Mesh UIButtonTVOSMenu;
 
+    // Characters: the material of unnamed parts, the fade-out look, the footprint outline.
+    public Material characterMaterial;
+    public Shader centerCutoutShader;
+    public Texture ditherTexture;
+    public Mesh FootStepEffectMesh;
+    public Material footEffectMaterial;
+
     void Awake()
     {
         Instance = this;

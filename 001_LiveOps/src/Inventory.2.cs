@@ -52,4 +52,16 @@ public class Inventory
     public InventoryItem Games { get { return GetItem("Games"); } }
     public InventoryItem SelectedWorldType { get { return GetItem("SelectedWorldType"); } }
     public InventoryItem BeFemale { get { return GetItem("BeFemale"); } }
+
+    public InventoryItem CharacterUnlockCount { get { return GetItem("CharacterUnlockCount"); } }
+    public InventoryItem RandomValueForNextCharacterUnlock { get { return GetItem("RandomValueForNextCharacterUnlock"); } }
+    public InventoryItem LastGotRepeatAtUnlockCount { get { return GetItem("LastGotRepeatAtUnlockCount"); } }
+
+    /// <summary>
+    /// The saved character index of the selected legs, body or head (0, 1, 2).
+    /// </summary>
+    public static InventoryItem GetSelectionValueForSliceType(int sliceType)
+    {
+        return Instance.GetItem("SelectedSlice" + sliceType);
+    }
 }

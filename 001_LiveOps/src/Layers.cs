@@ -40,4 +40,10 @@ public static class Layers
     public static readonly Layer UI = new Layer(5);
     public static readonly Layer World = new Layer(8);
     public static readonly Layer UI_World3D = new Layer(9);
+    public static readonly Layer Default = new Layer(0);
+    public static readonly Layer Player = new Layer(10);
+    public static readonly Layer PlayerBystander = new Layer(11);
+    public static readonly Layer PlayerOpponent = new Layer(12);
+    public static readonly Layer PlayerChaser = new Layer(13);
+    public static readonly Layer PlayerCorpse = new Layer(14);
 }

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using UnityEngine;
+
 /// <summary>
 /// Small helpers shared by the game's scripts; the helpers on objects are extension methods.
 /// </summary>
@@ -6,5 +9,125 @@ public static class Utils
     public static bool IsNotNullOrEmpty(this string s)
     {
         return !string.IsNullOrEmpty(s);
+    }
+
+    public static bool IsAbout(float a, float b, float tolerance = 0.0001f)
+    {
+        return Mathf.Abs(a - b) <= tolerance;
+    }
+
+    public static bool IsAbout(Vector3 a, Vector3 b, float tolerance)
+    {
+        return (a - b).sqrMagnitude <= tolerance * tolerance;
+    }
+
+    public static float LinearInverse(float x)
+    {
+        return 1f - x;
+    }
+
+    public static bool IsValidVector(Vector3 v)
+    {
+        return !float.IsNaN(v.x + v.y + v.z) && !float.IsInfinity(v.x + v.y + v.z);
+    }
+
+    public static Vector3 ClampMagnitude(Vector3 v, float maxLength)
+    {
+        return Vector3.ClampMagnitude(v, maxLength);
+    }
+
+    /// <summary>
+    /// The rotation that turns from into to: from * RotationBetween(from, to) == to.
+    /// </summary>
+    public static Quaternion RotationBetween(Quaternion from, Quaternion to)
+    {
+        return Quaternion.Inverse(from) * to;
+    }
+
+    public static void SetLocalXPosition(Transform transform, float x)
+    {
+        Vector3 position = transform.localPosition;
+        position.x = x;
+        transform.localPosition = position;
+    }
+
+    /// <summary>
+    /// The names from the root down, joined by '/'.
+    /// </summary>
+    public static string GetPath(Transform transform)
+    {
+        return transform.parent == null ? transform.name : GetPath(transform.parent) + "/" + transform.name;
+    }
+
+    public static T GetOrCreateComponent<T>(Transform transform) where T : Component
+    {
+        T component = transform.GetComponent<T>();
+        return component != null ? component : transform.gameObject.AddComponent<T>();
+    }
+
+    public static Mesh GetMesh(Transform transform)
+    {
+        MeshFilter filter = transform.GetComponent<MeshFilter>();
+        return filter != null ? filter.sharedMesh : null;
+    }
+
+    /// <summary>
+    /// A new array with item after the elements; a null array counts as empty.
+    /// </summary>
+    public static T[] Append<T>(T[] array, T item)
+    {
+        List<T> list = array != null ? new List<T>(array) : new List<T>();
+        list.Add(item);
+        return list.ToArray();
+    }
+
+    /// <summary>
+    /// The first descendant of that name, depth first, or null.
+    /// </summary>
+    public static Transform FindDescendant(Transform transform, string name)
+    {
+        foreach (Transform child in transform.AllChildrenTransformsRecursive())
+        {
+            if (child.name == name)
+            {
+                return child;
+            }
+        }
+        return null;
+    }
+
+    public static IEnumerable<Transform> AllChildrenTransformsRecursive(this Transform transform)
+    {
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            Transform child = transform.GetChild(i);
+            yield return child;
+            foreach (Transform descendant in child.AllChildrenTransformsRecursive())
+            {
+                yield return descendant;
+            }
+        }
+    }
+
+    public static Transform FindDirectChildWithNameStartingWith(this Transform transform, string start)
+    {
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            if (transform.GetChild(i).name.StartsWith(start))
+            {
+                return transform.GetChild(i);
+            }
+        }
+        return null;
+    }
+
+    public static T GetElementOrDefault<T>(this IList<T> list, int index)
+    {
+        return list != null && index >= 0 && index < list.Count ? list[index] : default(T);
+    }
+
+    public static T GetLastElementOrDefault<T>(this IList<T> list)
+    {
+        return list != null && list.Count > 0 ? list[list.Count - 1] : default(T);
     }
 }

@@ -29,6 +29,7 @@ public static class HostScene
         GameObject root = new GameObject("Game");
         Game game = root.AddComponent<Game>();
         game.rootTransform = root.transform;
+        WalkScene.Build(game);
         return game;
     }
 

@@ -1,0 +1,32 @@
+// Build placeholder, not game code: stands in for 001_LiveOps/src/CharacterTurnTable.cs until that
+// file joins the build (character select, J21), so that CharacterSlice.cs compiles. Only the
+// members CharacterSlice.cs reads, with the answers of a turntable that shows nothing. Delete this
+// file (and its Compile line) when CharacterTurnTable.cs is added.
+using UnityEngine;
+
+public class CharacterTurnTable : MonoBehaviour
+{
+    public static CharacterTurnTable Instance
+    {
+        get { return Game.Instance.characterTurnTable; }
+    }
+
+    public int suggestedPurchasableSelectionIndex;
+    public int lockedCombinationIndexOfSuggestedPurchase;
+    public bool isFlashingPurchase;
+
+    public CharacterSlice GetMatchingSlice(CharacterSlice forSlice, int matchingType)
+    {
+        return null;
+    }
+
+    public CharacterSlice GetSelectedSlice(CharacterSlice.Type sliceType)
+    {
+        return null;
+    }
+
+    public CharacterSlice GetSliceBySelectedIndex(int sliceTypeIndex, int selectedIndex, bool female, bool createIfNull)
+    {
+        return null;
+    }
+}
