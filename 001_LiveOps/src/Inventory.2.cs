@@ -59,4 +59,16 @@ public class Inventory
 
     // The first free gift needs no wait.
     public static bool CanOpenNextFreeGift { get { return !Instance.NextFreeGiftTime.HasBeenSet || Instance.NextFreeGiftTime.HasBeenPassed; } }
+
+    public InventoryItem CharacterUnlockCount { get { return GetItem("CharacterUnlockCount"); } }
+    public InventoryItem RandomValueForNextCharacterUnlock { get { return GetItem("RandomValueForNextCharacterUnlock"); } }
+    public InventoryItem LastGotRepeatAtUnlockCount { get { return GetItem("LastGotRepeatAtUnlockCount"); } }
+
+    /// <summary>
+    /// The saved character index of the selected legs, body or head (0, 1, 2).
+    /// </summary>
+    public static InventoryItem GetSelectionValueForSliceType(int sliceType)
+    {
+        return Instance.GetItem("SelectedSlice" + sliceType);
+    }
 }
