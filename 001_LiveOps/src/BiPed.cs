@@ -13,6 +13,8 @@ public class BiPed : CharacterSlice
         None,
         Crack,
         MenuSwap,
+        // An activity run out of steps or time.
+        ActivityMissionFailed,
     }
 
     [System.Serializable]

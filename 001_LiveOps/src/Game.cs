@@ -139,6 +139,8 @@ public class Game : MonoBehaviour
         challengePrepareMenuAmount = EaseToward(challengePrepareMenuAmount, IsInChallengePrepare);
         anySelectionMenuInAmount = EaseToward(anySelectionMenuInAmount, anySelection);
         anySelectionMenuWithCharacterInAmount = EaseToward(anySelectionMenuWithCharacterInAmount, withCharacter);
+        currentCameraLerpBetweenInGameAndMenu = EaseToward(currentCameraLerpBetweenInGameAndMenu, HasPlayerDied);
+        UpdateActivity();
     }
 
     float EaseToward(float amount, bool isIn)
@@ -182,6 +184,7 @@ public class Game : MonoBehaviour
     void Start()
     {
         BiPed.SpawnPlayer();
+        Yodo1ActivityControl.Instance.Initialize();
     }
 
     void FixedUpdate()
@@ -190,6 +193,7 @@ public class Game : MonoBehaviour
         {
             BiPed.Instance.FixedUpdate();
         }
+        Yodo1ActivityControl.Instance.fixedFrameCountUpdate();
     }
 
     void LateUpdate()
@@ -198,5 +202,49 @@ public class Game : MonoBehaviour
         {
             BiPed.Instance.UpdateWholeBody();
         }
+    }
+
+    // The timed activity: the world select screen, whether the tutorial is done, the start
+    // countdown, where the camera waits before a run and how far it has gone back after a death.
+    public WorldSelectMenu worldSelectMenu;
+    public bool hasPassedTutorial = true;
+    public Component countdownAnimation;
+    public Vector3 preGameCameraPosition;
+    public float currentCameraLerpBetweenInGameAndMenu { get; private set; }
+    float unscaledTimeOfReset = Time.unscaledTime;
+    public float unscaledTimeSinceReset { get { return unscaledTime - unscaledTimeOfReset; } }
+    bool activityDeathSeen;
+
+    /// <summary>
+    /// An activity run's work each frame: landed steps count against the budget, running out of
+    /// steps or time ends the run, a death offers the revive menu, and after it the end panel shows.
+    /// </summary>
+    void UpdateActivity()
+    {
+        Yodo1ActivityControl activity = Yodo1ActivityControl.Instance;
+        activity.RefreshActivityEndView();
+        if (!yodo1Control.isActiveActivity || !World.Instance.isActivityWorldType(WorldType.AllWorlds))
+        {
+            return;
+        }
+        // The run starts once it has its mission and the start countdown is over.
+        activity.hasActivated |= activity.currentMissionInfo != null && IsInGameplay && !countdownAnimation.gameObject.activeSelf;
+        if (activity.isCount)
+        {
+            activity.isCount = false;
+            activity.stepsCount++;
+        }
+        activity.cheackDied();
+        if (activity.playerDied && !HasPlayerDied)
+        {
+            BiPed.Instance.FallOver(BiPed.DeathType.ActivityMissionFailed, null);
+        }
+        if (HasPlayerDied && !activityDeathSeen)
+        {
+            activity.showReviveMenu(activity.playerDied);
+        }
+        activityDeathSeen = HasPlayerDied;
+        activity.yodo1ActivityEndView.updateReviveMenuCounter();
+        activity.yodo1ActivityEndView.RefreshSpecialButtons(HasPlayerDied && !activity.isActivedReviveMenu(), 1f);
     }
 }

@@ -50,4 +50,16 @@ public class World : MonoBehaviour
     {
         Instance = this;
     }
+
+    /// <summary>
+    /// True for the timed activity's world; AllWorlds asks about the world selected to play.
+    /// </summary>
+    public bool isActivityWorldType(WorldType type)
+    {
+        if (type == WorldType.AllWorlds)
+        {
+            type = (WorldType)Inventory.Instance.SelectedWorldType.Value;
+        }
+        return type == WorldType.Yodo1Activity;
+    }
 }

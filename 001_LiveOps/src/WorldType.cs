@@ -3,6 +3,8 @@
 /// </summary>
 public enum WorldType
 {
+    // The timed activity's world.
+    Yodo1Activity = 6,
     AllWorlds = -1,
     RandomWorld = -2,
 }

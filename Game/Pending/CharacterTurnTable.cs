@@ -14,6 +14,8 @@ public class CharacterTurnTable : MonoBehaviour
     public int suggestedPurchasableSelectionIndex;
     public int lockedCombinationIndexOfSuggestedPurchase;
     public bool isFlashingPurchase;
+    // Read by the activity's character present counter (Yodo1ActivityControl).
+    public Transform topCanvasOffset;
 
     public CharacterSlice GetMatchingSlice(CharacterSlice forSlice, int matchingType)
     {

@@ -28,10 +28,11 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName) => Load(new Scene { name = sceneName, buildIndex = -1 });
 
+        // As in Unity, the load happens at the end of the frame, also when asked between frames
+        // (a tap's handlers run outside PlayerLoop.Step here).
         static void Load(Scene scene)
         {
             pending = scene;
-            if (!PlayerLoop.inStep) FinishLoad();
         }
 
         internal static void FinishLoad()

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// J26, J27: the timed activity and its ads, in the host's scene.
+public class ActivityTests
+{
+    static void NewRun()
+    {
+        PlayerLoop.Reset();
+        PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
+        Inventory.currentGenerationId++;
+        HostScene.Build();
+        HostCommands.Run("frames 1");
+    }
+
+    static bool Shown(string name)
+    {
+        return GameObject.Find(name) != null;
+    }
+
+    [Fact]
+    public void J26_ActivityRunOutOfStepsReviveByAdEndPanelAndReplay()
+    {
+        NewRun();
+        InventoryItem plays = Inventory.Instance.Yodo1ActivityPlayCounts;
+        Assert.Equal(3, plays.Value);
+        Yodo1ActivityControl activity = Yodo1ActivityControl.Instance;
+
+        // Play on the activity world (the world select's play); the last run had the time mission.
+        activity.prevMissionIndex = 1;
+        Game.Instance.worldSelectMenu.currentSelectedWorld = (int)WorldType.Yodo1Activity;
+        Game.Instance.worldSelectMenu.AcceptWorld();
+        HostCommands.Run("frames 2");
+        Assert.Equal(2, plays.Value);
+        Assert.Equal(Yodo1ChallengeMissionInfo.ActionType.Step, activity.currentMissionInfo.action);
+        int target = activity.currentMissionInfo.stepsTarget;
+        Assert.InRange(target, 50, 80);
+        Assert.True(activity.hasActivated);
+
+        // The last step of the budget ends the run; the revive menu offers an ad.
+        activity.stepsCount = target - 1;
+        activity.isCount = true;
+        HostCommands.Run("frames 2");
+        Assert.True(Game.Instance.HasPlayerDied);
+        Assert.True(Shown("WatchAdForRevive"));
+        HostCommands.Run("click WatchAdForRevive");
+        HostCommands.Run("frames 2");
+        Assert.False(Game.Instance.HasPlayerDied);
+        Assert.Equal(100 - target, activity.getCurrentStepCount());
+
+        // Out again, with presents: no second revive, the end panel shows the fail and the plays left.
+        activity.presentCount = 3;
+        activity.stepsCount = 100;
+        HostCommands.Run("frames 2");
+        Assert.True(Game.Instance.HasPlayerDied);
+        Assert.False(Shown("WatchAdForRevive"));
+        Assert.True(Shown("TitleFail"));
+        Assert.False(Shown("TitleWin"));
+        Assert.True(GameObject.Find("Replay").GetComponent<MeshButton>().interactable);
+
+        // Double presents by ad.
+        HostCommands.Run("click WatchAdForDouble");
+        Assert.True(Yodo1AdManager.instance.isActivityDoublePresent);
+        Assert.Equal(6, activity.getCurrentPresentCounts() * 2);
+
+        // Replay: a new run with the other mission, one play fewer; with none left, replay is off.
+        HostCommands.Run("click Replay");
+        HostCommands.Run("frames 2");
+        Assert.Equal(1, plays.Value);
+        Assert.Equal(Yodo1ChallengeMissionInfo.ActionType.Time, activity.currentMissionInfo.action);
+        Assert.False(Game.Instance.HasPlayerDied);
+        plays.Value = 0;
+        activity.fixedFrameCount = activity.getCurrentSecTarget() * 6;
+        HostCommands.Run("frames 2");
+        Assert.True(Game.Instance.HasPlayerDied);
+        HostCommands.Run("frames 40");
+        HostCommands.Run("click SkipRevive");
+        HostCommands.Run("frames 2");
+        Assert.False(GameObject.Find("Replay").GetComponent<MeshButton>().interactable);
+    }
+
+    [Fact]
+    public void J27_RewardedVideoThroughTheUnityPluginProvider()
+    {
+        NewRun();
+        List<string> events = new List<string>();
+        Assert.True(SteppyAds.IsIncentivisedAvailable());
+        Assert.True(SteppyAds.ShowIncentivised((state, tag) => events.Add(state + " " + tag)));
+        Assert.Contains("AdEventFinish Valdedor_UnityPlugin", events);
+        Assert.False(new AdProvider_AppLovin().IsIncentivisedAvailable());
+        Assert.False(new AdProvider_HeyZap().IsIncentivisedAvailable());
+
+        // The activity's ad for plays gives the day's plays again.
+        Inventory.Instance.Yodo1ActivityPlayCounts.Value = 0;
+        Yodo1AdManager.instance.showVideo("ADPOSITION_ACTIVITY_PLAYCOUNT");
+        Assert.Equal(3, Inventory.Instance.Yodo1ActivityPlayCounts.Value);
+    }
+}
