@@ -50,4 +50,118 @@ public class World : MonoBehaviour
     {
         Instance = this;
     }
+
+    // World select (issue 11): the list of worlds, what the menu shows of each, its unlock state.
+
+    /// <summary>
+    /// A world's lighting through the day; the world select menu shows its midday.
+    /// </summary>
+    [System.Serializable]
+    public class Weather
+    {
+        public TimeOfDay midday = new TimeOfDay();
+    }
+
+    [System.Serializable]
+    public class TimeOfDay
+    {
+        public Steppy.LightingState settings;
+    }
+
+    public Weather[] weathers = { new Weather() };
+    public TranslationReference title = new TranslationReference();
+    public TranslationReference info = new TranslationReference();
+    public TranslationReference unlockRequirement = new TranslationReference();
+    // The distance to reach for the unlock; the menu shows what is still missing.
+    public int unlockRequirementInsertNumber;
+    // The achievement that unlocks this world; none means unlocked from the start.
+    public string achievementId;
+    public Mesh minimapMesh;
+    public Vector3 minimapMeshOffset;
+
+    static World[] s_worlds;
+
+    /// <summary>
+    /// Every world prefab under Resources "Worlds", ordered by worldType, so a world's index is
+    /// its type.
+    /// </summary>
+    public static World[] worlds
+    {
+        get
+        {
+            if (s_worlds == null || s_worlds.Length == 0 || s_worlds[0] == null)
+            {
+                s_worlds = Resources.LoadAll<World>("Worlds");
+                System.Array.Sort(s_worlds, (a, b) => a.worldType.CompareTo(b.worldType));
+            }
+            return s_worlds;
+        }
+    }
+
+    /// <summary>
+    /// The number of worlds that can always be chosen: every world but the activity's, which
+    /// lies past them.
+    /// </summary>
+    public static int worldsLength
+    {
+        get
+        {
+            int count = 0;
+            foreach (World world in worlds)
+            {
+                if (!world.isActivityWorldType(world.worldType))
+                {
+                    ++count;
+                }
+            }
+            return count;
+        }
+    }
+
+    public static World GetWorldForType(WorldType type)
+    {
+        foreach (World world in worlds)
+        {
+            if (world.worldType == type)
+            {
+                return world;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// AllWorlds asks about this world.
+    /// </summary>
+    public bool isActivityWorldType(WorldType type)
+    {
+        if (type == WorldType.AllWorlds)
+        {
+            type = worldType;
+        }
+        return type == WorldType.Yodo1Activity;
+    }
+
+    public bool IsUnlocked()
+    {
+        return string.IsNullOrEmpty(achievementId) || Achievements.Instance.GetAchievementById(achievementId).unlockedSaveValue.Bool;
+    }
+
+    public bool IsUnlockedOrIsCurrentChallengeWorld()
+    {
+        return IsUnlocked() || SteppyChallenges.currentChallengeInfo.world == this;
+    }
+
+    // Saved per world type, so it holds for every copy of the world.
+    public bool HasBeenSeen
+    {
+        get { return Inventory.Instance.GetItem("WorldSeen_" + worldType).Bool; }
+        set { Inventory.Instance.GetItem("WorldSeen_" + worldType).Bool = value; }
+    }
+
+    // An unlocked world the player has not looked at yet.
+    public bool ShouldShowNewIndicator
+    {
+        get { return !HasBeenSeen && IsUnlocked(); }
+    }
 }
