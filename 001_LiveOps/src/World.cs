@@ -50,4 +50,24 @@ public class World : MonoBehaviour
     {
         Instance = this;
     }
+
+    // Every world of the game; the first worldsLength of them are the playable ones.
+    public static World[] worlds = new World[0];
+
+    public static int worldsLength
+    {
+        get { return worlds.Length; }
+    }
+
+    // Where the active mission's distance counts from in this world, and the distance of the last
+    // checkpoint reached in it.
+    public InventoryItem MissionDistance
+    {
+        get { return Inventory.Instance.GetItem("MissionDistance" + (int)worldType); }
+    }
+
+    public InventoryItem LastCheckpointDistance
+    {
+        get { return Inventory.Instance.GetItem("LastCheckpointDistance" + (int)worldType); }
+    }
 }

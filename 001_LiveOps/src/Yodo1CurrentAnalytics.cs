@@ -7,6 +7,7 @@ using UnityEngine.Analytics;
 public static class Yodo1CurrentAnalytics
 {
     public const string Yodo1Swrve_Setting = "Yodo1Swrve_Setting";
+    public const string Yodo1Swrve_Missions = "Yodo1Swrve_Missions";
 
     public static void customEvent(string eventName, Dictionary<string, string> values)
     {
