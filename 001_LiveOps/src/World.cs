@@ -51,6 +51,18 @@ public class World : MonoBehaviour
         Instance = this;
     }
 
+    // Where the active mission's distance counts from in this world, and the distance of the last
+    // checkpoint reached in it.
+    public InventoryItem MissionDistance
+    {
+        get { return Inventory.Instance.GetItem("MissionDistance" + (int)worldType); }
+    }
+
+    public InventoryItem LastCheckpointDistance
+    {
+        get { return Inventory.Instance.GetItem("LastCheckpointDistance" + (int)worldType); }
+    }
+
     // World select (issue 11): the list of worlds, what the menu shows of each, its unlock state.
 
     /// <summary>
