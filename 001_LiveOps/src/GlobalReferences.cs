@@ -41,6 +41,13 @@ public class GlobalReferences : MonoBehaviour
     public Color Yodo1SubscriptionButtonBorderColor = new Color(0.6f, 0.4f, 0.1f);
     public AudioClip reviveCountDownSound;
 
+    // Characters: the material of unnamed parts, the fade-out look, the footprint outline.
+    public Material characterMaterial;
+    public Shader centerCutoutShader;
+    public Texture ditherTexture;
+    public Mesh FootStepEffectMesh;
+    public Material footEffectMaterial;
+
     void Awake()
     {
         Instance = this;
