@@ -11,6 +11,9 @@ public class FontRenderer : MonoBehaviour
     public Color outlineColor = Color.black;
     public Vector3 alignment;
     public int numberToInsert;
+    // Shown for "{0}" instead of numberToInsert once set.
+    public string stringToInsert;
+    public float fontSize = 1f;
 
     TranslationReference m_translationKey;
     string actualText;
@@ -41,7 +44,7 @@ public class FontRenderer : MonoBehaviour
         {
             return;
         }
-        text = text.Replace("{0}", numberToInsert.ToString());
+        text = text.Replace("{0}", stringToInsert != null ? stringToInsert : numberToInsert.ToString());
         if (properties == null)
         {
             properties = new MaterialPropertyBlock();

@@ -114,6 +114,7 @@ public class Game : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        unscaledTimeOfLevelLoad = unscaledTime;
     }
 
     void Update()
@@ -139,6 +140,10 @@ public class Game : MonoBehaviour
         challengePrepareMenuAmount = EaseToward(challengePrepareMenuAmount, IsInChallengePrepare);
         anySelectionMenuInAmount = EaseToward(anySelectionMenuInAmount, anySelection);
         anySelectionMenuWithCharacterInAmount = EaseToward(anySelectionMenuWithCharacterInAmount, withCharacter);
+        if (worldSelectMenu != null)
+        {
+            worldSelectMenu.UpdateMenu();
+        }
     }
 
     float EaseToward(float amount, bool isIn)
@@ -199,4 +204,16 @@ public class Game : MonoBehaviour
             BiPed.Instance.UpdateWholeBody();
         }
     }
+
+    // World select and holiday gifts (issue 11): the screens, the prize machine, the level being
+    // loaded, where the character starts and where the main menu's camera looks.
+    public WorldSelectMenu worldSelectMenu;
+    public CharacterLauncherMachine launcherMachine;
+    public PersistentLevelChunkPlacer levelChunks;
+    public float unscaledTimeOfLevelLoad { get; private set; }
+    public static Vector3 startCharacterOffset = Vector3.zero;
+    public float characterSpawnOffsetInChunk;
+    public Vector3 mainMenuCameraLookat;
+
+    public bool HasPlayerStartedStepping { get { return BiPed.Instance != null && BiPed.Instance.HasStartedStepping; } }
 }

@@ -48,6 +48,18 @@ public class GlobalReferences : MonoBehaviour
     public Mesh FootStepEffectMesh;
     public Material footEffectMaterial;
 
+    // World select (issue 11): the play and shop icons of its play button and the worlds' in-app
+    // products.
+    [System.Serializable]
+    public class SteppyIAP
+    {
+        public string productID;
+    }
+
+    public Mesh UIButtonPlayIcon;
+    public Mesh UIButtonShopIcon;
+    public SteppyIAP[] steppyiaps = new SteppyIAP[0];
+
     void Awake()
     {
         Instance = this;

@@ -71,4 +71,31 @@ public class Inventory
     {
         return Instance.GetItem("SelectedSlice" + sliceType);
     }
+
+    // World select and holiday gifts (issue 11): the farthest walk, the checkpoints of the current
+    // world; per holiday the opened gifts (bit i: gift i), the time of the next gift and whether all
+    // gifts were bought.
+    public InventoryItem TotalDistanceReached { get { return GetItem("TotalDistanceReached"); } }
+    public InventoryItem CheckpointsInCurrentWorld { get { return GetItem("CheckpointsInCurrentWorld"); } }
+    public InventoryItem HolidayGiftsOpened { get { return GetItem("HolidayGiftsOpened"); } }
+    public InventoryItem Yodo1HolidayGiftsOpened { get { return GetItem("Yodo1HolidayGiftsOpened"); } }
+    public InventoryItem Yodo1JanpanHolidayGiftsOpened { get { return GetItem("Yodo1JanpanHolidayGiftsOpened"); } }
+    public InventoryItem HolidayUnlocked { get { return GetItem("HolidayUnlocked"); } }
+    public InventoryItem Yodo1HolidayUnlocked { get { return GetItem("Yodo1HolidayUnlocked"); } }
+    public InventoryItem Yodo1JanpanHolidayUnlocked { get { return GetItem("Yodo1JanpanHolidayUnlocked"); } }
+    public SavedDate TimeOfNextHolidayGift = new SavedDate { name = "TimeOfNextHolidayGift" };
+    public SavedDate Yodo1TimeOfNextHolidayGift = new SavedDate { name = "Yodo1TimeOfNextHolidayGift" };
+    public SavedDate Yodo1JanpanTimeOfNextHolidayGift = new SavedDate { name = "Yodo1JanpanTimeOfNextHolidayGift" };
+
+    // Build placeholders until the shop's purchase flow lands (issue 12): a product by id with its
+    // price, and a purchase that the billing stand-in answers unpaid, so onSuccess is never called.
+    public static Valdedor.Purchasing.Product GetProduct(string id)
+    {
+        return new Valdedor.Purchasing.Product { id = id, metadata = { localizedPriceString = "$0.99" } };
+    }
+
+    public void PurchaseProduct(Valdedor.Purchasing.Product product, System.Action onSuccess)
+    {
+        UnityEngine.Debug.Log("Purchase " + (product != null ? product.id : "none") + ": not paid");
+    }
 }

@@ -42,7 +42,11 @@ public class MainButtons : MonoBehaviour
             }
             Inventory.Instance.NextFreeGiftTime.TimeUntil = System.TimeSpan.FromHours(hoursBetweenFreeGifts);
         }
-        Inventory.Instance.Coins.Value += freeGiftCoins;
-        Debug.Log("Free gift: " + freeGiftCoins + " coins");
+        int coins = deliveryTruck.TakeCoinAmount(freeGiftCoins);
+        Inventory.Instance.Coins.Value += coins;
+        Debug.Log("Free gift: " + coins + " coins");
     }
+
+    // Brings the free gift's coins; a holiday gift sets its own amount (issue 11).
+    public DeliveryTruck deliveryTruck = new DeliveryTruck();
 }

@@ -15,4 +15,10 @@ public static class SceneRender
     {
         Graphics.DrawMesh(mesh, matrix, material, layer, camera, submeshIndex, materialPropertyBlock, castShadows, receiveShadows);
     }
+
+    // The world select's minimaps (issue 11).
+    public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer)
+    {
+        DrawMesh(mesh, Matrix4x4.TRS(position, rotation, Vector3.one), material, layer);
+    }
 }

@@ -79,6 +79,7 @@ public static class Utils
     public static void PlayUI(UnityEngine.AudioClip clip, float volume)
     {
         MainCamera.PlaySound(clip, AudioMixerType.UI, volume);
+    }
 
     public static bool IsAbout(float a, float b, float tolerance = 0.0001f)
     {
@@ -193,5 +194,21 @@ public static class Utils
     public static T GetLastElementOrDefault<T>(this IList<T> list)
     {
         return list != null && list.Count > 0 ? list[list.Count - 1] : default(T);
+    }
+
+    // World select (issue 11)
+    public static T GetClampedElementOrDefault<T>(this System.Collections.Generic.IList<T> list, int index)
+    {
+        return list.Count == 0 ? default(T) : list[UnityEngine.Mathf.Clamp(index, 0, list.Count - 1)];
+    }
+
+    public static bool IsNullOrEmpty(this string s)
+    {
+        return string.IsNullOrEmpty(s);
+    }
+
+    public static float Abs(float f)
+    {
+        return f < 0 ? -f : f;
     }
 }

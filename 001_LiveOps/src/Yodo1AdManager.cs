@@ -65,4 +65,23 @@ public class Yodo1AdManager : MonoBehaviour
             currentPlacement = null;
         }
     }
+
+    // World select's gacha ad button (issue 11): a free launch for a video, shown while one is ready.
+    public GameObject gachaAdButtonMenu;
+
+    public void showGachaAdButtonMenu()
+    {
+        if (gachaAdButtonMenu != null)
+        {
+            gachaAdButtonMenu.SetActive(true);
+        }
+    }
+
+    public void refreshGachaAdButtonMenu()
+    {
+        if (gachaAdButtonMenu != null)
+        {
+            gachaAdButtonMenu.SetActive(SteppyAds.IsIncentivisedAvailable());
+        }
+    }
 }

@@ -86,4 +86,40 @@ public class Yodo1Control : MonoBehaviour
     {
         return GetActivityCooldownTime().Ticks <= 0;
     }
+
+    // Holiday gifts and world select (issue 11): the holiday events' dates, "yyyy-MM-dd HH:mm:ss"
+    // local time: [0] the start, [1] the event's name, [2] the end; the Yodo1 missions switch; the
+    // holiday menu's back button and the main menu's holiday entrance button.
+    public string[] chineseNewYearData = { "2027-01-20 00:00:00", "ChineseNewYear", "2027-02-20 00:00:00" };
+    public string[] janpanHolidayData = { "2027-04-29 00:00:00", "JanpanHoliday", "2027-05-08 00:00:00" };
+    public bool isActiveYodo1Mission;
+    // The launch tile of a holiday launcher gift.
+    public int CNYLaunchIndex;
+    public GameObject HolidayBackButton;
+    public GameObject holidayEntranceButton;
+    // Set while a screen reports its own analytics (the holiday menu).
+    public bool notNormalAnalytic;
+
+    string[] holidayData
+    {
+        get { return HolidayMenu.holidayType == HolidayMenu.HolidayType.CHINESENEWYEAR ? chineseNewYearData : janpanHolidayData; }
+    }
+
+    public bool isHolidayActive()
+    {
+        return UnbiasedTime.Now >= DateTime.Parse(holidayData[0], CultureInfo.InvariantCulture);
+    }
+
+    public bool isAfterHoliday()
+    {
+        return UnbiasedTime.Now >= DateTime.Parse(holidayData[2], CultureInfo.InvariantCulture);
+    }
+
+    public void isShowHolidayEntranceButon(bool show)
+    {
+        if (holidayEntranceButton != null)
+        {
+            holidayEntranceButton.SetActive(show);
+        }
+    }
 }

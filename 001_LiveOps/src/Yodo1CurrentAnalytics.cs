@@ -9,6 +9,9 @@ public static class Yodo1CurrentAnalytics
     public const string Yodo1Swrve_Setting = "Yodo1Swrve_Setting";
     public const string Yodo1Swrve_Missions = "Yodo1Swrve_Missions";
     public const string Yodo1Swrve_CattyWalk = "Yodo1Swrve_CattyWalk";
+    public const string Yodo1Analytics_HolidayGet = "Yodo1Analytics_HolidayGet";
+    public const string Yodo1Analytics_HolidayBuy = "Yodo1Analytics_HolidayBuy";
+    public const string Yodo1Analytics_HolidayEntrance = "Yodo1Analytics_HolidayEntrance";
 
     public static void customEvent(string eventName, Dictionary<string, string> values)
     {

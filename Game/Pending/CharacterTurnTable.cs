@@ -15,6 +15,16 @@ public class CharacterTurnTable : MonoBehaviour
     public int lockedCombinationIndexOfSuggestedPurchase;
     public bool isFlashingPurchase;
 
+    // World select's paging arrows (issue 11): drawn by the real turntable; here they draw nothing.
+    public float setArrowScale = 1f;
+
+    public class ArrowState
+    {
+        public void UpdateAndDrawArrow(Vector3 position, bool isPressed, bool isLeft, bool isActive, float scale, bool isHidden, bool hasNew)
+        {
+        }
+    }
+
     public CharacterSlice GetMatchingSlice(CharacterSlice forSlice, int matchingType)
     {
         return null;

@@ -11,4 +11,17 @@ public class Yodo1ActivityControl
     }
 
     public bool isCount = false;
+
+    // World select's calls (issue 11): the activity's timers and costumes button, a new run.
+    public void RefreshActivityCooldownTime()
+    {
+    }
+
+    public void RefreshCostumesButton()
+    {
+    }
+
+    public void restart()
+    {
+    }
 }
