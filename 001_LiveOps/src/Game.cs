@@ -114,6 +114,7 @@ public class Game : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        unscaledTimeOfLevelLoad = unscaledTime;
     }
 
     void Update()
@@ -141,6 +142,10 @@ public class Game : MonoBehaviour
         anySelectionMenuWithCharacterInAmount = EaseToward(anySelectionMenuWithCharacterInAmount, withCharacter);
         currentCameraLerpBetweenInGameAndMenu = EaseToward(currentCameraLerpBetweenInGameAndMenu, HasPlayerDied);
         UpdateActivity();
+        if (worldSelectMenu != null)
+        {
+            worldSelectMenu.UpdateMenu();
+        }
     }
 
     float EaseToward(float amount, bool isIn)
@@ -185,6 +190,11 @@ public class Game : MonoBehaviour
     {
         BiPed.SpawnPlayer();
         Yodo1ActivityControl.Instance.Initialize();
+        // The world select starts at the world loaded, so a replay from the end panel plays it again.
+        if (worldSelectMenu != null)
+        {
+            worldSelectMenu.currentSelectedWorld = Inventory.Instance.SelectedWorldType.Value;
+        }
     }
 
     void FixedUpdate()
@@ -204,15 +214,13 @@ public class Game : MonoBehaviour
         }
     }
 
-    // The timed activity: the world select screen, whether the tutorial is done, the start
-    // countdown, where the camera waits before a run and how far it has gone back after a death.
-    public WorldSelectMenu worldSelectMenu;
+    // The timed activity: whether the tutorial is done, the start countdown, where the camera
+    // waits before a run and how far it has gone back after a death.
     public bool hasPassedTutorial = true;
     public Component countdownAnimation;
     public Vector3 preGameCameraPosition;
     public float currentCameraLerpBetweenInGameAndMenu { get; private set; }
-    float unscaledTimeOfReset = Time.unscaledTime;
-    public float unscaledTimeSinceReset { get { return unscaledTime - unscaledTimeOfReset; } }
+    public float unscaledTimeSinceReset { get { return unscaledTime - unscaledTimeOfLevelLoad; } }
     bool activityDeathSeen;
 
     /// <summary>
@@ -247,4 +255,16 @@ public class Game : MonoBehaviour
         activity.yodo1ActivityEndView.updateReviveMenuCounter();
         activity.yodo1ActivityEndView.RefreshSpecialButtons(HasPlayerDied && !activity.isActivedReviveMenu(), 1f);
     }
+
+    // World select and holiday gifts (issue 11): the screens, the prize machine, the level being
+    // loaded, where the character starts and where the main menu's camera looks.
+    public WorldSelectMenu worldSelectMenu;
+    public CharacterLauncherMachine launcherMachine;
+    public PersistentLevelChunkPlacer levelChunks;
+    public float unscaledTimeOfLevelLoad { get; private set; }
+    public static Vector3 startCharacterOffset = Vector3.zero;
+    public float characterSpawnOffsetInChunk;
+    public Vector3 mainMenuCameraLookat;
+
+    public bool HasPlayerStartedStepping { get { return BiPed.Instance != null && BiPed.Instance.HasStartedStepping; } }
 }

@@ -17,6 +17,16 @@ public class CharacterTurnTable : MonoBehaviour
     // Read by the activity's character present counter (Yodo1ActivityControl).
     public Transform topCanvasOffset;
 
+    // World select's paging arrows (issue 11): drawn by the real turntable; here they draw nothing.
+    public float setArrowScale = 1f;
+
+    public class ArrowState
+    {
+        public void UpdateAndDrawArrow(Vector3 position, bool isPressed, bool isLeft, bool isActive, float scale, bool isHidden, bool hasNew)
+        {
+        }
+    }
+
     public CharacterSlice GetMatchingSlice(CharacterSlice forSlice, int matchingType)
     {
         return null;

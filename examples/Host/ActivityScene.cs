@@ -4,8 +4,9 @@ using UnityEngine.UI;
 /// <summary>
 /// The timed activity's part of the scene: the publisher's settings (activity on), the ad manager,
 /// the score, the main menu's buttons, the start countdown, the places under the Game root that the
-/// activity's screens go to, and its prefabs registered under the Resources paths it loads: the end
-/// panel (its buttons call the panel's methods, as the inspector wires them) and the mission display.
+/// activity's screens go to, and its prefabs registered under the Resources paths it loads: its
+/// world, the end panel (its buttons call the panel's methods, as the inspector wires them), the
+/// mission display, the world select's cooldown and play count.
 /// </summary>
 public static class ActivityScene
 {
@@ -16,8 +17,10 @@ public static class ActivityScene
         game.yodo1Control.isActiveActivity = true;
         root.AddComponent<Yodo1AdManager>();
         root.AddComponent<Score>();
-        game.worldSelectMenu = new GameObject("WorldSelectMenu").AddComponent<WorldSelectMenu>();
-        game.worldSelectMenu.currentSelectedWorld = Inventory.Instance.SelectedWorldType.Value;
+        if (game.worldSelectMenu == null)
+        {
+            game.worldSelectMenu = new GameObject("WorldSelectMenu").AddComponent<WorldSelectMenu>();
+        }
 
         // The camera waits at x 0 before a run; the main menu sits to its left.
         game.mainButtons = new GameObject("MainButtons").AddComponent<MainButtons>();
@@ -34,6 +37,9 @@ public static class ActivityScene
         prefabs = new GameObject("ActivityPrefabs").transform;
         prefabs.gameObject.SetActive(false);
         Resources.Register("Valdedor/Yodo1ActivityEndView", EndView());
+        World world = Prefab("Yodo1Activity").AddComponent<World>();
+        world.worldType = WorldType.Yodo1Activity;
+        Resources.Register("Worlds/Yodo1Activity", world.gameObject);
         Resources.Register("Valdedor/Yodo1MissionDisplay", Prefab("Yodo1MissionDisplay"));
         GameObject cooldown = Prefab("Yodo1ActivityCooldown");
         Text("Text", cooldown.transform).translationKey = new TranslationReference("ActivityCooldown");
