@@ -24,6 +24,10 @@ public class ActivityTests
     [Fact]
     public void J26_ActivityRunOutOfStepsReviveByAdEndPanelAndReplay()
     {
+        // The player loop logs a script's exception and goes on: the run must log none.
+        TextWriter output = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
         NewRun();
         InventoryItem plays = Inventory.Instance.Yodo1ActivityPlayCounts;
         Assert.Equal(3, plays.Value);
@@ -80,6 +84,8 @@ public class ActivityTests
         HostCommands.Run("click SkipRevive");
         HostCommands.Run("frames 2");
         Assert.False(GameObject.Find("Replay").GetComponent<MeshButton>().interactable);
+        Console.SetOut(output);
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Fact]

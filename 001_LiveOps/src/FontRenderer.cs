@@ -15,7 +15,7 @@ public class FontRenderer : MonoBehaviour
     public string stringToInsert;
     public float fontSize = 1f;
 
-    TranslationReference m_translationKey;
+    [SerializeField] TranslationReference m_translationKey;
     string actualText;
     MaterialPropertyBlock properties;
 

@@ -19,7 +19,14 @@ public static class ActivityScene
         root.AddComponent<Score>();
         if (game.worldSelectMenu == null)
         {
-            game.worldSelectMenu = new GameObject("WorldSelectMenu").AddComponent<WorldSelectMenu>();
+            // Until the world select's own scene part is here: the screen with its canvas only.
+            WorldSelectMenu menu = new GameObject("WorldSelectMenu").AddComponent<WorldSelectMenu>();
+            menu.uiCanvas = Child("WorldSelectCanvas", menu.transform).gameObject;
+            menu.topOffset = (RectTransform)Child("TopOffset", menu.uiCanvas.transform);
+            menu.bottomOffset = (RectTransform)Child("BottomOffset", menu.uiCanvas.transform);
+            menu.worldInfoContainer = (RectTransform)Child("WorldInfo", menu.bottomOffset);
+            game.levelChunks = root.AddComponent<PersistentLevelChunkPlacer>();
+            game.worldSelectMenu = menu;
         }
 
         // The camera waits at x 0 before a run; the main menu sits to its left.
