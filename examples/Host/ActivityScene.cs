@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,6 +16,8 @@ public static class ActivityScene
         GameObject root = game.gameObject;
         game.yodo1Control = root.AddComponent<Yodo1Control>();
         game.yodo1Control.isActiveActivity = true;
+        // The activity runs for another week.
+        game.yodo1Control.activityEndTime = UnbiasedTime.Now.Date.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         root.AddComponent<Yodo1AdManager>();
         root.AddComponent<Score>();
         if (game.worldSelectMenu == null)
