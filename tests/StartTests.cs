@@ -82,8 +82,6 @@ public class StartTests
     public void J12_GameplayTimeScaleFollowsRemoteSettings()
     {
         NewRun(NewSaveFile());
-        // PlayerLoop.Reset drops RemoteSettings handlers: hook the one the static constructor added.
-        RemoteSettings.Updated += SteppyRemoteSettings.HandleSettingChange;
         Assert.Equal(1f, SteppyRemoteSettings.gameplayTimeScale);
         RemoteSettings.SetValue("gameplayTimeScale", 0.5f);
         HostScene.Step();

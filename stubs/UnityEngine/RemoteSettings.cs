@@ -30,7 +30,6 @@ namespace UnityEngine
         internal static void ResetValues()
         {
             values.Clear();
-            Updated = null;
         }
     }
 }
