@@ -119,4 +119,23 @@ public class LiveOpsTests : IDisposable
         LiveOpsManager.Instance.LoadDynamicSprite(image, url, server.PictureMd5);
         Assert.NotNull(image.sprite);
     }
+
+    [Fact]
+    public void J9_AntiAddictionNotices()
+    {
+        Yodo1U3dImpubicProtectConfig config = new Yodo1U3dImpubicProtectConfig();
+        config.playtime.Playtime = 5400;
+        config.playhours.TimeStart = 8;
+        config.playhours.TimeEnd = 22;
+        config.payment.AmountMaxPer = 50;
+        config.payment.AmountMaxTotal = 200;
+
+        Assert.Contains("1.50", AntiAddictionData.Create(AntiAddctionConstants.REACH_GAME_TIME, "m", "1", config).describe);
+        Assert.Contains("22", AntiAddictionData.Create(AntiAddctionConstants.BAN_GAME_TIME, "m", "1", config).describe);
+        Assert.Equal(Strings.antiIndulged_Buy_2.Translation, AntiAddictionData.Create(AntiAddctionConstants.BAN_PAY, "m", "1", config).describe);
+        Assert.Contains("200", AntiAddictionData.Create(AntiAddctionConstants.MORE_SINGLE_LIMIT, "m", "1", config).describe);
+        Assert.Contains("200", AntiAddictionData.Create(AntiAddctionConstants.MORE_ACCUMULATIVE_LIMIT, "m", "1", config).describe);
+        Assert.Null(AntiAddictionData.Create(1234, "m", "1", config));
+        Assert.Null(AntiAddictionData.Create(AntiAddctionConstants.BAN_PAY, "m", "1", null));
+    }
 }

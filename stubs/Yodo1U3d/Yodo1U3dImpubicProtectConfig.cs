@@ -11,8 +11,8 @@ namespace Valdedor.AntiAddiction
 
         public class PlayhoursTemplete
         {
-            public string TimeStart;
-            public string TimeEnd;
+            public int TimeStart;
+            public int TimeEnd;
         }
 
         public class PaymentTemplate
