@@ -116,6 +116,12 @@ public class Game : MonoBehaviour
         Instance = this;
     }
 
+    void Start()
+    {
+        LiveOpsDelegateManager.Instance.Init();
+        LiveOpsManager.Instance.PullLiveOpsData();
+    }
+
     void Update()
     {
         escapePressed = Input.GetKeyDown(KeyCode.Escape);
