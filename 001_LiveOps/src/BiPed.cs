@@ -182,6 +182,10 @@ public class BiPed : CharacterSlice
         {
             if (currentFoot.isAttachedToGround)
             {
+                if (!hasFallenOver)
+                {
+                    Mission.Instance.OnAction(MissionInfo.ActionType.Step);
+                }
                 currentFoot = currentFoot.otherFoot;
                 hasGivenUpLiftingCurrentFoot = false;
                 slidOverCrack = false;
@@ -234,6 +238,10 @@ public class BiPed : CharacterSlice
             RandomSoundCollectionHelper.PlayNextSound(properties.crackDeathSounds, AudioMixerType.Foley);
         }
         Debug.Log(properties.characterProperties.name + " fell over: " + type);
+        if (this == Instance)
+        {
+            Mission.Instance.OnFall();
+        }
     }
 
     public void StartRevive()
@@ -316,5 +324,11 @@ public class BiPed : CharacterSlice
             }
             ActiveDeadInstance = null;
         }
+    }
+
+    // The foot further forward.
+    public Foot inFrontFoot
+    {
+        get { return currentFoot.solePos.z >= currentFoot.otherFoot.solePos.z ? currentFoot : currentFoot.otherFoot; }
     }
 }

@@ -178,6 +178,7 @@ public class Game : MonoBehaviour
     void Start()
     {
         BiPed.SpawnPlayer();
+        StartMission();
     }
 
     void FixedUpdate()
@@ -193,6 +194,32 @@ public class Game : MonoBehaviour
         if (BiPed.Instance != null)
         {
             BiPed.Instance.UpdateWholeBody();
+        }
+    }
+
+    // Shows the reward of a completed mission.
+    public MissionDisplay missionDisplay;
+
+    /// <summary>
+    /// The distance walked, in whole units, of a world position from the level's start at z 0.
+    /// </summary>
+    public int GetDistanceForWorldPosition(float z)
+    {
+        return Mathf.FloorToInt(z);
+    }
+
+    /// <summary>
+    /// A run starts with the mission left active by the last one, or else with a new one.
+    /// </summary>
+    void StartMission()
+    {
+        if (!Mission.Instance.HasActiveMission)
+        {
+            MissionController mission = Mission.Instance.FindNewMission();
+            if (mission != null)
+            {
+                Mission.Instance.ActivateMission(mission);
+            }
         }
     }
 }

@@ -42,7 +42,7 @@ public class Inventory
         SavedString item;
         if (!strings.TryGetValue(name, out item))
         {
-            item = new SavedString { name = name };
+            item = new SavedString { name = name, defaultValue = "" };
             strings.Add(name, item);
         }
         return item;

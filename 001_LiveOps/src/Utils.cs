@@ -11,6 +11,11 @@ public static class Utils
         return !string.IsNullOrEmpty(s);
     }
 
+    public static bool IsNullOrEmpty(this string s)
+    {
+        return string.IsNullOrEmpty(s);
+    }
+
     public static T GetElementOrDefault<T>(this System.Collections.Generic.IList<T> list, int index)
     {
         return index >= 0 && index < list.Count ? list[index] : default(T);

@@ -30,6 +30,7 @@ public static class HostScene
         Game game = root.AddComponent<Game>();
         game.rootTransform = root.transform;
         WalkScene.Build(game);
+        MissionScene.Build(game);
         return game;
     }
 

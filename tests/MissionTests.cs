@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// J20, through Mission in the host's scene: tutorials first, steps counted, the reward shown, the
+// mission kept over a restart, then weighted picks that skip the last five and excluded worlds.
+public class MissionTests
+{
+    static Game NewRun(string saveFile)
+    {
+        PlayerLoop.Reset();
+        PlayerPrefs.FilePath = saveFile;
+        Inventory.currentGenerationId++;
+        Game game = HostScene.Build();
+        HostScene.Step();
+        return game;
+    }
+
+    static void WalkOneStep()
+    {
+        HostCommands.Run("down 0.5 0.5");
+        HostCommands.Run("frames 8");
+        HostCommands.Run("up");
+        HostCommands.Run("frames 30");
+    }
+
+    [Fact]
+    public void J20_TutorialsFirstStepsCompleteItTheActiveOneIsRestoredThenWeightedPicks()
+    {
+        string save = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
+        Game game = NewRun(save);
+        Assert.Equal("TutorialSteps", Mission.Instance.ActiveMission.mission.name);
+        for (int i = 0; i < 8 && Mission.Instance.HasActiveMission; i++)
+        {
+            WalkOneStep();
+        }
+        Assert.False(Mission.Instance.HasActiveMission);
+        Assert.True(game.thisGame.missionCompleted);
+        Assert.Equal(10, Inventory.Instance.Coins.Value);
+        Assert.True(GameObject.Find("MissionReward") != null);
+
+        // The next run gets the second tutorial; a run ended with it active keeps it and its count.
+        NewRun(save);
+        WalkOneStep();
+        NewRun(save);
+        Assert.Equal("TutorialStepsInOneGame", Mission.Instance.ActiveMission.mission.name);
+        Assert.Equal(1, Inventory.Instance.GetItem("missionValue").Value);
+
+        List<string> history = new List<string> { "TutorialSteps", "TutorialStepsInOneGame" };
+        for (int run = 0; run < 8; run++)
+        {
+            Mission.Instance.ForceComplete();
+            NewRun(save);
+            string picked = Mission.Instance.ActiveMission.mission.name;
+            Assert.DoesNotContain(picked, history.GetRange(Math.Max(0, history.Count - Mission.PrevMissionCount), Math.Min(history.Count, Mission.PrevMissionCount)));
+            Assert.DoesNotContain("World", picked);
+            history.Add(picked);
+        }
+    }
+}
