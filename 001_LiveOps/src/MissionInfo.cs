@@ -9,7 +9,6 @@ public class MissionInfo : ScriptableObject
     public enum ActionType
     {
         Step,
-        Coin,
     }
 
     public ActionType action;
