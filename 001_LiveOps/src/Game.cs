@@ -114,6 +114,7 @@ public class Game : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        unscaledTimeOfLevelLoad = unscaledTime;
     }
 
     void Update()
@@ -139,6 +140,10 @@ public class Game : MonoBehaviour
         challengePrepareMenuAmount = EaseToward(challengePrepareMenuAmount, IsInChallengePrepare);
         anySelectionMenuInAmount = EaseToward(anySelectionMenuInAmount, anySelection);
         anySelectionMenuWithCharacterInAmount = EaseToward(anySelectionMenuWithCharacterInAmount, withCharacter);
+        if (worldSelectMenu != null)
+        {
+            worldSelectMenu.UpdateMenu();
+        }
     }
 
     float EaseToward(float amount, bool isIn)
@@ -154,6 +159,10 @@ public class Game : MonoBehaviour
         thisGame.Reset();
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
+
+    // The publisher's side (activity settings, ad service) and the main menu's buttons.
+    public Yodo1Control yodo1Control;
+    public MainButtons mainButtons;
 
     // The walking character's world: the turntable and sticker editor screens, how far the level
     // has flown back and the player faded out (0 none, 1 full), the footprint colour per combo.
@@ -222,4 +231,16 @@ public class Game : MonoBehaviour
             }
         }
     }
+
+    // World select and holiday gifts (issue 11): the screens, the prize machine, the level being
+    // loaded, where the character starts and where the main menu's camera looks.
+    public WorldSelectMenu worldSelectMenu;
+    public CharacterLauncherMachine launcherMachine;
+    public PersistentLevelChunkPlacer levelChunks;
+    public float unscaledTimeOfLevelLoad { get; private set; }
+    public static Vector3 startCharacterOffset = Vector3.zero;
+    public float characterSpawnOffsetInChunk;
+    public Vector3 mainMenuCameraLookat;
+
+    public bool HasPlayerStartedStepping { get { return BiPed.Instance != null && BiPed.Instance.HasStartedStepping; } }
 }
