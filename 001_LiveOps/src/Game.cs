@@ -114,6 +114,7 @@ public class Game : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        unscaledTimeOfLevelLoad = unscaledTime;
     }
 
     void Start()
@@ -121,6 +122,7 @@ public class Game : MonoBehaviour
         LiveOpsDelegateManager.Instance.Init();
         LiveOpsManager.Instance.PullLiveOpsData();
         BiPed.SpawnPlayer();
+        StartMission();
     }
 
     void Update()
@@ -146,6 +148,10 @@ public class Game : MonoBehaviour
         challengePrepareMenuAmount = EaseToward(challengePrepareMenuAmount, IsInChallengePrepare);
         anySelectionMenuInAmount = EaseToward(anySelectionMenuInAmount, anySelection);
         anySelectionMenuWithCharacterInAmount = EaseToward(anySelectionMenuWithCharacterInAmount, withCharacter);
+        if (worldSelectMenu != null)
+        {
+            worldSelectMenu.UpdateMenu();
+        }
     }
 
     float EaseToward(float amount, bool isIn)
@@ -161,6 +167,10 @@ public class Game : MonoBehaviour
         thisGame.Reset();
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
+
+    // The publisher's side (activity settings, ad service) and the main menu's buttons.
+    public Yodo1Control yodo1Control;
+    public MainButtons mainButtons;
 
     // The walking character's world: the turntable and sticker editor screens, how far the level
     // has flown back and the player faded out (0 none, 1 full), the footprint colour per combo.
@@ -197,4 +207,42 @@ public class Game : MonoBehaviour
             BiPed.Instance.UpdateWholeBody();
         }
     }
+
+    // Shows the reward of a completed mission.
+    public MissionDisplay missionDisplay;
+
+    /// <summary>
+    /// The distance walked, in whole units, of a world position from the level's start at z 0.
+    /// </summary>
+    public int GetDistanceForWorldPosition(float z)
+    {
+        return Mathf.FloorToInt(z);
+    }
+
+    /// <summary>
+    /// A run starts with the mission left active by the last one, or else with a new one.
+    /// </summary>
+    void StartMission()
+    {
+        if (!Mission.Instance.HasActiveMission)
+        {
+            MissionController mission = Mission.Instance.FindNewMission();
+            if (mission != null)
+            {
+                Mission.Instance.ActivateMission(mission);
+            }
+        }
+    }
+
+    // World select and holiday gifts (issue 11): the screens, the prize machine, the level being
+    // loaded, where the character starts and where the main menu's camera looks.
+    public WorldSelectMenu worldSelectMenu;
+    public CharacterLauncherMachine launcherMachine;
+    public PersistentLevelChunkPlacer levelChunks;
+    public float unscaledTimeOfLevelLoad { get; private set; }
+    public static Vector3 startCharacterOffset = Vector3.zero;
+    public float characterSpawnOffsetInChunk;
+    public Vector3 mainMenuCameraLookat;
+
+    public bool HasPlayerStartedStepping { get { return BiPed.Instance != null && BiPed.Instance.HasStartedStepping; } }
 }

@@ -48,6 +48,34 @@ public static class Utils
         transform.localPosition = position;
     }
 
+    public static int CeilToInt(this float f)
+    {
+        return UnityEngine.Mathf.CeilToInt(f);
+    }
+
+    public static int RoundToInt(this float f)
+    {
+        return UnityEngine.Mathf.RoundToInt(f);
+    }
+
+    public static int FloorToInt(this float f)
+    {
+        return UnityEngine.Mathf.FloorToInt(f);
+    }
+
+    /// <summary>
+    /// Where value lies from a (0) to b (1), not clamped: beyond b gives more than 1.
+    /// </summary>
+    public static float InverseLerpUnclamped(float a, float b, float value)
+    {
+        return a == b ? 0f : (value - a) / (b - a);
+    }
+
+    public static void PlayUI(UnityEngine.AudioClip clip, float volume)
+    {
+        MainCamera.PlaySound(clip, AudioMixerType.UI, volume);
+    }
+
     public static bool IsAbout(float a, float b, float tolerance = 0.0001f)
     {
         return Mathf.Abs(a - b) <= tolerance;
@@ -166,5 +194,21 @@ public static class Utils
     public static T GetLastElementOrDefault<T>(this IList<T> list)
     {
         return list != null && list.Count > 0 ? list[list.Count - 1] : default(T);
+    }
+
+    // World select (issue 11)
+    public static T GetClampedElementOrDefault<T>(this System.Collections.Generic.IList<T> list, int index)
+    {
+        return list.Count == 0 ? default(T) : list[UnityEngine.Mathf.Clamp(index, 0, list.Count - 1)];
+    }
+
+    public static bool IsNullOrEmpty(this string s)
+    {
+        return string.IsNullOrEmpty(s);
+    }
+
+    public static float Abs(float f)
+    {
+        return f < 0 ? -f : f;
     }
 }
