@@ -184,6 +184,10 @@ public class BiPed : CharacterSlice
         {
             if (currentFoot.isAttachedToGround)
             {
+                if (!hasFallenOver)
+                {
+                    Mission.Instance.OnAction(MissionInfo.ActionType.Step);
+                }
                 currentFoot = currentFoot.otherFoot;
                 hasGivenUpLiftingCurrentFoot = false;
                 slidOverCrack = false;
@@ -236,6 +240,10 @@ public class BiPed : CharacterSlice
             RandomSoundCollectionHelper.PlayNextSound(properties.crackDeathSounds, AudioMixerType.Foley);
         }
         Debug.Log(properties.characterProperties.name + " fell over: " + type);
+        if (this == Instance)
+        {
+            Mission.Instance.OnFall();
+        }
     }
 
     public void StartRevive()
@@ -318,5 +326,11 @@ public class BiPed : CharacterSlice
             }
             ActiveDeadInstance = null;
         }
+    }
+
+    // The foot further forward.
+    public Foot inFrontFoot
+    {
+        get { return currentFoot.solePos.z >= currentFoot.otherFoot.solePos.z ? currentFoot : currentFoot.otherFoot; }
     }
 }

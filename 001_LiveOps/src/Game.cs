@@ -117,6 +117,20 @@ public class Game : MonoBehaviour
         unscaledTimeOfLevelLoad = unscaledTime;
     }
 
+    void Start()
+    {
+        LiveOpsDelegateManager.Instance.Init();
+        LiveOpsManager.Instance.PullLiveOpsData();
+        BiPed.SpawnPlayer();
+        StartMission();
+        Yodo1ActivityControl.Instance.Initialize();
+        // The world select starts at the world loaded, so a replay from the end panel plays it again.
+        if (worldSelectMenu != null)
+        {
+            worldSelectMenu.currentSelectedWorld = Inventory.Instance.SelectedWorldType.Value;
+        }
+    }
+
     void Update()
     {
         escapePressed = Input.GetKeyDown(KeyCode.Escape);
@@ -186,17 +200,6 @@ public class Game : MonoBehaviour
         return comboColours[Mathf.Clamp(combo, 0, comboColours.Length - 1)];
     }
 
-    void Start()
-    {
-        BiPed.SpawnPlayer();
-        Yodo1ActivityControl.Instance.Initialize();
-        // The world select starts at the world loaded, so a replay from the end panel plays it again.
-        if (worldSelectMenu != null)
-        {
-            worldSelectMenu.currentSelectedWorld = Inventory.Instance.SelectedWorldType.Value;
-        }
-    }
-
     void FixedUpdate()
     {
         if (BiPed.Instance != null)
@@ -254,6 +257,32 @@ public class Game : MonoBehaviour
         activityDeathSeen = HasPlayerDied;
         activity.yodo1ActivityEndView.updateReviveMenuCounter();
         activity.yodo1ActivityEndView.RefreshSpecialButtons(HasPlayerDied && !activity.isActivedReviveMenu(), 1f);
+    }
+
+    // Shows the reward of a completed mission.
+    public MissionDisplay missionDisplay;
+
+    /// <summary>
+    /// The distance walked, in whole units, of a world position from the level's start at z 0.
+    /// </summary>
+    public int GetDistanceForWorldPosition(float z)
+    {
+        return Mathf.FloorToInt(z);
+    }
+
+    /// <summary>
+    /// A run starts with the mission left active by the last one, or else with a new one.
+    /// </summary>
+    void StartMission()
+    {
+        if (!Mission.Instance.HasActiveMission)
+        {
+            MissionController mission = Mission.Instance.FindNewMission();
+            if (mission != null)
+            {
+                Mission.Instance.ActivateMission(mission);
+            }
+        }
     }
 
     // World select and holiday gifts (issue 11): the screens, the prize machine, the level being

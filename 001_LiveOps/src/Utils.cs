@@ -11,11 +11,6 @@ public static class Utils
         return !string.IsNullOrEmpty(s);
     }
 
-    public static T GetElementOrDefault<T>(this System.Collections.Generic.IList<T> list, int index)
-    {
-        return index >= 0 && index < list.Count ? list[index] : default(T);
-    }
-
     public static float MinAbsElement(UnityEngine.Vector3 v)
     {
         return UnityEngine.Mathf.Min(UnityEngine.Mathf.Min(UnityEngine.Mathf.Abs(v.x), UnityEngine.Mathf.Abs(v.y)), UnityEngine.Mathf.Abs(v.z));
@@ -189,6 +184,11 @@ public static class Utils
             }
         }
         return null;
+    }
+
+    public static T GetElementOrDefault<T>(this IList<T> list, int index)
+    {
+        return list != null && index >= 0 && index < list.Count ? list[index] : default(T);
     }
 
     public static T GetLastElementOrDefault<T>(this IList<T> list)
