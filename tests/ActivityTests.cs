@@ -46,8 +46,11 @@ public class ActivityTests
 
         // The last step of the budget ends the run; the revive menu offers an ad.
         activity.stepsCount = target - 1;
-        activity.isCount = true;
-        HostCommands.Run("frames 2");
+        HostCommands.Run("down 0.5 0.5");
+        HostCommands.Run("frames 30");
+        HostCommands.Run("up");
+        HostCommands.Run("frames 30");
+        Assert.Equal(target, activity.stepsCount);
         Assert.True(Game.Instance.HasPlayerDied);
         Assert.True(Shown("WatchAdForRevive"));
         HostCommands.Run("click WatchAdForRevive");
