@@ -84,6 +84,10 @@ public static class HostCommands
                 break;
         }
         Console.WriteLine(State());
+        if (WorldSelectScene.State() != null)
+        {
+            Console.WriteLine(WorldSelectScene.State());
+        }
         return true;
     }
 

@@ -39,6 +39,7 @@ public static class HostScene
 
         WalkScene.Build(game);
         MissionScene.Build(game);
+        WorldSelectScene.Build(game);
         return game;
     }
 

@@ -1,8 +1,8 @@
 using System;
 
 // The start of the game: builds the scene, runs its first frame, then follows the commands read
-// from stdin until quit or the end of input.
-HostScene.Build();
+// from stdin until quit or the end of input. The first screen is the world select.
+HostScene.Build().IsInWorldSelect = true;
 HostCommands.Run("frames 1");
 string line;
 while ((line = Console.ReadLine()) != null && HostCommands.Run(line))

@@ -1,0 +1,226 @@
+using System;
+using System.Globalization;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// The world select's and the holiday gifts' part of the scene: the worlds (prefabs under Resources
+/// "Worlds", one per WorldType, the activity's last), the main camera in front of them, the world
+/// select screen and the holiday menu with their inspector fields and buttons, and what they use
+/// on the Game object (publisher settings, ad manager, main buttons, prize machine, chunk placer).
+/// </summary>
+public static class WorldSelectScene
+{
+    // Locked worlds: their achievement and the distance that earns it; the others are open.
+    static readonly string[] achievementIds = { null, null, "UnlockHoliday", "UnlockRaceTrack", null, null, null };
+    static readonly int[] unlockDistances = { 0, 0, 3000, 6000, 0, 0, 0 };
+
+    static HolidayMenu holiday;
+    static FontRenderer nextGift, daysLeft, price;
+    static GameObject buyAll;
+
+    public static void Build(Game game)
+    {
+        GameObject root = game.gameObject;
+        if (game.yodo1Control == null)
+        {
+            game.yodo1Control = root.AddComponent<Yodo1Control>();
+        }
+        if (Yodo1AdManager.instance == null)
+        {
+            root.AddComponent<Yodo1AdManager>();
+        }
+        if (game.mainButtons == null)
+        {
+            game.mainButtons = new GameObject("MainButtons").AddComponent<MainButtons>();
+        }
+        if (game.levelChunks == null)
+        {
+            game.levelChunks = root.AddComponent<PersistentLevelChunkPlacer>();
+        }
+        if (game.launcherMachine == null)
+        {
+            game.launcherMachine = new GameObject("LauncherMachine").AddComponent<CharacterLauncherMachine>();
+            game.launcherMachine.gameObject.SetActive(false);
+        }
+        GlobalReferences refs = GlobalReferences.Instance;
+        refs.UIButtonPlayIcon = new Mesh { name = "PlayIcon" };
+        refs.UIButtonShopIcon = new Mesh { name = "ShopIcon" };
+        refs.steppyiaps = new[] { new GlobalReferences.SteppyIAP { productID = "steppypants.racetrack" }, new GlobalReferences.SteppyIAP { productID = "steppypants.holiday" } };
+        if (Resources.Load<World>("Worlds/Summer") == null)
+        {
+            RegisterWorlds();
+        }
+
+        WorldSelectMenu menu = new GameObject("WorldSelectMenu").AddComponent<WorldSelectMenu>();
+        game.worldSelectMenu = menu;
+        menu.m_distanceBetweenWorlds = 10f;
+        menu.cameraPositionOffset = new Vector3(0f, 4f, 12f);
+        menu.cameraLookatOffset = new Vector3(0f, 1f, 0f);
+        menu.uiCanvas = Child("WorldSelectCanvas", menu.transform).gameObject;
+        menu.topOffset = Child("Top", menu.uiCanvas.transform);
+        menu.worldTitleText = Text("WorldTitle", menu.topOffset);
+        menu.worldCounterText = Text("WorldCounter", menu.topOffset);
+        menu.bottomOffset = Child("Bottom", menu.uiCanvas.transform);
+        menu.worldInfoContainer = Child("WorldInfo", menu.bottomOffset);
+        menu.bottomInfo = Child("BottomInfo", menu.worldInfoContainer);
+        menu.infoContainer = Child("InfoContainer", menu.bottomInfo);
+        menu.worldInfoText = Text("WorldInfoText", menu.infoContainer);
+        menu.worldToGoText = Text("WorldToGo", menu.infoContainer);
+        menu.worldToGoText.translationKey = new TranslationReference("WorldToGo");
+        menu.buttonsContainer = Child("ButtonsContainer", menu.bottomInfo);
+        menu.playButton = Button("PlayButton", menu.buttonsContainer, menu.AcceptWorld);
+        menu.playButton.fontRenderers = new[] { Text("PlayText", menu.playButton.transform) };
+        menu.playButton.innerTransform = menu.playButton.fontRenderers[0].GetComponent<RectTransform>();
+        menu.quickMatchButton = Button("QuickMatchButton", menu.buttonsContainer, menu.StartQuickMatch);
+        menu.noviceGiftObj = Button("NoviceGift", menu.buttonsContainer, () => { }).gameObject;
+        menu.yodo1MissionObj = Child("Yodo1Mission", menu.buttonsContainer).gameObject;
+        Child("item", Button("Button", menu.yodo1MissionObj.transform, () => { }).transform).gameObject.AddComponent<BreathCode>();
+        menu.leftArrowPos = Child("LeftArrow", menu.uiCanvas.transform);
+        menu.rightArrowPos = Child("RightArrow", menu.uiCanvas.transform);
+
+        // The camera stands in front of the worlds' row and looks back at it.
+        Camera camera = MainCamera.Instance;
+        camera.gameObject.tag = "MainCamera";
+        camera.transform.position = menu.desiredCameraPosition;
+        camera.transform.LookAt(menu.desiredCameraLookat);
+
+        BuildHoliday(game, menu.buttonsContainer);
+    }
+
+    static void RegisterWorlds()
+    {
+        // Prefabs wait under an inactive holder, so they neither wake up nor go with a scene.
+        GameObject assets = new GameObject("WorldAssets");
+        assets.SetActive(false);
+        for (int i = 0; i < achievementIds.Length; i++)
+        {
+            WorldType type = (WorldType)i;
+            GameObject go = new GameObject(type.ToString());
+            go.transform.SetParent(assets.transform, false);
+            World world = go.AddComponent<World>();
+            world.worldType = type;
+            world.title = new TranslationReference("WorldTitle_" + type);
+            world.info = new TranslationReference("WorldInfo_" + type);
+            world.unlockRequirement = new TranslationReference("WorldUnlockDistance");
+            world.unlockRequirementInsertNumber = unlockDistances[i];
+            world.achievementId = achievementIds[i];
+            world.minimapMesh = new Mesh { name = "Minimap" + type };
+            world.weathers[0].midday.settings.globalColoring = Color.white;
+            Resources.Register("Worlds/" + type, go);
+        }
+    }
+
+    /// <summary>
+    /// The Japan holiday's gift menu, on from three days ago until five days on: seven gifts (coins,
+    /// or a launch on the second and fifth), buy all, back, and its entrance on the world select.
+    /// </summary>
+    static void BuildHoliday(Game game, Transform entranceParent)
+    {
+        HolidayMenu.holidayType = HolidayMenu.HolidayType.JANPANHOLIDAY;
+        DateTime today = UnbiasedTime.Now.Date;
+        game.yodo1Control.janpanHolidayData = new[] { Date(today.AddDays(-3)), "JanpanHoliday", Date(today.AddDays(5)) };
+
+        // Built inactive and woken once its fields are set, as a scene object is.
+        GameObject go = new GameObject("HolidayMenu");
+        go.SetActive(false);
+        holiday = go.AddComponent<HolidayMenu>();
+        MeshButton[] gifts = new MeshButton[7];
+        for (int i = 0; i < gifts.Length; i++)
+        {
+            int index = i;
+            gifts[i] = Button("HolidayGift" + (i + 1), go.transform, () => holiday.GiveGift(index));
+        }
+        Set("AllGiftButtons", new System.Collections.Generic.List<MeshButton>(gifts));
+        HolidayMenu.GiftType coin = HolidayMenu.GiftType.COIN, launch = HolidayMenu.GiftType.LAUNCHER;
+        Set("AllGifts", new System.Collections.Generic.List<HolidayMenu.GiftType> { coin, launch, coin, coin, launch, coin, coin });
+        Set("IAPPricePoints", new System.Collections.Generic.List<string> { "steppypants.holidaygifts_large", "steppypants.holidaygifts_cheap" });
+        buyAll = Button("HolidayBuyAll", go.transform, () => holiday.BuyAllItems()).gameObject;
+        Set("PurchaseButton", buyAll);
+        price = Text("HolidayPrice", buyAll.transform);
+        price.translationKey = new TranslationReference("HolidayPrice");
+        Set("IAPPrice", price);
+        nextGift = Text("HolidayNextGift", go.transform);
+        nextGift.translationKey = new TranslationReference("HolidayNextGift");
+        Set("TimeTillGiftDisplay", nextGift);
+        daysLeft = Text("HolidayDaysLeft", go.transform);
+        daysLeft.translationKey = new TranslationReference("LeftDays");
+        Set("TimeTillEventEnd", daysLeft);
+        Set("HolidayUpsellFrequency", 3);
+        game.yodo1Control.HolidayBackButton = Button("HolidayBack", go.transform, () => holiday.IsInGameplay()).gameObject;
+        game.yodo1Control.holidayEntranceButton = Button("HolidayEntrance", entranceParent, () => holiday.gotoHoliday()).gameObject;
+        go.SetActive(true);
+    }
+
+    static string Date(DateTime date)
+    {
+        return date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+    }
+
+    // Sets a serialized private field, as the inspector does.
+    static void Set(string field, object value)
+    {
+        typeof(HolidayMenu).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(holiday, value);
+    }
+
+    /// <summary>
+    /// What the world select or the holiday menu shows, or null when neither is shown.
+    /// </summary>
+    public static string State()
+    {
+        Game game = Game.Instance;
+        if (game != null && game.IsInWorldSelect && game.worldSelectMenu != null)
+        {
+            WorldSelectMenu menu = game.worldSelectMenu;
+            Transform priceLabel = menu.playButton.transform.Find("Text");
+            return string.Format(CultureInfo.InvariantCulture, "worlds: {0} title={1} info={2} play={3} price={4}",
+                Shown(menu.worldCounterText), Shown(menu.worldTitleText), Shown(menu.worldInfoText),
+                menu.playButton.icon != null ? menu.playButton.icon.name : "none",
+                priceLabel != null ? Shown(priceLabel.GetComponent<FontRenderer>()) : "-");
+        }
+        if (game != null && game.IsInHolidayMenu && holiday != null)
+        {
+            string gifts = "";
+            foreach (MeshButton gift in holiday.GetComponentsInChildren<MeshButton>())
+            {
+                if (gift.name.StartsWith("HolidayGift"))
+                {
+                    gifts += gift.name.Substring(11) + (gift.flashInvertColours ? "*" : "") + " ";
+                }
+            }
+            return string.Format(CultureInfo.InvariantCulture, "holiday: gifts left {0}(* ready) next={1} ends={2} buy={3} coins={4}",
+                gifts, Shown(nextGift), Shown(daysLeft), buyAll.activeSelf ? Shown(price) : "-", Inventory.Instance.Coins.Value);
+        }
+        return null;
+    }
+
+    // A text as it is drawn, "-" when hidden.
+    static string Shown(FontRenderer text)
+    {
+        if (text == null || !text.gameObject.activeInHierarchy)
+        {
+            return "-";
+        }
+        string shown = text.ActualText ?? (text.translationKey != null ? text.translationKey.Translation : "");
+        return shown.Replace("{0}", text.stringToInsert ?? text.numberToInsert.ToString(CultureInfo.InvariantCulture));
+    }
+
+    static RectTransform Child(string name, Transform parent)
+    {
+        RectTransform child = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
+        child.SetParent(parent, false);
+        return child;
+    }
+
+    static FontRenderer Text(string name, Transform parent)
+    {
+        return Child(name, parent).gameObject.AddComponent<FontRenderer>();
+    }
+
+    static MeshButton Button(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+    {
+        MeshButton button = Child(name, parent).gameObject.AddComponent<MeshButton>();
+        button.onClick.AddListener(onClick);
+        return button;
+    }
+}
