@@ -96,4 +96,59 @@ public class Crack
         ground.score++;
         Debug.Log("Step scored: " + ground.score + " (combo " + combo + ")");
     }
+
+    // Level chunks (issue 7): what the chunk that laid this crack put there. The paver after the
+    // crack runs from localStartPoint in its chunk, length long and width wide (scale is its
+    // size), drawn at localChunkTransformMatrix unless it draws itself or a custom object stands
+    // in for it; collision is its box.
+    public class Obstacle
+    {
+        public class Info
+        {
+            public GameObject visual;
+        }
+
+        public Info info;
+        public GameObject visual;
+    }
+
+    public float localStartPoint;
+    public float length;
+    public float width;
+    public Vector3 scale;
+    public Matrix4x4 localChunkTransformMatrix;
+    public BoxCollider collision;
+    public bool isSelfDrawn;
+    public GameObject customObject;
+    public GameObject customSound;
+    public Obstacle obstacle;
+    public bool hasCoin;
+    public bool isCoinBag;
+    public bool isFirstCrackOfCheckpoint;
+
+    /// <summary>
+    /// Takes the crack out of its ground's list.
+    /// </summary>
+    public static void Destroy(Crack crack)
+    {
+        Ground ground = crack.ground;
+        if (crack.prevCrack != null)
+        {
+            crack.prevCrack.nextCrack = crack.nextCrack;
+        }
+        else if (ground.firstCrack == crack)
+        {
+            ground.firstCrack = crack.nextCrack;
+        }
+        if (crack.nextCrack != null)
+        {
+            crack.nextCrack.prevCrack = crack.prevCrack;
+        }
+        else if (ground.lastCrack == crack)
+        {
+            ground.lastCrack = crack.prevCrack;
+        }
+        crack.prevCrack = null;
+        crack.nextCrack = null;
+    }
 }

@@ -120,6 +120,7 @@ public class Game : MonoBehaviour
     {
         LiveOpsDelegateManager.Instance.Init();
         LiveOpsManager.Instance.PullLiveOpsData();
+        BiPed.SpawnPlayer();
     }
 
     void Update()
@@ -185,11 +186,6 @@ public class Game : MonoBehaviour
         return comboColours[Mathf.Clamp(combo, 0, comboColours.Length - 1)];
     }
 
-    void Start()
-    {
-        BiPed.SpawnPlayer();
-    }
-
     void FixedUpdate()
     {
         if (BiPed.Instance != null)
@@ -204,5 +200,28 @@ public class Game : MonoBehaviour
         {
             BiPed.Instance.UpdateWholeBody();
         }
+    }
+
+    // Level chunks (issue 7): a chunk's length along z, building chunks whole at once, fewer
+    // shadows on weak devices, the race track opponents' grounds beside the player's.
+    public const int LengthPerChunk = 15;
+    public static bool loadThingsInstantly;
+    public bool useLessShadows;
+    public Ground[] opponentPlayerGrounds = NewGrounds(SteppyChallenges.DesiredOpponentCount);
+
+    static Ground[] NewGrounds(int count)
+    {
+        Ground[] grounds = new Ground[count];
+        for (int i = 0; i < count; i++)
+        {
+            grounds[i] = new Ground();
+        }
+        return grounds;
+    }
+
+    // The distance the player is shown for a position along the level.
+    public int GetDistanceForWorldPosition(float z)
+    {
+        return Mathf.FloorToInt(z);
     }
 }

@@ -48,6 +48,10 @@ public class GlobalReferences : MonoBehaviour
     public Mesh FootStepEffectMesh;
     public Material footEffectMaterial;
 
+    // Level chunks (issue 7): the material of the level's baked meshes, the paver meshes by colour.
+    public Material levelMaterial;
+    public Mesh[] PavementMesh = new Mesh[0];
+
     void Awake()
     {
         Instance = this;

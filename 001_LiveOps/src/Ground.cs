@@ -88,4 +88,7 @@ public class Ground
         }
         return movement;
     }
+
+    // Level chunks (issue 7): coins may lie on this ground's pavers.
+    public bool allowCoins = true;
 }

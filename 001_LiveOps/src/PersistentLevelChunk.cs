@@ -329,7 +329,7 @@ public class PersistentLevelChunk
 				if (crackListForGround != null)
 				{
 					Crack lastCrack2 = crackListForGround.lastCrack;
-					for (Crack crack = crackListForGround.firstCrack; crack != null; crack = crack.next)
+					for (Crack crack = crackListForGround.firstCrack; crack != null; crack = crack.nextCrack)
 					{
 						if (crack.isFirstCrackOfCheckpoint && Game.Instance.GetDistanceForWorldPosition(crack.maxPos + 0.01f) >= instance.disableCheckpointSpawnsBeforeDistance)
 						{

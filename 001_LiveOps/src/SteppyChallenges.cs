@@ -13,9 +13,20 @@ public static class SteppyChallenges
 		{
 			get { return world != null; }
 		}
+
+		// Level chunks (issue 7): the opponents raced, each from its starting distance.
+		public struct Opponent
+		{
+			public int startingDistance;
+		}
+
+		public Opponent[] opponents;
 	}
 
 	public static ChallengeInfo currentChallengeInfo = new ChallengeInfo();
+
+	// Level chunks (issue 7): the race track's opponents, each on its own ground.
+	public static int DesiredOpponentCount = 2;
 
 	// Quick matches are offered on every platform of this build.
 	public static bool IsSupported

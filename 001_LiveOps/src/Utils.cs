@@ -13,7 +13,7 @@ public static class Utils
 
     public static T GetElementOrDefault<T>(this System.Collections.Generic.IList<T> list, int index)
     {
-        return index >= 0 && index < list.Count ? list[index] : default(T);
+        return list != null && index >= 0 && index < list.Count ? list[index] : default(T);
     }
 
     public static float MinAbsElement(UnityEngine.Vector3 v)
@@ -79,6 +79,7 @@ public static class Utils
     public static void PlayUI(UnityEngine.AudioClip clip, float volume)
     {
         MainCamera.PlaySound(clip, AudioMixerType.UI, volume);
+    }
 
     public static bool IsAbout(float a, float b, float tolerance = 0.0001f)
     {
@@ -193,5 +194,65 @@ public static class Utils
     public static T GetLastElementOrDefault<T>(this IList<T> list)
     {
         return list != null && list.Count > 0 ? list[list.Count - 1] : default(T);
+    }
+
+    // Level chunks (issue 7)
+    public static T GetClampedElementOrDefault<T>(this System.Collections.Generic.IList<T> list, int index)
+    {
+        return list.Count == 0 ? default(T) : list[UnityEngine.Mathf.Clamp(index, 0, list.Count - 1)];
+    }
+
+    public static Vector3 GetTranslation(Matrix4x4 m)
+    {
+        return m.GetColumn(3);
+    }
+
+    public static Quaternion GetRotation(Matrix4x4 m)
+    {
+        return m.rotation;
+    }
+
+    public static Vector3 GetScale(Matrix4x4 m)
+    {
+        return m.lossyScale;
+    }
+
+    /// <summary>
+    /// The transform's local pose as a matrix; identity for none.
+    /// </summary>
+    public static Matrix4x4 GetLocalTransformMatrix(Transform transform)
+    {
+        return transform == null ? Matrix4x4.identity : Matrix4x4.TRS(transform.localPosition, transform.localRotation, transform.localScale);
+    }
+
+    public static void SetLocalTransformMatrix(Transform transform, Matrix4x4 m)
+    {
+        transform.localPosition = GetTranslation(m);
+        transform.localRotation = GetRotation(m);
+        transform.localScale = GetScale(m);
+    }
+
+    // A value from 0 up to 1.
+    public static float NextUnilateral(System.Random rand)
+    {
+        return (float)rand.NextDouble();
+    }
+
+    public static void DestroyObject(GameObject go, bool immediate)
+    {
+        if (immediate)
+        {
+            Object.DestroyImmediate(go);
+        }
+        else
+        {
+            Object.Destroy(go);
+        }
+    }
+
+    // A component's whole object.
+    public static void DestroyObject(Component component, bool immediate)
+    {
+        DestroyObject(component.gameObject, immediate);
     }
 }

@@ -176,4 +176,12 @@ public class World : MonoBehaviour
     {
         get { return !HasBeenSeen && IsUnlocked(); }
     }
+
+    // Level chunks (issue 7): pavers left undrawn, the checkpoint's tagged asset, where it stands
+    // on its paver and the distance before which none spawn, the race track's opponent lanes.
+    public bool noPaverDrawing;
+    public string checkpointAsset = "Checkpoint";
+    public Vector3 checkpointOffset;
+    public int disableCheckpointSpawnsBeforeDistance;
+    public float opponentPlayerOffset = 1.5f;
 }

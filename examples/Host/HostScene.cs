@@ -38,6 +38,7 @@ public static class HostScene
         SoundToggle(settings, "MusicToggle", "MusicVolume", KeyCode.M);
 
         WalkScene.Build(game);
+        ChunkScene.Build(game);
         return game;
     }
 
