@@ -17,9 +17,9 @@ public class ChunkTests
         HostScene.Build();
         HostScene.Step();
         Transform world = World.Instance.transform;
-        Assert.False(world.GetComponent<PersistentLevelChunkPlacer>().allChunksAreLoaded);
+        Assert.False(Game.Instance.levelChunks.allChunksAreLoaded);
         HostCommands.Run("frames 120");
-        Assert.True(world.GetComponent<PersistentLevelChunkPlacer>().allChunksAreLoaded);
+        Assert.True(Game.Instance.levelChunks.allChunksAreLoaded);
 
         // Chunks 0..3, each with the player's pavers and boxes, baked by material.
         Assert.Equal(new[] { "Chunk0", "Chunk1", "Chunk2", "Chunk3" }, world.Cast<Transform>().Select(t => t.name));

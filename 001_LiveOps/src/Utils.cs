@@ -11,11 +11,6 @@ public static class Utils
         return !string.IsNullOrEmpty(s);
     }
 
-    public static T GetElementOrDefault<T>(this System.Collections.Generic.IList<T> list, int index)
-    {
-        return list != null && index >= 0 && index < list.Count ? list[index] : default(T);
-    }
-
     public static float MinAbsElement(UnityEngine.Vector3 v)
     {
         return UnityEngine.Mathf.Min(UnityEngine.Mathf.Min(UnityEngine.Mathf.Abs(v.x), UnityEngine.Mathf.Abs(v.y)), UnityEngine.Mathf.Abs(v.z));
@@ -191,17 +186,23 @@ public static class Utils
         return null;
     }
 
+    public static T GetElementOrDefault<T>(this IList<T> list, int index)
+    {
+        return list != null && index >= 0 && index < list.Count ? list[index] : default(T);
+    }
+
     public static T GetLastElementOrDefault<T>(this IList<T> list)
     {
         return list != null && list.Count > 0 ? list[list.Count - 1] : default(T);
     }
 
-    // Level chunks (issue 7)
+    // World select (issue 11)
     public static T GetClampedElementOrDefault<T>(this System.Collections.Generic.IList<T> list, int index)
     {
         return list.Count == 0 ? default(T) : list[UnityEngine.Mathf.Clamp(index, 0, list.Count - 1)];
     }
 
+    // Level chunks (issue 7)
     public static Vector3 GetTranslation(Matrix4x4 m)
     {
         return m.GetColumn(3);
@@ -254,5 +255,15 @@ public static class Utils
     public static void DestroyObject(Component component, bool immediate)
     {
         DestroyObject(component.gameObject, immediate);
+    }
+
+    public static bool IsNullOrEmpty(this string s)
+    {
+        return string.IsNullOrEmpty(s);
+    }
+
+    public static float Abs(float f)
+    {
+        return f < 0 ? -f : f;
     }
 }

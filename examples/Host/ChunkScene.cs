@@ -46,6 +46,7 @@ public static class ChunkScene
         World.Instance.disableCheckpointSpawnsBeforeDistance = 20;
         PersistentLevelChunkPlacer placer = World.Instance.gameObject.AddComponent<PersistentLevelChunkPlacer>();
         placer.environments = new[] { new PersistentLevelChunkPlacer.EnvironmentType { chunks = new[] { chunk } } };
+        game.levelChunks = placer;
     }
 
     static TaggedAsset Asset(string path, string tag, bool isDynamic)

@@ -39,6 +39,7 @@ public static class HostScene
 
         WalkScene.Build(game);
         ChunkScene.Build(game);
+        MissionScene.Build(game);
         return game;
     }
 
