@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace UnityEngine
 {
@@ -55,7 +57,38 @@ namespace UnityEngine
                 Object match = As(asset, systemTypeInstance);
                 if (match != null) return match;
             }
-            return As(LoadFile(key), systemTypeInstance);
+            TextAsset file = LoadFile(key);
+            if (file != null && typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance))
+            {
+                // A ScriptableObject asset's data file holds its fields as JSON; object fields name
+                // the Resources path of the asset they point at.
+                var so = (ScriptableObject)JsonSerializer.Deserialize(file.text, systemTypeInstance, assetJson);
+                so.name = file.name;
+                registered[key] = so;
+                return so;
+            }
+            return As(file, systemTypeInstance);
+        }
+
+        static readonly JsonSerializerOptions assetJson = new JsonSerializerOptions
+        {
+            IncludeFields = true,
+            Converters = { new JsonStringEnumConverter(), new AssetReference() }
+        };
+
+        class AssetReference : JsonConverterFactory
+        {
+            public override bool CanConvert(Type type) => typeof(Object).IsAssignableFrom(type) && !typeof(ScriptableObject).IsAssignableFrom(type);
+
+            public override JsonConverter CreateConverter(Type type, JsonSerializerOptions options) =>
+                (JsonConverter)Activator.CreateInstance(typeof(ByPath<>).MakeGenericType(type));
+
+            class ByPath<T> : JsonConverter<T> where T : Object
+            {
+                public override T Read(ref Utf8JsonReader reader, Type type, JsonSerializerOptions options) => (T)Load(reader.GetString(), type);
+
+                public override void Write(Utf8JsonWriter writer, T value, JsonSerializerOptions options) => throw new NotSupportedException();
+            }
         }
 
         static Object As(Object asset, Type type)
