@@ -116,6 +116,13 @@ public class Game : MonoBehaviour
         Instance = this;
     }
 
+    void Start()
+    {
+        LiveOpsDelegateManager.Instance.Init();
+        LiveOpsManager.Instance.PullLiveOpsData();
+        BiPed.SpawnPlayer();
+    }
+
     void Update()
     {
         escapePressed = Input.GetKeyDown(KeyCode.Escape);
@@ -177,11 +184,6 @@ public class Game : MonoBehaviour
     public Color GetColorForCombo(int combo)
     {
         return comboColours[Mathf.Clamp(combo, 0, comboColours.Length - 1)];
-    }
-
-    void Start()
-    {
-        BiPed.SpawnPlayer();
     }
 
     void FixedUpdate()

@@ -11,11 +11,6 @@ public static class Utils
         return !string.IsNullOrEmpty(s);
     }
 
-    public static T GetElementOrDefault<T>(this System.Collections.Generic.IList<T> list, int index)
-    {
-        return index >= 0 && index < list.Count ? list[index] : default(T);
-    }
-
     public static float MinAbsElement(UnityEngine.Vector3 v)
     {
         return UnityEngine.Mathf.Min(UnityEngine.Mathf.Min(UnityEngine.Mathf.Abs(v.x), UnityEngine.Mathf.Abs(v.y)), UnityEngine.Mathf.Abs(v.z));
@@ -79,6 +74,7 @@ public static class Utils
     public static void PlayUI(UnityEngine.AudioClip clip, float volume)
     {
         MainCamera.PlaySound(clip, AudioMixerType.UI, volume);
+    }
 
     public static bool IsAbout(float a, float b, float tolerance = 0.0001f)
     {
