@@ -25,6 +25,8 @@ public class CharacterProperties
     public HeadSliceProperties head;
     public string baseProductName;
     public string premiumProductName;
+    // The product of each locked combination of slices: index bit j set means slice type j.
+    public string[] lockedCombinationProductNames = new string[0];
     public bool unlockedByDefault;
     public bool hasBeenPurchased;
     public bool canBeUnlockedInLauncher = true;

@@ -37,6 +37,9 @@ public class FontRenderer : MonoBehaviour
         actualText = text;
     }
 
+    // The text set with SetActualText, null if none.
+    public string ActualText { get { return actualText; } }
+
     void LateUpdate()
     {
         string text = actualText != null ? actualText : (m_translationKey != null ? m_translationKey.Translation : null);

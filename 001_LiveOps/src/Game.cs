@@ -122,6 +122,7 @@ public class Game : MonoBehaviour
         LiveOpsDelegateManager.Instance.Init();
         LiveOpsManager.Instance.PullLiveOpsData();
         BiPed.SpawnPlayer();
+        Yodo1ShopPropertyLiveOPS.Instance.Init();
     }
 
     void Update()
@@ -218,4 +219,7 @@ public class Game : MonoBehaviour
     public Vector3 mainMenuCameraLookat;
 
     public bool HasPlayerStartedStepping { get { return BiPed.Instance != null && BiPed.Instance.HasStartedStepping; } }
+
+    // The gift shop's menu, put in the scene by the shop at start.
+    public Yodo1ShopSelectMenu yodo1ShopSelectMenu;
 }

@@ -47,6 +47,19 @@ public class GlobalReferences : MonoBehaviour
     public Texture ditherTexture;
     public Mesh FootStepEffectMesh;
     public Material footEffectMaterial;
+    // Every character of the game (the shop grants and checks their parts).
+    public CharacterProperties[] characters
+    {
+        get
+        {
+            CharacterProperties[] all = new CharacterProperties[CharacterProperties.NumCharacters];
+            for (int i = 0; i < all.Length; i++)
+            {
+                all[i] = CharacterProperties.GetCharacterProperties(i);
+            }
+            return all;
+        }
+    }
 
     // World select (issue 11): the play and shop icons of its play button and the worlds' in-app
     // products.

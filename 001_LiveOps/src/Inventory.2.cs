@@ -87,15 +87,29 @@ public class Inventory
     public SavedDate Yodo1TimeOfNextHolidayGift = new SavedDate { name = "Yodo1TimeOfNextHolidayGift" };
     public SavedDate Yodo1JanpanTimeOfNextHolidayGift = new SavedDate { name = "Yodo1JanpanTimeOfNextHolidayGift" };
 
-    // Build placeholders until the shop's purchase flow lands (issue 12): a product by id with its
-    // price, and a purchase that the billing stand-in answers unpaid, so onSuccess is never called.
-    public static Valdedor.Purchasing.Product GetProduct(string id)
+    /// <summary>
+    /// The store's product with this id, or null if the store does not list it.
+    /// </summary>
+    public static Valdedor.Purchasing.Product GetProduct(string productId)
     {
-        return new Valdedor.Purchasing.Product { id = id, metadata = { localizedPriceString = "$0.99" } };
+        return Valdedor.Purchasing.Store.GetProduct(productId);
     }
 
+    /// <summary>
+    /// Asks the store to buy the product. Paid, the shop grants what the product gives and
+    /// onSuccess runs; unpaid, or with no product, nothing is granted.
+    /// </summary>
     public void PurchaseProduct(Valdedor.Purchasing.Product product, System.Action onSuccess)
     {
-        UnityEngine.Debug.Log("Purchase " + (product != null ? product.id : "none") + ": not paid");
+        if (product == null || !Valdedor.Purchasing.Store.Purchase(product))
+        {
+            UnityEngine.Debug.Log("Purchase not paid: " + (product != null ? product.id : "no product"));
+            return;
+        }
+        Yodo1ShopPropertyLiveOPS.Instance.HandleShopPurchase(product.id, product);
+        if (onSuccess != null)
+        {
+            onSuccess();
+        }
     }
 }

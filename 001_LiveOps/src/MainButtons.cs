@@ -9,6 +9,8 @@ public class MainButtons : MonoBehaviour
     public static MainButtons Instance { get; private set; }
 
     public Transform mainMenuCanvas;
+    // The row of buttons at the bottom of the main menu.
+    public Transform bottomButtons;
     // Coins in a free gift, and the wait until the next one.
     public int freeGiftCoins = 100;
     public float hoursBetweenFreeGifts = 6f;

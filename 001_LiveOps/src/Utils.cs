@@ -11,6 +11,11 @@ public static class Utils
         return !string.IsNullOrEmpty(s);
     }
 
+    public static T GetElementOrDefault<T>(this System.Collections.Generic.IList<T> list, int index)
+    {
+        return index >= 0 && index < list.Count ? list[index] : default(T);
+    }
+
     public static float MinAbsElement(UnityEngine.Vector3 v)
     {
         return UnityEngine.Mathf.Min(UnityEngine.Mathf.Min(UnityEngine.Mathf.Abs(v.x), UnityEngine.Mathf.Abs(v.y)), UnityEngine.Mathf.Abs(v.z));
@@ -191,6 +196,19 @@ public static class Utils
         return list != null && list.Count > 0 ? list[list.Count - 1] : default(T);
     }
 
+    // Shop helpers.
+    public static void DestroyObject(UnityEngine.GameObject go, bool immediate)
+    {
+        if (immediate)
+        {
+            UnityEngine.Object.DestroyImmediate(go);
+        }
+        else
+        {
+            UnityEngine.Object.Destroy(go);
+        }
+    }
+
     // World select (issue 11)
     public static T GetClampedElementOrDefault<T>(this System.Collections.Generic.IList<T> list, int index)
     {
@@ -200,6 +218,11 @@ public static class Utils
     public static bool IsNullOrEmpty(this string s)
     {
         return string.IsNullOrEmpty(s);
+    }
+
+    public static bool IsNullOrEmpty<T>(T[] array)
+    {
+        return array == null || array.Length == 0;
     }
 
     public static float Abs(float f)

@@ -122,4 +122,21 @@ public class Yodo1Control : MonoBehaviour
             holidayEntranceButton.SetActive(show);
         }
     }
+
+    // The New Year packs (their product ids), sold until newYearEndTime (local time).
+    public string[] exclusionLimitCharacterNames = new string[0];
+    public string newYearEndTime = "2027-01-01 00:00:00";
+
+    /// <summary>
+    /// The time left to buy the New Year packs; negative once it is over.
+    /// </summary>
+    public TimeSpan showNewYearCooldownTime
+    {
+        get { return DateTime.Parse(newYearEndTime, CultureInfo.InvariantCulture) - UnbiasedTime.Now; }
+    }
+
+    public bool isExclusionLimitCharacterName(string productId)
+    {
+        return Array.IndexOf(exclusionLimitCharacterNames, productId) >= 0;
+    }
 }

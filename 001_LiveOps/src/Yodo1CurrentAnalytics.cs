@@ -12,6 +12,8 @@ public static class Yodo1CurrentAnalytics
     public const string Yodo1Analytics_HolidayGet = "Yodo1Analytics_HolidayGet";
     public const string Yodo1Analytics_HolidayBuy = "Yodo1Analytics_HolidayBuy";
     public const string Yodo1Analytics_HolidayEntrance = "Yodo1Analytics_HolidayEntrance";
+    public const string Yodo1Swrve_IAP = "Yodo1Swrve_IAP";
+    public const string Yodo1Swrve_Revive = "Yodo1Swrve_Revive";
 
     public static void customEvent(string eventName, Dictionary<string, string> values)
     {

@@ -3,13 +3,27 @@ using UnityEngine;
 
 /// <summary>
 /// The publisher's extra UI state: the revives the player owns (a count of revive capsules and a
-/// timer during which revives are free) and the revive button of the death screen.
+/// timer during which revives are free), the revive button of the death screen and the world
+/// select's line with the free-revive time left. Made on first use if the scene has none.
 /// </summary>
 public class Yodo1UIManager : MonoBehaviour
 {
-    public static Yodo1UIManager Instance { get; private set; }
+    private static Yodo1UIManager instance;
+
+    public static Yodo1UIManager Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                instance = new GameObject("Yodo1UIManager").AddComponent<Yodo1UIManager>();
+            }
+            return instance;
+        }
+    }
 
     public GameObject yodo1ReviveButton;
+    public FontRenderer yodo1ReviveTimeText;
 
     // True while a revive is being bought from the death screen.
     public bool isPurchaseing;
@@ -21,7 +35,7 @@ public class Yodo1UIManager : MonoBehaviour
 
     void Awake()
     {
-        Instance = this;
+        instance = this;
     }
 
     public void updateYodo1ReviveButton(bool isShow)
@@ -29,6 +43,27 @@ public class Yodo1UIManager : MonoBehaviour
         if (yodo1ReviveButton != null)
         {
             yodo1ReviveButton.SetActive(isShow);
+        }
+    }
+
+    /// <summary>
+    /// The world select shows the free-revive time only while it runs.
+    /// </summary>
+    public void showYodo1ReviveTimeToSelectMenu()
+    {
+        if (yodo1ReviveTimeText != null)
+        {
+            yodo1ReviveTimeText.gameObject.SetActive(!Yodo1ReviveTime.HasBeenPassed);
+        }
+    }
+
+    public void updateYodo1ReviveTimeTextToSelcetMenu()
+    {
+        showYodo1ReviveTimeToSelectMenu();
+        if (yodo1ReviveTimeText != null && !Yodo1ReviveTime.HasBeenPassed)
+        {
+            TimeSpan left = Yodo1ReviveTime.TimeUntil;
+            yodo1ReviveTimeText.SetActualText(string.Format(Strings.Yodo1TextReviveTime.Translation, string.Format("{0:00}:{1:00}:{2:00}", (int)left.TotalHours, left.Minutes, left.Seconds)));
         }
     }
 }

@@ -39,4 +39,11 @@ public class CharacterTurnTable : MonoBehaviour
     {
         return null;
     }
+
+    // Read by the gift shop (issue 12): the bottom row the shop puts its button in, the tick of a
+    // scroll and the camera at rest.
+    public GameObject bottomButtons;
+    public AudioClip tickSound;
+    public Vector3 desiredCameraPosition { get { return Vector3.zero; } }
+    public Vector3 desiredCameraLookat { get { return Vector3.zero; } }
 }

@@ -84,6 +84,10 @@ public static class HostCommands
                 break;
         }
         Console.WriteLine(State());
+        if (ShopScene.State() != null)
+        {
+            Console.WriteLine(ShopScene.State());
+        }
         return true;
     }
 

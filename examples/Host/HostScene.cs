@@ -38,6 +38,8 @@ public static class HostScene
         SoundToggle(settings, "MusicToggle", "MusicVolume", KeyCode.M);
 
         WalkScene.Build(game);
+        // Last: the shop puts its buttons in the screens built before it.
+        ShopScene.Build(game);
         return game;
     }
 

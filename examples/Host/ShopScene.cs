@@ -1,0 +1,162 @@
+using System.Globalization;
+using UnityEngine;
+
+/// <summary>
+/// The gift shop's part of the scene: the Yodo1 UI manager with the death screen's revive button,
+/// and the prefabs the shop loads (its menu, its button, a pack's preview, a badge), waiting under
+/// an inactive holder so they neither wake up nor go with a scene.
+/// </summary>
+public static class ShopScene
+{
+    public static void Build(Game game)
+    {
+        Yodo1UIManager ui = Yodo1UIManager.Instance;
+        ui.transform.SetParent(game.rootTransform, false);
+        ui.yodo1ReviveButton = Button(ui.transform, "ReviveButton", () => Game.Instance.yodo1ShopSelectMenu.yodo1StartReviveButton()).gameObject;
+        ui.yodo1ReviveButton.SetActive(false);
+        // The shop picks through the main camera, tagged as in Unity.
+        if (Camera.main == null && MainCamera.Instance != null)
+        {
+            MainCamera.Instance.gameObject.tag = "MainCamera";
+        }
+        // At the game's start the shop reads the publisher's settings and puts its button in the
+        // world select, the main menu's bottom row and the turntable's bottom row.
+        if (game.yodo1Control == null)
+        {
+            game.yodo1Control = game.gameObject.AddComponent<Yodo1Control>();
+        }
+        if (game.worldSelectMenu != null && game.worldSelectMenu.buttonsContainer == null)
+        {
+            game.worldSelectMenu.buttonsContainer = Rect(game.worldSelectMenu.transform, "ButtonsContainer");
+        }
+        if (game.mainButtons == null)
+        {
+            game.mainButtons = new GameObject("MainButtons").AddComponent<MainButtons>();
+        }
+        if (game.mainButtons.bottomButtons == null)
+        {
+            game.mainButtons.bottomButtons = Child(game.mainButtons.transform, "BottomButtons");
+        }
+        if (game.characterTurnTable != null && game.characterTurnTable.bottomButtons == null)
+        {
+            game.characterTurnTable.bottomButtons = Child(game.characterTurnTable.transform, "BottomButtons").gameObject;
+        }
+        if (Resources.Load<GameObject>("Valdedor/UI/Shop/ShopSelectMenu") != null)
+        {
+            return;
+        }
+
+        GameObject assets = new GameObject("ShopAssets");
+        assets.SetActive(false);
+
+        MeshButton shopButton = Button(assets.transform, "ShopButton", () =>
+        {
+            Yodo1ShopSelectMenu shop = Game.Instance.yodo1ShopSelectMenu;
+            shop.RecordBackState(Game.Instance.menuState);
+            shop.SortShopOrder();
+            shop.ShowShop();
+        });
+        Resources.Register("Valdedor/UI/Shop/ShopButton", shopButton.gameObject);
+
+        GameObject menuObject = new GameObject("ShopSelectMenu", typeof(RectTransform));
+        menuObject.transform.SetParent(assets.transform, false);
+        Yodo1ShopSelectMenu menu = menuObject.AddComponent<Yodo1ShopSelectMenu>();
+        menu.canvas = Rect(menuObject.transform, "ShopCanvas");
+        menu.buttonCanvasOffset = Rect(menu.canvas, "ButtonCanvas");
+        menu.coinCanvasOffset = Rect(menu.canvas, "CoinCanvas");
+        menu.countCanvasOffset = Rect(menu.canvas, "CountCanvas");
+        menu.boardCanvasOffset = Rect(menu.canvas, "BoardCanvas");
+        menu.acceptButton = Button(menu.buttonCanvasOffset, "ShopAcceptButton", () => Game.Instance.yodo1ShopSelectMenu.AcceptPressed());
+        Button(menu.buttonCanvasOffset, "ShopBackButton", () => Game.Instance.yodo1ShopSelectMenu.BackPressed());
+        menu.leftArrowPos = Child(menu.buttonCanvasOffset, "LeftArrow");
+        menu.rightArrowPos = Child(menu.buttonCanvasOffset, "RightArrow");
+        menu.priceText = Text(menu.acceptButton.transform, "ShopPrice");
+        menu.shopTitle = Text(menu.boardCanvasOffset, "ShopTitle");
+        menu.shopDesc = Text(menu.boardCanvasOffset, "ShopDesc");
+        menu.limitShopDesc = Text(menu.boardCanvasOffset, "ShopLimit");
+        menu.event_name = Text(Child(menu.boardCanvasOffset, "EventBoard"), "ShopEventName");
+        menu.boardObj = Child(menu.boardCanvasOffset, "BadgeBoard").gameObject;
+        menu.badgePos = Child(menu.boardCanvasOffset, "BadgePos");
+        menu.shopView = Child(menuObject.transform, "ShopView");
+        menu.shopView.localPosition = new Vector3(0f, 1f, 2f);
+        menu.m_distanceBetweenShop = 1f;
+        Resources.Register("Valdedor/UI/Shop/ShopSelectMenu", menuObject);
+
+        // A pack's preview: the character slots, badge anchors, revive desk, badge board and chest.
+        GameObject pack = new GameObject("GiftPack");
+        pack.transform.SetParent(assets.transform, false);
+        pack.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "GiftPack" };
+        pack.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "GiftPack" };
+        foreach (string slot in new[] { "characterPos", "Left", "Right", "InFront" })
+        {
+            Child(pack.transform, slot).gameObject.AddComponent<Yodo1ShopIAPItme>();
+        }
+        Yodo1ShopPrefabInfo info = pack.AddComponent<Yodo1ShopPrefabInfo>();
+        info.badgeFront = Hidden(pack.transform, "badgeFront");
+        info.badgeLeft = Hidden(pack.transform, "badgeLeft");
+        info.badgeRight = Hidden(pack.transform, "badgeRight");
+        info.badgePos = Hidden(pack.transform, "badgePos");
+        info.item_revive = Hidden(pack.transform, "item_revive");
+        info.chest = Hidden(pack.transform, "chest");
+        Resources.Register("Valdedor/UI/Shop/GiftPack", pack);
+
+        GameObject badge = new GameObject("StarBadge");
+        badge.transform.SetParent(assets.transform, false);
+        badge.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "StarBadge" };
+        badge.AddComponent<MeshRenderer>();
+        Resources.Register("Valdedor/Badges/Star", badge);
+    }
+
+    /// <summary>
+    /// The shop's lines as shown (selected pack, price, title, description, limit), or null when
+    /// the shop is not shown.
+    /// </summary>
+    public static string State()
+    {
+        Yodo1ShopSelectMenu menu = Game.Instance != null ? Game.Instance.yodo1ShopSelectMenu : null;
+        if (menu == null || !Game.Instance.IsInYodo1ShopSelect)
+        {
+            return null;
+        }
+        return string.Format(CultureInfo.InvariantCulture, "shop: pack {0}/{1} price={2} title={3} desc={4} limit={5}",
+            menu.currentSelectedShop, menu.maxScrollIndex, Shown(menu.priceText), Shown(menu.shopTitle), Shown(menu.shopDesc), Shown(menu.limitShopDesc));
+    }
+
+    static string Shown(FontRenderer text)
+    {
+        return text.gameObject.activeSelf ? text.ActualText : "-";
+    }
+
+    static Transform Child(Transform parent, string name)
+    {
+        Transform child = new GameObject(name).transform;
+        child.SetParent(parent, false);
+        return child;
+    }
+
+    static GameObject Hidden(Transform parent, string name)
+    {
+        GameObject child = Child(parent, name).gameObject;
+        child.SetActive(false);
+        return child;
+    }
+
+    static RectTransform Rect(Transform parent, string name)
+    {
+        RectTransform rect = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
+        rect.SetParent(parent, false);
+        return rect;
+    }
+
+    static FontRenderer Text(Transform parent, string name)
+    {
+        return Child(parent, name).gameObject.AddComponent<FontRenderer>();
+    }
+
+    static MeshButton Button(Transform parent, string name, UnityEngine.Events.UnityAction onClick)
+    {
+        MeshButton button = Rect(parent, name).gameObject.AddComponent<MeshButton>();
+        button.onClick.AddListener(onClick);
+        return button;
+    }
+}
