@@ -123,6 +123,7 @@ public class Game : MonoBehaviour
         LiveOpsManager.Instance.PullLiveOpsData();
         BiPed.SpawnPlayer();
         StartMission();
+        Yodo1ShopPropertyLiveOPS.Instance.Init();
     }
 
     void Update()
@@ -263,4 +264,7 @@ public class Game : MonoBehaviour
     public Vector3 mainMenuCameraLookat;
 
     public bool HasPlayerStartedStepping { get { return BiPed.Instance != null && BiPed.Instance.HasStartedStepping; } }
+
+    // The gift shop's menu, put in the scene by the shop at start.
+    public Yodo1ShopSelectMenu yodo1ShopSelectMenu;
 }

@@ -262,6 +262,11 @@ public static class Utils
         return string.IsNullOrEmpty(s);
     }
 
+    public static bool IsNullOrEmpty<T>(T[] array)
+    {
+        return array == null || array.Length == 0;
+    }
+
     public static float Abs(float f)
     {
         return f < 0 ? -f : f;

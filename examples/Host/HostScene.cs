@@ -40,6 +40,8 @@ public static class HostScene
         WalkScene.Build(game);
         ChunkScene.Build(game);
         MissionScene.Build(game);
+        // Last: the shop puts its buttons in the screens built before it.
+        ShopScene.Build(game);
         return game;
     }
 
