@@ -25,7 +25,7 @@ public class MenusTests
     }
 
     [Fact]
-    public void J23_DragAndTapBrowseWorldsALockedOneIsNotBoughtUnpaidPlaySavesAndEntersGameplay()
+    public void J23_DragAndTapBrowseWorldsALockedOneStaysLockedUnpaidPlaySavesAndEntersGameplay()
     {
         string save = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
         Game game = StartOnWorldSelect(save);
@@ -43,19 +43,20 @@ public class MenusTests
         Assert.Equal("WorldTitle_Lava", Shown("WorldTitle"));
         Assert.InRange(menu.velocity, -0.001f, 0.001f);
 
-        // A tap in the right quarter: the locked Holiday world shows its price; unpaid, play
-        // leaves it locked.
+        // Locked, it shows the world pack's price; unpaid, play leaves it locked.
+        Assert.Equal("¥18.00", Shown("Text"));
+        HostCommands.Run("click PlayButton");
+        Assert.False(World.worlds[(int)WorldType.Lava].IsUnlocked());
+        Assert.True(game.IsInWorldSelect);
+
+        // Two taps in the right quarter: Holiday (locked, its own price), then the open Race Track;
+        // play saves it, reloads and enters gameplay.
         HostCommands.Run("down 0.9 0.5");
         HostCommands.Run("up");
         HostCommands.Run("frames 40");
         Assert.Equal("WorldTitle_Holiday", Shown("WorldTitle"));
-        Assert.Equal("$0.99", Shown("Text"));
-        HostCommands.Run("click PlayButton");
-        Assert.False(World.worlds[(int)WorldType.Holiday].IsUnlocked());
-        Assert.True(game.IsInWorldSelect);
-
-        // Back to Lava by the left quarter; play saves it, reloads and enters gameplay.
-        HostCommands.Run("down 0.1 0.5");
+        Assert.Equal("¥12.00", Shown("Text"));
+        HostCommands.Run("down 0.9 0.5");
         HostCommands.Run("up");
         HostCommands.Run("frames 40");
         HostCommands.Run("click PlayButton");
@@ -63,8 +64,8 @@ public class MenusTests
         Assert.True(Game.Instance.IsInGameplay);
 
         StartOnWorldSelect(save);
-        Assert.Equal((int)WorldType.Lava, Game.Instance.worldSelectMenu.currentSelectedWorld);
-        Assert.Equal("WorldTitle_Lava", Shown("WorldTitle"));
+        Assert.Equal((int)WorldType.RaceTrack, Game.Instance.worldSelectMenu.currentSelectedWorld);
+        Assert.Equal("WorldTitle_RaceTrack", Shown("WorldTitle"));
     }
 
     [Fact]

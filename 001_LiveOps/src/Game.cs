@@ -123,6 +123,7 @@ public class Game : MonoBehaviour
         LiveOpsManager.Instance.PullLiveOpsData();
         BiPed.SpawnPlayer();
         StartMission();
+        Yodo1ShopPropertyLiveOPS.Instance.Init();
     }
 
     void Update()
@@ -208,6 +209,24 @@ public class Game : MonoBehaviour
         }
     }
 
+    // Level chunks (issue 7): a chunk's length along z, building chunks whole at once, fewer
+    // shadows on weak devices, the race track opponents' grounds beside the player's.
+    public const int LengthPerChunk = 15;
+    public static bool loadThingsInstantly;
+    public bool useLessShadows;
+    public Ground[] opponentPlayerGrounds = NewGrounds(SteppyChallenges.DesiredOpponentCount);
+
+    static Ground[] NewGrounds(int count)
+    {
+        Ground[] grounds = new Ground[count];
+        for (int i = 0; i < count; i++)
+        {
+            grounds[i] = new Ground();
+        }
+        return grounds;
+    }
+
+
     // Shows the reward of a completed mission.
     public MissionDisplay missionDisplay;
 
@@ -245,4 +264,7 @@ public class Game : MonoBehaviour
     public Vector3 mainMenuCameraLookat;
 
     public bool HasPlayerStartedStepping { get { return BiPed.Instance != null && BiPed.Instance.HasStartedStepping; } }
+
+    // The gift shop's menu, put in the scene by the shop at start.
+    public Yodo1ShopSelectMenu yodo1ShopSelectMenu;
 }

@@ -47,6 +47,23 @@ public class GlobalReferences : MonoBehaviour
     public Texture ditherTexture;
     public Mesh FootStepEffectMesh;
     public Material footEffectMaterial;
+    // Every character of the game (the shop grants and checks their parts).
+    public CharacterProperties[] characters
+    {
+        get
+        {
+            CharacterProperties[] all = new CharacterProperties[CharacterProperties.NumCharacters];
+            for (int i = 0; i < all.Length; i++)
+            {
+                all[i] = CharacterProperties.GetCharacterProperties(i);
+            }
+            return all;
+        }
+    }
+
+    // Level chunks (issue 7): the material of the level's baked meshes, the paver meshes by colour.
+    public Material levelMaterial;
+    public Mesh[] PavementMesh = new Mesh[0];
 
     // World select (issue 11): the play and shop icons of its play button and the worlds' in-app
     // products.

@@ -88,6 +88,10 @@ public static class HostCommands
         {
             Console.WriteLine(WorldSelectScene.State());
         }
+        if (ShopScene.State() != null)
+        {
+            Console.WriteLine(ShopScene.State());
+        }
         return true;
     }
 

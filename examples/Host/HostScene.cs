@@ -38,8 +38,11 @@ public static class HostScene
         SoundToggle(settings, "MusicToggle", "MusicVolume", KeyCode.M);
 
         WalkScene.Build(game);
+        ChunkScene.Build(game);
         MissionScene.Build(game);
         WorldSelectScene.Build(game);
+        // Last: the shop puts its buttons in the screens built before it.
+        ShopScene.Build(game);
         return game;
     }
 

@@ -7,13 +7,12 @@ using UnityEngine;
 /// The world select's and the holiday gifts' part of the scene: the worlds (prefabs under Resources
 /// "Worlds", one per WorldType, the activity's last), the main camera in front of them, the world
 /// select screen and the holiday menu with their inspector fields and buttons, and what they use
-/// on the Game object (publisher settings, ad manager, main buttons, prize machine, chunk placer).
+/// on the Game object (publisher settings, ad manager, main buttons, prize machine).
 /// </summary>
 public static class WorldSelectScene
 {
-    // Locked worlds: their achievement and the distance that earns it; the others are open.
-    static readonly string[] achievementIds = { null, null, "UnlockHoliday", "UnlockRaceTrack", null, null, null };
-    static readonly int[] unlockDistances = { 0, 0, 3000, 6000, 0, 0, 0 };
+    // The map pack's worlds are locked by their achievement; the others are open.
+    static readonly string[] achievementIds = { null, "UnlockLava", "UnlockHoliday", null, null, null, null };
 
     static HolidayMenu holiday;
     static FontRenderer nextGift, daysLeft, price;
@@ -34,10 +33,6 @@ public static class WorldSelectScene
         {
             game.mainButtons = new GameObject("MainButtons").AddComponent<MainButtons>();
         }
-        if (game.levelChunks == null)
-        {
-            game.levelChunks = root.AddComponent<PersistentLevelChunkPlacer>();
-        }
         if (game.launcherMachine == null)
         {
             game.launcherMachine = new GameObject("LauncherMachine").AddComponent<CharacterLauncherMachine>();
@@ -46,7 +41,7 @@ public static class WorldSelectScene
         GlobalReferences refs = GlobalReferences.Instance;
         refs.UIButtonPlayIcon = new Mesh { name = "PlayIcon" };
         refs.UIButtonShopIcon = new Mesh { name = "ShopIcon" };
-        refs.steppyiaps = new[] { new GlobalReferences.SteppyIAP { productID = "steppypants.racetrack" }, new GlobalReferences.SteppyIAP { productID = "steppypants.holiday" } };
+        refs.steppyiaps = new[] { new GlobalReferences.SteppyIAP { productID = "iap_map_lava" }, new GlobalReferences.SteppyIAP { productID = "iap_map_holiday" } };
         if (Resources.Load<World>("Worlds/Summer") == null)
         {
             RegisterWorlds();
@@ -54,8 +49,8 @@ public static class WorldSelectScene
 
         WorldSelectMenu menu = new GameObject("WorldSelectMenu").AddComponent<WorldSelectMenu>();
         game.worldSelectMenu = menu;
-        menu.m_distanceBetweenWorlds = 10f;
-        menu.cameraPositionOffset = new Vector3(0f, 4f, 12f);
+        menu.m_distanceBetweenWorlds = 2f;
+        menu.cameraPositionOffset = new Vector3(0f, 1f, 4f);
         menu.cameraLookatOffset = new Vector3(0f, 1f, 0f);
         menu.uiCanvas = Child("WorldSelectCanvas", menu.transform).gameObject;
         menu.topOffset = Child("Top", menu.uiCanvas.transform);
@@ -79,7 +74,8 @@ public static class WorldSelectScene
         menu.leftArrowPos = Child("LeftArrow", menu.uiCanvas.transform);
         menu.rightArrowPos = Child("RightArrow", menu.uiCanvas.transform);
 
-        // The camera stands in front of the worlds' row and looks back at it.
+        // The camera stands in front of the worlds' row and looks back at it (the next world is on
+        // the screen's right), as at the shop's.
         Camera camera = MainCamera.Instance;
         camera.gameObject.tag = "MainCamera";
         camera.transform.position = menu.desiredCameraPosition;
@@ -102,8 +98,7 @@ public static class WorldSelectScene
             world.worldType = type;
             world.title = new TranslationReference("WorldTitle_" + type);
             world.info = new TranslationReference("WorldInfo_" + type);
-            world.unlockRequirement = new TranslationReference("WorldUnlockDistance");
-            world.unlockRequirementInsertNumber = unlockDistances[i];
+            world.unlockRequirement = new TranslationReference("WorldUnlockBuy");
             world.achievementId = achievementIds[i];
             world.minimapMesh = new Mesh { name = "Minimap" + type };
             world.weathers[0].midday.settings.globalColoring = Color.white;
@@ -134,7 +129,7 @@ public static class WorldSelectScene
         Set("AllGiftButtons", new System.Collections.Generic.List<MeshButton>(gifts));
         HolidayMenu.GiftType coin = HolidayMenu.GiftType.COIN, launch = HolidayMenu.GiftType.LAUNCHER;
         Set("AllGifts", new System.Collections.Generic.List<HolidayMenu.GiftType> { coin, launch, coin, coin, launch, coin, coin });
-        Set("IAPPricePoints", new System.Collections.Generic.List<string> { "steppypants.holidaygifts_large", "steppypants.holidaygifts_cheap" });
+        Set("IAPPricePoints", new System.Collections.Generic.List<string> { "steppypants.iap_holiday_gifts_large", "steppypants.iap_holiday_gifts_cheap" });
         buyAll = Button("HolidayBuyAll", go.transform, () => holiday.BuyAllItems()).gameObject;
         Set("PurchaseButton", buyAll);
         price = Text("HolidayPrice", buyAll.transform);
