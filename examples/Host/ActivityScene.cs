@@ -5,8 +5,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The timed activity's part of the scene: the publisher's settings (activity on), the ad manager,
 /// the score, the main menu's buttons, the start countdown, the places under the Game root that the
-/// activity's screens go to, and its prefabs registered under the Resources paths it loads: its
-/// world, the end panel (its buttons call the panel's methods, as the inspector wires them), the
+/// activity's screens go to, and its prefabs registered under the Resources paths it loads: the
+/// end panel (its buttons call the panel's methods, as the inspector wires them), the
 /// mission display, the world select's cooldown and play count.
 /// </summary>
 public static class ActivityScene
@@ -14,28 +14,27 @@ public static class ActivityScene
     public static void Build(Game game)
     {
         GameObject root = game.gameObject;
-        game.yodo1Control = root.AddComponent<Yodo1Control>();
+        if (game.yodo1Control == null)
+        {
+            game.yodo1Control = root.AddComponent<Yodo1Control>();
+        }
         game.yodo1Control.isActiveActivity = true;
         // The activity runs for another week.
         game.yodo1Control.activityEndTime = UnbiasedTime.Now.Date.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-        root.AddComponent<Yodo1AdManager>();
-        root.AddComponent<Score>();
-        if (game.worldSelectMenu == null)
+        if (Yodo1AdManager.instance == null)
         {
-            // Until the world select's own scene part is here: the screen with its canvas only.
-            WorldSelectMenu menu = new GameObject("WorldSelectMenu").AddComponent<WorldSelectMenu>();
-            menu.uiCanvas = Child("WorldSelectCanvas", menu.transform).gameObject;
-            menu.topOffset = (RectTransform)Child("TopOffset", menu.uiCanvas.transform);
-            menu.bottomOffset = (RectTransform)Child("BottomOffset", menu.uiCanvas.transform);
-            menu.worldInfoContainer = (RectTransform)Child("WorldInfo", menu.bottomOffset);
-            game.levelChunks = root.AddComponent<PersistentLevelChunkPlacer>();
-            game.worldSelectMenu = menu;
+            root.AddComponent<Yodo1AdManager>();
         }
+        root.AddComponent<Score>();
 
-        // The camera waits at x 0 before a run; the main menu sits to its left.
-        game.mainButtons = new GameObject("MainButtons").AddComponent<MainButtons>();
+        // The camera waits where it is before a run; the main menu sits to its left.
+        game.preGameCameraPosition = MainCamera.InstancePos;
+        if (game.mainButtons == null)
+        {
+            game.mainButtons = new GameObject("MainButtons").AddComponent<MainButtons>();
+        }
         game.mainButtons.mainMenuCanvas = Child("MainMenuCanvas", game.mainButtons.transform);
-        game.mainButtons.mainMenuCanvas.position = new Vector3(-10f, 0f, 0f);
+        game.mainButtons.mainMenuCanvas.position = game.preGameCameraPosition + new Vector3(-10f, 0f, 0f);
         GameObject countdown = Child("CountdownAnimation", root.transform).gameObject;
         countdown.SetActive(false);
         game.countdownAnimation = countdown.transform;
@@ -47,9 +46,6 @@ public static class ActivityScene
         prefabs = new GameObject("ActivityPrefabs").transform;
         prefabs.gameObject.SetActive(false);
         Resources.Register("Valdedor/Yodo1ActivityEndView", EndView());
-        World world = Prefab("Yodo1Activity").AddComponent<World>();
-        world.worldType = WorldType.Yodo1Activity;
-        Resources.Register("Worlds/Yodo1Activity", world.gameObject);
         Resources.Register("Valdedor/Yodo1MissionDisplay", Prefab("Yodo1MissionDisplay"));
         GameObject cooldown = Prefab("Yodo1ActivityCooldown");
         Text("Text", cooldown.transform).translationKey = new TranslationReference("ActivityCooldown");

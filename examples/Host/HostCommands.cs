@@ -84,6 +84,14 @@ public static class HostCommands
                 break;
         }
         Console.WriteLine(State());
+        if (WorldSelectScene.State() != null)
+        {
+            Console.WriteLine(WorldSelectScene.State());
+        }
+        if (ShopScene.State() != null)
+        {
+            Console.WriteLine(ShopScene.State());
+        }
         return true;
     }
 
