@@ -33,11 +33,21 @@ public class ActivityTests
         Assert.Equal(3, plays.Value);
         Yodo1ActivityControl activity = Yodo1ActivityControl.Instance;
 
-        // Play on the activity world (the world select's play); the last run had the time mission.
+        // On the world select, six taps on the right go to the activity's world; play. The last run
+        // had the time mission.
         activity.prevMissionIndex = 1;
-        Game.Instance.worldSelectMenu.currentSelectedWorld = (int)WorldType.Yodo1Activity;
-        Game.Instance.worldSelectMenu.AcceptWorld();
+        Game.Instance.IsInWorldSelect = true;
+        HostCommands.Run("frames 40");
+        for (int i = 0; i < 6; i++)
+        {
+            HostCommands.Run("down 0.9 0.5");
+            HostCommands.Run("up");
+            HostCommands.Run("frames 40");
+        }
+        Assert.Equal((int)WorldType.Yodo1Activity, Game.Instance.worldSelectMenu.currentSelectedWorld);
+        HostCommands.Run("click PlayButton");
         HostCommands.Run("frames 2");
+        Assert.True(Game.Instance.IsInGameplay);
         Assert.Equal(2, plays.Value);
         Assert.Equal(Yodo1ChallengeMissionInfo.ActionType.Step, activity.currentMissionInfo.action);
         int target = activity.currentMissionInfo.stepsTarget;

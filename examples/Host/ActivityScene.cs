@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The timed activity's part of the scene: the publisher's settings (activity on), the ad manager,
-/// the score, the main menu's buttons, the start countdown, the places under the Game root that the
+/// the score, the main menu's buttons, world select's costumes button, the start countdown, the places under the Game root that the
 /// activity's screens go to, and its prefabs registered under the Resources paths it loads: the
 /// end panel (its buttons call the panel's methods, as the inspector wires them), the
 /// mission display, the world select's cooldown and play count.
@@ -35,6 +35,8 @@ public static class ActivityScene
         }
         game.mainButtons.mainMenuCanvas = Child("MainMenuCanvas", game.mainButtons.transform);
         game.mainButtons.mainMenuCanvas.position = game.preGameCameraPosition + new Vector3(-10f, 0f, 0f);
+        // World select's costumes button, which the activity colours.
+        Button("Costumes", game.worldSelectMenu.buttonsContainer, () => Game.Instance.IsInCharacterSelect = true);
         GameObject countdown = Child("CountdownAnimation", root.transform).gameObject;
         countdown.SetActive(false);
         game.countdownAnimation = countdown.transform;
