@@ -93,6 +93,32 @@ public static class ActivityScene
         return go;
     }
 
+    /// <summary>
+    /// What an activity run shows in the activity's world (mission, budget left, plays, the revive
+    /// menu's text, the end panel), or null elsewhere.
+    /// </summary>
+    public static string State()
+    {
+        Game game = Game.Instance;
+        Yodo1ActivityControl activity = Yodo1ActivityControl.Instance;
+        if (game == null || World.Instance == null || !game.yodo1Control.isActiveActivity || !World.Instance.isActivityWorldType(WorldType.AllWorlds) || activity.currentMissionInfo == null || activity.yodo1ActivityEndView == null)
+        {
+            return null;
+        }
+        Yodo1ActivityEndView view = activity.yodo1ActivityEndView;
+        string left = activity.isCurrentActionTypeTime() ? (Score.Instance.score / 10f).ToString("0.0", CultureInfo.InvariantCulture) + " s" : activity.getCurrentStepCount() + " steps";
+        string panel = view.endViewTitleWin.gameObject.activeSelf ? "won " : "failed ";
+        return string.Format(CultureInfo.InvariantCulture, "activity: {0} mission, {1} left, plays={2} revive={3} panel={4}",
+            activity.currentMissionInfo.action, left, Inventory.Instance.Yodo1ActivityPlayCounts.Value,
+            view.reviveMenuCounter.gameObject.activeInHierarchy ? Shown(view.reviveTitle) + " " + Shown(view.reviveContent) : "-",
+            view.specialButtons.gameObject.activeInHierarchy ? panel + Shown(view.hightHeelledCount) + " " + Shown(view.playCount) : "-");
+    }
+
+    static string Shown(FontRenderer text)
+    {
+        return text.ActualText ?? (text.translationKey != null ? text.translationKey.Translation : "");
+    }
+
     // Prefabs wait under an inactive holder, so they neither run nor show; their copies are active.
     static Transform prefabs;
 

@@ -92,6 +92,10 @@ public static class HostCommands
         {
             Console.WriteLine(ShopScene.State());
         }
+        if (ActivityScene.State() != null)
+        {
+            Console.WriteLine(ActivityScene.State());
+        }
         return true;
     }
 
