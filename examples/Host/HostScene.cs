@@ -40,6 +40,7 @@ public static class HostScene
         WalkScene.Build(game);
         // Last: the shop puts its buttons in the screens built before it.
         ShopScene.Build(game);
+        MissionScene.Build(game);
         return game;
     }
 
