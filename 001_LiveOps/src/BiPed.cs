@@ -331,4 +331,41 @@ public class BiPed : CharacterSlice
     {
         get { return currentFoot.solePos.z >= currentFoot.otherFoot.solePos.z ? currentFoot : currentFoot.otherFoot; }
     }
+
+    // Prize machine (issue 10): the head the claw holds and the belly it flings, of the whole
+    // character, and the belly's centre of mass (the base when there is no belly).
+    public CharacterRigidbody head
+    {
+        get
+        {
+            foreach (CharacterRigidbody body in AllBodies.ForBiPed(this))
+            {
+                if (body.IsHead)
+                {
+                    return body;
+                }
+            }
+            return null;
+        }
+    }
+
+    public CharacterRigidbody belly
+    {
+        get
+        {
+            foreach (CharacterRigidbody body in AllBodies.ForBiPed(this))
+            {
+                if (body.IsBelly)
+                {
+                    return body;
+                }
+            }
+            return null;
+        }
+    }
+
+    public Vector3 bellyCenter
+    {
+        get { return belly != null ? belly.centerOfMassPos : currentBasePosition; }
+    }
 }

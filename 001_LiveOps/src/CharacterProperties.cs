@@ -103,4 +103,20 @@ public class CharacterProperties
             return count;
         }
     }
+
+    // Prize machine (issue 10): the character's shown name, its own name when no translation has it.
+    [NonSerialized]
+    TranslationReference m_translatedNameKey;
+
+    public TranslationReference translatedNameKey
+    {
+        get
+        {
+            if (m_translatedNameKey == null)
+            {
+                m_translatedNameKey = new TranslationReference(name, true);
+            }
+            return m_translatedNameKey;
+        }
+    }
 }

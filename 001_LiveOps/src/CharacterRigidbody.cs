@@ -152,4 +152,26 @@ public class CharacterRigidbody : MonoBehaviour
         return bodyA.parentConnection == bodyB || bodyB.parentConnection == bodyA
             || (bodyA.parentConnection != null && bodyA.parentConnection == bodyB.parentConnection);
     }
+
+    // Prize machine (issue 10): where the body's centre of mass is now, and whether its chain of
+    // joints still reaches the character's root (false once a joint on the way is let go).
+    public Vector3 centerOfMassPos
+    {
+        get { return body.worldCenterOfMass; }
+    }
+
+    public bool IsStillConnectedToRootByJoint
+    {
+        get
+        {
+            for (CharacterRigidbody current = this; current.parentConnection != null; current = current.parentConnection)
+            {
+                if (!current.jointIsConnected)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+    }
 }

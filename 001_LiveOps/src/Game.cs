@@ -249,4 +249,39 @@ public class Game : MonoBehaviour
 
     // The gift shop's menu, put in the scene by the shop at start.
     public Yodo1ShopSelectMenu yodo1ShopSelectMenu;
+
+    // Prize machine (issue 10): the ad manager, the camera's usual drag, acceleration and field of
+    // view, and whether a screen change runs with the world already in (the machine is then out).
+    public Yodo1AdManager yodo1AdManager;
+    public float cameraDrag = 0.8f;
+    public float cameraAcceleration = 5f;
+    public float defaultFieldOfView = 60f;
+    public bool transitionWithWorldAlreadyIn;
+
+    /// <summary>
+    /// Coins collected at a position fly to the destination's counter, one every timeBetweenCoins
+    /// seconds (all at once if instant), each adding coinValue to the player's coins and, if
+    /// countInThisGame, to this run's stats.
+    /// </summary>
+    public void AddCollectedCoin(Vector3 position, Quaternion rotation, Coin.Destination destination, int numCoins, float timeBetweenCoins, bool countInThisGame, bool instant, int coinValue)
+    {
+        Debug.Log(numCoins + " coins to " + destination);
+        StartCoroutine(PayCoins(numCoins, instant ? 0f : timeBetweenCoins, countInThisGame, coinValue));
+    }
+
+    System.Collections.IEnumerator PayCoins(int numCoins, float timeBetweenCoins, bool countInThisGame, int coinValue)
+    {
+        for (int i = 0; i < numCoins; i++)
+        {
+            if (timeBetweenCoins > 0f && i > 0)
+            {
+                yield return new WaitForSeconds(timeBetweenCoins);
+            }
+            Inventory.Instance.Coins.Value += coinValue;
+            if (countInThisGame)
+            {
+                thisGame.coinsCollected += coinValue;
+            }
+        }
+    }
 }

@@ -77,4 +77,35 @@ public class GlobalReferences : MonoBehaviour
     {
         Instance = this;
     }
+
+    // Prize machine (issue 10): the characters of one rarity that the prize machine can give, in
+    // list order.
+    public class CharacterCollection
+    {
+        public System.Collections.Generic.List<CharacterProperties> list = new System.Collections.Generic.List<CharacterProperties>();
+    }
+
+    System.Collections.Generic.Dictionary<int, CharacterCollection> rarityCollections;
+
+    public CharacterCollection GetCharacterRarityCollection(int rarity)
+    {
+        if (rarityCollections == null)
+        {
+            rarityCollections = new System.Collections.Generic.Dictionary<int, CharacterCollection>();
+        }
+        CharacterCollection collection;
+        if (!rarityCollections.TryGetValue(rarity, out collection))
+        {
+            collection = new CharacterCollection();
+            foreach (CharacterProperties character in characters)
+            {
+                if (character.rarity == rarity && character.canBeUnlockedInLauncher)
+                {
+                    collection.list.Add(character);
+                }
+            }
+            rarityCollections.Add(rarity, collection);
+        }
+        return collection;
+    }
 }

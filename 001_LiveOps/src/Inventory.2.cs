@@ -112,4 +112,8 @@ public class Inventory
             onSuccess();
         }
     }
+
+    // Prize machine (issue 10): launches bought, and times the machine was offered since the last one.
+    public InventoryItem WinAPrizePurchaseCount { get { return GetItem("WinAPrizePurchaseCount"); } }
+    public InventoryItem WinAPrizeSeenCountSinceAvaiable { get { return GetItem("WinAPrizeSeenCountSinceAvaiable"); } }
 }

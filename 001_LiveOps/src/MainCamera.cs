@@ -33,4 +33,35 @@ public class MainCamera : MonoBehaviour
             sources[(int)mixerType].PlayOneShot(clip, volume);
         }
     }
+
+    // Prize machine (issue 10): a camera state that replaces the camera's own for one frame; the
+    // machine sets it again each frame it wants it.
+    public static CameraState overrideCameraState;
+
+    void Update()
+    {
+        overrideCameraState = null;
+    }
+
+    void LateUpdate()
+    {
+        if (overrideCameraState != null)
+        {
+            transform.position = Vector3.Lerp(overrideCameraState.pos, transform.position, overrideCameraState.drag);
+            transform.rotation = Quaternion.Slerp(overrideCameraState.rot, transform.rotation, overrideCameraState.drag);
+            Instance.fieldOfView = overrideCameraState.fov;
+        }
+    }
+}
+
+/// <summary>
+/// Where the camera is, where it looks and its field of view; drag is the share of the camera's
+/// current place kept each frame (0 goes straight there).
+/// </summary>
+public class CameraState
+{
+    public float drag;
+    public Vector3 pos;
+    public Quaternion rot = Quaternion.identity;
+    public float fov = 60f;
 }

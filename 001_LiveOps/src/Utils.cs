@@ -71,7 +71,7 @@ public static class Utils
         return a == b ? 0f : (value - a) / (b - a);
     }
 
-    public static void PlayUI(UnityEngine.AudioClip clip, float volume)
+    public static void PlayUI(this UnityEngine.AudioClip clip, float volume)
     {
         MainCamera.PlaySound(clip, AudioMixerType.UI, volume);
     }
@@ -228,5 +228,53 @@ public static class Utils
     public static float Abs(float f)
     {
         return f < 0 ? -f : f;
+    }
+
+    // Prize machine (issue 10)
+    public static bool IsFinite(this float f)
+    {
+        return !float.IsNaN(f) && !float.IsInfinity(f);
+    }
+
+    /// <summary>
+    /// Where value lies from a (0) to b (1), clamped: Mathf.InverseLerp(a, b, value).
+    /// </summary>
+    public static float InverseLerp(this float value, float a, float b)
+    {
+        return Mathf.InverseLerp(a, b, value);
+    }
+
+    /// <summary>
+    /// The child of that name directly under the transform (not deeper), or null.
+    /// </summary>
+    public static Transform FindDirectChild(this Transform transform, string name)
+    {
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            if (transform.GetChild(i).name == name)
+            {
+                return transform.GetChild(i);
+            }
+        }
+        return null;
+    }
+
+    public static int IndexOf<T>(T[] array, T item)
+    {
+        return System.Array.IndexOf(array, item);
+    }
+
+    /// <summary>
+    /// The remainder that is never negative: Mod(-1, 3) is 2.
+    /// </summary>
+    public static int Mod(int value, int divisor)
+    {
+        int remainder = value % divisor;
+        return remainder < 0 ? remainder + divisor : remainder;
+    }
+
+    public static float Squared(float f)
+    {
+        return f * f;
     }
 }

@@ -84,4 +84,37 @@ public class Yodo1AdManager : MonoBehaviour
             gachaAdButtonMenu.SetActive(SteppyAds.IsIncentivisedAvailable());
         }
     }
+
+    // Prize machine (issue 10): the machine's ad buttons for a free launch (one on the machine,
+    // one with a repeat prize, to try again) and whether the running launch is such a free one.
+    // A button shows while an ad is ready, and hides while a launch runs.
+    public GameObject adButtonObj;
+    public GameObject adButtonRetryObj;
+    public bool isYodo1PurchaseLaunch;
+
+    public void showGachaAdButton()
+    {
+        adButtonObj.transform.parent.gameObject.SetActive(true);
+    }
+
+    public void showGachaAdButtonRetry()
+    {
+        adButtonRetryObj.transform.parent.gameObject.SetActive(true);
+    }
+
+    public void refreshGachaAdButton()
+    {
+        adButtonObj.SetActive(Yodo1Control.VideoIsReady());
+    }
+
+    public void refreshGachaAdButtonRetry()
+    {
+        adButtonRetryObj.SetActive(Yodo1Control.VideoIsReady());
+    }
+
+    public void controlGachaAdButtonObj(bool show)
+    {
+        adButtonObj.SetActive(show);
+        adButtonRetryObj.SetActive(show);
+    }
 }

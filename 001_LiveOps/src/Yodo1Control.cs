@@ -139,4 +139,19 @@ public class Yodo1Control : MonoBehaviour
     {
         return Array.IndexOf(exclusionLimitCharacterNames, productId) >= 0;
     }
+
+    // Prize machine (issue 10): characters held back by name: the exclusive ones (given only by
+    // the activity and the shop) and those the prize machine never gives.
+    public string[] exclusionCharacterNames = new string[0];
+    public string[] exclusionNoGaChaCharacterNames = new string[0];
+
+    public bool isExclusionCharacterName(string characterName)
+    {
+        return Array.IndexOf(exclusionCharacterNames, characterName) >= 0;
+    }
+
+    public bool isExclusionNoGaChaCharacterName(string characterName)
+    {
+        return Array.IndexOf(exclusionNoGaChaCharacterNames, characterName) >= 0;
+    }
 }

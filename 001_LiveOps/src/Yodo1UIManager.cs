@@ -66,4 +66,28 @@ public class Yodo1UIManager : MonoBehaviour
             yodo1ReviveTimeText.SetActualText(string.Format(Strings.Yodo1TextReviveTime.Translation, string.Format("{0:00}:{1:00}:{2:00}", (int)left.TotalHours, left.Minutes, left.Seconds)));
         }
     }
+
+    // Prize machine (issue 10): the launches of the day, capped at maxLauncherCount; the count
+    // starts again on a new day.
+    public int maxLauncherCount = 20;
+
+    public InventoryItem Yodo1LauncherCount { get { return Inventory.Instance.GetItem("Yodo1LauncherCount", 0); } }
+
+    public void InitYodo1Launcher()
+    {
+        if (Yodo1Control.isNewDay("Yodo1LauncherYear", "Yodo1LauncherMonth", "Yodo1LauncherDay"))
+        {
+            Yodo1LauncherCount.Value = 0;
+        }
+    }
+
+    public void launcherCount()
+    {
+        Yodo1LauncherCount.Value++;
+    }
+
+    public bool isMaxLauncher()
+    {
+        return Yodo1LauncherCount.Value >= maxLauncherCount;
+    }
 }

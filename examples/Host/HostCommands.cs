@@ -88,6 +88,10 @@ public static class HostCommands
         {
             Console.WriteLine(ShopScene.State());
         }
+        if (LauncherScene.State() != null)
+        {
+            Console.WriteLine(LauncherScene.State());
+        }
         return true;
     }
 

@@ -41,6 +41,7 @@ public static class HostScene
         // Last: the shop puts its buttons in the screens built before it.
         ShopScene.Build(game);
         MissionScene.Build(game);
+        LauncherScene.Build(game);
         return game;
     }
 
