@@ -122,8 +122,8 @@ public class Game : MonoBehaviour
         LiveOpsDelegateManager.Instance.Init();
         LiveOpsManager.Instance.PullLiveOpsData();
         BiPed.SpawnPlayer();
-        Yodo1ShopPropertyLiveOPS.Instance.Init();
         StartMission();
+        Yodo1ShopPropertyLiveOPS.Instance.Init();
     }
 
     void Update()
@@ -208,6 +208,24 @@ public class Game : MonoBehaviour
             BiPed.Instance.UpdateWholeBody();
         }
     }
+
+    // Level chunks (issue 7): a chunk's length along z, building chunks whole at once, fewer
+    // shadows on weak devices, the race track opponents' grounds beside the player's.
+    public const int LengthPerChunk = 15;
+    public static bool loadThingsInstantly;
+    public bool useLessShadows;
+    public Ground[] opponentPlayerGrounds = NewGrounds(SteppyChallenges.DesiredOpponentCount);
+
+    static Ground[] NewGrounds(int count)
+    {
+        Ground[] grounds = new Ground[count];
+        for (int i = 0; i < count; i++)
+        {
+            grounds[i] = new Ground();
+        }
+        return grounds;
+    }
+
 
     // Shows the reward of a completed mission.
     public MissionDisplay missionDisplay;

@@ -61,6 +61,10 @@ public class GlobalReferences : MonoBehaviour
         }
     }
 
+    // Level chunks (issue 7): the material of the level's baked meshes, the paver meshes by colour.
+    public Material levelMaterial;
+    public Mesh[] PavementMesh = new Mesh[0];
+
     // World select (issue 11): the play and shop icons of its play button and the worlds' in-app
     // products.
     [System.Serializable]

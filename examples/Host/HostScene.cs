@@ -38,9 +38,10 @@ public static class HostScene
         SoundToggle(settings, "MusicToggle", "MusicVolume", KeyCode.M);
 
         WalkScene.Build(game);
+        ChunkScene.Build(game);
+        MissionScene.Build(game);
         // Last: the shop puts its buttons in the screens built before it.
         ShopScene.Build(game);
-        MissionScene.Build(game);
         LauncherScene.Build(game);
         return game;
     }
