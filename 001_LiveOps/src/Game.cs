@@ -124,6 +124,12 @@ public class Game : MonoBehaviour
         BiPed.SpawnPlayer();
         StartMission();
         Yodo1ShopPropertyLiveOPS.Instance.Init();
+        Yodo1ActivityControl.Instance.Initialize();
+        // The world select starts at the world loaded, so a replay from the end panel plays it again.
+        if (worldSelectMenu != null)
+        {
+            worldSelectMenu.currentSelectedWorld = Inventory.Instance.SelectedWorldType.Value;
+        }
     }
 
     void Update()
@@ -149,6 +155,8 @@ public class Game : MonoBehaviour
         challengePrepareMenuAmount = EaseToward(challengePrepareMenuAmount, IsInChallengePrepare);
         anySelectionMenuInAmount = EaseToward(anySelectionMenuInAmount, anySelection);
         anySelectionMenuWithCharacterInAmount = EaseToward(anySelectionMenuWithCharacterInAmount, withCharacter);
+        currentCameraLerpBetweenInGameAndMenu = EaseToward(currentCameraLerpBetweenInGameAndMenu, HasPlayerDied);
+        UpdateActivity();
         if (worldSelectMenu != null)
         {
             worldSelectMenu.UpdateMenu();
@@ -199,6 +207,7 @@ public class Game : MonoBehaviour
         {
             BiPed.Instance.FixedUpdate();
         }
+        Yodo1ActivityControl.Instance.fixedFrameCountUpdate();
     }
 
     void LateUpdate()
@@ -226,6 +235,48 @@ public class Game : MonoBehaviour
         return grounds;
     }
 
+
+    // The timed activity: whether the tutorial is done, the start countdown, where the camera
+    // waits before a run and how far it has gone back after a death.
+    public bool hasPassedTutorial = true;
+    public Component countdownAnimation;
+    public Vector3 preGameCameraPosition;
+    public float currentCameraLerpBetweenInGameAndMenu { get; private set; }
+    public float unscaledTimeSinceReset { get { return unscaledTime - unscaledTimeOfLevelLoad; } }
+    bool activityDeathSeen;
+
+    /// <summary>
+    /// An activity run's work each frame: landed steps count against the budget, running out of
+    /// steps or time ends the run, a death offers the revive menu, and after it the end panel shows.
+    /// </summary>
+    void UpdateActivity()
+    {
+        Yodo1ActivityControl activity = Yodo1ActivityControl.Instance;
+        activity.RefreshActivityEndView();
+        if (!yodo1Control.isActiveActivity || !World.Instance.isActivityWorldType(WorldType.AllWorlds))
+        {
+            return;
+        }
+        // The run starts once it has its mission and the start countdown is over.
+        activity.hasActivated |= activity.currentMissionInfo != null && IsInGameplay && !countdownAnimation.gameObject.activeSelf;
+        if (activity.isCount)
+        {
+            activity.isCount = false;
+            activity.stepsCount++;
+        }
+        activity.cheackDied();
+        if (activity.playerDied && !HasPlayerDied)
+        {
+            BiPed.Instance.FallOver(BiPed.DeathType.ActivityMissionFailed, null);
+        }
+        if (HasPlayerDied && !activityDeathSeen)
+        {
+            activity.showReviveMenu(activity.playerDied);
+        }
+        activityDeathSeen = HasPlayerDied;
+        activity.yodo1ActivityEndView.updateReviveMenuCounter();
+        activity.yodo1ActivityEndView.RefreshSpecialButtons(HasPlayerDied && !activity.isActivedReviveMenu(), 1f);
+    }
 
     // Shows the reward of a completed mission.
     public MissionDisplay missionDisplay;

@@ -51,6 +51,8 @@ public class World : MonoBehaviour
         Instance = this;
     }
 
+    /// <summary>
+    /// True for the timed activity's world; AllWorlds asks about the world selected to play.
     // Where the active mission's distance counts from in this world, and the distance of the last
     // checkpoint reached in it.
     public InventoryItem MissionDistance
@@ -143,13 +145,14 @@ public class World : MonoBehaviour
     }
 
     /// <summary>
-    /// AllWorlds asks about this world.
+    /// AllWorlds asks about the world selected to play: the one loaded, and already the next one
+    /// while world select's play reloads the scene (Yodo1ActivityControl.restart runs then).
     /// </summary>
     public bool isActivityWorldType(WorldType type)
     {
         if (type == WorldType.AllWorlds)
         {
-            type = worldType;
+            type = (WorldType)Inventory.Instance.SelectedWorldType.Value;
         }
         return type == WorldType.Yodo1Activity;
     }
