@@ -55,6 +55,10 @@ public class Yodo1AdManager : MonoBehaviour
                     Inventory.Instance.Yodo1ActivityPlayCounts.Value = Game.Instance.yodo1Control.activityPlayCount;
                     activity.RefreshActivityCooldownTime();
                     break;
+                case "ADPOSITION_GACHA":
+                    // The prize machine's free launch (issue 10).
+                    Game.Instance.launcherMachine.Yodo1PurchaseLaunch();
+                    break;
             }
             currentPlacement = null;
         }

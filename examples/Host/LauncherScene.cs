@@ -97,7 +97,7 @@ public static class LauncherScene
         machine.initialUICanvas = Child(t, "LauncherUI", Vector3.zero).gameObject;
         Transform ui = machine.initialUICanvas.transform;
         MeshButton buy = Button(ui, "LauncherBuyButton", machine.PurchaseLaunch);
-        game.yodo1AdManager.adButtonObj = Button(Child(ui, "LauncherAdHolder", Vector3.zero), "LauncherAdButton", machine.Yodo1PurchaseLaunch).gameObject;
+        game.yodo1AdManager.adButtonObj = Button(Child(ui, "LauncherAdHolder", Vector3.zero), "LauncherAdButton", WatchAd).gameObject;
         Button(ui, "LauncherBackButton", machine.BackPressed);
         Button(ui, "LauncherTipButton", machine.openLauncherTip);
         GameObject tip = Child(t, "LauncherTip", Vector3.zero).gameObject;
@@ -114,7 +114,7 @@ public static class LauncherScene
         machine.coinsAwardedText = Text(after, "CoinsAwardedText");
         Button(after, "LauncherContinueButton", machine.ContinuePressed);
         MeshButton buyAgain = Button(after, "LauncherRetryBuyButton", machine.PurchaseLaunch);
-        game.yodo1AdManager.adButtonRetryObj = Button(Child(after, "RetryAdHolder", Vector3.zero), "LauncherRetryAdButton", machine.Yodo1PurchaseLaunch).gameObject;
+        game.yodo1AdManager.adButtonRetryObj = Button(Child(after, "RetryAdHolder", Vector3.zero), "LauncherRetryAdButton", WatchAd).gameObject;
         Button(after, "LauncherRetryBackButton", machine.BackPressed);
         machine.purchaseButtons = new[] { buy, buyAgain };
 
@@ -192,6 +192,12 @@ public static class LauncherScene
         MeshButton button = rect.gameObject.AddComponent<MeshButton>();
         button.onClick.AddListener(onClick);
         return button;
+    }
+
+    // A free launch is the reward of a watched ad.
+    static void WatchAd()
+    {
+        Game.Instance.yodo1AdManager.showVideo("ADPOSITION_GACHA");
     }
 
     static AudioClip Clip(string name)
