@@ -18,7 +18,10 @@ public static class ActivityScene
         game.yodo1Control.isActiveActivity = true;
         // The activity runs for another week.
         game.yodo1Control.activityEndTime = UnbiasedTime.Now.Date.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-        root.AddComponent<Yodo1AdManager>();
+        if (Yodo1AdManager.instance == null)
+        {
+            root.AddComponent<Yodo1AdManager>();
+        }
         root.AddComponent<Score>();
         if (game.worldSelectMenu == null)
         {

@@ -92,6 +92,10 @@ public static class HostCommands
         {
             Console.WriteLine(LauncherScene.State());
         }
+        if (WorldSelectScene.State() != null)
+        {
+            Console.WriteLine(WorldSelectScene.State());
+        }
         return true;
     }
 
