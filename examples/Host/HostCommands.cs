@@ -96,6 +96,10 @@ public static class HostCommands
         {
             Console.WriteLine(ActivityScene.State());
         }
+        if (LauncherScene.State() != null)
+        {
+            Console.WriteLine(LauncherScene.State());
+        }
         return true;
     }
 

@@ -40,6 +40,8 @@ public static class HostScene
         WalkScene.Build(game);
         ChunkScene.Build(game);
         MissionScene.Build(game);
+        // Before the screens that open the prize machine.
+        LauncherScene.Build(game);
         WorldSelectScene.Build(game);
         ActivityScene.Build(game);
         // Last: the shop puts its buttons in the screens built before it.
