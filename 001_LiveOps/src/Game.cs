@@ -162,6 +162,10 @@ public class Game : MonoBehaviour
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
 
+    // The publisher's side (activity settings, ad service) and the main menu's buttons.
+    public Yodo1Control yodo1Control;
+    public MainButtons mainButtons;
+
     // The walking character's world: the turntable and sticker editor screens, how far the level
     // has flown back and the player faded out (0 none, 1 full), the footprint colour per combo.
     public CharacterTurnTable characterTurnTable;

@@ -53,6 +53,13 @@ public class Inventory
     public InventoryItem SelectedWorldType { get { return GetItem("SelectedWorldType"); } }
     public InventoryItem BeFemale { get { return GetItem("BeFemale"); } }
 
+    // The activity's plays left today, and the wait for the main menu's free gift.
+    public InventoryItem Yodo1ActivityPlayCounts { get { return GetItem("Yodo1ActivityPlayCounts"); } }
+    public SavedDate NextFreeGiftTime = new SavedDate { name = "NextFreeGiftTime" };
+
+    // The first free gift needs no wait.
+    public static bool CanOpenNextFreeGift { get { return !Instance.NextFreeGiftTime.HasBeenSet || Instance.NextFreeGiftTime.HasBeenPassed; } }
+
     public InventoryItem CharacterUnlockCount { get { return GetItem("CharacterUnlockCount"); } }
     public InventoryItem RandomValueForNextCharacterUnlock { get { return GetItem("RandomValueForNextCharacterUnlock"); } }
     public InventoryItem LastGotRepeatAtUnlockCount { get { return GetItem("LastGotRepeatAtUnlockCount"); } }

@@ -36,6 +36,7 @@ public static class HostScene
         Transform settings = new GameObject("SettingsMenu").transform;
         SoundToggle(settings, "SFXToggle", "SFXVolume", KeyCode.None);
         SoundToggle(settings, "MusicToggle", "MusicVolume", KeyCode.M);
+
         WalkScene.Build(game);
         return game;
     }
