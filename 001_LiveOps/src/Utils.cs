@@ -186,11 +186,6 @@ public static class Utils
         return null;
     }
 
-    public static T GetElementOrDefault<T>(this IList<T> list, int index)
-    {
-        return list != null && index >= 0 && index < list.Count ? list[index] : default(T);
-    }
-
     public static T GetLastElementOrDefault<T>(this IList<T> list)
     {
         return list != null && list.Count > 0 ? list[list.Count - 1] : default(T);
