@@ -122,6 +122,8 @@ public class Game : MonoBehaviour
         LiveOpsDelegateManager.Instance.Init();
         LiveOpsManager.Instance.PullLiveOpsData();
         BiPed.SpawnPlayer();
+        StartMission();
+        Yodo1ShopPropertyLiveOPS.Instance.Init();
     }
 
     void Update()
@@ -207,6 +209,32 @@ public class Game : MonoBehaviour
         }
     }
 
+    // Shows the reward of a completed mission.
+    public MissionDisplay missionDisplay;
+
+    /// <summary>
+    /// The distance walked, in whole units, of a world position from the level's start at z 0.
+    /// </summary>
+    public int GetDistanceForWorldPosition(float z)
+    {
+        return Mathf.FloorToInt(z);
+    }
+
+    /// <summary>
+    /// A run starts with the mission left active by the last one, or else with a new one.
+    /// </summary>
+    void StartMission()
+    {
+        if (!Mission.Instance.HasActiveMission)
+        {
+            MissionController mission = Mission.Instance.FindNewMission();
+            if (mission != null)
+            {
+                Mission.Instance.ActivateMission(mission);
+            }
+        }
+    }
+
     // World select and holiday gifts (issue 11): the screens, the prize machine, the level being
     // loaded, where the character starts and where the main menu's camera looks.
     public WorldSelectMenu worldSelectMenu;
@@ -218,4 +246,7 @@ public class Game : MonoBehaviour
     public Vector3 mainMenuCameraLookat;
 
     public bool HasPlayerStartedStepping { get { return BiPed.Instance != null && BiPed.Instance.HasStartedStepping; } }
+
+    // The gift shop's menu, put in the scene by the shop at start.
+    public Yodo1ShopSelectMenu yodo1ShopSelectMenu;
 }

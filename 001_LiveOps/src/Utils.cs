@@ -186,9 +186,27 @@ public static class Utils
         return null;
     }
 
+    public static T GetElementOrDefault<T>(this IList<T> list, int index)
+    {
+        return list != null && index >= 0 && index < list.Count ? list[index] : default(T);
+    }
+
     public static T GetLastElementOrDefault<T>(this IList<T> list)
     {
         return list != null && list.Count > 0 ? list[list.Count - 1] : default(T);
+    }
+
+    // Shop helpers.
+    public static void DestroyObject(UnityEngine.GameObject go, bool immediate)
+    {
+        if (immediate)
+        {
+            UnityEngine.Object.DestroyImmediate(go);
+        }
+        else
+        {
+            UnityEngine.Object.Destroy(go);
+        }
     }
 
     // World select (issue 11)
@@ -200,6 +218,11 @@ public static class Utils
     public static bool IsNullOrEmpty(this string s)
     {
         return string.IsNullOrEmpty(s);
+    }
+
+    public static bool IsNullOrEmpty<T>(T[] array)
+    {
+        return array == null || array.Length == 0;
     }
 
     public static float Abs(float f)
