@@ -124,6 +124,12 @@ public class Game : MonoBehaviour
         BiPed.SpawnPlayer();
         StartMission();
         Yodo1ShopPropertyLiveOPS.Instance.Init();
+        Yodo1ActivityControl.Instance.Initialize();
+        // The world select starts at the world loaded, so a replay from the end panel plays it again.
+        if (worldSelectMenu != null)
+        {
+            worldSelectMenu.currentSelectedWorld = Inventory.Instance.SelectedWorldType.Value;
+        }
     }
 
     void Update()
@@ -149,6 +155,8 @@ public class Game : MonoBehaviour
         challengePrepareMenuAmount = EaseToward(challengePrepareMenuAmount, IsInChallengePrepare);
         anySelectionMenuInAmount = EaseToward(anySelectionMenuInAmount, anySelection);
         anySelectionMenuWithCharacterInAmount = EaseToward(anySelectionMenuWithCharacterInAmount, withCharacter);
+        currentCameraLerpBetweenInGameAndMenu = EaseToward(currentCameraLerpBetweenInGameAndMenu, HasPlayerDied);
+        UpdateActivity();
         if (worldSelectMenu != null)
         {
             worldSelectMenu.UpdateMenu();
@@ -199,6 +207,7 @@ public class Game : MonoBehaviour
         {
             BiPed.Instance.FixedUpdate();
         }
+        Yodo1ActivityControl.Instance.fixedFrameCountUpdate();
     }
 
     void LateUpdate()
@@ -207,6 +216,66 @@ public class Game : MonoBehaviour
         {
             BiPed.Instance.UpdateWholeBody();
         }
+    }
+
+    // Level chunks (issue 7): a chunk's length along z, building chunks whole at once, fewer
+    // shadows on weak devices, the race track opponents' grounds beside the player's.
+    public const int LengthPerChunk = 15;
+    public static bool loadThingsInstantly;
+    public bool useLessShadows;
+    public Ground[] opponentPlayerGrounds = NewGrounds(SteppyChallenges.DesiredOpponentCount);
+
+    static Ground[] NewGrounds(int count)
+    {
+        Ground[] grounds = new Ground[count];
+        for (int i = 0; i < count; i++)
+        {
+            grounds[i] = new Ground();
+        }
+        return grounds;
+    }
+
+
+    // The timed activity: whether the tutorial is done, the start countdown, where the camera
+    // waits before a run and how far it has gone back after a death.
+    public bool hasPassedTutorial = true;
+    public Component countdownAnimation;
+    public Vector3 preGameCameraPosition;
+    public float currentCameraLerpBetweenInGameAndMenu { get; private set; }
+    public float unscaledTimeSinceReset { get { return unscaledTime - unscaledTimeOfLevelLoad; } }
+    bool activityDeathSeen;
+
+    /// <summary>
+    /// An activity run's work each frame: landed steps count against the budget, running out of
+    /// steps or time ends the run, a death offers the revive menu, and after it the end panel shows.
+    /// </summary>
+    void UpdateActivity()
+    {
+        Yodo1ActivityControl activity = Yodo1ActivityControl.Instance;
+        activity.RefreshActivityEndView();
+        if (!yodo1Control.isActiveActivity || !World.Instance.isActivityWorldType(WorldType.AllWorlds))
+        {
+            return;
+        }
+        // The run starts once it has its mission and the start countdown is over.
+        activity.hasActivated |= activity.currentMissionInfo != null && IsInGameplay && !countdownAnimation.gameObject.activeSelf;
+        if (activity.isCount)
+        {
+            activity.isCount = false;
+            activity.stepsCount++;
+        }
+        activity.cheackDied();
+        if (activity.playerDied && !HasPlayerDied)
+        {
+            BiPed.Instance.FallOver(BiPed.DeathType.ActivityMissionFailed, null);
+        }
+        if (HasPlayerDied && !activityDeathSeen)
+        {
+            activity.showReviveMenu(activity.playerDied);
+        }
+        activityDeathSeen = HasPlayerDied;
+        activity.yodo1ActivityEndView.updateReviveMenuCounter();
+        activity.yodo1ActivityEndView.RefreshSpecialButtons(HasPlayerDied && !activity.isActivedReviveMenu(), 1f);
     }
 
     // Shows the reward of a completed mission.
@@ -249,4 +318,39 @@ public class Game : MonoBehaviour
 
     // The gift shop's menu, put in the scene by the shop at start.
     public Yodo1ShopSelectMenu yodo1ShopSelectMenu;
+
+    // Prize machine (issue 10): the ad manager, the camera's usual drag, acceleration and field of
+    // view, and whether a screen change runs with the world already in (the machine is then out).
+    public Yodo1AdManager yodo1AdManager;
+    public float cameraDrag = 0.8f;
+    public float cameraAcceleration = 5f;
+    public float defaultFieldOfView = 60f;
+    public bool transitionWithWorldAlreadyIn;
+
+    /// <summary>
+    /// Coins collected at a position fly to the destination's counter, one every timeBetweenCoins
+    /// seconds (all at once if instant), each adding coinValue to the player's coins and, if
+    /// countInThisGame, to this run's stats.
+    /// </summary>
+    public void AddCollectedCoin(Vector3 position, Quaternion rotation, Coin.Destination destination, int numCoins, float timeBetweenCoins, bool countInThisGame, bool instant, int coinValue)
+    {
+        Debug.Log(numCoins + " coins to " + destination);
+        StartCoroutine(PayCoins(numCoins, instant ? 0f : timeBetweenCoins, countInThisGame, coinValue));
+    }
+
+    System.Collections.IEnumerator PayCoins(int numCoins, float timeBetweenCoins, bool countInThisGame, int coinValue)
+    {
+        for (int i = 0; i < numCoins; i++)
+        {
+            if (timeBetweenCoins > 0f && i > 0)
+            {
+                yield return new WaitForSeconds(timeBetweenCoins);
+            }
+            Inventory.Instance.Coins.Value += coinValue;
+            if (countInThisGame)
+            {
+                thisGame.coinsCollected += coinValue;
+            }
+        }
+    }
 }

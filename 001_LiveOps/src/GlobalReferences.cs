@@ -61,6 +61,10 @@ public class GlobalReferences : MonoBehaviour
         }
     }
 
+    // Level chunks (issue 7): the material of the level's baked meshes, the paver meshes by colour.
+    public Material levelMaterial;
+    public Mesh[] PavementMesh = new Mesh[0];
+
     // World select (issue 11): the play and shop icons of its play button and the worlds' in-app
     // products.
     [System.Serializable]
@@ -76,5 +80,36 @@ public class GlobalReferences : MonoBehaviour
     void Awake()
     {
         Instance = this;
+    }
+
+    // Prize machine (issue 10): the characters of one rarity that the prize machine can give, in
+    // list order.
+    public class CharacterCollection
+    {
+        public System.Collections.Generic.List<CharacterProperties> list = new System.Collections.Generic.List<CharacterProperties>();
+    }
+
+    System.Collections.Generic.Dictionary<int, CharacterCollection> rarityCollections;
+
+    public CharacterCollection GetCharacterRarityCollection(int rarity)
+    {
+        if (rarityCollections == null)
+        {
+            rarityCollections = new System.Collections.Generic.Dictionary<int, CharacterCollection>();
+        }
+        CharacterCollection collection;
+        if (!rarityCollections.TryGetValue(rarity, out collection))
+        {
+            collection = new CharacterCollection();
+            foreach (CharacterProperties character in characters)
+            {
+                if (character.rarity == rarity && character.canBeUnlockedInLauncher)
+                {
+                    collection.list.Add(character);
+                }
+            }
+            rarityCollections.Add(rarity, collection);
+        }
+        return collection;
     }
 }

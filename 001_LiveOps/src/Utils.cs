@@ -71,7 +71,7 @@ public static class Utils
         return a == b ? 0f : (value - a) / (b - a);
     }
 
-    public static void PlayUI(UnityEngine.AudioClip clip, float volume)
+    public static void PlayUI(this UnityEngine.AudioClip clip, float volume)
     {
         MainCamera.PlaySound(clip, AudioMixerType.UI, volume);
     }
@@ -215,6 +215,61 @@ public static class Utils
         return list.Count == 0 ? default(T) : list[UnityEngine.Mathf.Clamp(index, 0, list.Count - 1)];
     }
 
+    // Level chunks (issue 7)
+    public static Vector3 GetTranslation(Matrix4x4 m)
+    {
+        return m.GetColumn(3);
+    }
+
+    public static Quaternion GetRotation(Matrix4x4 m)
+    {
+        return m.rotation;
+    }
+
+    public static Vector3 GetScale(Matrix4x4 m)
+    {
+        return m.lossyScale;
+    }
+
+    /// <summary>
+    /// The transform's local pose as a matrix; identity for none.
+    /// </summary>
+    public static Matrix4x4 GetLocalTransformMatrix(Transform transform)
+    {
+        return transform == null ? Matrix4x4.identity : Matrix4x4.TRS(transform.localPosition, transform.localRotation, transform.localScale);
+    }
+
+    public static void SetLocalTransformMatrix(Transform transform, Matrix4x4 m)
+    {
+        transform.localPosition = GetTranslation(m);
+        transform.localRotation = GetRotation(m);
+        transform.localScale = GetScale(m);
+    }
+
+    // A value from 0 up to 1.
+    public static float NextUnilateral(System.Random rand)
+    {
+        return (float)rand.NextDouble();
+    }
+
+    public static void DestroyObject(GameObject go, bool immediate)
+    {
+        if (immediate)
+        {
+            Object.DestroyImmediate(go);
+        }
+        else
+        {
+            Object.Destroy(go);
+        }
+    }
+
+    // A component's whole object.
+    public static void DestroyObject(Component component, bool immediate)
+    {
+        DestroyObject(component.gameObject, immediate);
+    }
+
     public static bool IsNullOrEmpty(this string s)
     {
         return string.IsNullOrEmpty(s);
@@ -228,5 +283,53 @@ public static class Utils
     public static float Abs(float f)
     {
         return f < 0 ? -f : f;
+    }
+
+    // Prize machine (issue 10)
+    public static bool IsFinite(this float f)
+    {
+        return !float.IsNaN(f) && !float.IsInfinity(f);
+    }
+
+    /// <summary>
+    /// Where value lies from a (0) to b (1), clamped: Mathf.InverseLerp(a, b, value).
+    /// </summary>
+    public static float InverseLerp(this float value, float a, float b)
+    {
+        return Mathf.InverseLerp(a, b, value);
+    }
+
+    /// <summary>
+    /// The child of that name directly under the transform (not deeper), or null.
+    /// </summary>
+    public static Transform FindDirectChild(this Transform transform, string name)
+    {
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            if (transform.GetChild(i).name == name)
+            {
+                return transform.GetChild(i);
+            }
+        }
+        return null;
+    }
+
+    public static int IndexOf<T>(T[] array, T item)
+    {
+        return System.Array.IndexOf(array, item);
+    }
+
+    /// <summary>
+    /// The remainder that is never negative: Mod(-1, 3) is 2.
+    /// </summary>
+    public static int Mod(int value, int divisor)
+    {
+        int remainder = value % divisor;
+        return remainder < 0 ? remainder + divisor : remainder;
+    }
+
+    public static float Squared(float f)
+    {
+        return f * f;
     }
 }

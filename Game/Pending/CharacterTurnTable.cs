@@ -14,6 +14,8 @@ public class CharacterTurnTable : MonoBehaviour
     public int suggestedPurchasableSelectionIndex;
     public int lockedCombinationIndexOfSuggestedPurchase;
     public bool isFlashingPurchase;
+    // Read by the activity's character present counter (Yodo1ActivityControl).
+    public Transform topCanvasOffset;
 
     // World select's paging arrows (issue 11): drawn by the real turntable; here they draw nothing.
     public float setArrowScale = 1f;

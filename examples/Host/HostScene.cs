@@ -38,9 +38,12 @@ public static class HostScene
         SoundToggle(settings, "MusicToggle", "MusicVolume", KeyCode.M);
 
         WalkScene.Build(game);
+        ChunkScene.Build(game);
         MissionScene.Build(game);
+        ActivityScene.Build(game);
         // Last: the shop puts its buttons in the screens built before it.
         ShopScene.Build(game);
+        LauncherScene.Build(game);
         return game;
     }
 
