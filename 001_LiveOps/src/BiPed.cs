@@ -370,4 +370,9 @@ public class BiPed : CharacterSlice
     {
         get { return belly != null ? belly.centerOfMassPos : currentBasePosition; }
     }
+
+    // Character select turntable (issue 9): the body and head a corpse keeps, whatever the
+    // turntable shows since.
+    public BodySlice forcedBodySlice;
+    public HeadSlice forcedHeadSlice;
 }

@@ -119,4 +119,74 @@ public class CharacterProperties
             return m_translatedNameKey;
         }
     }
+
+    // Character select turntable (issue 9): hidden from the list until a slice is unlocked; the
+    // slices had or missing as bit masks (bit j: slice type j); the purchase description, the
+    // selected badge (-1 none) and the product of each locked combination with its price.
+    public bool dontShowIfFullyLocked;
+
+    public int unlockedCombinationIndex
+    {
+        get
+        {
+            int combination = 0;
+            for (int type = 0; type < CharacterSlice.NumSliceTypes; type++)
+            {
+                if (GetPropertiesForSliceType((CharacterSlice.Type)type).isUnlocked)
+                {
+                    combination |= 1 << type;
+                }
+            }
+            return combination;
+        }
+    }
+
+    public int lockedCombinationIndex
+    {
+        get { return ((1 << CharacterSlice.NumSliceTypes) - 1) & ~unlockedCombinationIndex; }
+    }
+
+    [NonSerialized]
+    TranslationReference m_translatedPurchaseDescriptionKey;
+
+    // The key is the name with "_PurchaseDescription"; no such key in the table means no description.
+    public TranslationReference translatedPurchaseDescriptionKey
+    {
+        get
+        {
+            if (m_translatedPurchaseDescriptionKey == null)
+            {
+                m_translatedPurchaseDescriptionKey = new TranslationReference(name + "_PurchaseDescription");
+            }
+            return m_translatedPurchaseDescriptionKey;
+        }
+    }
+
+    public InventoryItem selectedBadgeItem
+    {
+        get { return Inventory.Instance.GetItem(baseProductName + ".Badge", -1); }
+    }
+
+    /// <summary>
+    /// The store's product for the locked combination, or null if it has none.
+    /// </summary>
+    public Valdedor.Purchasing.Product GetPurchaseProductForLockedCombination(int lockedCombination)
+    {
+        string productName = lockedCombinationProductNames.GetElementOrDefault(lockedCombination);
+        return productName.IsNotNullOrEmpty() ? Inventory.GetProduct(productName) : null;
+    }
+
+    public string GetLocalizedPriceForLockedCombination(int lockedCombination)
+    {
+        Valdedor.Purchasing.Product product = GetPurchaseProductForLockedCombination(lockedCombination);
+        return product != null ? product.metadata.localizedPriceString : null;
+    }
+
+    /// <summary>
+    /// The limited-time offer covers every combination that has a product.
+    /// </summary>
+    public bool IsLimitedOfferRunningForLockedCombination(int lockedCombination)
+    {
+        return Inventory.Instance.IsLimitedOfferRunning && GetPurchaseProductForLockedCombination(lockedCombination) != null;
+    }
 }

@@ -122,6 +122,10 @@ public class Game : MonoBehaviour
         LiveOpsDelegateManager.Instance.Init();
         LiveOpsManager.Instance.PullLiveOpsData();
         BiPed.SpawnPlayer();
+        if (characterTurnTable != null)
+        {
+            characterTurnTable.Initialise();
+        }
         StartMission();
         Yodo1ShopPropertyLiveOPS.Instance.Init();
         Yodo1ActivityControl.Instance.Initialize();
@@ -157,6 +161,13 @@ public class Game : MonoBehaviour
         anySelectionMenuWithCharacterInAmount = EaseToward(anySelectionMenuWithCharacterInAmount, withCharacter);
         currentCameraLerpBetweenInGameAndMenu = EaseToward(currentCameraLerpBetweenInGameAndMenu, HasPlayerDied);
         UpdateActivity();
+        if (characterTurnTable != null && (IsInCharacterSelect || characterSelectMenuAmount > 0f))
+        {
+            // The camera looks at the turntable while it is shown.
+            MainCamera.InstancePos = characterTurnTable.desiredCameraPosition;
+            MainCamera.Instance.transform.rotation = Quaternion.LookRotation(characterTurnTable.desiredCameraLookat - characterTurnTable.desiredCameraPosition);
+            characterTurnTable.UpdateTurntable();
+        }
         if (worldSelectMenu != null)
         {
             worldSelectMenu.UpdateMenu();
@@ -353,4 +364,9 @@ public class Game : MonoBehaviour
             }
         }
     }
+
+    // Character select turntable (issue 9): input held back from the screens, and a run's end (a
+    // run ends only with the player's death).
+    public static bool BlockInput;
+    public bool HasEndedGame { get { return HasPlayerDied; } }
 }

@@ -112,4 +112,14 @@ public class GlobalReferences : MonoBehaviour
         }
         return collection;
     }
+
+    // Character select turntable (issue 9): the arrows' text colours, the swooshes of a switch
+    // between part and set selection, and the gender button's icons.
+    public Color defaultTextOutline = Color.black;
+    public Color coinCounterTextOutsideColor = Color.black;
+    public Color coinCounterTextInsideColor = new Color(1f, 0.85f, 0.2f);
+    public AudioClip uiCameraWooshLeft;
+    public AudioClip uiCameraWooshRight;
+    public Mesh UIButtonPickMalesIcon;
+    public Mesh UIButtonPickFemalesIcon;
 }

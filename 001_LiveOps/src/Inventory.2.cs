@@ -116,4 +116,11 @@ public class Inventory
     // Prize machine (issue 10): launches bought, and times the machine was offered since the last one.
     public InventoryItem WinAPrizePurchaseCount { get { return GetItem("WinAPrizePurchaseCount"); } }
     public InventoryItem WinAPrizeSeenCountSinceAvaiable { get { return GetItem("WinAPrizeSeenCountSinceAvaiable"); } }
+
+    // Character select turntable (issue 9): the badges owned, the end of a limited-time offer, and
+    // whether the buy button takes a purchase (the store answers each at once, so none is pending).
+    public InventoryItem BadgeCount { get { return GetItem("BadgeCount"); } }
+    public SavedDate LimitedOfferEndTime = new SavedDate { name = "LimitedOfferEndTime" };
+    public bool IsLimitedOfferRunning { get { return LimitedOfferEndTime.HasBeenSet && !LimitedOfferEndTime.HasBeenPassed; } }
+    public bool canInteractWithPurchaseUI { get { return true; } }
 }

@@ -51,4 +51,13 @@ public class MainButtons : MonoBehaviour
 
     // Brings the free gift's coins; a holiday gift sets its own amount (issue 11).
     public DeliveryTruck deliveryTruck = new DeliveryTruck();
+
+    // Character select turntable (issue 9)
+    /// <summary>
+    /// The scale of a button coming in: 0 out, 1 in, eased.
+    /// </summary>
+    public Vector3 GetScaleForInAmount(float inAmount)
+    {
+        return Vector3.one * Game.GetDistanceForTime(inAmount);
+    }
 }

@@ -196,19 +196,6 @@ public static class Utils
         return list != null && list.Count > 0 ? list[list.Count - 1] : default(T);
     }
 
-    // Shop helpers.
-    public static void DestroyObject(UnityEngine.GameObject go, bool immediate)
-    {
-        if (immediate)
-        {
-            UnityEngine.Object.DestroyImmediate(go);
-        }
-        else
-        {
-            UnityEngine.Object.Destroy(go);
-        }
-    }
-
     // World select (issue 11)
     public static T GetClampedElementOrDefault<T>(this System.Collections.Generic.IList<T> list, int index)
     {
@@ -331,5 +318,60 @@ public static class Utils
     public static float Squared(float f)
     {
         return f * f;
+    }
+
+    // Character select turntable (issue 9)
+    /// <summary>
+    /// Moves an amount between 0 and 1 toward 1 (target true) or 0 by at most maxDelta.
+    /// </summary>
+    public static float MoveUnilateralTowards(float current, bool target, float maxDelta)
+    {
+        return Mathf.MoveTowards(current, target ? 1f : 0f, maxDelta);
+    }
+
+    public static float Sign(bool positive)
+    {
+        return positive ? 1f : -1f;
+    }
+
+    public static float Min(float a, float b)
+    {
+        return a < b ? a : b;
+    }
+
+    /// <summary>
+    /// numerator / denominator, or 1 when the denominator is 0.
+    /// </summary>
+    public static float SafeRatio1(float numerator, float denominator)
+    {
+        return denominator == 0f ? 1f : numerator / denominator;
+    }
+
+    /// <summary>
+    /// The array at the new length: kept elements stay, new ones are default; null counts as empty.
+    /// </summary>
+    public static T[] Resize<T>(T[] array, int newLength)
+    {
+        System.Array.Resize(ref array, newLength);
+        return array;
+    }
+
+    public static T RandomElement<T>(this IList<T> list)
+    {
+        return list[UnityEngine.Random.Range(0, list.Count)];
+    }
+
+    public static Vector2 GetXY(this Vector3 v)
+    {
+        return new Vector2(v.x, v.y);
+    }
+
+    /// <summary>
+    /// True when the event system's selected object is this selectable's; false for none.
+    /// </summary>
+    public static bool IsCurrentlySelected(UnityEngine.UI.Selectable selectable)
+    {
+        return selectable != null && UnityEngine.EventSystems.EventSystem.current != null
+            && UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject == selectable.gameObject;
     }
 }

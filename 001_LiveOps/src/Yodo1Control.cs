@@ -154,4 +154,13 @@ public class Yodo1Control : MonoBehaviour
     {
         return Array.IndexOf(exclusionNoGaChaCharacterNames, characterName) >= 0;
     }
+
+    // Character select turntable (issue 9): on, the turntable keeps its order and selection during
+    // the activity; off, it opens on the list's second character while the activity runs.
+    public bool sortCharacter = true;
+
+    public bool isSortCharacter()
+    {
+        return sortCharacter;
+    }
 }

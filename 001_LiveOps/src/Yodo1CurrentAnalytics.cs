@@ -7,6 +7,7 @@ using UnityEngine.Analytics;
 public static class Yodo1CurrentAnalytics
 {
     public const string Yodo1Swrve_Setting = "Yodo1Swrve_Setting";
+    public const string Yodo1Swrve_Costumes = "Yodo1Swrve_Costumes";
     public const string Yodo1Swrve_Missions = "Yodo1Swrve_Missions";
     public const string Yodo1Swrve_CattyWalk = "Yodo1Swrve_CattyWalk";
     public const string Yodo1Analytics_HolidayGet = "Yodo1Analytics_HolidayGet";

@@ -5,7 +5,8 @@ using UnityEngine.EventSystems;
 
 /// <summary>
 /// The player's input, one command a line: frames N, down X Y, move X Y, up, key NAME, click NAME,
-/// nav Left|Right|Up|Down|Submit|Cancel, quit. Each command but quit ends with the state line.
+/// nav Left|Right|Up|Down|Submit|Cancel, state NAME (go to that MenuState), quit. Each command but
+/// quit ends with the state line.
 /// </summary>
 public static class HostCommands
 {
@@ -75,6 +76,10 @@ public static class HostCommands
                 ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerClickHandler);
                 Frame();
                 break;
+            case "state":
+                Game.Instance.menuState = (MenuState)Enum.Parse(typeof(MenuState), arg, true);
+                Frame();
+                break;
             case "nav":
                 Navigate(arg);
                 Frame();
@@ -91,6 +96,10 @@ public static class HostCommands
         if (LauncherScene.State() != null)
         {
             Console.WriteLine(LauncherScene.State());
+        }
+        if (TurntableScene.State() != null)
+        {
+            Console.WriteLine(TurntableScene.State());
         }
         return true;
     }

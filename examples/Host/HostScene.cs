@@ -44,6 +44,7 @@ public static class HostScene
         // Last: the shop puts its buttons in the screens built before it.
         ShopScene.Build(game);
         LauncherScene.Build(game);
+        TurntableScene.Build(game);
         return game;
     }
 

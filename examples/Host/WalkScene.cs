@@ -14,7 +14,6 @@ public static class WalkScene
     public static void Build(Game game)
     {
         game.stickerEditorMenu = new GameObject("StickerEditorMenu").AddComponent<StickerEditorMenu>();
-        game.characterTurnTable = game.gameObject.AddComponent<CharacterTurnTable>();
         if (GlobalReferences.Instance == null)
         {
             new GameObject("GlobalReferences").AddComponent<GlobalReferences>();

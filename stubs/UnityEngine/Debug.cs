@@ -22,3 +22,13 @@ namespace UnityEngine
         public static void LogException(System.Exception exception) => System.Console.WriteLine("Exception: " + exception);
     }
 }
+
+namespace UnityEngine.Profiling
+{
+    /// <summary>Profiler samples: marks only, nothing is measured.</summary>
+    public static class Profiler
+    {
+        public static void BeginSample(string name) { }
+        public static void EndSample() { }
+    }
+}
