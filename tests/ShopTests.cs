@@ -12,34 +12,7 @@ public class ShopTests
         PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
         Inventory.currentGenerationId++;
         Game game = HostScene.Build();
-        // Until the world select is in the host's scene (issue 11): a bare one for the shop's start
-        // to put its button in, taken away after that frame since it cannot draw.
-        bool bareWorldSelect = game.worldSelectMenu == null;
-        if (bareWorldSelect)
-        {
-            game.worldSelectMenu = new GameObject("WorldSelectMenu", typeof(RectTransform)).AddComponent<WorldSelectMenu>();
-            game.worldSelectMenu.buttonsContainer = game.worldSelectMenu.GetComponent<RectTransform>();
-        }
         HostScene.Step();
-        if (bareWorldSelect)
-        {
-            game.worldSelectMenu = null;
-        }
-        // Likewise the Lava and Holiday worlds the shop's map packs unlock.
-        if (World.GetWorldForType(WorldType.Lava) == null)
-        {
-            GameObject prefabs = new GameObject("WorldPrefabs");
-            prefabs.SetActive(false);
-            foreach (WorldType type in new[] { WorldType.Lava, WorldType.Holiday })
-            {
-                GameObject prefab = new GameObject(type + "World");
-                prefab.transform.SetParent(prefabs.transform, false);
-                World world = prefab.AddComponent<World>();
-                world.worldType = type;
-                world.achievementId = "Unlock" + type;
-                Resources.Register("Worlds/" + type, prefab);
-            }
-        }
         return game;
     }
 
@@ -58,7 +31,7 @@ public class ShopTests
         Game game = NewRun();
         Assert.Contains("pack 0/5 price=¥6.00 title=新手礼包 desc=500金币和猫咪套装", Shop("click ShopButton(Clone)", "frames 90"));
         Assert.Contains("pack 1/5 price=¥3.00 title=金币包", Shop("down 0.9 0.5", "up", "frames 60"));
-        Assert.Contains("pack 2/5 price=¥6.00 title=复活胶囊", Shop("down 0.5 0.5", "move 0.6 0.5", "move 0.7 0.5", "up", "frames 60"));
+        Assert.Contains("pack 2/5 price=¥6.00 title=复活胶囊", Shop("down 0.5 0.5", "move 0.4 0.5", "move 0.3 0.5", "up", "frames 60"));
 
         Shop("click ShopAcceptButton");
         Assert.Equal(0, Yodo1UIManager.Instance.Yodo1ReviveCount.Value);

@@ -229,24 +229,6 @@ public class Game : MonoBehaviour
         }
     }
 
-    // Level chunks (issue 7): a chunk's length along z, building chunks whole at once, fewer
-    // shadows on weak devices, the race track opponents' grounds beside the player's.
-    public const int LengthPerChunk = 15;
-    public static bool loadThingsInstantly;
-    public bool useLessShadows;
-    public Ground[] opponentPlayerGrounds = NewGrounds(SteppyChallenges.DesiredOpponentCount);
-
-    static Ground[] NewGrounds(int count)
-    {
-        Ground[] grounds = new Ground[count];
-        for (int i = 0; i < count; i++)
-        {
-            grounds[i] = new Ground();
-        }
-        return grounds;
-    }
-
-
     // The timed activity: whether the tutorial is done, the start countdown, where the camera
     // waits before a run and how far it has gone back after a death.
     public bool hasPassedTutorial = true;
@@ -288,6 +270,24 @@ public class Game : MonoBehaviour
         activity.yodo1ActivityEndView.updateReviveMenuCounter();
         activity.yodo1ActivityEndView.RefreshSpecialButtons(HasPlayerDied && !activity.isActivedReviveMenu(), 1f);
     }
+
+    // Level chunks (issue 7): a chunk's length along z, building chunks whole at once, fewer
+    // shadows on weak devices, the race track opponents' grounds beside the player's.
+    public const int LengthPerChunk = 15;
+    public static bool loadThingsInstantly;
+    public bool useLessShadows;
+    public Ground[] opponentPlayerGrounds = NewGrounds(SteppyChallenges.DesiredOpponentCount);
+
+    static Ground[] NewGrounds(int count)
+    {
+        Ground[] grounds = new Ground[count];
+        for (int i = 0; i < count; i++)
+        {
+            grounds[i] = new Ground();
+        }
+        return grounds;
+    }
+
 
     // Shows the reward of a completed mission.
     public MissionDisplay missionDisplay;

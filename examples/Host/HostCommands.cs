@@ -89,6 +89,10 @@ public static class HostCommands
                 break;
         }
         Console.WriteLine(State());
+        if (WorldSelectScene.State() != null)
+        {
+            Console.WriteLine(WorldSelectScene.State());
+        }
         if (ShopScene.State() != null)
         {
             Console.WriteLine(ShopScene.State());
@@ -100,6 +104,10 @@ public static class HostCommands
         if (TurntableScene.State() != null)
         {
             Console.WriteLine(TurntableScene.State());
+        }
+        if (ActivityScene.State() != null)
+        {
+            Console.WriteLine(ActivityScene.State());
         }
         return true;
     }

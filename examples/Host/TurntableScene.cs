@@ -100,14 +100,12 @@ public static class TurntableScene
         go.SetActive(true);
         game.characterTurnTable = table;
 
-        // The world select's costumes button opens character select, noting where it came from.
-        if (game.worldSelectMenu != null && game.worldSelectMenu.buttonsContainer != null)
+        // The world select's costumes button (the activity's part puts it there) also notes where
+        // character select was opened from.
+        Transform costumes = game.worldSelectMenu != null ? game.worldSelectMenu.buttonsContainer.Find("Costumes") : null;
+        if (costumes != null)
         {
-            Button(game.worldSelectMenu.buttonsContainer, "Costumes", () =>
-            {
-                table.enteredFromWorldSelect = true;
-                Game.Instance.IsInCharacterSelect = true;
-            });
+            costumes.GetComponent<MeshButton>().onClick.AddListener(() => table.enteredFromWorldSelect = true);
         }
     }
 
