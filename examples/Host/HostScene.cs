@@ -46,6 +46,7 @@ public static class HostScene
         ActivityScene.Build(game);
         // Last: the shop puts its buttons in the screens built before it.
         ShopScene.Build(game);
+        TurntableScene.Build(game);
         return game;
     }
 
