@@ -3,15 +3,14 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestRun;
 
 // J26, J27: the timed activity and its ads, in the host's scene.
 public class ActivityTests
 {
     static void NewRun()
     {
-        PlayerLoop.Reset();
-        PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
-        Inventory.currentGenerationId++;
+        Reset(NewSaveFile());
         HostScene.Build();
         HostCommands.Run("frames 1");
     }

@@ -1,8 +1,7 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestRun;
 
 // J19, through the level the host's world lays ahead of the player.
 public class ChunkTests
@@ -10,9 +9,7 @@ public class ChunkTests
     [Fact]
     public void J19_ChunksAheadAreBuiltForPlayerAndOpponentsAndOneLeftBehindIsDestroyed()
     {
-        PlayerLoop.Reset();
-        PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
-        Inventory.currentGenerationId++;
+        Reset(NewSaveFile());
         Inventory.Instance.SelectedWorldType.Value = (int)WorldType.RaceTrack;
         HostScene.Build();
         HostScene.Step();

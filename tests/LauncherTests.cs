@@ -1,7 +1,6 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestRun;
 
 // J22, through the prize machine in the host's scene with the random pick seeded: a bought launch
 // takes 100 coins and unlocks a new part, a repeat pays the tile's coins, under 100 coins nothing
@@ -11,9 +10,7 @@ public class LauncherTests
 {
     static CharacterLauncherMachine NewRun(int coins)
     {
-        PlayerLoop.Reset();
-        PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
-        Inventory.currentGenerationId++;
+        Reset(NewSaveFile());
         UnityEngine.Random.InitState(22);
         Game game = HostScene.Build();
         HostScene.Step();

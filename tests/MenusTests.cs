@@ -1,7 +1,7 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestRun;
 
 // J23 and J24, through the world select and the holiday menu in the host's scene.
 public class MenusTests
@@ -9,9 +9,7 @@ public class MenusTests
     // A start of the game on the given save file, on the world select as the program starts.
     static Game StartOnWorldSelect(string saveFile)
     {
-        PlayerLoop.Reset();
-        PlayerPrefs.FilePath = saveFile;
-        Inventory.currentGenerationId++;
+        Reset(saveFile);
         Game game = HostScene.Build();
         game.IsInWorldSelect = true;
         HostCommands.Run("frames 40");
@@ -27,7 +25,7 @@ public class MenusTests
     [Fact]
     public void J23_DragAndTapBrowseWorldsALockedOneStaysLockedUnpaidPlaySavesAndEntersGameplay()
     {
-        string save = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
+        string save = NewSaveFile();
         Game game = StartOnWorldSelect(save);
         WorldSelectMenu menu = game.worldSelectMenu;
         // Six worlds and the running activity's.
@@ -72,7 +70,7 @@ public class MenusTests
     [Fact]
     public void J24_OneGiftADayCoinsThenALaunchBuyAllUnpaidBack()
     {
-        Game game = StartOnWorldSelect(Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json"));
+        Game game = StartOnWorldSelect(NewSaveFile());
         HostCommands.Run("click HolidayEntrance");
         Assert.True(game.IsInHolidayMenu);
         HostCommands.Run("click HolidayBack");

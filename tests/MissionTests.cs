@@ -1,23 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestRun;
 
 // J20, through Mission in the host's scene: tutorials first, steps counted, the reward shown, the
 // mission kept over a restart, then weighted picks that skip the last five and excluded worlds.
 public class MissionTests
 {
-    static Game NewRun(string saveFile)
-    {
-        PlayerLoop.Reset();
-        PlayerPrefs.FilePath = saveFile;
-        Inventory.currentGenerationId++;
-        Game game = HostScene.Build();
-        HostScene.Step();
-        return game;
-    }
-
     static void WalkOneStep()
     {
         HostCommands.Run("down 0.5 0.5");
@@ -29,7 +19,7 @@ public class MissionTests
     [Fact]
     public void J20_TutorialsFirstStepsCompleteItTheActiveOneIsRestoredThenWeightedPicks()
     {
-        string save = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
+        string save = NewSaveFile();
         Game game = NewRun(save);
         Assert.Equal("TutorialSteps", Mission.Instance.ActiveMission.mission.name);
         for (int i = 0; i < 8 && Mission.Instance.HasActiveMission; i++)

@@ -1,21 +1,11 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestRun;
 
 // J25 and the shop part of J16, through the gift shop in the host's scene.
 public class ShopTests
 {
-    static Game NewRun()
-    {
-        PlayerLoop.Reset();
-        PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
-        Inventory.currentGenerationId++;
-        Game game = HostScene.Build();
-        HostScene.Step();
-        return game;
-    }
-
     static string Shop(params string[] commands)
     {
         foreach (string command in commands)
@@ -28,7 +18,7 @@ public class ShopTests
     [Fact]
     public void J25_BrowseByTapDragAndRemoteBuyingUnpaidGrantsNothingBackRestoresTheState()
     {
-        Game game = NewRun();
+        Game game = NewRun(NewSaveFile());
         Assert.Contains("pack 0/5 price=¥6.00 title=新手礼包 desc=500金币和猫咪套装", Shop("click ShopButton(Clone)", "frames 90"));
         Assert.Contains("pack 1/5 price=¥3.00 title=金币包", Shop("down 0.9 0.5", "up", "frames 60"));
         Assert.Contains("pack 2/5 price=¥6.00 title=复活胶囊", Shop("down 0.5 0.5", "move 0.4 0.5", "move 0.3 0.5", "up", "frames 60"));
@@ -46,7 +36,7 @@ public class ShopTests
     [Fact]
     public void J25_PaidPacksGrantCoinsPartsRevivesWorldsAndABadge()
     {
-        Game game = NewRun();
+        Game game = NewRun(NewSaveFile());
         Valdedor.Purchasing.Store.answerPaid = true;
         try
         {

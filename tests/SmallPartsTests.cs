@@ -1,27 +1,13 @@
 using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static TestRun;
 
 // J10, J14, J15, J16: buttons, text and the small screen parts, in the host's scene.
 public class SmallPartsTests
 {
-    static void NewRun(string saveFile)
-    {
-        PlayerLoop.Reset();
-        PlayerPrefs.FilePath = saveFile;
-        Inventory.currentGenerationId++;
-        HostScene.Build();
-        HostScene.Step();
-    }
-
-    static string NewSaveFile()
-    {
-        return Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
-    }
-
     static int Item(string name)
     {
         return Inventory.Instance.GetItem(name, 0).Value;

@@ -1,27 +1,11 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestRun;
 
 // J7, J8, J11, J12, J13 and the host's commands, through Game in the host's scene.
 public class StartTests
 {
-    static string NewSaveFile()
-    {
-        return Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
-    }
-
-    // A fresh start of the game on the given save file: a new scene, every item read from storage.
-    static Game NewRun(string saveFile)
-    {
-        PlayerLoop.Reset();
-        PlayerPrefs.FilePath = saveFile;
-        Inventory.currentGenerationId++;
-        Game game = HostScene.Build();
-        HostScene.Step();
-        return game;
-    }
-
     [Fact]
     public void J7_SavedValuesComeBackInTheNextRun()
     {

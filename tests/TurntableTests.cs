@@ -2,21 +2,12 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestRun;
 
 // J21 and the row part of J16, through character select in the host's scene: Steppy fully
 // unlocked, Cat with its legs won (body and head locked), the others locked.
 public class TurntableTests
 {
-    static Game NewRun(string save)
-    {
-        PlayerLoop.Reset();
-        PlayerPrefs.FilePath = save;
-        Inventory.currentGenerationId++;
-        Game game = HostScene.Build();
-        HostScene.Step();
-        return game;
-    }
-
     static string Run(params string[] commands)
     {
         foreach (string command in commands)
@@ -29,7 +20,7 @@ public class TurntableTests
     [Fact]
     public void J21_RowsScrollAndSnapLockedPartAsksUnpaidPlaySavesBackRestoresGenderFlips()
     {
-        string save = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
+        string save = NewSaveFile();
         Game game = NewRun(save);
         CharacterProperties cat = CharacterProperties.GetCharacterProperties("Cat");
         cat.legs.Unlock();

@@ -1,24 +1,14 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestRun;
 
 // J17 and J18, through the player's character in the host's scene.
 public class WalkTests
 {
-    static void NewRun()
-    {
-        PlayerLoop.Reset();
-        PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
-        Inventory.currentGenerationId++;
-        HostScene.Build();
-        HostScene.Step();
-    }
-
     [Fact]
     public void J17_PartsLoadAndJoinALockedPartIsGreyAndTheHeadBlinks()
     {
-        NewRun();
+        NewRun(NewSaveFile());
         BiPed legs = BiPed.Instance;
         BodySlice body = legs.desiredBodySlice;
         HeadSlice head = legs.desiredHeadSlice;
@@ -46,7 +36,7 @@ public class WalkTests
     [Fact]
     public void J18_HoldingLiftsAFootForwardLettingGoLandsItACleanStepScoresACrackKills()
     {
-        NewRun();
+        NewRun(NewSaveFile());
         BiPed player = BiPed.Instance;
         Foot foot = player.currentFoot;
         float startZ = foot.solePos.z;

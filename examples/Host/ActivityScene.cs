@@ -1,6 +1,7 @@
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
+using static HostScene;
 
 /// <summary>
 /// The timed activity's part of the scene: the publisher's settings (activity on), the ad manager,
@@ -33,29 +34,29 @@ public static class ActivityScene
         {
             game.mainButtons = new GameObject("MainButtons").AddComponent<MainButtons>();
         }
-        game.mainButtons.mainMenuCanvas = Child("MainMenuCanvas", game.mainButtons.transform);
+        game.mainButtons.mainMenuCanvas = Child(game.mainButtons.transform, "MainMenuCanvas");
         game.mainButtons.mainMenuCanvas.position = game.preGameCameraPosition + new Vector3(-10f, 0f, 0f);
         // World select's costumes button, which the activity colours.
-        Button("Costumes", game.worldSelectMenu.buttonsContainer, () => Game.Instance.IsInCharacterSelect = true);
-        GameObject countdown = Child("CountdownAnimation", root.transform).gameObject;
+        Button(game.worldSelectMenu.buttonsContainer, "Costumes", () => Game.Instance.IsInCharacterSelect = true);
+        GameObject countdown = Child(root.transform, "CountdownAnimation").gameObject;
         countdown.SetActive(false);
         game.countdownAnimation = countdown.transform;
 
-        Transform canvas = Child("Canvas", Child("MainMenu", Child("GameScene", root.transform)));
-        Child("SafeAreaSizer", canvas);
-        Child("MissionPosition", root.transform.Find("GameScene"));
+        Transform canvas = Child(Child(Child(root.transform, "GameScene"), "MainMenu"), "Canvas");
+        Child(canvas, "SafeAreaSizer");
+        Child(root.transform.Find("GameScene"), "MissionPosition");
 
         prefabs = new GameObject("ActivityPrefabs").transform;
         prefabs.gameObject.SetActive(false);
         Resources.Register("Valdedor/Yodo1ActivityEndView", EndView());
         Resources.Register("Valdedor/Yodo1MissionDisplay", Prefab("Yodo1MissionDisplay"));
         GameObject cooldown = Prefab("Yodo1ActivityCooldown");
-        Text("Text", cooldown.transform).translationKey = new TranslationReference("ActivityCooldown");
+        Text(cooldown.transform, "Text").translationKey = new TranslationReference("ActivityCooldown");
         Resources.Register("Valdedor/Yodo1ActivityCooldown", cooldown);
         GameObject playCount = Prefab("Yodo1ActivityPlayCount");
-        Text("ActivityPlayCount", playCount.transform);
-        MeshButton adForPlays = Button("Button", Child("AdForPlayCount", playCount.transform), () => { });
-        adForPlays.fontRenderers = new[] { Text("Text", adForPlays.transform) };
+        Text(playCount.transform, "ActivityPlayCount");
+        MeshButton adForPlays = Button(Child(playCount.transform, "AdForPlayCount"), "Button", () => { });
+        adForPlays.fontRenderers = new[] { Text(adForPlays.transform, "Text") };
         Resources.Register("Valdedor/Yodo1ActivityPlayCount", playCount);
     }
 
@@ -68,28 +69,28 @@ public static class ActivityScene
     {
         GameObject go = Prefab("Yodo1ActivityEndView");
         Yodo1ActivityEndView view = go.AddComponent<Yodo1ActivityEndView>();
-        view.specialButtons = (RectTransform)Child("SpecialButtons", go.transform);
+        view.specialButtons = Child(go.transform, "SpecialButtons");
         Transform special = view.specialButtons;
-        view.endViewTitleWin = Text("TitleWin", special);
-        view.endViewTitleFail = Text("TitleFail", special);
-        view.hightHeelledCount = Text("PresentCount", Child("Highlight", special));
-        view.watchAdForDoubleButton = Button("WatchAdForDouble", special, () => View().watchAdForDouble());
-        view.freeGiftButton = Button("FreeGift", special, () => View().openFreeGift());
-        view.acceptButton = Button("Replay", special, () => View().AcceptButton());
-        view.playCount = Text("PlayCount", special);
-        Button("ModeSelect", special, () => View().ModeSelectButtonPressed());
-        Button("WinAPrize", special, () => View().WinAPrizeButtonPressed());
+        view.endViewTitleWin = Text(special, "TitleWin");
+        view.endViewTitleFail = Text(special, "TitleFail");
+        view.hightHeelledCount = Text(Child(special, "Highlight"), "PresentCount");
+        view.watchAdForDoubleButton = Button(special, "WatchAdForDouble", () => View().watchAdForDouble());
+        view.freeGiftButton = Button(special, "FreeGift", () => View().openFreeGift());
+        view.acceptButton = Button(special, "Replay", () => View().AcceptButton());
+        view.playCount = Text(special, "PlayCount");
+        Button(special, "ModeSelect", () => View().ModeSelectButtonPressed());
+        Button(special, "WinAPrize", () => View().WinAPrizeButtonPressed());
 
-        Transform revive = Child("ReviveMenu", go.transform);
-        view.reviveMenuCounter = Child("ReviveCounter", revive).gameObject.AddComponent<NumericCounter>();
+        Transform revive = Child(go.transform, "ReviveMenu");
+        view.reviveMenuCounter = Child(revive, "ReviveCounter").gameObject.AddComponent<NumericCounter>();
         view.reviveMenuCounter.fontRenderer = view.reviveMenuCounter.gameObject.AddComponent<FontRenderer>();
-        view.reviveMenuRadialCounter = Child("ReviveRadial", revive).gameObject.AddComponent<Image>();
-        view.reviveTitle = Text("ReviveTitle", revive);
-        view.reviveContent = Text("ReviveContent", revive);
-        view.watchAdForReviveButton = Button("WatchAdForRevive", revive, () => View().watchAdForRevive());
-        Button("SkipRevive", revive, () => View().SkipReviveMenuPressed());
+        view.reviveMenuRadialCounter = Child(revive, "ReviveRadial").gameObject.AddComponent<Image>();
+        view.reviveTitle = Text(revive, "ReviveTitle");
+        view.reviveContent = Text(revive, "ReviveContent");
+        view.watchAdForReviveButton = Button(revive, "WatchAdForRevive", () => View().watchAdForRevive());
+        Button(revive, "SkipRevive", () => View().SkipReviveMenuPressed());
         revive.gameObject.SetActive(false);
-        view.replayKitObj = Button("ReplayKit", go.transform, () => View().ReplaykitShow()).gameObject;
+        view.replayKitObj = Button(go.transform, "ReplayKit", () => View().ReplaykitShow()).gameObject;
         return go;
     }
 
@@ -127,24 +128,5 @@ public static class ActivityScene
         GameObject go = new GameObject(name, typeof(RectTransform));
         go.transform.SetParent(prefabs, false);
         return go;
-    }
-
-    static Transform Child(string name, Transform parent)
-    {
-        Transform child = new GameObject(name, typeof(RectTransform)).transform;
-        child.SetParent(parent, false);
-        return child;
-    }
-
-    static FontRenderer Text(string name, Transform parent)
-    {
-        return Child(name, parent).gameObject.AddComponent<FontRenderer>();
-    }
-
-    static MeshButton Button(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
-    {
-        MeshButton button = Child(name, parent).gameObject.AddComponent<MeshButton>();
-        button.onClick.AddListener(onClick);
-        return button;
     }
 }

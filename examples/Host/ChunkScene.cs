@@ -1,4 +1,5 @@
 using UnityEngine;
+using static HostScene;
 
 /// <summary>
 /// The level of the world: its tagged assets (a checkpoint, trees, a bench) registered under
@@ -10,9 +11,9 @@ public static class ChunkScene
     public static void Build(Game game)
     {
         GlobalReferences refs = GlobalReferences.Instance;
-        refs.levelMaterial = new Material(Shader.Find("Standard")) { name = "Level" };
+        refs.levelMaterial = NewMaterial("Level");
         refs.PavementMesh = new[] { Quad("Paver") };
-        Material wallMaterial = new Material(Shader.Find("Standard")) { name = "Wall" };
+        Material wallMaterial = NewMaterial("Wall");
 
         Resources.Register("Level/Checkpoint", Prefab("Checkpoint"));
         Resources.Register("Level/Tree", StaticMesh("Tree", null, Vector3.zero, refs.levelMaterial).gameObject);

@@ -58,6 +58,32 @@ public static class HostScene
         button.respondToKey = key;
     }
 
+    // Shared scene-building helpers of the *Scene files.
+    public static RectTransform Child(Transform parent, string name, Vector3 localPosition = default)
+    {
+        RectTransform child = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
+        child.SetParent(parent, false);
+        child.localPosition = localPosition;
+        return child;
+    }
+
+    public static FontRenderer Text(Transform parent, string name)
+    {
+        return Child(parent, name).gameObject.AddComponent<FontRenderer>();
+    }
+
+    public static MeshButton Button(Transform parent, string name, UnityEngine.Events.UnityAction onClick)
+    {
+        MeshButton button = Child(parent, name).gameObject.AddComponent<MeshButton>();
+        button.onClick.AddListener(onClick);
+        return button;
+    }
+
+    public static Material NewMaterial(string name)
+    {
+        return new Material(Shader.Find("Standard")) { name = name };
+    }
+
     /// <summary>
     /// One frame of the player loop at a fixed 1/60 s.
     /// </summary>

@@ -1,6 +1,6 @@
 using System.Globalization;
 using UnityEngine;
-using UnityEngine.Events;
+using static HostScene;
 
 /// <summary>
 /// The prize machine's part of the scene: the machine with its wheel, tiles, claw and texts, its
@@ -36,23 +36,23 @@ public static class LauncherScene
         Transform t = go.transform;
 
         Child(t, "HeadPos", new Vector3(0f, 2.5f, 0f));
-        Child(Child(t, "CollectedCapsuleZPos", Vector3.zero), "CollectedCapsulePos", Vector3.zero);
+        Child(Child(t, "CollectedCapsuleZPos"), "CollectedCapsulePos");
         machine.defaultCameraPosition = Child(t, "DefaultCameraPosition", new Vector3(6f, 4f, -6f));
         machine.defaultCameraLookat = Child(t, "DefaultCameraLookat", new Vector3(0f, 2f, 0f));
         machine.cameraPosition = Child(t, "CameraPosition", new Vector3(4f, 3f, -2f));
         machine.cameraLookat = Child(t, "CameraLookat", new Vector3(0f, 2f, 6f));
         machine.finalCameraPosition = Child(t, "FinalCameraPosition", new Vector3(0f, 3f, 30f));
         machine.finalCameraLookat = Child(t, "FinalCameraLookat", new Vector3(0f, 1f, 36f));
-        machine.collectedCapsuleTop = Child(t, "CollectedCapsuleTop", Vector3.zero);
-        machine.collectedCapsuleBottom = Child(t, "CollectedCapsuleBottom", Vector3.zero);
+        machine.collectedCapsuleTop = Child(t, "CollectedCapsuleTop");
+        machine.collectedCapsuleBottom = Child(t, "CollectedCapsuleBottom");
         machine.collectedItemPosition = Child(t, "CollectedItemPosition", new Vector3(0f, 1f, 0f));
         machine.baseThing = Child(t, "WheelBase", new Vector3(0f, 3f, 0f));
-        machine.coinPosition = Child(t, "CoinPosition", Vector3.zero);
-        machine.launcherTransform = Child(t, "Launcher", Vector3.zero);
-        machine.claw = Child(t, "Claw", Vector3.zero);
-        machine.clawArmLeft = Child(machine.claw, "ClawArmLeft", Vector3.zero);
-        machine.clawArmRight = Child(machine.claw, "ClawArmRight", Vector3.zero);
-        machine.sparklesTransform = Child(t, "Sparkles", Vector3.zero).gameObject;
+        machine.coinPosition = Child(t, "CoinPosition");
+        machine.launcherTransform = Child(t, "Launcher");
+        machine.claw = Child(t, "Claw");
+        machine.clawArmLeft = Child(machine.claw, "ClawArmLeft");
+        machine.clawArmRight = Child(machine.claw, "ClawArmRight");
+        machine.sparklesTransform = Child(t, "Sparkles").gameObject;
         machine.wheelSpinAudioSource = go.AddComponent<AudioSource>();
         machine.clawMovementAudioSource = go.AddComponent<AudioSource>();
         machine.clawStopMovingSound = Clip("ClawStop");
@@ -67,7 +67,7 @@ public static class LauncherScene
         machine.colliders = new BoxCollider[0];
         machine.jumpDistanceCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         machine.jumpHeightCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
-        machine.wedgeMaterial = new Material(Shader.Find("Standard")) { name = "Wedge" };
+        machine.wedgeMaterial = NewMaterial("Wedge");
         machine.tileMesh = new Mesh { name = "Tile" };
         machine.topCoinCapsuleMesh = new Mesh { name = "CoinCapsuleTop" };
         machine.bottomCoinCapsuleMesh = new Mesh { name = "CoinCapsuleBottom" };
@@ -89,32 +89,32 @@ public static class LauncherScene
             };
         }
 
-        machine.launcherObjects = Child(t, "LauncherObjects", Vector3.zero).gameObject.AddComponent<LauncherObjects>();
+        machine.launcherObjects = Child(t, "LauncherObjects").gameObject.AddComponent<LauncherObjects>();
         machine.launcherObjects.cameraPosition = Child(machine.launcherObjects.transform, "LaunchCameraPosition", new Vector3(5f, 3f, 2f));
         machine.launcherObjects.cameraLookat = Child(machine.launcherObjects.transform, "LaunchCameraLookat", new Vector3(0f, 2f, 10f));
 
         // Before a launch: buy, free launch (ad), back, tip; the tip popup over it.
-        machine.initialUICanvas = Child(t, "LauncherUI", Vector3.zero).gameObject;
+        machine.initialUICanvas = Child(t, "LauncherUI").gameObject;
         Transform ui = machine.initialUICanvas.transform;
         MeshButton buy = Button(ui, "LauncherBuyButton", machine.PurchaseLaunch);
-        game.yodo1AdManager.adButtonObj = Button(Child(ui, "LauncherAdHolder", Vector3.zero), "LauncherAdButton", WatchAd).gameObject;
+        game.yodo1AdManager.adButtonObj = Button(Child(ui, "LauncherAdHolder"), "LauncherAdButton", WatchAd).gameObject;
         Button(ui, "LauncherBackButton", machine.BackPressed);
         Button(ui, "LauncherTipButton", machine.openLauncherTip);
-        GameObject tip = Child(t, "LauncherTip", Vector3.zero).gameObject;
+        GameObject tip = Child(t, "LauncherTip").gameObject;
         tip.SetActive(false);
         Yodo1SettingMenu.Instance.launcherTipPopup = tip;
 
         // After a launch: what was won, continue, buy again, free retry (ad), back.
-        Transform after = Child(t, "LauncherRetryUI", Vector3.zero);
-        machine.newPieceText = Text(after, "NewPieceText");
-        machine.oldPieceText = Text(after, "OldPieceText");
-        machine.unlockedCharacterText = Text(after, "UnlockedCharacterText");
-        machine.unlockedCharacterRarityText = Text(after, "UnlockedCharacterRarityText");
-        machine.unlockedCharacterAmountText = Text(after, "UnlockedCharacterAmountText");
-        machine.coinsAwardedText = Text(after, "CoinsAwardedText");
+        Transform after = Child(t, "LauncherRetryUI");
+        machine.newPieceText = HiddenText(after, "NewPieceText");
+        machine.oldPieceText = HiddenText(after, "OldPieceText");
+        machine.unlockedCharacterText = HiddenText(after, "UnlockedCharacterText");
+        machine.unlockedCharacterRarityText = HiddenText(after, "UnlockedCharacterRarityText");
+        machine.unlockedCharacterAmountText = HiddenText(after, "UnlockedCharacterAmountText");
+        machine.coinsAwardedText = HiddenText(after, "CoinsAwardedText");
         Button(after, "LauncherContinueButton", machine.ContinuePressed);
         MeshButton buyAgain = Button(after, "LauncherRetryBuyButton", machine.PurchaseLaunch);
-        game.yodo1AdManager.adButtonRetryObj = Button(Child(after, "RetryAdHolder", Vector3.zero), "LauncherRetryAdButton", WatchAd).gameObject;
+        game.yodo1AdManager.adButtonRetryObj = Button(Child(after, "RetryAdHolder"), "LauncherRetryAdButton", WatchAd).gameObject;
         Button(after, "LauncherRetryBackButton", machine.BackPressed);
         machine.purchaseButtons = new[] { buy, buyAgain };
 
@@ -170,28 +170,11 @@ public static class LauncherScene
             machine.newPieceText.gameObject.activeSelf, coins, machine.CanAfford);
     }
 
-    static Transform Child(Transform parent, string name, Vector3 localPosition)
+    static FontRenderer HiddenText(Transform parent, string name)
     {
-        Transform child = new GameObject(name).transform;
-        child.SetParent(parent, false);
-        child.localPosition = localPosition;
-        return child;
-    }
-
-    static FontRenderer Text(Transform parent, string name)
-    {
-        FontRenderer text = Child(parent, name, Vector3.zero).gameObject.AddComponent<FontRenderer>();
+        FontRenderer text = Text(parent, name);
         text.gameObject.SetActive(false);
         return text;
-    }
-
-    static MeshButton Button(Transform parent, string name, UnityAction onClick)
-    {
-        RectTransform rect = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
-        rect.SetParent(parent, false);
-        MeshButton button = rect.gameObject.AddComponent<MeshButton>();
-        button.onClick.AddListener(onClick);
-        return button;
     }
 
     // A free launch is the reward of a watched ad.

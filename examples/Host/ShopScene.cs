@@ -1,5 +1,6 @@
 using System.Globalization;
 using UnityEngine;
+using static HostScene;
 
 /// <summary>
 /// The gift shop's part of the scene: the Yodo1 UI manager with the death screen's revive button,
@@ -27,7 +28,7 @@ public static class ShopScene
         }
         if (game.worldSelectMenu != null && game.worldSelectMenu.buttonsContainer == null)
         {
-            game.worldSelectMenu.buttonsContainer = Rect(game.worldSelectMenu.transform, "ButtonsContainer");
+            game.worldSelectMenu.buttonsContainer = Child(game.worldSelectMenu.transform, "ButtonsContainer");
         }
         if (game.mainButtons == null)
         {
@@ -61,11 +62,11 @@ public static class ShopScene
         GameObject menuObject = new GameObject("ShopSelectMenu", typeof(RectTransform));
         menuObject.transform.SetParent(assets.transform, false);
         Yodo1ShopSelectMenu menu = menuObject.AddComponent<Yodo1ShopSelectMenu>();
-        menu.canvas = Rect(menuObject.transform, "ShopCanvas");
-        menu.buttonCanvasOffset = Rect(menu.canvas, "ButtonCanvas");
-        menu.coinCanvasOffset = Rect(menu.canvas, "CoinCanvas");
-        menu.countCanvasOffset = Rect(menu.canvas, "CountCanvas");
-        menu.boardCanvasOffset = Rect(menu.canvas, "BoardCanvas");
+        menu.canvas = Child(menuObject.transform, "ShopCanvas");
+        menu.buttonCanvasOffset = Child(menu.canvas, "ButtonCanvas");
+        menu.coinCanvasOffset = Child(menu.canvas, "CoinCanvas");
+        menu.countCanvasOffset = Child(menu.canvas, "CountCanvas");
+        menu.boardCanvasOffset = Child(menu.canvas, "BoardCanvas");
         menu.acceptButton = Button(menu.buttonCanvasOffset, "ShopAcceptButton", () => Game.Instance.yodo1ShopSelectMenu.AcceptPressed());
         Button(menu.buttonCanvasOffset, "ShopBackButton", () => Game.Instance.yodo1ShopSelectMenu.BackPressed());
         menu.leftArrowPos = Child(menu.buttonCanvasOffset, "LeftArrow");
@@ -86,7 +87,7 @@ public static class ShopScene
         GameObject pack = new GameObject("GiftPack");
         pack.transform.SetParent(assets.transform, false);
         pack.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "GiftPack" };
-        pack.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "GiftPack" };
+        pack.AddComponent<MeshRenderer>().sharedMaterial = NewMaterial("GiftPack");
         foreach (string slot in new[] { "characterPos", "Left", "Right", "InFront" })
         {
             Child(pack.transform, slot).gameObject.AddComponent<Yodo1ShopIAPItme>();
@@ -127,36 +128,10 @@ public static class ShopScene
         return text.gameObject.activeSelf ? text.ActualText : "-";
     }
 
-    static Transform Child(Transform parent, string name)
-    {
-        Transform child = new GameObject(name).transform;
-        child.SetParent(parent, false);
-        return child;
-    }
-
     static GameObject Hidden(Transform parent, string name)
     {
         GameObject child = Child(parent, name).gameObject;
         child.SetActive(false);
         return child;
-    }
-
-    static RectTransform Rect(Transform parent, string name)
-    {
-        RectTransform rect = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
-        rect.SetParent(parent, false);
-        return rect;
-    }
-
-    static FontRenderer Text(Transform parent, string name)
-    {
-        return Child(parent, name).gameObject.AddComponent<FontRenderer>();
-    }
-
-    static MeshButton Button(Transform parent, string name, UnityEngine.Events.UnityAction onClick)
-    {
-        MeshButton button = Rect(parent, name).gameObject.AddComponent<MeshButton>();
-        button.onClick.AddListener(onClick);
-        return button;
     }
 }

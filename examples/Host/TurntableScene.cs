@@ -2,6 +2,7 @@ using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static HostScene;
 
 /// <summary>
 /// The character select's part of the scene: the turntable with its inspector fields (its canvas
@@ -35,21 +36,21 @@ public static class TurntableScene
         table.clickOutSound = AudioClip.Create("ClickOut", 441, 1, 44100, false);
         table.changeGenderSound = AudioClip.Create("ChangeGender", 441, 1, 44100, false);
 
-        Transform canvas = Rect(go.transform, "CharacterSelectCanvas");
+        Transform canvas = Child(go.transform, "CharacterSelectCanvas");
         table.buttonsCanvas = canvas;
-        table.topCanvasOffset = Rect(canvas, "TopOffset");
+        table.topCanvasOffset = Child(canvas, "TopOffset");
         table.unlockCounterText = Text(table.topCanvasOffset, "UnlockCounter");
-        RectTransform bottom = Rect(canvas, "BottomOffset");
+        RectTransform bottom = Child(canvas, "BottomOffset");
         table.buttonsCanvasOffset = bottom;
-        table.characterInfoContainer = Rect(bottom, "CharacterInfo");
-        table.characterNameAndInfo = Rect(table.characterInfoContainer, "NameAndInfo");
+        table.characterInfoContainer = Child(bottom, "CharacterInfo");
+        table.characterNameAndInfo = Child(table.characterInfoContainer, "NameAndInfo");
         table.selectedCharacterFont = Text(table.characterNameAndInfo, "CharacterName");
         table.shownPurchasableSliceTypesFont = Text(table.characterNameAndInfo, "LockedParts");
         table.shownPurchasableDescriptionFont = Text(table.characterNameAndInfo, "PurchaseDescription");
         table.limitedOfferTag = Text(bottom, "LimitedOfferTag");
-        table.leftSetArrowPos = Rect(bottom, "LeftSetArrow");
-        table.rightSetArrowPos = Rect(bottom, "RightSetArrow");
-        Transform buttons = Rect(bottom, "BottomButtons");
+        table.leftSetArrowPos = Child(bottom, "LeftSetArrow");
+        table.rightSetArrowPos = Child(bottom, "RightSetArrow");
+        Transform buttons = Child(bottom, "BottomButtons");
         table.bottomButtons = buttons.gameObject;
         table.buyButton = Button(buttons, "CharacterPlayButton", table.AcceptCharacter);
         table.buyButton.fontRenderers = new[] { Text(table.buyButton.transform, "Price") };
@@ -63,7 +64,7 @@ public static class TurntableScene
         Selectable below = null;
         foreach (string name in new[] { "LegsRow", "BodyRow", "HeadRow", "SetsRow" })
         {
-            GameObject row = Rect(canvas, name).gameObject;
+            GameObject row = Child(canvas, name).gameObject;
             Selectable selectable;
             if (name == "SetsRow")
             {
@@ -89,7 +90,7 @@ public static class TurntableScene
         if (PCFFont.Instance == null)
         {
             PCFFont font = new GameObject("PCFFont").AddComponent<PCFFont>();
-            font.sharedMaterial = new Material(Shader.Find("Standard")) { name = "Font" };
+            font.sharedMaterial = NewMaterial("Font");
         }
         GlobalReferences refs = GlobalReferences.Instance;
         refs.UIButtonPickMalesIcon = new Mesh { name = "PickMales" };
@@ -145,24 +146,5 @@ public static class TurntableScene
             return "-";
         }
         return text.ActualText ?? (text.translationKey != null ? text.translationKey.Translation : "");
-    }
-
-    static RectTransform Rect(Transform parent, string name)
-    {
-        RectTransform rect = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
-        rect.SetParent(parent, false);
-        return rect;
-    }
-
-    static FontRenderer Text(Transform parent, string name)
-    {
-        return Rect(parent, name).gameObject.AddComponent<FontRenderer>();
-    }
-
-    static MeshButton Button(Transform parent, string name, UnityEngine.Events.UnityAction onClick)
-    {
-        MeshButton button = Rect(parent, name).gameObject.AddComponent<MeshButton>();
-        button.onClick.AddListener(onClick);
-        return button;
     }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using static HostScene;
 
 /// <summary>
 /// The walking part of the scene: blank character models registered under the Resources paths
@@ -19,8 +20,8 @@ public static class WalkScene
             new GameObject("GlobalReferences").AddComponent<GlobalReferences>();
         }
         GlobalReferences refs = GlobalReferences.Instance;
-        refs.characterMaterial = NewMaterial("No Name");
-        refs.footEffectMaterial = NewMaterial("FootEffect");
+        refs.characterMaterial = WhiteMaterial("No Name");
+        refs.footEffectMaterial = WhiteMaterial("FootEffect");
         refs.FootStepEffectMesh = new Mesh { name = "FootStepEffect" };
         new GameObject("World").AddComponent<World>();
 
@@ -46,9 +47,9 @@ public static class WalkScene
         Resources.Register("SharedCharacterAttachments/Hat", hat);
     }
 
-    static Material NewMaterial(string name)
+    static Material WhiteMaterial(string name)
     {
-        Material material = new Material(Shader.Find("Standard")) { name = name };
+        Material material = NewMaterial(name);
         material.SetColor("_Color", Color.white);
         return material;
     }
@@ -60,7 +61,7 @@ public static class WalkScene
     {
         GameObject part = new GameObject(name);
         part.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = name };
-        part.AddComponent<MeshRenderer>().sharedMaterials = new[] { NewMaterial("Skin") };
+        part.AddComponent<MeshRenderer>().sharedMaterials = new[] { WhiteMaterial("Skin") };
         part.transform.position = position;
         if (parent != null)
         {

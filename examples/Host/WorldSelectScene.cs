@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Reflection;
 using UnityEngine;
+using static HostScene;
 
 /// <summary>
 /// The world select's and the holiday gifts' part of the scene: the worlds (prefabs under Resources
@@ -52,27 +53,27 @@ public static class WorldSelectScene
         menu.m_distanceBetweenWorlds = 2f;
         menu.cameraPositionOffset = new Vector3(0f, 1f, 4f);
         menu.cameraLookatOffset = new Vector3(0f, 1f, 0f);
-        menu.uiCanvas = Child("WorldSelectCanvas", menu.transform).gameObject;
-        menu.topOffset = Child("Top", menu.uiCanvas.transform);
-        menu.worldTitleText = Text("WorldTitle", menu.topOffset);
-        menu.worldCounterText = Text("WorldCounter", menu.topOffset);
-        menu.bottomOffset = Child("Bottom", menu.uiCanvas.transform);
-        menu.worldInfoContainer = Child("WorldInfo", menu.bottomOffset);
-        menu.bottomInfo = Child("BottomInfo", menu.worldInfoContainer);
-        menu.infoContainer = Child("InfoContainer", menu.bottomInfo);
-        menu.worldInfoText = Text("WorldInfoText", menu.infoContainer);
-        menu.worldToGoText = Text("WorldToGo", menu.infoContainer);
+        menu.uiCanvas = Child(menu.transform, "WorldSelectCanvas").gameObject;
+        menu.topOffset = Child(menu.uiCanvas.transform, "Top");
+        menu.worldTitleText = Text(menu.topOffset, "WorldTitle");
+        menu.worldCounterText = Text(menu.topOffset, "WorldCounter");
+        menu.bottomOffset = Child(menu.uiCanvas.transform, "Bottom");
+        menu.worldInfoContainer = Child(menu.bottomOffset, "WorldInfo");
+        menu.bottomInfo = Child(menu.worldInfoContainer, "BottomInfo");
+        menu.infoContainer = Child(menu.bottomInfo, "InfoContainer");
+        menu.worldInfoText = Text(menu.infoContainer, "WorldInfoText");
+        menu.worldToGoText = Text(menu.infoContainer, "WorldToGo");
         menu.worldToGoText.translationKey = new TranslationReference("WorldToGo");
-        menu.buttonsContainer = Child("ButtonsContainer", menu.bottomInfo);
-        menu.playButton = Button("PlayButton", menu.buttonsContainer, menu.AcceptWorld);
-        menu.playButton.fontRenderers = new[] { Text("PlayText", menu.playButton.transform) };
+        menu.buttonsContainer = Child(menu.bottomInfo, "ButtonsContainer");
+        menu.playButton = Button(menu.buttonsContainer, "PlayButton", menu.AcceptWorld);
+        menu.playButton.fontRenderers = new[] { Text(menu.playButton.transform, "PlayText") };
         menu.playButton.innerTransform = menu.playButton.fontRenderers[0].GetComponent<RectTransform>();
-        menu.quickMatchButton = Button("QuickMatchButton", menu.buttonsContainer, menu.StartQuickMatch);
-        menu.noviceGiftObj = Button("NoviceGift", menu.buttonsContainer, () => { }).gameObject;
-        menu.yodo1MissionObj = Child("Yodo1Mission", menu.buttonsContainer).gameObject;
-        Child("item", Button("Button", menu.yodo1MissionObj.transform, () => { }).transform).gameObject.AddComponent<BreathCode>();
-        menu.leftArrowPos = Child("LeftArrow", menu.uiCanvas.transform);
-        menu.rightArrowPos = Child("RightArrow", menu.uiCanvas.transform);
+        menu.quickMatchButton = Button(menu.buttonsContainer, "QuickMatchButton", menu.StartQuickMatch);
+        menu.noviceGiftObj = Button(menu.buttonsContainer, "NoviceGift", () => { }).gameObject;
+        menu.yodo1MissionObj = Child(menu.buttonsContainer, "Yodo1Mission").gameObject;
+        Child(Button(menu.yodo1MissionObj.transform, "Button", () => { }).transform, "item").gameObject.AddComponent<BreathCode>();
+        menu.leftArrowPos = Child(menu.uiCanvas.transform, "LeftArrow");
+        menu.rightArrowPos = Child(menu.uiCanvas.transform, "RightArrow");
 
         // The camera stands in front of the worlds' row and looks back at it (the next world is on
         // the screen's right), as at the shop's.
@@ -124,26 +125,26 @@ public static class WorldSelectScene
         for (int i = 0; i < gifts.Length; i++)
         {
             int index = i;
-            gifts[i] = Button("HolidayGift" + (i + 1), go.transform, () => holiday.GiveGift(index));
+            gifts[i] = Button(go.transform, "HolidayGift" + (i + 1), () => holiday.GiveGift(index));
         }
         Set("AllGiftButtons", new System.Collections.Generic.List<MeshButton>(gifts));
         HolidayMenu.GiftType coin = HolidayMenu.GiftType.COIN, launch = HolidayMenu.GiftType.LAUNCHER;
         Set("AllGifts", new System.Collections.Generic.List<HolidayMenu.GiftType> { coin, launch, coin, coin, launch, coin, coin });
         Set("IAPPricePoints", new System.Collections.Generic.List<string> { "steppypants.iap_holiday_gifts_large", "steppypants.iap_holiday_gifts_cheap" });
-        buyAll = Button("HolidayBuyAll", go.transform, () => holiday.BuyAllItems()).gameObject;
+        buyAll = Button(go.transform, "HolidayBuyAll", () => holiday.BuyAllItems()).gameObject;
         Set("PurchaseButton", buyAll);
-        price = Text("HolidayPrice", buyAll.transform);
+        price = Text(buyAll.transform, "HolidayPrice");
         price.translationKey = new TranslationReference("HolidayPrice");
         Set("IAPPrice", price);
-        nextGift = Text("HolidayNextGift", go.transform);
+        nextGift = Text(go.transform, "HolidayNextGift");
         nextGift.translationKey = new TranslationReference("HolidayNextGift");
         Set("TimeTillGiftDisplay", nextGift);
-        daysLeft = Text("HolidayDaysLeft", go.transform);
+        daysLeft = Text(go.transform, "HolidayDaysLeft");
         daysLeft.translationKey = new TranslationReference("LeftDays");
         Set("TimeTillEventEnd", daysLeft);
         Set("HolidayUpsellFrequency", 3);
-        game.yodo1Control.HolidayBackButton = Button("HolidayBack", go.transform, () => holiday.IsInGameplay()).gameObject;
-        game.yodo1Control.holidayEntranceButton = Button("HolidayEntrance", entranceParent, () => holiday.gotoHoliday()).gameObject;
+        game.yodo1Control.HolidayBackButton = Button(go.transform, "HolidayBack", () => holiday.IsInGameplay()).gameObject;
+        game.yodo1Control.holidayEntranceButton = Button(entranceParent, "HolidayEntrance", () => holiday.gotoHoliday()).gameObject;
         go.SetActive(true);
     }
 
@@ -198,24 +199,5 @@ public static class WorldSelectScene
         }
         string shown = text.ActualText ?? (text.translationKey != null ? text.translationKey.Translation : "");
         return shown.Replace("{0}", text.stringToInsert ?? text.numberToInsert.ToString(CultureInfo.InvariantCulture));
-    }
-
-    static RectTransform Child(string name, Transform parent)
-    {
-        RectTransform child = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
-        child.SetParent(parent, false);
-        return child;
-    }
-
-    static FontRenderer Text(string name, Transform parent)
-    {
-        return Child(name, parent).gameObject.AddComponent<FontRenderer>();
-    }
-
-    static MeshButton Button(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
-    {
-        MeshButton button = Child(name, parent).gameObject.AddComponent<MeshButton>();
-        button.onClick.AddListener(onClick);
-        return button;
     }
 }
