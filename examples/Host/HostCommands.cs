@@ -163,7 +163,8 @@ public static class HostCommands
     {
         Game game = Game.Instance;
         GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
-        return string.Format(CultureInfo.InvariantCulture, "state: {0} frame={1} escape={2} selected={3}",
-            game.menuState, Time.frameCount, game.escapePressed, selected != null ? selected.name : "none");
+        return string.Format(CultureInfo.InvariantCulture, "state: {0} frame={1} escape={2} selected={3} death={4}",
+            game.menuState, Time.frameCount, game.escapePressed, selected != null ? selected.name : "none",
+            game.HasPlayerDied ? BiPed.Instance.deathType.ToString() : "none");
     }
 }
