@@ -129,6 +129,8 @@ public class Game : MonoBehaviour
         StartMission();
         Yodo1ShopPropertyLiveOPS.Instance.Init();
         Yodo1ActivityControl.Instance.Initialize();
+        // A run's clock starts at zero: restart() leaves the live-play frame count as it was.
+        Yodo1ActivityControl.Instance.fixedFrameCount = 0;
         // The world select starts at the world loaded, so a replay from the end panel plays it again.
         if (worldSelectMenu != null)
         {
