@@ -1,0 +1,149 @@
+using System;
+using UnityEngine;
+using Xunit;
+using static TestRun;
+
+// The rules J7, J18 and J20 rest on, through the player's walk in the host's scene: the crack types,
+// scoring and combos, a fall's effect on the mission, and the saved dates and flags.
+public class PlayRulesTests
+{
+    static void WalkOneStep()
+    {
+        HostCommands.Run("down 0.5 0.5");
+        HostCommands.Run("frames 30");
+        HostCommands.Run("up");
+        HostCommands.Run("frames 30");
+    }
+
+    // A new run whose second crack ahead (the one the second step lands on) is of the given type.
+    static Crack NewRunWithSecondCrack(Crack.CrackType type)
+    {
+        NewRun(NewSaveFile());
+        Crack crack = Ground.MainPlayerInstance.firstCrack.nextCrack;
+        crack.crackType = type;
+        return crack;
+    }
+
+    [Fact]
+    public void AFilledCrackIsSafeEachPaverScoresOnceAndTheComboLastsOnlyTheComboTime()
+    {
+        Crack filled = NewRunWithSecondCrack(Crack.CrackType.FILLED);
+        Ground ground = filled.ground;
+        WalkOneStep();
+        WalkOneStep();
+        Assert.False(Game.Instance.HasPlayerDied);
+        // The foot on the filled crack is not clear of it: no score.
+        Assert.Equal(1, ground.score);
+        for (int i = 0; i < 3; i++)
+        {
+            WalkOneStep();
+        }
+        // Each step scored within ComboTime of the last goes on with the combo.
+        Assert.Equal(1, filled.combo);
+        Assert.Equal(2, filled.nextCrack.nextCrack.combo);
+        Assert.Equal(Game.Instance.GetColorForCombo(2), filled.nextCrack.nextCrack.currentComboColor);
+        // The fifth step lands on the paver the fourth one scored: no second score.
+        Assert.Equal(3, ground.score);
+
+        // A step scored after ComboTime starts the combo again.
+        filled = NewRunWithSecondCrack(Crack.CrackType.FILLED);
+        WalkOneStep();
+        WalkOneStep();
+        HostCommands.Run("frames 150");
+        WalkOneStep();
+        Assert.Equal(2, filled.ground.score);
+        Assert.True(filled.hasBeenSteppedInBetween);
+        Assert.Equal(0, filled.combo);
+    }
+
+    [Fact]
+    public void AWebCrackHoldsTheFootInsteadOfKillingUntilItIsPulledFree()
+    {
+        Crack web = NewRunWithSecondCrack(Crack.CrackType.WEB);
+        BiPed player = BiPed.Instance;
+        WalkOneStep();
+        WalkOneStep();
+        Foot held = player.currentFoot.otherFoot;
+        Assert.False(Game.Instance.HasPlayerDied);
+        Assert.True(held.IsStuckToGround);
+        Assert.True(web.IsOverlapping(held.solePos.z, held.footLength));
+
+        // After the other foot's step, its lift: half a second of pulling leaves it on the web and
+        // counts no step.
+        WalkOneStep();
+        Assert.Same(held, player.currentFoot);
+        float z = held.solePos.z;
+        int steps = Inventory.Instance.GetItem("missionValue").Value;
+        WalkOneStep();
+        Assert.Same(held, player.currentFoot);
+        Assert.True(held.IsStuckToGround);
+        Assert.InRange(held.solePos.z, z - 0.05f, z + 0.05f);
+        Assert.Equal(steps, Inventory.Instance.GetItem("missionValue").Value);
+
+        // Pulled on, it comes free and steps forward.
+        WalkOneStep();
+        Assert.False(held.IsStuckToGround);
+        Assert.True(held.solePos.z > z + 0.3f);
+    }
+
+    [Fact]
+    public void AFallResetsTheProgressOfAnInOneGameMissionOnlyAndTheResetIsSaved()
+    {
+        string save = NewSaveFile();
+        NewRun(save);
+        Assert.False(Mission.Instance.ActiveMission.mission.inOneGame);
+        WalkOneStep();
+        WalkOneStep();
+        Assert.True(Game.Instance.HasPlayerDied);
+        // The step onto the crack landed before the fall: both steps stay counted.
+        Assert.Equal(2, Inventory.Instance.GetItem("missionValue").Value);
+
+        Mission.Instance.ForceComplete();
+        NewRun(save);
+        Assert.True(Mission.Instance.ActiveMission.mission.inOneGame);
+        WalkOneStep();
+        Assert.Equal(1, Inventory.Instance.GetItem("missionValue").Value);
+        WalkOneStep();
+        Assert.True(Game.Instance.HasPlayerDied);
+        Assert.Equal(0, Inventory.Instance.GetItem("missionValue").Value);
+
+        NewRun(save);
+        Assert.Equal("TutorialStepsInOneGame", Mission.Instance.ActiveMission.mission.name);
+        Assert.Equal(0, Inventory.Instance.GetItem("missionValue").Value);
+    }
+
+    [Fact]
+    public void TheFirstFreeGiftNeedsNoWaitDatesGateGiftAndOfferAndBoolKeepsAStoredValue()
+    {
+        string save = NewSaveFile();
+        Game game = NewRun(save);
+        Inventory inventory = Inventory.Instance;
+        Assert.False(inventory.IsLimitedOfferRunning);
+        game.mainButtons.OpenFreeGift();
+        Assert.Equal(100, inventory.Coins.Value);
+        game.mainButtons.OpenFreeGift();
+        Assert.Equal(100, inventory.Coins.Value);
+        inventory.LimitedOfferEndTime.TimeUntil = TimeSpan.FromHours(1);
+        Assert.True(inventory.IsLimitedOfferRunning);
+
+        // Any non-zero value is true, and setting true again leaves it.
+        inventory.Games.Value = 5;
+        inventory.Games.Bool = true;
+        Assert.Equal(5, inventory.Games.Value);
+        inventory.Games.Bool = false;
+        Assert.Equal(0, inventory.Games.Value);
+
+        // The next run: the gift's wait is kept until it has passed; the offer ends with its date.
+        game = NewRun(save);
+        inventory = Inventory.Instance;
+        game.mainButtons.OpenFreeGift();
+        Assert.Equal(100, inventory.Coins.Value);
+        Assert.True(inventory.IsLimitedOfferRunning);
+        inventory.NextFreeGiftTime.TimeSince = TimeSpan.FromMinutes(1);
+        inventory.LimitedOfferEndTime.TimeSince = TimeSpan.FromMinutes(1);
+        game.mainButtons.OpenFreeGift();
+        Assert.Equal(200, inventory.Coins.Value);
+        Assert.False(inventory.IsLimitedOfferRunning);
+        Assert.True(inventory.NextFreeGiftTime.TimeUntil > TimeSpan.FromHours(5.9));
+    }
+}
