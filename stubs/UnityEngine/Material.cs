@@ -32,21 +32,13 @@ namespace UnityEngine
         public void Clear() => values.Clear();
 
         public void SetColor(string name, Color value) => values[Shader.PropertyToID(name)] = value;
-        public void SetColor(int nameID, Color value) => values[nameID] = value;
         public void SetFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
-        public void SetFloat(int nameID, float value) => values[nameID] = value;
         public void SetVector(string name, Vector4 value) => values[Shader.PropertyToID(name)] = value;
-        public void SetVector(int nameID, Vector4 value) => values[nameID] = value;
         public void SetTexture(string name, Texture value) => values[Shader.PropertyToID(name)] = value;
-        public void SetTexture(int nameID, Texture value) => values[nameID] = value;
         public Color GetColor(string name) => Get<Color>(Shader.PropertyToID(name));
-        public Color GetColor(int nameID) => Get<Color>(nameID);
         public float GetFloat(string name) => Get<float>(Shader.PropertyToID(name));
-        public float GetFloat(int nameID) => Get<float>(nameID);
         public Vector4 GetVector(string name) => Get<Vector4>(Shader.PropertyToID(name));
-        public Vector4 GetVector(int nameID) => Get<Vector4>(nameID);
         public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name));
-        public Texture GetTexture(int nameID) => Get<Texture>(nameID);
 
         T Get<T>(int id) => values.TryGetValue(id, out object v) && v is T t ? t : default;
     }
@@ -73,21 +65,13 @@ namespace UnityEngine
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
         public void SetColor(string name, Color value) => values[Shader.PropertyToID(name)] = value;
-        public void SetColor(int nameID, Color value) => values[nameID] = value;
         public void SetFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
-        public void SetFloat(int nameID, float value) => values[nameID] = value;
         public void SetVector(string name, Vector4 value) => values[Shader.PropertyToID(name)] = value;
-        public void SetVector(int nameID, Vector4 value) => values[nameID] = value;
         public void SetTexture(string name, Texture value) => values[Shader.PropertyToID(name)] = value;
-        public void SetTexture(int nameID, Texture value) => values[nameID] = value;
         public Color GetColor(string name) => Get<Color>(Shader.PropertyToID(name));
-        public Color GetColor(int nameID) => Get<Color>(nameID);
         public float GetFloat(string name) => Get<float>(Shader.PropertyToID(name));
-        public float GetFloat(int nameID) => Get<float>(nameID);
         public Vector4 GetVector(string name) => Get<Vector4>(Shader.PropertyToID(name));
-        public Vector4 GetVector(int nameID) => Get<Vector4>(nameID);
         public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name));
-        public Texture GetTexture(int nameID) => Get<Texture>(nameID);
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
 
