@@ -143,49 +143,6 @@ namespace UnityEngine
     // Joints
 
     public enum ConfigurableJointMotion { Locked, Limited, Free }
-    public enum RotationDriveMode { XYAndZ, Slerp }
-    public enum JointProjectionMode { None, PositionAndRotation }
-
-    public struct SoftJointLimit
-    {
-        public float limit { get; set; }
-        public float bounciness { get; set; }
-        public float contactDistance { get; set; }
-    }
-
-    public struct SoftJointLimitSpring
-    {
-        public float spring { get; set; }
-        public float damper { get; set; }
-    }
-
-    public struct JointDrive
-    {
-        public float positionSpring { get; set; }
-        public float positionDamper { get; set; }
-        public float maximumForce { get; set; }
-    }
-
-    public struct JointLimits
-    {
-        public float min { get; set; }
-        public float max { get; set; }
-        public float bounciness { get; set; }
-    }
-
-    public struct JointSpring
-    {
-        public float spring { get; set; }
-        public float damper { get; set; }
-        public float targetPosition { get; set; }
-    }
-
-    public struct JointMotor
-    {
-        public float targetVelocity { get; set; }
-        public float force { get; set; }
-        public bool freeSpin { get; set; }
-    }
 
     public class Joint : Component
     {
@@ -194,71 +151,17 @@ namespace UnityEngine
         public Vector3 connectedAnchor { get; set; }
         public Vector3 axis { get; set; } = Vector3.right;
         public bool autoConfigureConnectedAnchor { get; set; } = true;
-        public float breakForce { get; set; } = float.PositiveInfinity;
-        public float breakTorque { get; set; } = float.PositiveInfinity;
-        public bool enableCollision { get; set; }
-        public bool enablePreprocessing { get; set; } = true;
-        public float massScale { get; set; } = 1f;
-        public float connectedMassScale { get; set; } = 1f;
-    }
-
-    public sealed class FixedJoint : Joint { }
-
-    public sealed class HingeJoint : Joint
-    {
-        public bool useLimits { get; set; }
-        public JointLimits limits { get; set; }
-        public bool useSpring { get; set; }
-        public JointSpring spring { get; set; }
-        public bool useMotor { get; set; }
-        public JointMotor motor { get; set; }
-        public float angle => 0f;
-    }
-
-    public sealed class CharacterJoint : Joint
-    {
-        public Vector3 swingAxis { get; set; } = Vector3.up;
-        public SoftJointLimit lowTwistLimit { get; set; }
-        public SoftJointLimit highTwistLimit { get; set; }
-        public SoftJointLimit swing1Limit { get; set; }
-        public SoftJointLimit swing2Limit { get; set; }
-        public SoftJointLimitSpring twistLimitSpring { get; set; }
-        public SoftJointLimitSpring swingLimitSpring { get; set; }
-        public bool enableProjection { get; set; }
     }
 
     public sealed class ConfigurableJoint : Joint
     {
         public Vector3 secondaryAxis { get; set; } = Vector3.up;
         public bool configuredInWorldSpace { get; set; }
-        public bool swapBodies { get; set; }
         public ConfigurableJointMotion xMotion { get; set; } = ConfigurableJointMotion.Free;
         public ConfigurableJointMotion yMotion { get; set; } = ConfigurableJointMotion.Free;
         public ConfigurableJointMotion zMotion { get; set; } = ConfigurableJointMotion.Free;
         public ConfigurableJointMotion angularXMotion { get; set; } = ConfigurableJointMotion.Free;
         public ConfigurableJointMotion angularYMotion { get; set; } = ConfigurableJointMotion.Free;
         public ConfigurableJointMotion angularZMotion { get; set; } = ConfigurableJointMotion.Free;
-        public SoftJointLimit linearLimit { get; set; }
-        public SoftJointLimitSpring linearLimitSpring { get; set; }
-        public SoftJointLimit lowAngularXLimit { get; set; }
-        public SoftJointLimit highAngularXLimit { get; set; }
-        public SoftJointLimit angularYLimit { get; set; }
-        public SoftJointLimit angularZLimit { get; set; }
-        public SoftJointLimitSpring angularXLimitSpring { get; set; }
-        public SoftJointLimitSpring angularYZLimitSpring { get; set; }
-        public JointDrive xDrive { get; set; }
-        public JointDrive yDrive { get; set; }
-        public JointDrive zDrive { get; set; }
-        public JointDrive angularXDrive { get; set; }
-        public JointDrive angularYZDrive { get; set; }
-        public JointDrive slerpDrive { get; set; }
-        public RotationDriveMode rotationDriveMode { get; set; }
-        public Quaternion targetRotation { get; set; } = Quaternion.identity;
-        public Vector3 targetPosition { get; set; }
-        public Vector3 targetVelocity { get; set; }
-        public Vector3 targetAngularVelocity { get; set; }
-        public JointProjectionMode projectionMode { get; set; }
-        public float projectionDistance { get; set; } = 0.1f;
-        public float projectionAngle { get; set; } = 180f;
     }
 }
