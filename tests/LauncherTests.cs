@@ -54,6 +54,7 @@ public class LauncherTests
         Inventory.currentGenerationId++;
         Assert.True(won.isUnlocked);
         Assert.Equal(1, machine.launcherObjects.selectedType);
+        Assert.Contains("prize=企鹅 普通 new=True", LauncherScene.State());
         Assert.Equal(150, Inventory.Instance.Coins.Value);
 
         // Every part owned: the next launch is a repeat and pays its tile's coins.

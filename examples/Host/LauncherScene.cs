@@ -154,7 +154,7 @@ public static class LauncherScene
 
     /// <summary>
     /// The machine's line after each command while it is in: coins, whether a launch runs, the
-    /// chosen launch type and what the last launch gave.
+    /// chosen launch type and what the last launch gave (a new part with its rarity).
     /// </summary>
     public static string State()
     {
@@ -163,7 +163,8 @@ public static class LauncherScene
         {
             return null;
         }
-        string prize = machine.unlockedCharacterText.gameObject.activeSelf ? machine.unlockedCharacterText.translationKey.Translation : "-";
+        string rarity = machine.unlockedCharacterRarityText.gameObject.activeSelf ? " " + machine.unlockedCharacterRarityText.translationKey.Translation : "";
+        string prize = machine.unlockedCharacterText.gameObject.activeSelf ? machine.unlockedCharacterText.translationKey.Translation + rarity : "-";
         string coins = machine.coinsAwardedText.gameObject.activeSelf ? machine.coinsAwardedText.numberToInsert.ToString() : "-";
         return string.Format(CultureInfo.InvariantCulture, "launcher: coins={0} launching={1} type={2} prize={3} new={4} coinsAwarded={5} canBuy={6}",
             Inventory.Instance.Coins.Value, machine.hasStartedLaunch, machine.launcherObjects.selectedType, prize,
