@@ -52,6 +52,7 @@ public class ActivityTests
         int target = activity.currentMissionInfo.stepsTarget;
         Assert.InRange(target, 50, 80);
         Assert.True(activity.hasActivated);
+        Assert.Equal("走" + target + "步", Yodo1NewWorldEntrance.ActiveInstance.title.ActualText);
 
         // The last step of the budget ends the run; the revive menu offers an ad.
         activity.stepsCount = target - 1;

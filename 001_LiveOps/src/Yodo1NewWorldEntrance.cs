@@ -17,6 +17,16 @@ public class Yodo1NewWorldEntrance : MonoBehaviour
         ActiveInstance = this;
     }
 
+    // World select's play picks the run's mission before the scene loads again, so the new
+    // scene's board shows it when it starts.
+    void Start()
+    {
+        if (World.Instance.isActivityWorldType(WorldType.AllWorlds))
+        {
+            SetupTitle();
+        }
+    }
+
     void OnDisable()
     {
         if (ActiveInstance == this)

@@ -45,6 +45,10 @@ public static class ActivityScene
         Transform canvas = Child(Child(Child(root.transform, "GameScene"), "MainMenu"), "Canvas");
         Child(canvas, "SafeAreaSizer");
         Child(root.transform.Find("GameScene"), "MissionPosition");
+        // The run's board: its mission and reward.
+        Yodo1NewWorldEntrance board = Child(root.transform.Find("GameScene"), "NewWorldEntrance").gameObject.AddComponent<Yodo1NewWorldEntrance>();
+        board.title = Text(board.transform, "Title");
+        board.rewards = Text(board.transform, "Rewards");
 
         prefabs = new GameObject("ActivityPrefabs").transform;
         prefabs.gameObject.SetActive(false);
