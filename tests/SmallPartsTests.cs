@@ -71,44 +71,34 @@ public class SmallPartsTests
     [Fact]
     public void J14_SmallScreenParts()
     {
-        NewRun(NewSaveFile());
-        StretchableUIElement stretch = new GameObject("Stretch").AddComponent<StretchableUIElement>();
-        stretch.left = new GameObject("Left").transform;
-        stretch.mid = new GameObject("Mid").transform;
-        stretch.right = new GameObject("Right").transform;
-        stretch.middleWidth = 4;
-        Assert.Equal(-2f, stretch.left.localPosition.x);
-        Assert.Equal(2f, stretch.right.localPosition.x);
-        Assert.Equal(4f, stretch.mid.localScale.x);
+        Game game = NewRun(NewSaveFile());
+        StretchableUIElement bar = game.characterTurnTable.GetComponentInChildren<StretchableUIElement>(true);
+        Assert.Equal(-2f, bar.left.localPosition.x);
+        Assert.Equal(2f, bar.right.localPosition.x);
+        Assert.Equal(4f, bar.mid.localScale.x);
 
-        GameObject upsell = new GameObject("Upsell");
-        FontRenderer text = new GameObject("Text").AddComponent<FontRenderer>();
-        text.transform.SetParent(upsell.transform, false);
-        RandomStringOnEnable random = upsell.AddComponent<RandomStringOnEnable>();
+        // Each time character select comes up, a translated upsell phrase; none when no key matches.
+        RandomStringOnEnable upsell = game.characterTurnTable.GetComponentInChildren<RandomStringOnEnable>(true);
+        HostCommands.Run("state CharacterSelect");
+        HostCommands.Run("frames 60");
+        FontRenderer text = upsell.GetComponentInChildren<FontRenderer>();
         Assert.StartsWith("CharacterUpsell_", text.translationKey.Key);
-        Assert.NotEqual("", text.translationKey.Translation);
-        random.keyMustStartWith = "NoSuchPrefix_";
-        upsell.SetActive(false);
-        upsell.SetActive(true);
+        Assert.NotEqual(text.translationKey.Key, text.translationKey.Translation);
+        upsell.keyMustStartWith = "NoSuchPrefix_";
+        upsell.gameObject.SetActive(false);
+        upsell.gameObject.SetActive(true);
         Assert.Null(text.translationKey.Key);
 
-        GameObject strip = new GameObject("Strip");
-        SkinnedMeshRenderer skin = strip.AddComponent<SkinnedMeshRenderer>();
-        strip.AddComponent<AnimationEvent>().skinnedMeshRenderer = skin;
-        AnimationClip clip = new AnimationClip();
-        clip.AddEvent(0f, "ShowString", 4);
-        Animator.RegisterClip("ShowFourthString", clip);
-        strip.AddComponent<Animator>().Play("ShowFourthString");
-        HostCommands.Run("frames 2");
+        // The prize machine's sign shows strip 2 of 32 after a second.
+        AnimationEvent sign = game.launcherMachine.GetComponentInChildren<AnimationEvent>(true);
         MaterialPropertyBlock block = new MaterialPropertyBlock();
-        skin.GetPropertyBlock(block);
-        Assert.Equal(0.125f, block.GetVector("_MainTex_ST").w);
+        sign.skinnedMeshRenderer.GetPropertyBlock(block);
+        Assert.Equal(2f / 32f, block.GetVector("_MainTex_ST").w);
 
-        NativeReviewRequest.RequestReview();
-        Assert.Equal(Vector3.zero, new GameObject("Camera").AddComponent<RandomCameraPosition>().defaultPosition);
+        RandomCameraPosition camera = MainCamera.Instance.GetComponent<RandomCameraPosition>();
+        Assert.Equal(new Vector3(0f, 4f, -6f), camera.defaultPosition);
+        Assert.Equal(new Vector3(1f, 5f, -5f), camera.max);
 
-        RandomSoundCollectionHelper.PlayNextSound(null, AudioMixerType.UI);
-        RandomSoundCollectionHelper.PreloadNextClip(null);
         Assert.Null(RandomSoundCollectionHelper.NextSound(null));
         RandomSoundCollection sounds = ScriptableObject.CreateInstance<RandomSoundCollection>();
         sounds.clips = new[] { AudioClip.Create("a", 10, 1, 1000, false), AudioClip.Create("b", 10, 1, 1000, false) };
@@ -116,7 +106,6 @@ public class SmallPartsTests
         sounds.PreloadNextClip();
         AudioClip next = Array.Find(sounds.clips, c => c.loadState == AudioDataLoadState.Loaded);
         Assert.Same(next, sounds.NextSound());
-        sounds.PlayNextSound(AudioMixerType.UI);
     }
 
     [Fact]

@@ -89,6 +89,7 @@ public static class HostCommands
                 break;
         }
         Console.WriteLine(State());
+        Console.WriteLine(PartsScene.State());
         if (WorldSelectScene.State() != null)
         {
             Console.WriteLine(WorldSelectScene.State());

@@ -47,6 +47,7 @@ public static class HostScene
         // Last: the shop puts its buttons in the screens built before it.
         ShopScene.Build(game);
         TurntableScene.Build(game);
+        PartsScene.Build(game);
         return game;
     }
 
