@@ -62,5 +62,12 @@ public class TurntableTests
         // The gender button flips BeFemale.
         Run("state CharacterSelect", "frames 60", "click GenderButton");
         Assert.True(Inventory.Instance.BeFemale.Bool);
+
+        // Legs won in the prize machine and equipped there show in character select; Play keeps them.
+        NewRun(NewSaveFile());
+        Run("click WinAPrizeButton", "frames 60", "click LauncherAdButton", "frames 480", "click LauncherContinueButton");
+        Assert.Contains("rows Penguin Steppy Steppy", Run("state CharacterSelect", "frames 60"));
+        Run("click CharacterPlayButton");
+        Assert.Equal(3, Inventory.GetSelectionValueForSliceType(0).Value);
     }
 }

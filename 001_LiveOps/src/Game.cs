@@ -168,6 +168,10 @@ public class Game : MonoBehaviour
             // The camera looks at the turntable while it is shown.
             MainCamera.InstancePos = characterTurnTable.desiredCameraPosition;
             MainCamera.Instance.transform.rotation = Quaternion.LookRotation(characterTurnTable.desiredCameraLookat - characterTurnTable.desiredCameraPosition);
+        }
+        // Every frame: while closed, the turntable's rows follow the saved selection.
+        if (characterTurnTable != null)
+        {
             characterTurnTable.UpdateTurntable();
         }
         if (worldSelectMenu != null)
