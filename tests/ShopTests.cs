@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 using static TestRun;
@@ -16,9 +17,12 @@ public class ShopTests
     }
 
     [Fact]
-    public void J25_BrowseByTapDragAndRemoteBuyingUnpaidGrantsNothingBackRestoresTheState()
+    public void J25_BrowseEveryPackByTapDragAndRemoteBuyingUnpaidGrantsNothingBackRestoresTheStateNoviceGift()
     {
         Game game = NewRun(NewSaveFile());
+        StringWriter log = new StringWriter();
+        TextWriter stdout = Console.Out;
+        Console.SetOut(log);
         Assert.Contains("pack 0/5 price=¥6.00 title=新手礼包 desc=500金币和猫咪套装", Shop("click ShopButton(Clone)", "frames 90"));
         Assert.Contains("pack 1/5 price=¥3.00 title=金币包", Shop("down 0.9 0.5", "up", "frames 60"));
         Assert.Contains("pack 2/5 price=¥6.00 title=复活胶囊", Shop("down 0.5 0.5", "move 0.4 0.5", "move 0.3 0.5", "up", "frames 60"));
@@ -26,20 +30,33 @@ public class ShopTests
         Shop("click ShopAcceptButton");
         Assert.Equal(0, Yodo1UIManager.Instance.Yodo1ReviveCount.Value);
         Assert.Contains("pack 3/5 price=¥1.00 title=复活药水", Shop("nav Right", "frames 60"));
-        Assert.Contains("pack 2/5", Shop("nav Left", "frames 60"));
+        Assert.Contains("pack 5/5 price=¥3.00 title=星星徽章", Shop("nav Right", "frames 60", "nav Right", "frames 60"));
+        Assert.Contains("pack 4/5 price=¥18.00 title=世界礼包", Shop("nav Left", "frames 60"));
 
         Shop("click ShopBackButton");
         Assert.Equal(MenuState.Gameplay, game.menuState);
         Assert.Null(ShopScene.State());
+
+        // The world select's novice gift opens the shop on its pack; back returns there.
+        Assert.Contains("pack 0/5 price=¥6.00 title=新手礼包", Shop("state WorldSelect", "frames 60", "click NoviceGift", "frames 90"));
+        Shop("click ShopBackButton");
+        Assert.True(game.IsInWorldSelect);
+        Console.SetOut(stdout);
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Fact]
-    public void J25_PaidPacksGrantCoinsPartsRevivesWorldsAndABadge()
+    public void J25_PaidPartAndPacksGrantCoinsPartsRevivesWorldsAndABadgeReviveButtonSpendsACapsule()
     {
         Game game = NewRun(NewSaveFile());
+        CharacterProperties cat = CharacterProperties.GetCharacterProperties("Cat");
         Valdedor.Purchasing.Store.answerPaid = true;
         try
         {
+            // Cat's body, bought from character select.
+            Shop("state CharacterSelect", "frames 60", "down 0.5 0.5", "move 0.55 0.5", "move 0.62 0.5", "frames 10", "up", "frames 60", "click CharacterPlayButton");
+            Assert.True(cat.body.wasPurchased);
+            Assert.False(cat.legs.wasPurchased);
             foreach (Yodo1ShopIAPInfo pack in Yodo1ShopPropertyLiveOPS.Instance.iapInfos)
             {
                 pack.Purchase();
@@ -51,7 +68,6 @@ public class ShopTests
         }
 
         Assert.Equal(1000, Inventory.Instance.Coins.Value);
-        CharacterProperties cat = CharacterProperties.GetCharacterProperties("Cat");
         for (int type = 0; type < 3; type++)
         {
             Assert.True(cat.GetPropertiesForSliceType((CharacterSlice.Type)type).wasPurchased);
@@ -62,10 +78,14 @@ public class ShopTests
         Assert.True(World.GetWorldForType(WorldType.Holiday).IsUnlocked());
         Assert.True(Inventory.Instance.GetItem("badge.Star").Bool);
 
-        // A revive spends a capsule once the free-revive time is over.
+        // After a death in Summer, once the free-revive time is over, the revive button spends a
+        // capsule, revives and hides.
         Yodo1UIManager.Instance.Yodo1ReviveTime.TimeUntil = TimeSpan.FromMinutes(-1);
-        game.yodo1ShopSelectMenu.yodo1StartReviveButton();
+        BiPed.Instance.FallOver(BiPed.DeathType.Crack, null);
+        Shop("state Gameplay", "click ReviveButton", "frames 5");
+        Assert.False(game.HasPlayerDied);
         Assert.Equal(9, Yodo1UIManager.Instance.Yodo1ReviveCount.Value);
+        Assert.False(Yodo1UIManager.Instance.yodo1ReviveButton.activeSelf);
 
         // The bought gift pack leaves the list.
         game.yodo1ShopSelectMenu.SortShopOrder();

@@ -163,6 +163,11 @@ public class Game : MonoBehaviour
         anySelectionMenuWithCharacterInAmount = EaseToward(anySelectionMenuWithCharacterInAmount, withCharacter);
         currentCameraLerpBetweenInGameAndMenu = EaseToward(currentCameraLerpBetweenInGameAndMenu, HasPlayerDied);
         UpdateActivity();
+        // After a death outside the activity world, the revive button shows while there is a
+        // revive to use: free-revive time or a capsule.
+        Yodo1UIManager ui = Yodo1UIManager.Instance;
+        ui.updateYodo1ReviveButton(HasPlayerDied && IsInGameplay && !World.Instance.isActivityWorldType(WorldType.AllWorlds)
+            && (!ui.Yodo1ReviveTime.HasBeenPassed || ui.Yodo1ReviveCount.Value > 0));
         if (characterTurnTable != null && (IsInCharacterSelect || characterSelectMenuAmount > 0f))
         {
             // The camera looks at the turntable while it is shown.

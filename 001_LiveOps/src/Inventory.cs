@@ -346,7 +346,15 @@ public class Inventory
             UnityEngine.Debug.Log("Purchase not paid: " + (product != null ? product.id : "no product"));
             return;
         }
-        Yodo1ShopPropertyLiveOPS.Instance.HandleShopPurchase(product.id, product);
+        // The shop's packs are its "iap" products; the others are character parts.
+        if (product.id.StartsWith("iap"))
+        {
+            Yodo1ShopPropertyLiveOPS.Instance.HandleShopPurchase(product.id, product);
+        }
+        else
+        {
+            Yodo1ShopPropertyLiveOPS.Instance.HandleCharacterPurchase(product.id);
+        }
         if (onSuccess != null)
         {
             onSuccess();

@@ -69,7 +69,20 @@ public static class WorldSelectScene
         menu.playButton.fontRenderers = new[] { Text(menu.playButton.transform, "PlayText") };
         menu.playButton.innerTransform = menu.playButton.fontRenderers[0].GetComponent<RectTransform>();
         menu.quickMatchButton = Button(menu.buttonsContainer, "QuickMatchButton", menu.StartQuickMatch);
-        menu.noviceGiftObj = Button(menu.buttonsContainer, "NoviceGift", () => { }).gameObject;
+        menu.noviceGiftObj = Button(menu.buttonsContainer, "NoviceGift", () =>
+        {
+            Yodo1ShopSelectMenu shop = Game.Instance.yodo1ShopSelectMenu;
+            shop.RecordBackState(Game.Instance.menuState);
+            shop.SortShopOrder();
+            shop.ShowShopNoviceGift();
+        }).gameObject;
+        // The free-revive time left, and a free launch of the prize machine for a video.
+        Yodo1UIManager.Instance.yodo1ReviveTimeText = Text(menu.topOffset, "ReviveTime");
+        Yodo1AdManager.instance.gachaAdButtonMenu = Button(menu.buttonsContainer, "GachaAdButton", () =>
+        {
+            Game.Instance.IsInLauncherSelect = true;
+            Yodo1AdManager.instance.showVideo("ADPOSITION_GACHA");
+        }).gameObject;
         menu.yodo1MissionObj = Child(menu.buttonsContainer, "Yodo1Mission").gameObject;
         Child(Button(menu.yodo1MissionObj.transform, "Button", () => { }).transform, "item").gameObject.AddComponent<BreathCode>();
         menu.leftArrowPos = Child(menu.uiCanvas.transform, "LeftArrow");
