@@ -41,6 +41,13 @@ public class SmallPartsTests
         HostCommands.Run("click MusicToggle");
         Assert.Equal(1, clicks);
         Assert.Equal(volume == 0 ? 1 : 0, Item("MusicVolume"));
+
+        // Escape reaches a back button through Game.
+        HostCommands.Run("state CharacterSelect");
+        HostCommands.Run("frames 60");
+        HostCommands.Run("key Escape");
+        HostCommands.Run("frames 2");
+        Assert.False(Game.Instance.IsInCharacterSelect);
     }
 
     [Fact]

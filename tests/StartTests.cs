@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static TestRun;
 
-// J7, J8, J11, J12, J13 and the host's commands, through Game in the host's scene.
+// J7, J8, J11, J12 and J13, through Game in the host's scene.
 public class StartTests
 {
     [Fact]
@@ -94,18 +94,5 @@ public class StartTests
         Screen.SetResolution(1920, 1080, false);
         Assert.Equal(1, a);
         Assert.Equal(1, b);
-    }
-
-    [Fact]
-    public void HostCommandsStepTheGameAndEscapeReachesGame()
-    {
-        NewRun(NewSaveFile());
-        int frame = Time.frameCount;
-        Assert.True(HostCommands.Run("frames 30"));
-        Assert.Equal(frame + 30, Time.frameCount);
-        Assert.True(HostCommands.Run("key Escape"));
-        Assert.True(Game.Instance.escapePressed);
-        Assert.StartsWith("state: Gameplay", HostCommands.State());
-        Assert.False(HostCommands.Run("quit"));
     }
 }

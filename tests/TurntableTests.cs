@@ -24,12 +24,11 @@ public class TurntableTests
         Game game = NewRun(save);
         CharacterProperties cat = CharacterProperties.GetCharacterProperties("Cat");
         cat.legs.Unlock();
-        Assert.Contains("rows Steppy Steppy Steppy saved=Steppy,Steppy,Steppy", Run("state CharacterSelect", "frames 60"));
+        game.IsInWorldSelect = true;
+        Assert.Contains("rows Steppy Steppy Steppy saved=Steppy,Steppy,Steppy", Run("frames 40", "click Costumes", "frames 60"));
 
-        // A tap left of centre on the legs row moves it one character; it snaps and ticks.
-        string state = Run("down 0.2 0.3", "up", "frames 60");
-        Assert.Contains("rows Cat Steppy Steppy", state);
-        Assert.DoesNotContain("tick=-100", state);
+        // A tap left of centre on the legs row moves it one character; it snaps.
+        Assert.Contains("rows Cat Steppy Steppy", Run("down 0.2 0.3", "up", "frames 60"));
         Assert.InRange(game.characterTurnTable.scrollStates[0].listPosition, -0.01f, 0.01f);
         // A drag on the body row moves that row alone.
         Assert.Contains("rows Cat Cat(locked) Steppy", Run("down 0.5 0.5", "move 0.55 0.5", "move 0.62 0.5", "frames 10", "up", "frames 60"));

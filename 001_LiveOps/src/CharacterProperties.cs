@@ -104,7 +104,7 @@ public class CharacterProperties
         }
     }
 
-    // Prize machine (issue 10): the character's shown name, its own name when no translation has it.
+    // The character's shown name, its own name when no translation has it.
     [NonSerialized]
     TranslationReference m_translatedNameKey;
 
@@ -120,7 +120,7 @@ public class CharacterProperties
         }
     }
 
-    // Character select turntable (issue 9): hidden from the list until a slice is unlocked; the
+    // Hidden from the list until a slice is unlocked; the
     // slices had or missing as bit masks (bit j: slice type j); the purchase description, the
     // selected badge (-1 none) and the product of each locked combination with its price.
     public bool dontShowIfFullyLocked;

@@ -153,7 +153,7 @@ public class CharacterRigidbody : MonoBehaviour
             || (bodyA.parentConnection != null && bodyA.parentConnection == bodyB.parentConnection);
     }
 
-    // Prize machine (issue 10): where the body's centre of mass is now, and whether its chain of
+    // Where the body's centre of mass is now, and whether its chain of
     // joints still reaches the character's root (false once a joint on the way is let go).
     public Vector3 centerOfMassPos
     {

@@ -61,11 +61,11 @@ public class GlobalReferences : MonoBehaviour
         }
     }
 
-    // Level chunks (issue 7): the material of the level's baked meshes, the paver meshes by colour.
+    // The material of the level's baked meshes, the paver meshes by colour.
     public Material levelMaterial;
     public Mesh[] PavementMesh = new Mesh[0];
 
-    // World select (issue 11): the play and shop icons of its play button and the worlds' in-app
+    // The world select: the play and shop icons of its play button and the worlds' in-app
     // products.
     [System.Serializable]
     public class SteppyIAP
@@ -82,7 +82,7 @@ public class GlobalReferences : MonoBehaviour
         Instance = this;
     }
 
-    // Prize machine (issue 10): the characters of one rarity that the prize machine can give, in
+    // The characters of one rarity that the prize machine can give, in
     // list order.
     public class CharacterCollection
     {
@@ -113,7 +113,7 @@ public class GlobalReferences : MonoBehaviour
         return collection;
     }
 
-    // Character select turntable (issue 9): the arrows' text colours, the swooshes of a switch
+    // The arrows' text colours, the swooshes of a switch
     // between part and set selection, and the gender button's icons.
     public Color defaultTextOutline = Color.black;
     public Color coinCounterTextOutsideColor = Color.black;

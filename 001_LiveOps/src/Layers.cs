@@ -46,6 +46,6 @@ public static class Layers
     public static readonly Layer PlayerOpponent = new Layer(12);
     public static readonly Layer PlayerChaser = new Layer(13);
     public static readonly Layer PlayerCorpse = new Layer(14);
-    // Level chunks (issue 7): the pavement's boxes.
+    // The pavement's boxes.
     public static readonly Layer Ground = new Layer(15);
 }

@@ -49,10 +49,9 @@ public class MainButtons : MonoBehaviour
         Debug.Log("Free gift: " + coins + " coins");
     }
 
-    // Brings the free gift's coins; a holiday gift sets its own amount (issue 11).
+    // Brings the free gift's coins; a holiday gift sets its own amount.
     public DeliveryTruck deliveryTruck = new DeliveryTruck();
 
-    // Character select turntable (issue 9)
     /// <summary>
     /// The scale of a button coming in: 0 out, 1 in, eased.
     /// </summary>

@@ -34,7 +34,7 @@ public class MainCamera : MonoBehaviour
         }
     }
 
-    // Prize machine (issue 10): a camera state that replaces the camera's own for one frame; the
+    // A camera state that replaces the camera's own for one frame; the prize
     // machine sets it again each frame it wants it.
     public static CameraState overrideCameraState;
 

@@ -16,7 +16,7 @@ public static class SceneRender
         Graphics.DrawMesh(mesh, matrix, material, layer, camera, submeshIndex, materialPropertyBlock, castShadows, receiveShadows);
     }
 
-    // The world select's minimaps (issue 11).
+    // The world select's minimaps.
     public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer)
     {
         DrawMesh(mesh, Matrix4x4.TRS(position, rotation, Vector3.one), material, layer);

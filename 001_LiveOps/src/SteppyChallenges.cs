@@ -14,7 +14,7 @@ public static class SteppyChallenges
 			get { return world != null; }
 		}
 
-		// Level chunks (issue 7): the opponents raced, each from its starting distance.
+		// The opponents raced, each from its starting distance.
 		public struct Opponent
 		{
 			public int startingDistance;
@@ -25,7 +25,7 @@ public static class SteppyChallenges
 
 	public static ChallengeInfo currentChallengeInfo = new ChallengeInfo();
 
-	// Level chunks (issue 7): the race track's opponents, each on its own ground.
+	// The race track's opponents, each on its own ground.
 	public static int DesiredOpponentCount = 2;
 
 	// Quick matches are offered on every platform of this build.

@@ -196,13 +196,11 @@ public static class Utils
         return list != null && list.Count > 0 ? list[list.Count - 1] : default(T);
     }
 
-    // World select (issue 11)
     public static T GetClampedElementOrDefault<T>(this System.Collections.Generic.IList<T> list, int index)
     {
         return list.Count == 0 ? default(T) : list[UnityEngine.Mathf.Clamp(index, 0, list.Count - 1)];
     }
 
-    // Level chunks (issue 7)
     public static Vector3 GetTranslation(Matrix4x4 m)
     {
         return m.GetColumn(3);
@@ -272,7 +270,6 @@ public static class Utils
         return f < 0 ? -f : f;
     }
 
-    // Prize machine (issue 10)
     public static bool IsFinite(this float f)
     {
         return !float.IsNaN(f) && !float.IsInfinity(f);
@@ -320,7 +317,6 @@ public static class Utils
         return f * f;
     }
 
-    // Character select turntable (issue 9)
     /// <summary>
     /// Moves an amount between 0 and 1 toward 1 (target true) or 0 by at most maxDelta.
     /// </summary>

@@ -56,7 +56,7 @@ public class Yodo1AdManager : MonoBehaviour
                     activity.RefreshActivityCooldownTime();
                     break;
                 case "ADPOSITION_GACHA":
-                    // The prize machine's free launch (issue 10).
+                    // The prize machine's free launch.
                     Game.Instance.launcherMachine.Yodo1PurchaseLaunch();
                     break;
             }
@@ -70,7 +70,7 @@ public class Yodo1AdManager : MonoBehaviour
         }
     }
 
-    // World select's gacha ad button (issue 11): a free launch for a video, shown while one is ready.
+    // World select's gacha ad button: a free launch for a video, shown while one is ready.
     public GameObject gachaAdButtonMenu;
 
     public void showGachaAdButtonMenu()
@@ -89,7 +89,7 @@ public class Yodo1AdManager : MonoBehaviour
         }
     }
 
-    // Prize machine (issue 10): the machine's ad buttons for a free launch (one on the machine,
+    // The prize machine's ad buttons for a free launch (one on the machine,
     // one with a repeat prize, to try again) and whether the running launch is such a free one.
     // A button shows while an ad is ready, and hides while a launch runs.
     public GameObject adButtonObj;

@@ -87,7 +87,7 @@ public class Yodo1Control : MonoBehaviour
         return GetActivityCooldownTime().Ticks <= 0;
     }
 
-    // Holiday gifts and world select (issue 11): the holiday events' dates, "yyyy-MM-dd HH:mm:ss"
+    // The holiday events' dates, "yyyy-MM-dd HH:mm:ss"
     // local time: [0] the start, [1] the event's name, [2] the end; the Yodo1 missions switch; the
     // holiday menu's back button and the main menu's holiday entrance button.
     public string[] chineseNewYearData = { "2027-01-20 00:00:00", "ChineseNewYear", "2027-02-20 00:00:00" };
@@ -140,7 +140,7 @@ public class Yodo1Control : MonoBehaviour
         return Array.IndexOf(exclusionLimitCharacterNames, productId) >= 0;
     }
 
-    // Prize machine (issue 10): characters held back by name: the exclusive ones (given only by
+    // Characters held back by name: the exclusive ones (given only by
     // the activity and the shop) and those the prize machine never gives.
     public string[] exclusionCharacterNames = new string[0];
     public string[] exclusionNoGaChaCharacterNames = new string[0];
@@ -155,7 +155,7 @@ public class Yodo1Control : MonoBehaviour
         return Array.IndexOf(exclusionNoGaChaCharacterNames, characterName) >= 0;
     }
 
-    // Character select turntable (issue 9): on, the turntable keeps its order and selection during
+    // On, the character select turntable keeps its order and selection during
     // the activity; off, it opens on the list's second character while the activity runs.
     public bool sortCharacter = true;
 

@@ -15,7 +15,6 @@ public static class Yodo1CurrentAnalytics
     public const string Yodo1Analytics_HolidayEntrance = "Yodo1Analytics_HolidayEntrance";
     public const string Yodo1Swrve_IAP = "Yodo1Swrve_IAP";
     public const string Yodo1Swrve_Revive = "Yodo1Swrve_Revive";
-    // Prize machine (issue 10)
     public const string Yodo1Swrve_Gacha = "Yodo1Swrve_Gacha";
     public const string Yodo1Swrve_CoinConsume = "Yodo1Swrve_CoinConsume";
     public const string Yodo1Swrve_CoinGet = "Yodo1Swrve_CoinGet";

@@ -9,7 +9,7 @@ public class Yodo1MissionManager : Yodo1Singleton<Yodo1MissionManager>
 		return Inventory.Instance.GetItem("Yodo1MissionPrizes").Value > 0;
 	}
 
-	// Prize machine (issue 10): counts toward the missions of a kind (launches, costumes equipped).
+	// Counts toward the missions of a kind (launches, costumes equipped).
 	public void MissionCountAdd(Yodo1Missions.MissionCountType type)
 	{
 		Inventory.Instance.GetItem("Yodo1MissionCount_" + type).Value++;

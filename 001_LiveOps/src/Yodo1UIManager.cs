@@ -67,7 +67,7 @@ public class Yodo1UIManager : MonoBehaviour
         }
     }
 
-    // Prize machine (issue 10): the launches of the day, capped at maxLauncherCount; the count
+    // The prize machine's launches of the day, capped at maxLauncherCount; the count
     // starts again on a new day.
     public int maxLauncherCount = 20;
 

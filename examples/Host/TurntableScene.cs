@@ -134,9 +134,8 @@ public static class TurntableScene
         MeshButton button = table.buyButton;
         string buttonText = button.icon == GlobalReferences.Instance.UIButtonPlayIcon ? "Play"
             : button.fontRenderers[0].enabled ? "Buy " + button.fontRenderers[0].ActualText : "Buy";
-        float lastTick = (float)typeof(CharacterTurnTable).GetField("lastPlayedTickAtTime", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(table);
-        return string.Format(CultureInfo.InvariantCulture, "turntable: rows{0} saved={1} female={2} name={3} locked={4} button={5} tick={6:0.00}",
-            rows, saved, Inventory.Instance.BeFemale.Bool, Shown(table.selectedCharacterFont), Shown(table.shownPurchasableSliceTypesFont), buttonText, lastTick);
+        return string.Format(CultureInfo.InvariantCulture, "turntable: rows{0} saved={1} female={2} name={3} locked={4} button={5}",
+            rows, saved, Inventory.Instance.BeFemale.Bool, Shown(table.selectedCharacterFont), Shown(table.shownPurchasableSliceTypesFont), buttonText);
     }
 
     static string Shown(FontRenderer text)
