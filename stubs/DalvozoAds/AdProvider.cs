@@ -5,18 +5,8 @@ namespace DalvozoAds
     public interface AdProvider
     {
         void Initialise();
-        void Update();
         void SetIncentivisedDisplayListener(AdListener listener);
         bool IsIncentivisedAvailable();
         void ShowIncentivised();
-        void FetchIncentivised();
-        void SetInterstitialDisplayListener(AdListener listener);
-        bool IsInterstitialAvailable();
-        void ShowInterstitial();
-        void FetchInterstitial();
-        void TestSuite();
-        bool IsPromoAvailable(string name);
-        void ShowPromo(string name);
-        string GetProviderName();
     }
 }

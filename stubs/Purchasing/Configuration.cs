@@ -31,9 +31,6 @@ namespace Valdedor.Purchasing
 
     public class ConfigurationBuilder
     {
-        // The products to ask the store for, each with its type and store ids.
-        readonly List<(string id, ProductType type, IDs storeIDs)> products = new List<(string, ProductType, IDs)>();
-
         public static ConfigurationBuilder Instance(StandardPurchasingModule module)
         {
             return new ConfigurationBuilder();
@@ -41,7 +38,6 @@ namespace Valdedor.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
-            products.Add((id, type, storeIDs));
             return this;
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for the Yodo1 anti-addiction SDK's protect config (Valdedor.AntiAddiction, not this
-// project's code): the three templates the game reads, with values settable by the host or a test.
+// project's code): the three templates the game reads, with values that a test sets.
 namespace Valdedor.AntiAddiction
 {
     public class Yodo1U3dImpubicProtectConfig
