@@ -20,11 +20,8 @@ namespace UnityEngine.EventSystems
 
         public static EventSystem current { get; set; }
 
-        public GameObject firstSelectedGameObject;
-        public bool sendNavigationEvents = true;
         public GameObject currentSelectedGameObject => selected;
         public bool alreadySelecting { get; private set; }
-        public BaseInputModule currentInputModule => currentModule;
 
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
 
@@ -85,34 +82,18 @@ namespace UnityEngine.EventSystems
         public virtual void ActivateModule() { }
         public virtual void DeactivateModule() { }
         public virtual void UpdateModule() { }
-        protected virtual BaseEventData GetBaseEventData() => new BaseEventData(eventSystem);
-        protected virtual AxisEventData GetAxisEventData(float x, float y, float moveDeadZone)
-        {
-            var data = new AxisEventData(eventSystem) { moveVector = new Vector2(x, y) };
-            data.moveDir = DetermineMoveDirection(x, y, moveDeadZone);
-            return data;
-        }
-        protected static MoveDirection DetermineMoveDirection(float x, float y, float deadZone)
-        {
-            if (x * x + y * y < deadZone * deadZone) return MoveDirection.None;
-            if (Mathf.Abs(x) > Mathf.Abs(y)) return x > 0 ? MoveDirection.Right : MoveDirection.Left;
-            return y > 0 ? MoveDirection.Up : MoveDirection.Down;
-        }
     }
 
     public abstract class AbstractEventData
     {
         protected bool m_Used;
-        public virtual bool used => m_Used;
         public virtual void Use() => m_Used = true;
-        public virtual void Reset() => m_Used = false;
     }
 
     public class BaseEventData : AbstractEventData
     {
         readonly EventSystem system;
         public BaseEventData(EventSystem eventSystem) { system = eventSystem; }
-        public BaseInputModule currentInputModule => system?.currentInputModule;
         public GameObject selectedObject
         {
             get => system?.currentSelectedGameObject;
@@ -122,16 +103,10 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
+        public enum InputButton { Left }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
         public InputButton button { get; set; }
-        public int pointerId { get; set; }
-        public int clickCount { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public enum MoveDirection { Left, Up, Right, Down, None }
@@ -139,7 +114,6 @@ namespace UnityEngine.EventSystems
     public class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 moveVector { get; set; }
         public MoveDirection moveDir { get; set; }
     }
 
@@ -164,8 +138,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
         public static EventFunction<IMoveHandler> moveHandler { get; } = (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));

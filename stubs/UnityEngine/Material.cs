@@ -28,17 +28,10 @@ namespace UnityEngine
     {
         internal Dictionary<int, object> values = new Dictionary<int, object>();
 
-        public bool isEmpty => values.Count == 0;
-        public void Clear() => values.Clear();
-
         public void SetColor(string name, Color value) => values[Shader.PropertyToID(name)] = value;
-        public void SetFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
         public void SetVector(string name, Vector4 value) => values[Shader.PropertyToID(name)] = value;
         public void SetTexture(string name, Texture value) => values[Shader.PropertyToID(name)] = value;
-        public Color GetColor(string name) => Get<Color>(Shader.PropertyToID(name));
-        public float GetFloat(string name) => Get<float>(Shader.PropertyToID(name));
         public Vector4 GetVector(string name) => Get<Vector4>(Shader.PropertyToID(name));
-        public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name));
 
         T Get<T>(int id) => values.TryGetValue(id, out object v) && v is T t ? t : default;
     }
@@ -61,17 +54,11 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = -1;
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
         public void SetColor(string name, Color value) => values[Shader.PropertyToID(name)] = value;
         public void SetFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
-        public void SetVector(string name, Vector4 value) => values[Shader.PropertyToID(name)] = value;
         public void SetTexture(string name, Texture value) => values[Shader.PropertyToID(name)] = value;
         public Color GetColor(string name) => Get<Color>(Shader.PropertyToID(name));
-        public float GetFloat(string name) => Get<float>(Shader.PropertyToID(name));
-        public Vector4 GetVector(string name) => Get<Vector4>(Shader.PropertyToID(name));
-        public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name));
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
 
@@ -86,7 +73,7 @@ namespace UnityEngine
         internal override Object CloneAsset() => new Material(this);
     }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGBA32 = 4 }
 
     public class Texture : Object
     {
@@ -122,9 +109,6 @@ namespace UnityEngine
             }
             return data.Length >= 3 && data[0] == 0xFF && data[1] == 0xD8 && data[2] == 0xFF;
         }
-
-        public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
     }
 
     public sealed class Sprite : Object

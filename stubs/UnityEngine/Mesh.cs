@@ -24,12 +24,8 @@ namespace UnityEngine
 
         public bool isReadable { get; private set; } = true;
         public Bounds bounds { get; set; }
-        public int vertexCount => verts.Length;
 
         public Vector3[] vertices { get => (Vector3[])verts.Clone(); set => verts = (Vector3[])(value ?? new Vector3[0]).Clone(); }
-        public Vector3[] normals { get => (Vector3[])norms.Clone(); set => norms = (Vector3[])(value ?? new Vector3[0]).Clone(); }
-        public Vector2[] uv { get => (Vector2[])uvs.Clone(); set => uvs = (Vector2[])(value ?? new Vector2[0]).Clone(); }
-        public Color[] colors { get => (Color[])cols.Clone(); set => cols = (Color[])(value ?? new Color[0]).Clone(); }
 
         public int[] triangles
         {
@@ -51,22 +47,6 @@ namespace UnityEngine
             }
         }
 
-        public int[] GetTriangles(int submesh) => (int[])subMeshes[submesh].Clone();
-
-        public void SetTriangles(int[] triangles, int submesh) => SetTriangles(triangles, submesh, true);
-
-        public void SetTriangles(int[] triangles, int submesh, bool calculateBounds)
-        {
-            if (submesh >= subMeshes.Count) subMeshCount = submesh + 1;
-            subMeshes[submesh] = (int[])triangles.Clone();
-            if (calculateBounds) RecalculateBounds();
-        }
-
-        public void SetTriangles(List<int> triangles, int submesh) => SetTriangles(triangles.ToArray(), submesh, true);
-        public void SetVertices(List<Vector3> inVertices) => verts = inVertices.ToArray();
-        public void SetColors(List<Color> inColors) => cols = inColors.ToArray();
-        public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) this.uvs = uvs.ToArray(); }
-
         public void RecalculateBounds()
         {
             if (verts.Length == 0) { bounds = new Bounds(); return; }
@@ -75,44 +55,10 @@ namespace UnityEngine
             bounds = b;
         }
 
-        public void RecalculateNormals()
-        {
-            var n = new Vector3[verts.Length];
-            foreach (int[] tris in subMeshes)
-            {
-                for (int i = 0; i + 2 < tris.Length; i += 3)
-                {
-                    Vector3 face = Vector3.Cross(verts[tris[i + 1]] - verts[tris[i]], verts[tris[i + 2]] - verts[tris[i]]);
-                    n[tris[i]] += face;
-                    n[tris[i + 1]] += face;
-                    n[tris[i + 2]] += face;
-                }
-            }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            norms = n;
-        }
-
-        public void MarkDynamic() { }
-
         public void UploadMeshData(bool markNoLongerReadable)
         {
             if (markNoLongerReadable) isReadable = false;
         }
-
-        public void Clear() => Clear(true);
-
-        public void Clear(bool keepVertexLayout)
-        {
-            verts = new Vector3[0];
-            norms = new Vector3[0];
-            uvs = new Vector2[0];
-            cols = new Color[0];
-            subMeshes = new List<int[]> { new int[0] };
-            bounds = new Bounds();
-        }
-
-        public void CombineMeshes(CombineInstance[] combine) => CombineMeshes(combine, true, true);
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) => CombineMeshes(combine, mergeSubMeshes, true);
 
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices, bool hasLightmapData = false)
         {

@@ -9,11 +9,9 @@ namespace UnityEngine
     public class Renderer : Component
     {
         [SerializeField] Material[] m_Materials = new Material[0];
-        [SerializeField] bool m_Enabled = true;
         bool instanced;
         Dictionary<int, object> block;
 
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
 
@@ -28,12 +26,6 @@ namespace UnityEngine
         }
 
         public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set => m_Materials = (Material[])(value ?? new Material[0]).Clone(); }
-
-        public Material material
-        {
-            get => materials.FirstOrDefault();
-            set { sharedMaterial = value; instanced = false; }
-        }
 
         public Material[] materials
         {
@@ -57,25 +49,6 @@ namespace UnityEngine
         }
 
         internal virtual Mesh RenderedMesh => null;
-
-        public Bounds bounds
-        {
-            get
-            {
-                Mesh mesh = RenderedMesh;
-                if (mesh == null) return new Bounds(transform.position, Vector3.zero);
-                return WorldBounds(transform, mesh.bounds);
-            }
-        }
-
-        internal static Bounds WorldBounds(Transform t, Bounds local)
-        {
-            Vector3 min = local.min, max = local.max;
-            var b = new Bounds(t.TransformPoint(min), Vector3.zero);
-            for (int i = 1; i < 8; i++)
-                b.Encapsulate(t.TransformPoint(new Vector3((i & 1) != 0 ? max.x : min.x, (i & 2) != 0 ? max.y : min.y, (i & 4) != 0 ? max.z : min.z)));
-            return b;
-        }
     }
 
     public class MeshRenderer : Renderer
@@ -92,35 +65,14 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         [SerializeField] Mesh m_Mesh;
-        bool instanced;
 
-        public Mesh sharedMesh { get => m_Mesh; set { m_Mesh = value; instanced = false; } }
-
-        public Mesh mesh
-        {
-            get
-            {
-                if (!instanced && m_Mesh != null)
-                {
-                    m_Mesh = (Mesh)Instantiate(m_Mesh);
-                    m_Mesh.name = m_Mesh.name.Replace("(Clone)", " Instance");
-                }
-                instanced = true;
-                return m_Mesh;
-            }
-            set { m_Mesh = value; instanced = true; }
-        }
+        public Mesh sharedMesh { get => m_Mesh; set { m_Mesh = value; } }
     }
 
     public static class Graphics
     {
-        public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer, Camera camera = null, int submeshIndex = 0, MaterialPropertyBlock properties = null, ShadowCastingMode castShadows = ShadowCastingMode.On, bool receiveShadows = true) { }
-
         public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera = null, int submeshIndex = 0, MaterialPropertyBlock properties = null, ShadowCastingMode castShadows = ShadowCastingMode.On, bool receiveShadows = true) { }
-        public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera, int submeshIndex, MaterialPropertyBlock properties, bool castShadows, bool receiveShadows) { }
     }
-
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public sealed class Camera : Behaviour
     {
@@ -132,12 +84,8 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float aspect { get => aspectValue > 0f ? aspectValue : (float)pixelWidth / pixelHeight; set => aspectValue = value; }
         public int cullingMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-        public float depth { get; set; }
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
 
@@ -168,28 +116,5 @@ namespace UnityEngine
             Vector3 dir = orthographic ? transform.forward : near - transform.position;
             return new Ray(near, dir.normalized);
         }
-
-        Vector3 ToViewport(Vector3 p) => new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z);
-        Vector3 ToScreen(Vector3 v) => new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-
-        public Ray ScreenPointToRay(Vector3 pos) => ViewportPointToRay(ToViewport(pos));
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ToViewport(position));
-        public Vector3 WorldToScreenPoint(Vector3 position) => ToScreen(WorldToViewportPoint(position));
-    }
-
-    public sealed class Light : Behaviour
-    {
-        public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
-    }
-
-    public static class RenderSettings
-    {
-        public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
-        public static bool fog { get; set; }
-        public static Color fogColor { get; set; } = Color.gray;
-        public static float fogDensity { get; set; } = 0.01f;
-        public static float fogStartDistance { get; set; }
-        public static float fogEndDistance { get; set; } = 300f;
     }
 }
