@@ -3,7 +3,7 @@
 
 namespace UnityEngine
 {
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
+    public enum AudioDataLoadState { Unloaded, Loading, Loaded }
 
     public sealed class AudioClip : Object
     {
@@ -33,27 +33,13 @@ namespace UnityEngine
     {
         bool playing;
 
-        public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
-        public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
         public float time { get; set; }
         public bool isPlaying => playing && isActiveAndEnabled;
 
         public void Play() { playing = true; time = 0f; }
-        public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
         public void Stop() { playing = false; time = 0f; }
-        public void Pause() => playing = false;
-        public void UnPause() => playing = true;
-    }
-
-    public sealed class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }

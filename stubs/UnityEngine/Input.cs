@@ -10,18 +10,12 @@ namespace UnityEngine
         static Touch[] touchList = new Touch[0];
 
         public static Vector3 mousePosition { get; private set; }
-        public static bool touchSupported => false;
-        public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount => touchList.Length;
-        public static Touch[] touches => (Touch[])touchList.Clone();
 
         public static Touch GetTouch(int index) => touchList[index];
         public static bool GetMouseButton(int button) => buttons[button];
-        public static bool GetMouseButtonDown(int button) => buttonsDown[button];
-        public static bool GetMouseButtonUp(int button) => buttonsUp[button];
         public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
 
         public static void SetMousePosition(Vector3 pixels) => mousePosition = pixels;
 

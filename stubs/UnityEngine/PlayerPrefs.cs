@@ -33,15 +33,10 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Values.ints.TryGetValue(key, out int v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Values.floats.TryGetValue(key, out float v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Values.strings.TryGetValue(key, out string v) ? v : defaultValue;
-        public static bool HasKey(string key) => Values.ints.ContainsKey(key) || Values.floats.ContainsKey(key) || Values.strings.ContainsKey(key);
 
         public static void SetInt(string key, int value) { Remove(key); Values.ints[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { Remove(key); Values.floats[key] = value; Save(); }
         public static void SetString(string key, string value) { Remove(key); Values.strings[key] = value; Save(); }
-        public static void DeleteKey(string key) { Remove(key); Save(); }
-        public static void DeleteAll() { store = new Store(); Save(); }
 
         public static void Save() => File.WriteAllText(path, JsonSerializer.Serialize(Values, options));
 

@@ -9,11 +9,7 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded => true;
-        public bool IsValid() => true;
     }
-
-    public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager
     {
@@ -25,8 +21,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => active;
 
         public static void LoadScene(int sceneBuildIndex) => Load(new Scene { name = sceneBuildIndex.ToString(), buildIndex = sceneBuildIndex });
-
-        public static void LoadScene(string sceneName) => Load(new Scene { name = sceneName, buildIndex = -1 });
 
         // As in Unity, the load happens at the end of the frame, also when asked between frames
         // (a tap's handlers run outside PlayerLoop.Step here).
