@@ -32,7 +32,6 @@ namespace UnityEngine
     public sealed class Animator : Behaviour
     {
         static readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         readonly HashSet<string> triggers = new HashSet<string>();
         AnimationClip playing;
         float clipTime;
@@ -57,14 +56,6 @@ namespace UnityEngine
             if (clips.ContainsKey(name)) Play(name);
             else triggers.Add(name);
         }
-
-        public void ResetTrigger(string name) => triggers.Remove(name);
-        public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
-        public void SetFloat(string name, float value) => parameters[name] = value;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
 
         internal void Advance(float deltaTime)
         {

@@ -21,14 +21,9 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute
     {
-        public string menuName { get; set; }
-        public string fileName { get; set; }
-        public int order { get; set; }
     }
 
     public interface ISerializationCallbackReceiver
     {
-        void OnBeforeSerialize();
-        void OnAfterDeserialize();
     }
 }

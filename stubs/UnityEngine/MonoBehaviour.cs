@@ -98,12 +98,6 @@ namespace UnityEngine
             if (routine != null && routine.owner == this) routine.done = true;
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in PlayerLoop.coroutines)
-                if (c.owner == this && c.Root == routine) c.done = true;
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in PlayerLoop.coroutines)
@@ -126,16 +120,6 @@ namespace UnityEngine
         {
             this.owner = owner;
             stack.Push(routine);
-        }
-
-        internal IEnumerator Root
-        {
-            get
-            {
-                IEnumerator last = null;
-                foreach (IEnumerator e in stack) last = e;
-                return last;
-            }
         }
 
         internal bool Ready(bool atEndOfFrame)
@@ -185,45 +169,4 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float waitUntil = -1f;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (waitUntil < 0f) waitUntil = Time.realtimeSinceStartup + waitTime;
-                if (Time.realtimeSinceStartup < waitUntil) return true;
-                waitUntil = -1f;
-                return false;
-            }
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
 }

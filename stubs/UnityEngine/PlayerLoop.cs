@@ -110,7 +110,6 @@ namespace UnityEngine
         public static float deltaTime { get => inFixedStep ? fixedStep : scaledDelta; internal set => scaledDelta = value; }
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime { get => fixedStep; set => fixedStep = value; }
         public static float fixedTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
