@@ -9,12 +9,6 @@ namespace UnityEngine
             distance = d;
         }
 
-        public Plane(Vector3 inNormal, Vector3 inPoint)
-        {
-            normal = inNormal.normalized;
-            distance = -Vector3.Dot(normal, inPoint);
-        }
-
         public Vector3 normal { get; set; }
         public float distance { get; set; }
 
@@ -23,8 +17,6 @@ namespace UnityEngine
             normal = inNormal.normalized;
             distance = -Vector3.Dot(normal, inPoint);
         }
-
-        public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(normal, point) + distance;
 
         public bool Raycast(Ray ray, out float enter)
         {
