@@ -19,6 +19,7 @@ namespace UnityEngine
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public void GetComponents(Type type, List<Component> results) => owner.GetComponents(type, results);
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
 
         internal override void DestroyNow()
