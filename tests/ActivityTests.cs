@@ -101,6 +101,34 @@ public class ActivityTests
     }
 
     [Fact]
+    public void J26_AStepRunReachingItsGoalWithinBudgetIsWonWithPresentsThatTheAdDoubles()
+    {
+        Reset(NewSaveFile());
+        Inventory.Instance.SelectedWorldType.Value = (int)WorldType.Yodo1Activity;
+        HostScene.Build().IsInWorldSelect = true;
+        HostCommands.Run("frames 40");
+        Yodo1ActivityControl activity = Yodo1ActivityControl.Instance;
+        activity.prevMissionIndex = 1;
+        HostCommands.Run("click PlayButton");
+        HostCommands.Run("frames 2");
+        Assert.Equal(Yodo1ChallengeMissionInfo.ActionType.Step, activity.currentMissionInfo.action);
+
+        // The goal is the first checkpoint, at the second chunk.
+        StepPastCheckpointAfter(10f);
+        Assert.True(activity.isWon);
+        Assert.True(Game.Instance.HasPlayerDied);
+        HostCommands.Run("frames 2");
+        Assert.False(Shown("WatchAdForRevive"));
+        Assert.True(Shown("TitleWin"));
+        Assert.True(Shown("Yodo1MissionDisplay(Clone)"));
+        // The reward base (120) less the steps used, then doubled by the ad.
+        FontRenderer presents = GameObject.Find("PresentCount").GetComponent<FontRenderer>();
+        Assert.Equal("+" + (120 - activity.stepsCount), presents.ActualText);
+        HostCommands.Run("click WatchAdForDouble");
+        Assert.Equal("+" + 2 * (120 - activity.stepsCount), presents.ActualText);
+    }
+
+    [Fact]
     public void J27_RewardedVideoThroughTheUnityPluginProvider()
     {
         NewRun();

@@ -22,13 +22,19 @@ public class MissionTests
         string save = NewSaveFile();
         Game game = NewRun(save);
         Assert.Equal("TutorialSteps", Mission.Instance.ActiveMission.mission.name);
+        // Short steps land anywhere: the first chunk's cracks are filled, so none kills.
+        for (Crack crack = Ground.MainPlayerInstance.firstCrack; crack != null; crack = crack.nextCrack)
+        {
+            crack.crackType = Crack.CrackType.FILLED;
+        }
         for (int i = 0; i < 8 && Mission.Instance.HasActiveMission; i++)
         {
             WalkOneStep();
         }
         Assert.False(Mission.Instance.HasActiveMission);
         Assert.True(game.thisGame.missionCompleted);
-        Assert.Equal(10, Inventory.Instance.Coins.Value);
+        // The reward comes on top of the coins the walk collected.
+        Assert.Equal(10 + game.thisGame.coinsCollected, Inventory.Instance.Coins.Value);
         Assert.True(GameObject.Find("MissionReward") != null);
 
         // The next run gets the second tutorial; a run ended with it active keeps it and its count.

@@ -7,14 +7,6 @@ using static TestRun;
 // scoring and combos, a fall's effect on the mission, and the saved dates and flags.
 public class PlayRulesTests
 {
-    static void WalkOneStep()
-    {
-        HostCommands.Run("down 0.5 0.5");
-        HostCommands.Run("frames 30");
-        HostCommands.Run("up");
-        HostCommands.Run("frames 30");
-    }
-
     // A new run whose second crack ahead (the one the second step lands on) is of the given type.
     static Crack NewRunWithSecondCrack(Crack.CrackType type)
     {
@@ -40,8 +32,8 @@ public class PlayRulesTests
         }
         // Each step scored within ComboTime of the last goes on with the combo.
         Assert.Equal(1, filled.combo);
-        Assert.Equal(2, filled.nextCrack.nextCrack.combo);
-        Assert.Equal(Game.Instance.GetColorForCombo(2), filled.nextCrack.nextCrack.currentComboColor);
+        Assert.Equal(2, filled.nextCrack.combo);
+        Assert.Equal(Game.Instance.GetColorForCombo(2), filled.nextCrack.currentComboColor);
         // The fifth step lands on the paver the fourth one scored: no second score.
         Assert.Equal(3, ground.score);
 

@@ -140,15 +140,25 @@ public class SmallPartsTests
     }
 
     [Fact]
-    public void J10_AchievementsAreFoundByIdAndReadTheirItems()
+    public void J10_WalkingFarEnoughUnlocksTheDistanceAchievementAndItsWorldWhenTheRunEnds()
     {
         NewRun(NewSaveFile());
-        Inventory.Instance.GetItem("TotalDistanceReached", 0).Value = 1200;
+        // A long walk before: one metre short of the requirement.
+        Inventory.Instance.TotalDistanceReached.Value = 999;
         Achievement walk = Achievements.Instance.GetAchievementById("WalkFarAway");
-        Assert.Equal(1200, walk.requirements[0].inventoryItem.Value);
-        Assert.True(walk.requirements[0].inventoryItem.Value >= walk.requirements[0].minimumValue);
         Assert.Null(Achievements.Instance.GetAchievementById("NoSuchAchievement"));
-        walk.unlockedSaveValue.Bool = true;
+        WalkOneStep();
+        Assert.False(walk.unlockedSaveValue.Bool);
+        // The second step, a metre on, lands on a crack: the run ends and the achievement unlocks.
+        WalkOneStep();
+        Assert.True(Game.Instance.HasPlayerDied);
+        Assert.Equal(1000, Inventory.Instance.TotalDistanceReached.Value);
+        Assert.Equal(1, Inventory.Instance.Games.Value);
         Assert.Equal(1, PlayerPrefs.GetInt("Achievement_WalkFarAway", 0));
+        Assert.True(walk.HasUnlockedThisGame);
+        Assert.True(walk.hasUnlockedThisSession);
+        Assert.True(World.GetWorldForType(WorldType.Winter).IsUnlocked());
+        // One unlocked only by a purchase stays locked.
+        Assert.False(World.GetWorldForType(WorldType.Lava).IsUnlocked());
     }
 }

@@ -46,13 +46,19 @@ public class StartTests
     }
 
     [Fact]
-    public void J11_ReplayResetsTheRunsStats()
+    public void J11_ACoinAndACheckpointWalkedOverCountAndReplayResetsTheRunsStats()
     {
-        Game game = NewRun(NewSaveFile());
+        string save = NewSaveFile();
+        Game game = NewRun(save);
         PerGameStats played = game.thisGame;
-        played.coinsCollected += 3;
-        played.checkpointsCleared++;
-        Assert.Equal(3, played.coinsCollected);
+        // Summer's third chunk starts with a checkpoint whose paver holds a coin.
+        Crack checkpoint = StepPastCheckpointAfter(20f);
+        Assert.False(checkpoint.hasCoin);
+        Assert.Equal(1, played.coinsCollected);
+        Assert.Equal(1, Inventory.Instance.Coins.Value);
+        Assert.Equal(1, played.checkpointsCleared);
+        Assert.Equal(1, Inventory.Instance.CheckpointsInCurrentWorld.Value);
+        Assert.Equal(30, World.Instance.LastCheckpointDistance.Value);
 
         game.ReloadScene();
         HostScene.Step();
@@ -60,6 +66,12 @@ public class StartTests
         Assert.Equal(0, played.checkpointsCleared);
         Assert.NotSame(game, Game.Instance);
         Assert.True(game == null);
+
+        // A new mission, started in another world, counts Summer's distance from that checkpoint.
+        Mission.Instance.ForceComplete();
+        Inventory.Instance.SelectedWorldType.Value = (int)WorldType.RaceTrack;
+        NewRun(save);
+        Assert.Equal(30, World.worlds[(int)WorldType.Summer].MissionDistance.Value);
     }
 
     [Fact]

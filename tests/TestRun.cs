@@ -26,4 +26,28 @@ public static class TestRun
         HostScene.Step();
         return game;
     }
+
+    // One step: hold for half a second, let go and wait for the landing.
+    public static void WalkOneStep()
+    {
+        HostCommands.Run("down 0.5 0.5");
+        HostCommands.Run("frames 30");
+        HostCommands.Run("up");
+        HostCommands.Run("frames 30");
+    }
+
+    // The player stands just before the first checkpoint past z (as after a long walk), then one
+    // step lands on the paver past its crack.
+    public static Crack StepPastCheckpointAfter(float z)
+    {
+        HostCommands.Run("frames 120");
+        Crack crack = Ground.MainPlayerInstance.firstCrack;
+        while (!crack.isFirstCrackOfCheckpoint || crack.minPos < z)
+        {
+            crack = crack.nextCrack;
+        }
+        BiPed.Instance.RebaseWholeBody(Vector3.forward * (crack.minPos - 0.5f), Quaternion.identity);
+        WalkOneStep();
+        return crack;
+    }
 }

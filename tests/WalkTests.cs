@@ -50,6 +50,7 @@ public class WalkTests
         Assert.True(foot.solePos.z > startZ + 0.3f);
         Assert.Equal(1, player.ground.score);
         Assert.False(Game.Instance.HasPlayerDied);
+        Assert.NotEmpty(player.properties.heelStepSounds.clips);
 
         // The other foot's step lands on the next crack.
         Assert.NotSame(foot, player.currentFoot);

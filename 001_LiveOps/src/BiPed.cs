@@ -15,6 +15,8 @@ public class BiPed : CharacterSlice
         MenuSwap,
         // An activity run out of steps or time.
         ActivityMissionFailed,
+        // An activity run that reached its goal.
+        ActivityMissionWon,
     }
 
     [System.Serializable]
@@ -72,6 +74,7 @@ public class BiPed : CharacterSlice
     public float timeSinceBurned = float.MaxValue;
     public float TimeSinceMonsterCollision = float.MaxValue;
     float unscaledTimeOfDeath;
+    int distanceWalked;
 
     public float unscaledTimeSinceDeath
     {
@@ -109,8 +112,8 @@ public class BiPed : CharacterSlice
         Instance.desiredBodySlice.forcedBiPedConnection = Instance;
         Instance.desiredHeadSlice.forcedBiPedConnection = Instance;
         Instance.ground = Ground.MainPlayerInstance;
-        // It stands at the start of the ground, facing along it.
-        Instance.Rebase(Vector3.zero, Quaternion.identity);
+        // It stands at its spawn in the first chunk, facing along the ground.
+        Instance.Rebase(Vector3.forward * Game.Instance.characterSpawnOffsetInChunk, Quaternion.identity);
         return Instance;
     }
 
@@ -187,6 +190,10 @@ public class BiPed : CharacterSlice
                 if (!hasFallenOver)
                 {
                     Mission.Instance.OnAction(MissionInfo.ActionType.Step);
+                    // The walk adds the distance newly reached to the total.
+                    int distance = Game.Instance.GetDistanceForWorldPosition(InstancePos.z);
+                    Inventory.Instance.TotalDistanceReached.Value += Mathf.Max(0, distance - distanceWalked);
+                    distanceWalked = Mathf.Max(distance, distanceWalked);
                 }
                 currentFoot = currentFoot.otherFoot;
                 hasGivenUpLiftingCurrentFoot = false;
@@ -243,6 +250,7 @@ public class BiPed : CharacterSlice
         if (this == Instance)
         {
             Mission.Instance.OnFall();
+            Game.Instance.GameEnded();
         }
     }
 

@@ -9,5 +9,7 @@ public class Coin
     public enum Destination
     {
         CoinCounter_PostLaunch,
+        // The run's coin counter.
+        CoinCounter,
     }
 }

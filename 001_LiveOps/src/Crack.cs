@@ -95,6 +95,14 @@ public class Crack
         ground.lastScoredCrack = this;
         ground.score++;
         Debug.Log("Step scored: " + ground.score + " (combo " + combo + ")");
+        if (hasCoin || isCoinBag)
+        {
+            Game.Instance.CollectCoin(this, foot.solePos);
+        }
+        if (isFirstCrackOfCheckpoint)
+        {
+            Game.Instance.PassCheckpoint(this);
+        }
     }
 
     // Level chunks (issue 7): what the chunk that laid this crack put there. The paver after the

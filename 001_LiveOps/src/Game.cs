@@ -115,6 +115,7 @@ public class Game : MonoBehaviour
     {
         Instance = this;
         unscaledTimeOfLevelLoad = unscaledTime;
+        Ground.MainPlayerInstance = new Ground();
     }
 
     void Start()
@@ -131,6 +132,7 @@ public class Game : MonoBehaviour
         Yodo1ActivityControl.Instance.Initialize();
         // A run's clock starts at zero: restart() leaves the live-play frame count as it was.
         Yodo1ActivityControl.Instance.fixedFrameCount = 0;
+        Yodo1ActivityControl.Instance.RefreshPausePresentCounter();
         // The world select starts at the world loaded, so a replay from the end panel plays it again.
         if (worldSelectMenu != null)
         {
@@ -264,7 +266,8 @@ public class Game : MonoBehaviour
         {
             BiPed.Instance.FallOver(BiPed.DeathType.ActivityMissionFailed, null);
         }
-        if (HasPlayerDied && !activityDeathSeen)
+        // A won run ends without the revive menu.
+        if (HasPlayerDied && !activityDeathSeen && !activity.isWon)
         {
             activity.showReviveMenu(activity.playerDied);
         }
@@ -371,4 +374,53 @@ public class Game : MonoBehaviour
     // run ends only with the player's death).
     public static bool BlockInput;
     public bool HasEndedGame { get { return HasPlayerDied; } }
+
+    bool isInActivityWorld { get { return yodo1Control.isActiveActivity && World.Instance.isActivityWorldType(WorldType.AllWorlds); } }
+
+    /// <summary>
+    /// A scored paver's coin (a bag holds ten) is collected; in the activity's world it is a present.
+    /// </summary>
+    public void CollectCoin(Crack crack, Vector3 position)
+    {
+        if (isInActivityWorld)
+        {
+            Yodo1ActivityControl.Instance.presentCount++;
+        }
+        else
+        {
+            AddCollectedCoin(position, Quaternion.identity, Coin.Destination.CoinCounter, crack.isCoinBag ? 10 : 1, 0.05f, countInThisGame: true, instant: false, coinValue: 1);
+        }
+        crack.hasCoin = crack.isCoinBag = false;
+    }
+
+    /// <summary>
+    /// Passing the first crack of a checkpoint (where the level places one) counts it and saves its
+    /// distance; in the activity's world the first checkpoint is the goal, won within the budget.
+    /// </summary>
+    public void PassCheckpoint(Crack crack)
+    {
+        int distance = GetDistanceForWorldPosition(crack.maxPos + 0.01f);
+        if (distance < World.Instance.disableCheckpointSpawnsBeforeDistance)
+        {
+            return;
+        }
+        thisGame.checkpointsCleared++;
+        Inventory.Instance.CheckpointsInCurrentWorld.Value++;
+        World.Instance.LastCheckpointDistance.Value = distance;
+        Yodo1ActivityControl activity = Yodo1ActivityControl.Instance;
+        if (isInActivityWorld && activity.hasActivated && !activity.playerDied)
+        {
+            activity.isWon = true;
+            BiPed.Instance.FallOver(BiPed.DeathType.ActivityMissionWon, null);
+        }
+    }
+
+    /// <summary>
+    /// A run has ended: one more game played, and the achievements it earned unlock.
+    /// </summary>
+    public void GameEnded()
+    {
+        Inventory.Instance.Games.Value++;
+        Achievements.Instance.CheckAchievements();
+    }
 }

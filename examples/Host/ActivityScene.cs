@@ -8,7 +8,7 @@ using static HostScene;
 /// the score, the main menu's buttons, world select's costumes button, the start countdown, the places under the Game root that the
 /// activity's screens go to, and its prefabs registered under the Resources paths it loads: the
 /// end panel (its buttons call the panel's methods, as the inspector wires them), the
-/// mission display, the world select's cooldown and play count.
+/// mission display, the present counter, the world select's cooldown and play count.
 /// </summary>
 public static class ActivityScene
 {
@@ -45,11 +45,14 @@ public static class ActivityScene
         Transform canvas = Child(Child(Child(root.transform, "GameScene"), "MainMenu"), "Canvas");
         Child(canvas, "SafeAreaSizer");
         Child(root.transform.Find("GameScene"), "MissionPosition");
+        // The run's coin counter, whose place the activity's present counter takes.
+        Text(Child(Child(Child(root.transform.Find("GameScene"), "ScorePosition"), "CoinCounter"), "CoinPos"), "CoinCounter");
 
         prefabs = new GameObject("ActivityPrefabs").transform;
         prefabs.gameObject.SetActive(false);
         Resources.Register("Valdedor/Yodo1ActivityEndView", EndView());
         Resources.Register("Valdedor/Yodo1MissionDisplay", Prefab("Yodo1MissionDisplay"));
+        Resources.Register("Valdedor/PausePresentCounter", Prefab("PausePresentCounter"));
         GameObject cooldown = Prefab("Yodo1ActivityCooldown");
         Text(cooldown.transform, "Text").translationKey = new TranslationReference("ActivityCooldown");
         Resources.Register("Valdedor/Yodo1ActivityCooldown", cooldown);
@@ -109,10 +112,10 @@ public static class ActivityScene
         Yodo1ActivityEndView view = activity.yodo1ActivityEndView;
         string left = activity.isCurrentActionTypeTime() ? (Score.Instance.score / 10f).ToString("0.0", CultureInfo.InvariantCulture) + " s" : activity.getCurrentStepCount() + " steps";
         string panel = view.endViewTitleWin.gameObject.activeSelf ? "won " : "failed ";
-        return string.Format(CultureInfo.InvariantCulture, "activity: {0} mission, {1} left, plays={2} revive={3} panel={4}",
+        return string.Format(CultureInfo.InvariantCulture, "activity: {0} mission, {1} left, presents={5} plays={2} revive={3} panel={4}",
             activity.currentMissionInfo.action, left, Inventory.Instance.Yodo1ActivityPlayCounts.Value,
             view.reviveMenuCounter.gameObject.activeInHierarchy ? Shown(view.reviveTitle) + " " + Shown(view.reviveContent) : "-",
-            view.specialButtons.gameObject.activeInHierarchy ? panel + Shown(view.hightHeelledCount) + " " + Shown(view.playCount) : "-");
+            view.specialButtons.gameObject.activeInHierarchy ? panel + Shown(view.hightHeelledCount) + " " + Shown(view.playCount) : "-", activity.presentCount);
     }
 
     static string Shown(FontRenderer text)

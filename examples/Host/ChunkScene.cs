@@ -28,7 +28,9 @@ public static class ChunkScene
         Transform chunk = Prefab("Chunk").transform;
         Transform pavement = new GameObject("Pavement").transform;
         pavement.SetParent(chunk, false);
-        pavement.gameObject.AddComponent<PavementPlacer>().firstCrackIsCheckpoint = true;
+        PavementPlacer pavers = pavement.gameObject.AddComponent<PavementPlacer>();
+        pavers.firstCrackIsCheckpoint = true;
+        pavers.coinChance = 0.3f;
         Transform trees = new GameObject("Trees").transform;
         trees.SetParent(chunk, false);
         trees.gameObject.AddComponent<TaggedAssetLoader>().tags = new[] { "Tree" };
@@ -44,7 +46,8 @@ public static class ChunkScene
         house.gameObject.AddComponent<StaticLOD>().lods = new[] { Quad("HouseNear"), Quad("HouseFar") };
 
         World.Instance.worldType = (WorldType)Inventory.Instance.SelectedWorldType.Value;
-        World.Instance.disableCheckpointSpawnsBeforeDistance = 20;
+        // The activity's goal, its first checkpoint, is at its second chunk; elsewhere at the third.
+        World.Instance.disableCheckpointSpawnsBeforeDistance = World.Instance.isActivityWorldType(WorldType.AllWorlds) ? 10 : 20;
         PersistentLevelChunkPlacer placer = World.Instance.gameObject.AddComponent<PersistentLevelChunkPlacer>();
         placer.environments = new[] { new PersistentLevelChunkPlacer.EnvironmentType { chunks = new[] { chunk } } };
         game.levelChunks = placer;

@@ -163,8 +163,9 @@ public static class HostCommands
     {
         Game game = Game.Instance;
         GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
-        return string.Format(CultureInfo.InvariantCulture, "state: {0} frame={1} escape={2} selected={3} death={4}",
+        return string.Format(CultureInfo.InvariantCulture, "state: {0} frame={1} escape={2} selected={3} death={4} coins={5} saved={6} checkpoints={7} distance={8}",
             game.menuState, Time.frameCount, game.escapePressed, selected != null ? selected.name : "none",
-            game.HasPlayerDied ? BiPed.Instance.deathType.ToString() : "none");
+            game.HasPlayerDied ? BiPed.Instance.deathType.ToString() : "none", game.thisGame.coinsCollected, Inventory.Instance.Coins.Value,
+            game.thisGame.checkpointsCleared, Inventory.Instance.TotalDistanceReached.Value);
     }
 }

@@ -3,15 +3,12 @@ using static HostScene;
 
 /// <summary>
 /// The walking part of the scene: blank character models registered under the Resources paths
-/// the character slices load, the shared assets they draw with, the world, and a straight piece
-/// of pavement with a few cracks (laid here as a level chunk would).
+/// the character slices load, the shared assets they draw with, the world, where the player
+/// spawns in the first chunk (on its first paver), and the characters' step and crack death
+/// sounds (placeholder collections with a blank clip).
 /// </summary>
 public static class WalkScene
 {
-    // Where the pavement's cracks start along z (each 0.1 wide): one behind the start, then the
-    // gaps between the pavers ahead.
-    public static readonly float[] crackStarts = { -0.6f, 1.4f, 2.6f };
-
     public static void Build(Game game)
     {
         game.stickerEditorMenu = new GameObject("StickerEditorMenu").AddComponent<StickerEditorMenu>();
@@ -24,16 +21,14 @@ public static class WalkScene
         refs.footEffectMaterial = WhiteMaterial("FootEffect");
         refs.FootStepEffectMesh = new Mesh { name = "FootStepEffect" };
         new GameObject("World").AddComponent<World>();
-
-        Ground.MainPlayerInstance = new Ground();
-        foreach (float start in crackStarts)
-        {
-            Ground.MainPlayerInstance.AddCrack(start, start + 0.1f);
-        }
+        game.characterSpawnOffsetInChunk = 0.2f;
 
         for (int i = 0; i < CharacterProperties.NumCharacters; i++)
         {
             CharacterProperties character = CharacterProperties.GetCharacterProperties(i);
+            character.legs.heelStepSounds = Sounds("HeelStep");
+            character.legs.toeStepSounds = Sounds("ToeStep");
+            character.legs.crackDeathSounds = Sounds("CrackDeath");
             foreach (string female in new[] { "", "Female" })
             {
                 string folder = "Characters/" + character.name + "/";
@@ -45,6 +40,13 @@ public static class WalkScene
         GameObject hat = Part("Hat", null, Vector3.zero);
         hat.AddComponent<CharacterAttachement>();
         Resources.Register("SharedCharacterAttachments/Hat", hat);
+    }
+
+    static RandomSoundCollection Sounds(string name)
+    {
+        RandomSoundCollection sounds = ScriptableObject.CreateInstance<RandomSoundCollection>();
+        sounds.clips = new[] { AudioClip.Create(name, 4410, 1, 44100, false) };
+        return sounds;
     }
 
     static Material WhiteMaterial(string name)

@@ -12,8 +12,9 @@ using static HostScene;
 /// </summary>
 public static class WorldSelectScene
 {
-    // The map pack's worlds are locked by their achievement; the others are open.
-    static readonly string[] achievementIds = { null, "UnlockLava", "UnlockHoliday", null, null, null, null };
+    // The map pack's worlds are locked by their achievement, Winter by walking 1000 m in all; the
+    // others are open.
+    static readonly string[] achievementIds = { null, "UnlockLava", "UnlockHoliday", null, "WalkFarAway", null, null };
 
     static HolidayMenu holiday;
     static FontRenderer nextGift, daysLeft, price;
@@ -101,6 +102,11 @@ public static class WorldSelectScene
             world.info = new TranslationReference("WorldInfo_" + type);
             world.unlockRequirement = new TranslationReference("WorldUnlockBuy");
             world.achievementId = achievementIds[i];
+            if (type == WorldType.Winter)
+            {
+                world.unlockRequirement = new TranslationReference("WorldUnlockDistance");
+                world.unlockRequirementInsertNumber = 1000;
+            }
             world.minimapMesh = new Mesh { name = "Minimap" + type };
             world.weathers[0].midday.settings.globalColoring = Color.white;
             Resources.Register("Worlds/" + type, go);
