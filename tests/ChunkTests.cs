@@ -49,7 +49,7 @@ public class ChunkTests
         BiPed.Instance.RebaseWholeBody(Vector3.forward * 35f, Quaternion.identity);
         HostCommands.Run("frames 120");
         Assert.Equal(new[] { "Chunk1", "Chunk2", "Chunk3", "Chunk4", "Chunk5" }, world.Cast<Transform>().Select(t => t.name));
-        Assert.Empty(Cracks(player, 2.65f, 15f));
+        Assert.Empty(Cracks(player, 0f, 15f));
         Assert.Empty(Cracks(opponent, 0f, 15f));
         // Its boxes went back to the pool (and on to the new chunks), not down with it.
         Transform holder = firstBox.transform.parent;
