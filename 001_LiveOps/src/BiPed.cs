@@ -342,7 +342,7 @@ public class BiPed : CharacterSlice
         get { return currentFoot.solePos.z >= currentFoot.otherFoot.solePos.z ? currentFoot : currentFoot.otherFoot; }
     }
 
-    // Prize machine (issue 10): the head the claw holds and the belly it flings, of the whole
+    // The head the prize machine's claw holds and the belly it flings, of the whole
     // character, and the belly's centre of mass (the base when there is no belly).
     public CharacterRigidbody head
     {
@@ -379,7 +379,7 @@ public class BiPed : CharacterSlice
         get { return belly != null ? belly.centerOfMassPos : currentBasePosition; }
     }
 
-    // Character select turntable (issue 9): the body and head a corpse keeps, whatever the
+    // The body and head a corpse keeps, whatever the
     // turntable shows since.
     public BodySlice forcedBodySlice;
     public HeadSlice forcedHeadSlice;

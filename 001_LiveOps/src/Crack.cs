@@ -105,7 +105,7 @@ public class Crack
         }
     }
 
-    // Level chunks (issue 7): what the chunk that laid this crack put there. The paver after the
+    // What the chunk that laid this crack put there. The paver after the
     // crack runs from localStartPoint in its chunk, length long and width wide (scale is its
     // size), drawn at localChunkTransformMatrix unless it draws itself or a custom object stands
     // in for it; collision is its box.

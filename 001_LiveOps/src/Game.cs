@@ -17,12 +17,55 @@ public class Game : MonoBehaviour
     public static bool isTV { get { return Application.platform == RuntimePlatform.tvOS; } }
     // The full game, not the demo build.
     public static bool IsDemo { get { return false; } }
+    // A chunk's length along z, and building chunks whole at once.
+    public const int LengthPerChunk = 15;
+    public static bool loadThingsInstantly;
+    // Where the character starts, and input held back from the screens.
+    public static Vector3 startCharacterOffset = Vector3.zero;
+    public static bool BlockInput;
 
+    // The scene's screens and parts: the publisher's side (activity settings, ad service), the main
+    // menu's buttons, the turntable and sticker editor, the world select, the prize machine, the
+    // level being loaded, the gift shop's menu (put in the scene by the shop at start), the ad
+    // manager, the display of a completed mission's reward and the activity's start countdown.
     public Transform rootTransform;
+    public Yodo1Control yodo1Control;
+    public MainButtons mainButtons;
+    public CharacterTurnTable characterTurnTable;
+    public StickerEditorMenu stickerEditorMenu;
+    public WorldSelectMenu worldSelectMenu;
+    public CharacterLauncherMachine launcherMachine;
+    public PersistentLevelChunkPlacer levelChunks;
+    public Yodo1ShopSelectMenu yodo1ShopSelectMenu;
+    public Yodo1AdManager yodo1AdManager;
+    public MissionDisplay missionDisplay;
+    public Component countdownAnimation;
+
     // How much the menu in and out amounts move per second.
     public float menuTransitionSpeed = 2f;
+    // The footprint colour per combo.
+    public Color[] comboColours = { Color.white, new Color(1f, 0.9f, 0.2f), new Color(0.3f, 1f, 0.3f), new Color(0.2f, 0.8f, 1f), new Color(1f, 0.4f, 1f) };
+    // Fewer shadows on weak devices.
+    public bool useLessShadows;
+    // Whether the activity's tutorial is done, and where the camera waits before a run.
+    public bool hasPassedTutorial = true;
+    public Vector3 preGameCameraPosition;
+    // Where the character starts in the first chunk, and where the main menu's camera looks.
+    public float characterSpawnOffsetInChunk;
+    public Vector3 mainMenuCameraLookat;
+    // The camera's usual drag, acceleration and field of view, and whether a screen change runs
+    // with the world already in (the prize machine is then out).
+    public float cameraDrag = 0.8f;
+    public float cameraAcceleration = 5f;
+    public float defaultFieldOfView = 60f;
+    public bool transitionWithWorldAlreadyIn;
+    // How far the level has flown back and the player faded out (0 none, 1 full).
+    public float levelBackAmount;
+    public float playerFadeAmount;
 
     public PerGameStats thisGame = new PerGameStats();
+    // The race track opponents' grounds beside the player's.
+    public Ground[] opponentPlayerGrounds = NewGrounds(SteppyChallenges.DesiredOpponentCount);
 
     // True for the frame in which Escape (Android back) was pressed.
     public bool escapePressed { get; private set; }
@@ -83,6 +126,18 @@ public class Game : MonoBehaviour
     public float challengePrepareMenuAmount { get; private set; }
     public float anySelectionMenuInAmount { get; private set; }
     public float anySelectionMenuWithCharacterInAmount { get; private set; }
+    // How far the camera has gone back after a death.
+    public float currentCameraLerpBetweenInGameAndMenu { get; private set; }
+    public float unscaledTimeOfLevelLoad { get; private set; }
+    public float unscaledTimeSinceReset { get { return unscaledTime - unscaledTimeOfLevelLoad; } }
+    bool activityDeathSeen;
+
+    public bool IsInputHeld { get { return Input.GetMouseButton(0) || Input.touchCount > 0; } }
+    public bool HasPlayerDied { get { return BiPed.Instance != null && BiPed.Instance.hasFallenOver; } }
+    public bool HasPlayerStartedStepping { get { return BiPed.Instance != null && BiPed.Instance.HasStartedStepping; } }
+    // A run ends only with the player's death.
+    public bool HasEndedGame { get { return HasPlayerDied; } }
+    bool isInActivityWorld { get { return yodo1Control.isActiveActivity && World.Instance.isActivityWorldType(WorldType.AllWorlds); } }
 
     /// <summary>
     /// Eased 0..1 progress of a move that speeds up, then slows down, over t in 0..1.
@@ -109,6 +164,16 @@ public class Game : MonoBehaviour
     {
         t = 1f - Mathf.Clamp01(t);
         return 1f - t * t;
+    }
+
+    static Ground[] NewGrounds(int count)
+    {
+        Ground[] grounds = new Ground[count];
+        for (int i = 0; i < count; i++)
+        {
+            grounds[i] = new Ground();
+        }
+        return grounds;
     }
 
     void Awake()
@@ -192,39 +257,6 @@ public class Game : MonoBehaviour
         return Mathf.MoveTowards(amount, isIn ? 1f : 0f, unscaledDeltaTime * menuTransitionSpeed);
     }
 
-    /// <summary>
-    /// Starts a new run: this run's stats are reset and the scene is loaded afresh.
-    /// </summary>
-    public void ReloadScene()
-    {
-        thisGame.Reset();
-        SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
-    }
-
-    // The publisher's side (activity settings, ad service) and the main menu's buttons.
-    public Yodo1Control yodo1Control;
-    public MainButtons mainButtons;
-
-    // The walking character's world: the turntable and sticker editor screens, how far the level
-    // has flown back and the player faded out (0 none, 1 full), the footprint colour per combo.
-    public CharacterTurnTable characterTurnTable;
-    public StickerEditorMenu stickerEditorMenu;
-    public float levelBackAmount;
-    public float playerFadeAmount;
-    public Color[] comboColours = { Color.white, new Color(1f, 0.9f, 0.2f), new Color(0.3f, 1f, 0.3f), new Color(0.2f, 0.8f, 1f), new Color(1f, 0.4f, 1f) };
-
-    public bool IsInputHeld { get { return Input.GetMouseButton(0) || Input.touchCount > 0; } }
-
-    public bool HasPlayerDied { get { return BiPed.Instance != null && BiPed.Instance.hasFallenOver; } }
-
-    /// <summary>
-    /// The colour of a combo of that many steps; long combos keep the last colour.
-    /// </summary>
-    public Color GetColorForCombo(int combo)
-    {
-        return comboColours[Mathf.Clamp(combo, 0, comboColours.Length - 1)];
-    }
-
     void FixedUpdate()
     {
         if (BiPed.Instance != null)
@@ -241,15 +273,6 @@ public class Game : MonoBehaviour
             BiPed.Instance.UpdateWholeBody();
         }
     }
-
-    // The timed activity: whether the tutorial is done, the start countdown, where the camera
-    // waits before a run and how far it has gone back after a death.
-    public bool hasPassedTutorial = true;
-    public Component countdownAnimation;
-    public Vector3 preGameCameraPosition;
-    public float currentCameraLerpBetweenInGameAndMenu { get; private set; }
-    public float unscaledTimeSinceReset { get { return unscaledTime - unscaledTimeOfLevelLoad; } }
-    bool activityDeathSeen;
 
     /// <summary>
     /// An activity run's work each frame: landed steps count against the budget, running out of
@@ -285,35 +308,6 @@ public class Game : MonoBehaviour
         activity.yodo1ActivityEndView.RefreshSpecialButtons(HasPlayerDied && !activity.isActivedReviveMenu(), 1f);
     }
 
-    // Level chunks (issue 7): a chunk's length along z, building chunks whole at once, fewer
-    // shadows on weak devices, the race track opponents' grounds beside the player's.
-    public const int LengthPerChunk = 15;
-    public static bool loadThingsInstantly;
-    public bool useLessShadows;
-    public Ground[] opponentPlayerGrounds = NewGrounds(SteppyChallenges.DesiredOpponentCount);
-
-    static Ground[] NewGrounds(int count)
-    {
-        Ground[] grounds = new Ground[count];
-        for (int i = 0; i < count; i++)
-        {
-            grounds[i] = new Ground();
-        }
-        return grounds;
-    }
-
-
-    // Shows the reward of a completed mission.
-    public MissionDisplay missionDisplay;
-
-    /// <summary>
-    /// The distance walked, in whole units, of a world position from the level's start at z 0.
-    /// </summary>
-    public int GetDistanceForWorldPosition(float z)
-    {
-        return Mathf.FloorToInt(z);
-    }
-
     /// <summary>
     /// A run starts with the mission left active by the last one, or else with a new one.
     /// </summary>
@@ -329,28 +323,30 @@ public class Game : MonoBehaviour
         }
     }
 
-    // World select and holiday gifts (issue 11): the screens, the prize machine, the level being
-    // loaded, where the character starts and where the main menu's camera looks.
-    public WorldSelectMenu worldSelectMenu;
-    public CharacterLauncherMachine launcherMachine;
-    public PersistentLevelChunkPlacer levelChunks;
-    public float unscaledTimeOfLevelLoad { get; private set; }
-    public static Vector3 startCharacterOffset = Vector3.zero;
-    public float characterSpawnOffsetInChunk;
-    public Vector3 mainMenuCameraLookat;
+    /// <summary>
+    /// Starts a new run: this run's stats are reset and the scene is loaded afresh.
+    /// </summary>
+    public void ReloadScene()
+    {
+        thisGame.Reset();
+        SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
+    }
 
-    public bool HasPlayerStartedStepping { get { return BiPed.Instance != null && BiPed.Instance.HasStartedStepping; } }
+    /// <summary>
+    /// The colour of a combo of that many steps; long combos keep the last colour.
+    /// </summary>
+    public Color GetColorForCombo(int combo)
+    {
+        return comboColours[Mathf.Clamp(combo, 0, comboColours.Length - 1)];
+    }
 
-    // The gift shop's menu, put in the scene by the shop at start.
-    public Yodo1ShopSelectMenu yodo1ShopSelectMenu;
-
-    // Prize machine (issue 10): the ad manager, the camera's usual drag, acceleration and field of
-    // view, and whether a screen change runs with the world already in (the machine is then out).
-    public Yodo1AdManager yodo1AdManager;
-    public float cameraDrag = 0.8f;
-    public float cameraAcceleration = 5f;
-    public float defaultFieldOfView = 60f;
-    public bool transitionWithWorldAlreadyIn;
+    /// <summary>
+    /// The distance walked, in whole units, of a world position from the level's start at z 0.
+    /// </summary>
+    public int GetDistanceForWorldPosition(float z)
+    {
+        return Mathf.FloorToInt(z);
+    }
 
     /// <summary>
     /// Coins collected at a position fly to the destination's counter, one every timeBetweenCoins
@@ -378,13 +374,6 @@ public class Game : MonoBehaviour
             }
         }
     }
-
-    // Character select turntable (issue 9): input held back from the screens, and a run's end (a
-    // run ends only with the player's death).
-    public static bool BlockInput;
-    public bool HasEndedGame { get { return HasPlayerDied; } }
-
-    bool isInActivityWorld { get { return yodo1Control.isActiveActivity && World.Instance.isActivityWorldType(WorldType.AllWorlds); } }
 
     /// <summary>
     /// A scored paver's coin (a bag holds ten) is collected; in the activity's world it is a present.

@@ -89,6 +89,6 @@ public class Ground
         return movement;
     }
 
-    // Level chunks (issue 7): coins may lie on this ground's pavers.
+    // Coins may lie on this ground's pavers.
     public bool allowCoins = true;
 }

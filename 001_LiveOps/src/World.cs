@@ -51,8 +51,6 @@ public class World : MonoBehaviour
         Instance = this;
     }
 
-    /// <summary>
-    /// True for the timed activity's world; AllWorlds asks about the world selected to play.
     // Where the active mission's distance counts from in this world, and the distance of the last
     // checkpoint reached in it.
     public InventoryItem MissionDistance
@@ -65,7 +63,7 @@ public class World : MonoBehaviour
         get { return Inventory.Instance.GetItem("LastCheckpointDistance" + (int)worldType); }
     }
 
-    // World select (issue 11): the list of worlds, what the menu shows of each, its unlock state.
+    // The list of worlds, what the menu shows of each, its unlock state.
 
     /// <summary>
     /// A world's lighting through the day; the world select menu shows its midday.
@@ -145,8 +143,9 @@ public class World : MonoBehaviour
     }
 
     /// <summary>
-    /// AllWorlds asks about the world selected to play: the one loaded, and already the next one
-    /// while world select's play reloads the scene (Yodo1ActivityControl.restart runs then).
+    /// True for the timed activity's world. AllWorlds asks about the world selected to play: the one
+    /// loaded, and already the next one while world select's play reloads the scene
+    /// (Yodo1ActivityControl.restart runs then).
     /// </summary>
     public bool isActivityWorldType(WorldType type)
     {
@@ -180,7 +179,7 @@ public class World : MonoBehaviour
         get { return !HasBeenSeen && IsUnlocked(); }
     }
 
-    // Level chunks (issue 7): pavers left undrawn, the checkpoint's tagged asset, where it stands
+    // Pavers left undrawn, the checkpoint's tagged asset, where it stands
     // on its paver and the distance before which none spawn, the race track's opponent lanes.
     public bool noPaverDrawing;
     public string checkpointAsset = "Checkpoint";
