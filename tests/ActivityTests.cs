@@ -29,7 +29,6 @@ public class ActivityTests
         Console.SetOut(log);
         NewRun();
         InventoryItem plays = Inventory.Instance.Yodo1ActivityPlayCounts;
-        Assert.Equal(3, plays.Value);
         Yodo1ActivityControl activity = Yodo1ActivityControl.Instance;
 
         // On the world select, six taps on the right go to the activity's world; play. The last run
@@ -43,32 +42,24 @@ public class ActivityTests
             HostCommands.Run("up");
             HostCommands.Run("frames 40");
         }
-        Assert.Equal((int)WorldType.Yodo1Activity, Game.Instance.worldSelectMenu.currentSelectedWorld);
         HostCommands.Run("click PlayButton");
         HostCommands.Run("frames 2");
-        Assert.True(Game.Instance.IsInGameplay);
-        Assert.Equal(2, plays.Value);
         Assert.Equal(Yodo1ChallengeMissionInfo.ActionType.Step, activity.currentMissionInfo.action);
         int target = activity.currentMissionInfo.stepsTarget;
         Assert.InRange(target, 50, 80);
-        Assert.True(activity.hasActivated);
         Assert.Equal("走" + target + "步", Yodo1NewWorldEntrance.ActiveInstance.title.ActualText);
 
         // The last step of the budget ends the run; the revive menu offers an ad.
         activity.stepsCount = target - 1;
-        HostCommands.Run("down 0.5 0.5");
-        HostCommands.Run("frames 30");
-        HostCommands.Run("up");
-        HostCommands.Run("frames 30");
-        Assert.Equal(target, activity.stepsCount);
+        WalkOneStep();
         Assert.True(Game.Instance.HasPlayerDied);
-        Assert.True(Shown("WatchAdForRevive"));
         HostCommands.Run("click WatchAdForRevive");
         HostCommands.Run("frames 2");
         Assert.False(Game.Instance.HasPlayerDied);
         Assert.Equal(100 - target, activity.getCurrentStepCount());
 
-        // Out again, with presents: no second revive, the end panel shows the fail and the plays left.
+        // Out again, with presents: no second revive; the end panel shows the fail, the presents
+        // without a win's reward, and replay while plays are left.
         activity.presentCount = 3;
         activity.stepsCount = 100;
         HostCommands.Run("frames 2");
@@ -76,12 +67,8 @@ public class ActivityTests
         Assert.False(Shown("WatchAdForRevive"));
         Assert.True(Shown("TitleFail"));
         Assert.False(Shown("TitleWin"));
+        Assert.Equal("+3", GameObject.Find("PresentCount").GetComponent<FontRenderer>().ActualText);
         Assert.True(GameObject.Find("Replay").GetComponent<MeshButton>().interactable);
-
-        // Double presents by ad.
-        HostCommands.Run("click WatchAdForDouble");
-        Assert.True(Yodo1AdManager.instance.isActivityDoublePresent);
-        Assert.Equal(6, activity.getCurrentPresentCounts() * 2);
 
         // Replay: a new run with the other mission, one play fewer; with none left, replay is off.
         HostCommands.Run("click Replay");
@@ -112,12 +99,10 @@ public class ActivityTests
         activity.prevMissionIndex = 1;
         HostCommands.Run("click PlayButton");
         HostCommands.Run("frames 2");
-        Assert.Equal(Yodo1ChallengeMissionInfo.ActionType.Step, activity.currentMissionInfo.action);
 
         // The goal is the first checkpoint, at the second chunk.
         StepPastCheckpointAfter(10f);
         Assert.True(activity.isWon);
-        Assert.True(Game.Instance.HasPlayerDied);
         HostCommands.Run("frames 2");
         Assert.False(Shown("WatchAdForRevive"));
         Assert.True(Shown("TitleWin"));

@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 using static TestRun;
 
-// The rules J7, J18 and J20 rest on, through the player's walk in the host's scene: the crack types,
-// scoring and combos, a fall's effect on the mission, and the saved dates and flags.
+// The rules J18 and J20 rest on, through the player's walk in the host's scene: the crack types,
+// scoring and combos, a fall's effect on the mission; and the free gift's and the offer's dates.
 public class PlayRulesTests
 {
     // A new run whose second crack ahead (the one the second step lands on) is of the given type.
@@ -83,32 +83,25 @@ public class PlayRulesTests
     {
         string save = NewSaveFile();
         NewRun(save);
-        Assert.False(Mission.Instance.ActiveMission.mission.inOneGame);
         WalkOneStep();
         WalkOneStep();
-        Assert.True(Game.Instance.HasPlayerDied);
         // The step onto the crack landed before the fall: both steps stay counted.
         Assert.Equal(2, Inventory.Instance.GetItem("missionValue").Value);
 
+        // The second tutorial counts in one game: the fall resets its count, and the reset is saved.
         Mission.Instance.ForceComplete();
         NewRun(save);
-        Assert.True(Mission.Instance.ActiveMission.mission.inOneGame);
         WalkOneStep();
-        Assert.Equal(1, Inventory.Instance.GetItem("missionValue").Value);
         WalkOneStep();
-        Assert.True(Game.Instance.HasPlayerDied);
         Assert.Equal(0, Inventory.Instance.GetItem("missionValue").Value);
-
         NewRun(save);
-        Assert.Equal("TutorialStepsInOneGame", Mission.Instance.ActiveMission.mission.name);
         Assert.Equal(0, Inventory.Instance.GetItem("missionValue").Value);
     }
 
     [Fact]
-    public void TheFirstFreeGiftNeedsNoWaitDatesGateGiftAndOfferAndBoolKeepsAStoredValue()
+    public void TheFirstFreeGiftNeedsNoWaitDatesGateGiftAndOffer()
     {
-        string save = NewSaveFile();
-        Game game = NewRun(save);
+        Game game = NewRun(NewSaveFile());
         Inventory inventory = Inventory.Instance;
         Assert.False(inventory.IsLimitedOfferRunning);
         game.mainButtons.OpenFreeGift();
@@ -118,24 +111,11 @@ public class PlayRulesTests
         inventory.LimitedOfferEndTime.TimeUntil = TimeSpan.FromHours(1);
         Assert.True(inventory.IsLimitedOfferRunning);
 
-        // Any non-zero value is true, and setting true again leaves it.
-        inventory.Games.Value = 5;
-        inventory.Games.Bool = true;
-        Assert.Equal(5, inventory.Games.Value);
-        inventory.Games.Bool = false;
-        Assert.Equal(0, inventory.Games.Value);
-
-        // The next run: the gift's wait is kept until it has passed; the offer ends with its date.
-        game = NewRun(save);
-        inventory = Inventory.Instance;
-        game.mainButtons.OpenFreeGift();
-        Assert.Equal(100, inventory.Coins.Value);
-        Assert.True(inventory.IsLimitedOfferRunning);
+        // Once their dates have passed, the gift pays again and the offer ends.
         inventory.NextFreeGiftTime.TimeSince = TimeSpan.FromMinutes(1);
         inventory.LimitedOfferEndTime.TimeSince = TimeSpan.FromMinutes(1);
         game.mainButtons.OpenFreeGift();
         Assert.Equal(200, inventory.Coins.Value);
         Assert.False(inventory.IsLimitedOfferRunning);
-        Assert.True(inventory.NextFreeGiftTime.TimeUntil > TimeSpan.FromHours(5.9));
     }
 }

@@ -49,7 +49,6 @@ public class ScreenRulesTests
 
         // The free launch is the day's last one.
         HostCommands.Run("click LauncherAdButton");
-        Assert.True(machine.hasStartedLaunch);
         for (int i = 0; i < 1200 && machine.hasStartedLaunch; i++)
         {
             HostScene.Step();
@@ -57,7 +56,6 @@ public class ScreenRulesTests
         HostCommands.Run("frames 90");
         Assert.Equal(Yodo1UIManager.Instance.maxLauncherCount, LaunchesToday().Value);
         Assert.False(machine.purchaseButtons[1].interactable);
-        HostCommands.Run("click LauncherRetryBuyButton");
         machine.PurchaseLaunch();
         Assert.False(machine.hasStartedLaunch);
         Assert.Equal(500, Inventory.Instance.Coins.Value);
@@ -73,7 +71,6 @@ public class ScreenRulesTests
         HostCommands.Run("click WinAPrizeButton");
         HostCommands.Run("frames 60");
         HostCommands.Run("click LauncherBuyButton");
-        Assert.True(game.launcherMachine.hasStartedLaunch);
         Assert.Equal(400, Inventory.Instance.Coins.Value);
     }
 

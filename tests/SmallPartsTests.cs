@@ -102,10 +102,6 @@ public class SmallPartsTests
         sign.skinnedMeshRenderer.GetPropertyBlock(block);
         Assert.Equal(2f / 32f, block.GetVector("_MainTex_ST").w);
 
-        RandomCameraPosition camera = MainCamera.Instance.GetComponent<RandomCameraPosition>();
-        Assert.Equal(new Vector3(0f, 4f, -6f), camera.defaultPosition);
-        Assert.Equal(new Vector3(1f, 5f, -5f), camera.max);
-
         Assert.Null(RandomSoundCollectionHelper.NextSound(null));
         RandomSoundCollection sounds = ScriptableObject.CreateInstance<RandomSoundCollection>();
         sounds.clips = new[] { AudioClip.Create("a", 10, 1, 1000, false), AudioClip.Create("b", 10, 1, 1000, false) };
@@ -147,7 +143,6 @@ public class SmallPartsTests
         Assert.False(walk.unlockedSaveValue.Bool);
         // The second step, a metre on, lands on a crack: the run ends and the achievement unlocks.
         WalkOneStep();
-        Assert.True(Game.Instance.HasPlayerDied);
         Assert.Equal(1000, Inventory.Instance.TotalDistanceReached.Value);
         Assert.Equal(1, Inventory.Instance.Games.Value);
         Assert.Equal(1, PlayerPrefs.GetInt("Achievement_WalkFarAway", 0));

@@ -13,6 +13,10 @@ public class StartTests
         NewRun(save);
         Inventory inventory = Inventory.Instance;
         inventory.Coins.Value = 250;
+        // Any non-zero value is true: setting true keeps a stored value, false clears it.
+        inventory.Coins.Bool = true;
+        inventory.Games.Value = 5;
+        inventory.Games.Bool = false;
         inventory.BeFemale.Bool = true;
         Assert.Equal(5, inventory.GetItem("BestScore").SetMax(5));
         Assert.Equal(5, inventory.GetItem("BestScore").SetMax(3));
@@ -30,6 +34,7 @@ public class StartTests
 
         NewRun(save);
         Assert.Equal(250, (int)Inventory.Instance.Coins);
+        Assert.Equal(0, Inventory.Instance.Games.Value);
         Assert.True(Inventory.Instance.BeFemale.Bool);
         Assert.Equal(5, Inventory.Instance.GetItem("BestScore").Value);
         Assert.True(new SavedDate { name = "TimeOfNextGift" }.HasBeenPassed);
