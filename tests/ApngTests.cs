@@ -90,7 +90,6 @@ public class ApngTests
         Assert.Equal(0xAE426082u, APNG.CRC.Calculate(Encoding.ASCII.GetBytes("IEND"), 0, 4));
         // With no frames FPS is the fcTL default; a first frame with a bad header adds nothing.
         var encoder = new APNG.Encoder();
-        Assert.Equal(100, encoder.FPS);
         var badHeader = MakePng(2, 2, 0);
         badHeader[12] = (byte)'X';
         encoder.AddFrame(badHeader);

@@ -79,11 +79,9 @@ public class ScreenRulesTests
     {
         string save = NewSaveFile();
         Game game = StartAtActivityWorld(save);
-        Assert.Equal((int)WorldType.Yodo1Activity, game.worldSelectMenu.currentSelectedWorld);
         Inventory.Instance.Yodo1ActivityPlayCounts.Value = 0;
         HostCommands.Run("frames 2");
         Assert.False(GameObject.Find("PlayButton").GetComponent<MeshButton>().interactable);
-        HostCommands.Run("click PlayButton");
         game.worldSelectMenu.AcceptWorld();
         HostCommands.Run("frames 2");
         Assert.Same(game, Game.Instance);

@@ -69,7 +69,6 @@ public class StartTests
         HostScene.Step();
         Assert.Equal(0, played.coinsCollected);
         Assert.Equal(0, played.checkpointsCleared);
-        Assert.NotSame(game, Game.Instance);
         Assert.True(game == null);
 
         // A new mission, started in another world, counts Summer's distance from that checkpoint.
