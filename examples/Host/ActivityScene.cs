@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using static HostScene;
 
 /// <summary>
-/// The timed activity's part of the scene: the publisher's settings (activity on), the ad manager,
+/// The timed activity's part of the scene: the publisher's settings (activity on),
 /// the score, the main menu's buttons, world select's costumes button, the start countdown, the places under the Game root that the
 /// activity's screens go to, and its prefabs registered under the Resources paths it loads: the
 /// end panel (its buttons call the panel's methods, as the inspector wires them), the
@@ -15,25 +15,13 @@ public static class ActivityScene
     public static void Build(Game game)
     {
         GameObject root = game.gameObject;
-        if (game.yodo1Control == null)
-        {
-            game.yodo1Control = root.AddComponent<Yodo1Control>();
-        }
         game.yodo1Control.isActiveActivity = true;
         // The activity runs for another week.
         game.yodo1Control.activityEndTime = UnbiasedTime.Now.Date.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-        if (Yodo1AdManager.instance == null)
-        {
-            root.AddComponent<Yodo1AdManager>();
-        }
         root.AddComponent<Score>();
 
         // The camera waits where it is before a run; the main menu sits to its left.
         game.preGameCameraPosition = MainCamera.InstancePos;
-        if (game.mainButtons == null)
-        {
-            game.mainButtons = new GameObject("MainButtons").AddComponent<MainButtons>();
-        }
         game.mainButtons.mainMenuCanvas = Child(game.mainButtons.transform, "MainMenuCanvas");
         game.mainButtons.mainMenuCanvas.position = game.preGameCameraPosition + new Vector3(-10f, 0f, 0f);
         // World select's costumes button, which the activity colours.
@@ -120,11 +108,6 @@ public static class ActivityScene
             activity.currentMissionInfo.action, left, Inventory.Instance.Yodo1ActivityPlayCounts.Value,
             view.reviveMenuCounter.gameObject.activeInHierarchy ? Shown(view.reviveTitle) + " " + Shown(view.reviveContent) : "-",
             view.specialButtons.gameObject.activeInHierarchy ? panel + Shown(view.hightHeelledCount) + " " + Shown(view.playCount) : "-", activity.presentCount);
-    }
-
-    static string Shown(FontRenderer text)
-    {
-        return text.ActualText ?? (text.translationKey != null ? text.translationKey.Translation : "");
     }
 
     // Prefabs wait under an inactive holder, so they neither run nor show; their copies are active.

@@ -80,6 +80,17 @@ public static class HostScene
         return button;
     }
 
+    // A text as it is drawn, "-" when hidden (itself, or with a parent when inHierarchy).
+    public static string Shown(FontRenderer text, bool inHierarchy = false)
+    {
+        if (text == null || !(inHierarchy ? text.gameObject.activeInHierarchy : text.gameObject.activeSelf))
+        {
+            return "-";
+        }
+        string shown = text.ActualText ?? (text.translationKey != null ? text.translationKey.Translation : "");
+        return shown.Replace("{0}", text.stringToInsert ?? text.numberToInsert.ToString(System.Globalization.CultureInfo.InvariantCulture));
+    }
+
     public static Material NewMaterial(string name)
     {
         return new Material(Shader.Find("Standard")) { name = name };

@@ -13,19 +13,9 @@ public static class LauncherScene
 {
     public static void Build(Game game)
     {
-        if (game.yodo1Control == null)
-        {
-            game.yodo1Control = game.gameObject.AddComponent<Yodo1Control>();
-        }
-        game.yodo1AdManager = Object.FindObjectOfType<Yodo1AdManager>();
-        if (game.yodo1AdManager == null)
-        {
-            game.yodo1AdManager = game.gameObject.AddComponent<Yodo1AdManager>();
-        }
-        if (game.mainButtons == null)
-        {
-            game.mainButtons = new GameObject("MainButtons").AddComponent<MainButtons>();
-        }
+        game.yodo1Control = game.gameObject.AddComponent<Yodo1Control>();
+        game.yodo1AdManager = game.gameObject.AddComponent<Yodo1AdManager>();
+        game.mainButtons = new GameObject("MainButtons").AddComponent<MainButtons>();
         Button(game.mainButtons.transform, "WinAPrizeButton", () => Game.Instance.mainButtons.WinAPrizeButtonPressed());
 
         GameObject go = new GameObject("PrizeMachine");

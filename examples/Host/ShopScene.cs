@@ -15,33 +15,9 @@ public static class ShopScene
         ui.transform.SetParent(game.rootTransform, false);
         ui.yodo1ReviveButton = Button(ui.transform, "ReviveButton", () => Game.Instance.yodo1ShopSelectMenu.yodo1StartReviveButton()).gameObject;
         ui.yodo1ReviveButton.SetActive(false);
-        // The shop picks through the main camera, tagged as in Unity.
-        if (Camera.main == null && MainCamera.Instance != null)
-        {
-            MainCamera.Instance.gameObject.tag = "MainCamera";
-        }
         // At the game's start the shop reads the publisher's settings and puts its button in the
         // world select, the main menu's bottom row and the turntable's bottom row.
-        if (game.yodo1Control == null)
-        {
-            game.yodo1Control = game.gameObject.AddComponent<Yodo1Control>();
-        }
-        if (game.worldSelectMenu != null && game.worldSelectMenu.buttonsContainer == null)
-        {
-            game.worldSelectMenu.buttonsContainer = Child(game.worldSelectMenu.transform, "ButtonsContainer");
-        }
-        if (game.mainButtons == null)
-        {
-            game.mainButtons = new GameObject("MainButtons").AddComponent<MainButtons>();
-        }
-        if (game.mainButtons.bottomButtons == null)
-        {
-            game.mainButtons.bottomButtons = Child(game.mainButtons.transform, "BottomButtons");
-        }
-        if (game.characterTurnTable != null && game.characterTurnTable.bottomButtons == null)
-        {
-            game.characterTurnTable.bottomButtons = Child(game.characterTurnTable.transform, "BottomButtons").gameObject;
-        }
+        game.mainButtons.bottomButtons = Child(game.mainButtons.transform, "BottomButtons");
         if (Resources.Load<GameObject>("Valdedor/UI/Shop/ShopSelectMenu") != null)
         {
             return;
@@ -121,11 +97,6 @@ public static class ShopScene
         }
         return string.Format(CultureInfo.InvariantCulture, "shop: pack {0}/{1} price={2} title={3} desc={4} limit={5}",
             menu.currentSelectedShop, menu.maxScrollIndex, Shown(menu.priceText), Shown(menu.shopTitle), Shown(menu.shopDesc), Shown(menu.limitShopDesc));
-    }
-
-    static string Shown(FontRenderer text)
-    {
-        return text.gameObject.activeSelf ? text.ActualText : "-";
     }
 
     static GameObject Hidden(Transform parent, string name)

@@ -87,27 +87,18 @@ public static class TurntableScene
         }
 
         // The game's font, which the arrows are drawn with.
-        if (PCFFont.Instance == null)
-        {
-            PCFFont font = new GameObject("PCFFont").AddComponent<PCFFont>();
-            font.sharedMaterial = NewMaterial("Font");
-        }
+        PCFFont font = new GameObject("PCFFont").AddComponent<PCFFont>();
+        font.sharedMaterial = NewMaterial("Font");
         GlobalReferences refs = GlobalReferences.Instance;
         refs.UIButtonPickMalesIcon = new Mesh { name = "PickMales" };
         refs.UIButtonPickFemalesIcon = new Mesh { name = "PickFemales" };
-        refs.UIButtonPlayIcon = refs.UIButtonPlayIcon ?? new Mesh { name = "Play" };
-        refs.UIButtonShopIcon = refs.UIButtonShopIcon ?? new Mesh { name = "Shop" };
 
         go.SetActive(true);
         game.characterTurnTable = table;
 
         // The world select's costumes button (the activity's part puts it there) also notes where
         // character select was opened from.
-        Transform costumes = game.worldSelectMenu != null ? game.worldSelectMenu.buttonsContainer.Find("Costumes") : null;
-        if (costumes != null)
-        {
-            costumes.GetComponent<MeshButton>().onClick.AddListener(() => table.enteredFromWorldSelect = true);
-        }
+        game.worldSelectMenu.buttonsContainer.Find("Costumes").GetComponent<MeshButton>().onClick.AddListener(() => table.enteredFromWorldSelect = true);
     }
 
     /// <summary>
@@ -136,14 +127,5 @@ public static class TurntableScene
             : button.fontRenderers[0].enabled ? "Buy " + button.fontRenderers[0].ActualText : "Buy";
         return string.Format(CultureInfo.InvariantCulture, "turntable: rows{0} saved={1} female={2} name={3} locked={4} button={5}",
             rows, saved, Inventory.Instance.BeFemale.Bool, Shown(table.selectedCharacterFont), Shown(table.shownPurchasableSliceTypesFont), buttonText);
-    }
-
-    static string Shown(FontRenderer text)
-    {
-        if (!text.gameObject.activeSelf)
-        {
-            return "-";
-        }
-        return text.ActualText ?? (text.translationKey != null ? text.translationKey.Translation : "");
     }
 }

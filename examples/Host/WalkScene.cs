@@ -12,10 +12,6 @@ public static class WalkScene
     public static void Build(Game game)
     {
         game.stickerEditorMenu = new GameObject("StickerEditorMenu").AddComponent<StickerEditorMenu>();
-        if (GlobalReferences.Instance == null)
-        {
-            new GameObject("GlobalReferences").AddComponent<GlobalReferences>();
-        }
         GlobalReferences refs = GlobalReferences.Instance;
         refs.characterMaterial = WhiteMaterial("No Name");
         refs.footEffectMaterial = WhiteMaterial("FootEffect");

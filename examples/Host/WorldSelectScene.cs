@@ -7,8 +7,7 @@ using static HostScene;
 /// <summary>
 /// The world select's and the holiday gifts' part of the scene: the worlds (prefabs under Resources
 /// "Worlds", one per WorldType, the activity's last), the main camera in front of them, the world
-/// select screen and the holiday menu with their inspector fields and buttons, and what they use
-/// on the Game object (publisher settings, ad manager, main buttons, prize machine).
+/// select screen and the holiday menu with their inspector fields and buttons.
 /// </summary>
 public static class WorldSelectScene
 {
@@ -22,24 +21,6 @@ public static class WorldSelectScene
 
     public static void Build(Game game)
     {
-        GameObject root = game.gameObject;
-        if (game.yodo1Control == null)
-        {
-            game.yodo1Control = root.AddComponent<Yodo1Control>();
-        }
-        if (Yodo1AdManager.instance == null)
-        {
-            root.AddComponent<Yodo1AdManager>();
-        }
-        if (game.mainButtons == null)
-        {
-            game.mainButtons = new GameObject("MainButtons").AddComponent<MainButtons>();
-        }
-        if (game.launcherMachine == null)
-        {
-            game.launcherMachine = new GameObject("LauncherMachine").AddComponent<CharacterLauncherMachine>();
-            game.launcherMachine.gameObject.SetActive(false);
-        }
         GlobalReferences refs = GlobalReferences.Instance;
         refs.UIButtonPlayIcon = new Mesh { name = "PlayIcon" };
         refs.UIButtonShopIcon = new Mesh { name = "ShopIcon" };
@@ -189,9 +170,9 @@ public static class WorldSelectScene
             WorldSelectMenu menu = game.worldSelectMenu;
             Transform priceLabel = menu.playButton.transform.Find("Text");
             return string.Format(CultureInfo.InvariantCulture, "worlds: {0} title={1} info={2} play={3} price={4}",
-                Shown(menu.worldCounterText), Shown(menu.worldTitleText), Shown(menu.worldInfoText),
+                Shown(menu.worldCounterText, true), Shown(menu.worldTitleText, true), Shown(menu.worldInfoText, true),
                 menu.playButton.icon != null ? menu.playButton.icon.name : "none",
-                priceLabel != null ? Shown(priceLabel.GetComponent<FontRenderer>()) : "-");
+                priceLabel != null ? Shown(priceLabel.GetComponent<FontRenderer>(), true) : "-");
         }
         if (game != null && game.IsInHolidayMenu && holiday != null)
         {
@@ -207,16 +188,5 @@ public static class WorldSelectScene
                 gifts, Shown(nextGift), Shown(daysLeft), buyAll.activeSelf ? Shown(price) : "-", Inventory.Instance.Coins.Value);
         }
         return null;
-    }
-
-    // A text as it is drawn, "-" when hidden.
-    static string Shown(FontRenderer text)
-    {
-        if (text == null || !text.gameObject.activeInHierarchy)
-        {
-            return "-";
-        }
-        string shown = text.ActualText ?? (text.translationKey != null ? text.translationKey.Translation : "");
-        return shown.Replace("{0}", text.stringToInsert ?? text.numberToInsert.ToString(CultureInfo.InvariantCulture));
     }
 }
