@@ -44,7 +44,7 @@ public static class HostScene
         LauncherScene.Build(game);
         WorldSelectScene.Build(game);
         ActivityScene.Build(game);
-        // Last: the shop puts its buttons in the screens built before it.
+        // The shop puts its buttons in the screens built before it.
         ShopScene.Build(game);
         TurntableScene.Build(game);
         PartsScene.Build(game);
