@@ -235,15 +235,15 @@ public class Game : MonoBehaviour
         Yodo1UIManager ui = Yodo1UIManager.Instance;
         ui.updateYodo1ReviveButton(HasPlayerDied && IsInGameplay && !World.Instance.isActivityWorldType(WorldType.AllWorlds)
             && (!ui.Yodo1ReviveTime.HasBeenPassed || ui.Yodo1ReviveCount.Value > 0));
-        if (characterTurnTable != null && (IsInCharacterSelect || characterSelectMenuAmount > 0f))
-        {
-            // The camera looks at the turntable while it is shown.
-            MainCamera.InstancePos = characterTurnTable.desiredCameraPosition;
-            MainCamera.Instance.transform.rotation = Quaternion.LookRotation(characterTurnTable.desiredCameraLookat - characterTurnTable.desiredCameraPosition);
-        }
-        // Every frame: while closed, the turntable's rows follow the saved selection.
         if (characterTurnTable != null)
         {
+            if (IsInCharacterSelect || characterSelectMenuAmount > 0f)
+            {
+                // The camera looks at the turntable while it is shown.
+                MainCamera.InstancePos = characterTurnTable.desiredCameraPosition;
+                MainCamera.Instance.transform.rotation = Quaternion.LookRotation(characterTurnTable.desiredCameraLookat - characterTurnTable.desiredCameraPosition);
+            }
+            // Every frame: while closed, the turntable's rows follow the saved selection.
             characterTurnTable.UpdateTurntable();
         }
         if (worldSelectMenu != null)
@@ -282,7 +282,7 @@ public class Game : MonoBehaviour
     {
         Yodo1ActivityControl activity = Yodo1ActivityControl.Instance;
         activity.RefreshActivityEndView();
-        if (!yodo1Control.isActiveActivity || !World.Instance.isActivityWorldType(WorldType.AllWorlds))
+        if (!isInActivityWorld)
         {
             return;
         }
