@@ -104,6 +104,10 @@ public class ActivityTests
         StepPastCheckpointAfter(10f);
         Assert.True(activity.isWon);
         HostCommands.Run("frames 2");
+        // The clock holds on the end panel.
+        int clock = activity.fixedFrameCount;
+        HostCommands.Run("frames 60");
+        Assert.Equal(clock, activity.fixedFrameCount);
         Assert.False(Shown("WatchAdForRevive"));
         Assert.True(Shown("TitleWin"));
         Assert.True(Shown("Yodo1MissionDisplay(Clone)"));

@@ -263,7 +263,11 @@ public class Game : MonoBehaviour
         {
             BiPed.Instance.FixedUpdate();
         }
-        Yodo1ActivityControl.Instance.fixedFrameCountUpdate();
+        // The activity's clock holds while the player is down: revive menu, ad, reversal, end panel.
+        if (!HasPlayerDied)
+        {
+            Yodo1ActivityControl.Instance.fixedFrameCountUpdate();
+        }
     }
 
     void LateUpdate()
