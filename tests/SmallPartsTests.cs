@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using Xunit;
 using static TestRun;
 
@@ -42,36 +41,35 @@ public class SmallPartsTests
         Assert.Equal(1, clicks);
         Assert.Equal(volume == 0 ? 1 : 0, Item("MusicVolume"));
 
-        // Escape reaches a back button through Game.
-        HostCommands.Run("state CharacterSelect");
-        HostCommands.Run("frames 60");
-        HostCommands.Run("key Escape");
-        HostCommands.Run("frames 2");
-        Assert.False(Game.Instance.IsInCharacterSelect);
+        // Escape reaches the shown screen's back button through Game; in play there is none.
+        foreach (MenuState screen in new[] { MenuState.CharacterSelect, MenuState.Yodo1ShopSelect, MenuState.HolidayMenu, MenuState.LauncherSelect, MenuState.Gameplay })
+        {
+            HostCommands.Run("state " + screen);
+            HostCommands.Run("frames 60");
+            HostCommands.Run("key Escape");
+            HostCommands.Run("frames 2");
+            Assert.Equal(MenuState.Gameplay, Game.Instance.menuState);
+        }
     }
 
     [Fact]
     public void J15_ShopSwitchShowsTheOtherPagesButtonAndCallsBack()
     {
         NewRun(NewSaveFile());
-        Yodo1ShopSwtich shopSwitch = new GameObject("ShopSwitch").AddComponent<Yodo1ShopSwtich>();
-        shopSwitch.coinButton = new GameObject("Coin", typeof(RectTransform)).AddComponent<MeshButton>();
-        shopSwitch.giftButton = new GameObject("Gift", typeof(RectTransform)).AddComponent<MeshButton>();
-        shopSwitch.giftButton.onClick.AddListener(shopSwitch.OnGiftPressed);
-        int calls = 0;
-        shopSwitch.onLaterExecuteCallBack.AddListener(() => calls++);
-        HostScene.Step();
+        HostCommands.Run("state Yodo1ShopSelect");
+        HostCommands.Run("frames 30");
+        Yodo1ShopSwtich shopSwitch = Game.Instance.yodo1ShopSelectMenu.GetComponentInChildren<Yodo1ShopSwtich>();
+        bool giftPageSeen = false;
+        shopSwitch.onLaterExecuteCallBack.AddListener(() => giftPageSeen = shopSwitch.IsShopType(Yodo1ShopSwtich.Yodo1ShopType.Gift));
         Assert.False(shopSwitch.coinButton.gameObject.activeSelf);
 
-        HostCommands.Run("click Gift");
-        Assert.Equal(1, calls);
-        Assert.True(shopSwitch.IsShopType(Yodo1ShopSwtich.Yodo1ShopType.Gift));
+        HostCommands.Run("click ShopGiftPageButton");
+        Assert.True(giftPageSeen);
         Assert.True(shopSwitch.coinButton.gameObject.activeSelf);
         Assert.False(shopSwitch.giftButton.gameObject.activeSelf);
 
-        shopSwitch.OnCoinPressed();
-        HostScene.Step();
-        Assert.Equal(2, calls);
+        HostCommands.Run("click ShopCoinPageButton");
+        Assert.False(giftPageSeen);
         Assert.True(shopSwitch.giftButton.gameObject.activeSelf);
     }
 
@@ -111,24 +109,38 @@ public class SmallPartsTests
         Assert.Same(next, sounds.NextSound());
     }
 
-    [Fact]
-    public void J16_PanelFocusesItsInitialChildOnceOnTV()
+    static string Selected()
     {
-        NewRun(NewSaveFile());
-        GameObject panel = new GameObject("Panel");
-        GameObject first = new GameObject("First");
-        GameObject second = new GameObject("Second");
-        first.transform.SetParent(panel.transform, false);
-        second.transform.SetParent(panel.transform, false);
-        first.AddComponent<Button>();
-        second.AddComponent<Button>();
-        panel.AddComponent<FocusChildSelectableWhenEnabled>().initial = second;
-        HostScene.Step();
-        Assert.Null(EventSystem.current.currentSelectedGameObject);
+        GameObject selected = EventSystem.current.currentSelectedGameObject;
+        return selected != null ? selected.name : null;
+    }
 
-        EventSystem.current.gameObject.AddComponent<TVOSInputModule>();
-        HostScene.Step();
-        Assert.Same(second, EventSystem.current.currentSelectedGameObject);
+    [Fact]
+    public void J16_OnTVTheWorldSelectAndTheShopFocusTheirFirstButton()
+    {
+        NewRun(NewSaveFile()).IsInWorldSelect = true;
+        HostCommands.Run("frames 40");
+        Assert.Null(Selected());
+
+        HostScene.IsTV = true;
+        try
+        {
+            NewRun(NewSaveFile()).IsInWorldSelect = true;
+        }
+        finally
+        {
+            HostScene.IsTV = false;
+        }
+        HostCommands.Run("frames 40");
+        Assert.Equal("PlayButton", Selected());
+        HostCommands.Run("click ShopButton(Clone)");
+        HostCommands.Run("frames 90");
+        Assert.Equal("ShopAcceptButton", Selected());
+        HostCommands.Run("click ShopBackButton");
+        HostCommands.Run("frames 60");
+        Assert.Equal("PlayButton", Selected());
+        HostCommands.Run("nav Submit");
+        Assert.True(Game.Instance.IsInGameplay);
     }
 
     [Fact]

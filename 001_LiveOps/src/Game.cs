@@ -217,6 +217,8 @@ public class Game : MonoBehaviour
 
         Time.timeScale = SteppyRemoteSettings.gameplayTimeScale;
         ScreenChangeReciever.Update();
+        // The holiday menu's back button is live only while the holiday menu is up.
+        yodo1Control.HolidayBackButton.SetActive(IsInHolidayMenu);
 
         bool withCharacter = IsInCharacterSelect || IsInStickerEditor || IsInBadgeSelect;
         bool anySelection = withCharacter || IsInWorldSelect || IsInLauncherSelect || IsInYodo1ShopSelect || IsInChallengePrepare;

@@ -10,6 +10,11 @@ public static class HostScene
 {
     static bool reloadRequested;
 
+    /// <summary>
+    /// A TV build: its EventSystem also holds the TV remote's input module.
+    /// </summary>
+    public static bool IsTV;
+
     public static Game Build()
     {
         SceneManager.LoadRequested = scene =>
@@ -24,7 +29,11 @@ public static class HostScene
             reloadRequested = true;
         };
 
-        new GameObject("EventSystem").AddComponent<EventSystem>();
+        GameObject events = new GameObject("EventSystem", typeof(EventSystem));
+        if (IsTV)
+        {
+            events.AddComponent<TVOSInputModule>();
+        }
 
         GameObject root = new GameObject("Game");
         Game game = root.AddComponent<Game>();

@@ -88,7 +88,7 @@ public static class LauncherScene
         Transform ui = machine.initialUICanvas.transform;
         MeshButton buy = Button(ui, "LauncherBuyButton", machine.PurchaseLaunch);
         game.yodo1AdManager.adButtonObj = Button(Child(ui, "LauncherAdHolder"), "LauncherAdButton", WatchAd).gameObject;
-        Button(ui, "LauncherBackButton", machine.BackPressed);
+        Button(ui, "LauncherBackButton", machine.BackPressed).respondToKey = KeyCode.Escape;
         Button(ui, "LauncherTipButton", machine.openLauncherTip);
         GameObject tip = Child(t, "LauncherTip").gameObject;
         tip.SetActive(false);

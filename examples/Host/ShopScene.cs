@@ -44,7 +44,12 @@ public static class ShopScene
         menu.countCanvasOffset = Child(menu.canvas, "CountCanvas");
         menu.boardCanvasOffset = Child(menu.canvas, "BoardCanvas");
         menu.acceptButton = Button(menu.buttonCanvasOffset, "ShopAcceptButton", () => Game.Instance.yodo1ShopSelectMenu.AcceptPressed());
-        Button(menu.buttonCanvasOffset, "ShopBackButton", () => Game.Instance.yodo1ShopSelectMenu.BackPressed());
+        menu.canvas.gameObject.AddComponent<FocusChildSelectableWhenEnabled>().initial = menu.acceptButton.gameObject;
+        Button(menu.buttonCanvasOffset, "ShopBackButton", () => Game.Instance.yodo1ShopSelectMenu.BackPressed()).respondToKey = KeyCode.Escape;
+        // The page switch shows the button of the other page: coins or gifts.
+        Yodo1ShopSwtich pages = Child(menu.buttonCanvasOffset, "ShopPageSwitch").gameObject.AddComponent<Yodo1ShopSwtich>();
+        pages.coinButton = Button(pages.transform, "ShopCoinPageButton", () => Pages().OnCoinPressed());
+        pages.giftButton = Button(pages.transform, "ShopGiftPageButton", () => Pages().OnGiftPressed());
         menu.leftArrowPos = Child(menu.buttonCanvasOffset, "LeftArrow");
         menu.rightArrowPos = Child(menu.buttonCanvasOffset, "RightArrow");
         menu.priceText = Text(menu.acceptButton.transform, "ShopPrice");
@@ -95,8 +100,15 @@ public static class ShopScene
         {
             return null;
         }
-        return string.Format(CultureInfo.InvariantCulture, "shop: pack {0}/{1} price={2} title={3} desc={4} limit={5}",
-            menu.currentSelectedShop, menu.maxScrollIndex, Shown(menu.priceText), Shown(menu.shopTitle), Shown(menu.shopDesc), Shown(menu.limitShopDesc));
+        return string.Format(CultureInfo.InvariantCulture, "shop: pack {0}/{1} price={2} title={3} desc={4} limit={5} page button={6}",
+            menu.currentSelectedShop, menu.maxScrollIndex, Shown(menu.priceText), Shown(menu.shopTitle), Shown(menu.shopDesc), Shown(menu.limitShopDesc),
+            Pages().coinButton.gameObject.activeSelf ? "coins" : "gifts");
+    }
+
+    // The shown shop's page switch (the prefab's buttons call the clone's).
+    static Yodo1ShopSwtich Pages()
+    {
+        return Game.Instance.yodo1ShopSelectMenu.GetComponentInChildren<Yodo1ShopSwtich>(true);
     }
 
     static GameObject Hidden(Transform parent, string name)

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using static HostScene;
 
 /// <summary>
@@ -50,6 +51,9 @@ public static class WorldSelectScene
         menu.playButton = Button(menu.buttonsContainer, "PlayButton", menu.AcceptWorld);
         menu.playButton.fontRenderers = new[] { Text(menu.playButton.transform, "PlayText") };
         menu.playButton.innerTransform = menu.playButton.fontRenderers[0].GetComponent<RectTransform>();
+        // On TV the remote starts on the play button.
+        menu.playButton.gameObject.AddComponent<Selectable>();
+        menu.uiCanvas.AddComponent<FocusChildSelectableWhenEnabled>().initial = menu.playButton.gameObject;
         menu.quickMatchButton = Button(menu.buttonsContainer, "QuickMatchButton", menu.StartQuickMatch);
         menu.noviceGiftObj = Button(menu.buttonsContainer, "NoviceGift", () =>
         {
@@ -143,7 +147,9 @@ public static class WorldSelectScene
         daysLeft.translationKey = new TranslationReference("LeftDays");
         Set("TimeTillEventEnd", daysLeft);
         Set("HolidayUpsellFrequency", 3);
-        game.yodo1Control.HolidayBackButton = Button(go.transform, "HolidayBack", () => holiday.IsInGameplay()).gameObject;
+        MeshButton back = Button(go.transform, "HolidayBack", () => holiday.IsInGameplay());
+        back.respondToKey = KeyCode.Escape;
+        game.yodo1Control.HolidayBackButton = back.gameObject;
         game.yodo1Control.holidayEntranceButton = Button(entranceParent, "HolidayEntrance", () => holiday.gotoHoliday()).gameObject;
         go.SetActive(true);
     }
