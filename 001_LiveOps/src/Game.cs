@@ -188,10 +188,7 @@ public class Game : MonoBehaviour
         LiveOpsDelegateManager.Instance.Init();
         LiveOpsManager.Instance.PullLiveOpsData();
         BiPed.SpawnPlayer();
-        if (characterTurnTable != null)
-        {
-            characterTurnTable.Initialise();
-        }
+        characterTurnTable.Initialise();
         StartMission();
         Yodo1ShopPropertyLiveOPS.Instance.Init();
         Yodo1ActivityControl.Instance.Initialize();
@@ -199,10 +196,7 @@ public class Game : MonoBehaviour
         Yodo1ActivityControl.Instance.fixedFrameCount = 0;
         Yodo1ActivityControl.Instance.RefreshPausePresentCounter();
         // The world select starts at the world loaded, so a replay from the end panel plays it again.
-        if (worldSelectMenu != null)
-        {
-            worldSelectMenu.currentSelectedWorld = Inventory.Instance.SelectedWorldType.Value;
-        }
+        worldSelectMenu.currentSelectedWorld = Inventory.Instance.SelectedWorldType.Value;
     }
 
     void Update()
@@ -235,21 +229,15 @@ public class Game : MonoBehaviour
         Yodo1UIManager ui = Yodo1UIManager.Instance;
         ui.updateYodo1ReviveButton(HasPlayerDied && IsInGameplay && !World.Instance.isActivityWorldType(WorldType.AllWorlds)
             && (!ui.Yodo1ReviveTime.HasBeenPassed || ui.Yodo1ReviveCount.Value > 0));
-        if (characterTurnTable != null)
+        if (IsInCharacterSelect || characterSelectMenuAmount > 0f)
         {
-            if (IsInCharacterSelect || characterSelectMenuAmount > 0f)
-            {
-                // The camera looks at the turntable while it is shown.
-                MainCamera.InstancePos = characterTurnTable.desiredCameraPosition;
-                MainCamera.Instance.transform.rotation = Quaternion.LookRotation(characterTurnTable.desiredCameraLookat - characterTurnTable.desiredCameraPosition);
-            }
-            // Every frame: while closed, the turntable's rows follow the saved selection.
-            characterTurnTable.UpdateTurntable();
+            // The camera looks at the turntable while it is shown.
+            MainCamera.InstancePos = characterTurnTable.desiredCameraPosition;
+            MainCamera.Instance.transform.rotation = Quaternion.LookRotation(characterTurnTable.desiredCameraLookat - characterTurnTable.desiredCameraPosition);
         }
-        if (worldSelectMenu != null)
-        {
-            worldSelectMenu.UpdateMenu();
-        }
+        // Every frame: while closed, the turntable's rows follow the saved selection.
+        characterTurnTable.UpdateTurntable();
+        worldSelectMenu.UpdateMenu();
     }
 
     float EaseToward(float amount, bool isIn)
