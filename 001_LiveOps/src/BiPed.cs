@@ -379,8 +379,7 @@ public class BiPed : CharacterSlice
         get { return belly != null ? belly.centerOfMassPos : currentBasePosition; }
     }
 
-    // The body and head a corpse keeps, whatever the
-    // turntable shows since.
+    // The body and head a corpse keeps, whatever the turntable shows since.
     public BodySlice forcedBodySlice;
     public HeadSlice forcedHeadSlice;
 }

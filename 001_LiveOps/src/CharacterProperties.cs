@@ -120,9 +120,9 @@ public class CharacterProperties
         }
     }
 
-    // Hidden from the list until a slice is unlocked; the
-    // slices had or missing as bit masks (bit j: slice type j); the purchase description, the
-    // selected badge (-1 none) and the product of each locked combination with its price.
+    // Hidden from the list until a slice is unlocked; the slices had or missing as bit masks
+    // (bit j: slice type j); the purchase description, the selected badge (-1 none) and the
+    // product of each locked combination with its price.
     public bool dontShowIfFullyLocked;
 
     public int unlockedCombinationIndex

@@ -105,10 +105,10 @@ public class Crack
         }
     }
 
-    // What the chunk that laid this crack put there. The paver after the
-    // crack runs from localStartPoint in its chunk, length long and width wide (scale is its
-    // size), drawn at localChunkTransformMatrix unless it draws itself or a custom object stands
-    // in for it; collision is its box.
+    // What the chunk that laid this crack put there. The paver after the crack runs from
+    // localStartPoint in its chunk, length long and width wide (scale is its size), drawn at
+    // localChunkTransformMatrix unless it draws itself or a custom object stands in for it;
+    // collision is its box.
     public class Obstacle
     {
         public class Info

@@ -82,8 +82,7 @@ public class GlobalReferences : MonoBehaviour
         Instance = this;
     }
 
-    // The characters of one rarity that the prize machine can give, in
-    // list order.
+    // The characters of one rarity that the prize machine can give, in list order.
     public class CharacterCollection
     {
         public System.Collections.Generic.List<CharacterProperties> list = new System.Collections.Generic.List<CharacterProperties>();
@@ -113,8 +112,8 @@ public class GlobalReferences : MonoBehaviour
         return collection;
     }
 
-    // The arrows' text colours, the swooshes of a switch
-    // between part and set selection, and the gender button's icons.
+    // The arrows' text colours, the swooshes of a switch between part and set selection, and the
+    // gender button's icons.
     public Color defaultTextOutline = Color.black;
     public Color coinCounterTextOutsideColor = Color.black;
     public Color coinCounterTextInsideColor = new Color(1f, 0.85f, 0.2f);
