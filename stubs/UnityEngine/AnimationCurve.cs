@@ -33,18 +33,8 @@ namespace UnityEngine
 
         public AnimationCurve(params Keyframe[] keys)
         {
-            this.keys = keys;
-        }
-
-        public Keyframe[] keys
-        {
-            get => m_Keys.ToArray();
-            set
-            {
-                m_Keys.Clear();
-                m_Keys.AddRange(value ?? Array.Empty<Keyframe>());
-                m_Keys.Sort((p, q) => p.time.CompareTo(q.time));
-            }
+            m_Keys.AddRange(keys ?? Array.Empty<Keyframe>());
+            m_Keys.Sort((p, q) => p.time.CompareTo(q.time));
         }
 
         public int length => m_Keys.Count;

@@ -3,18 +3,14 @@
 
 namespace UnityEngine
 {
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded }
+    public enum AudioDataLoadState { Unloaded, Loaded }
 
     public sealed class AudioClip : Object
     {
-        public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
         public AudioDataLoadState loadState { get; private set; } = AudioDataLoadState.Loaded;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+            new AudioClip { name = name };
 
         public bool LoadAudioData()
         {
@@ -35,11 +31,10 @@ namespace UnityEngine
 
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
-        public float time { get; set; }
         public bool isPlaying => playing && isActiveAndEnabled;
 
-        public void Play() { playing = true; time = 0f; }
+        public void Play() { playing = true; }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
-        public void Stop() { playing = false; time = 0f; }
+        public void Stop() { playing = false; }
     }
 }

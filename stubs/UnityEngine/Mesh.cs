@@ -22,7 +22,6 @@ namespace UnityEngine
 
         public Mesh() { name = ""; }
 
-        public bool isReadable { get; private set; } = true;
         public Bounds bounds { get; set; }
 
         public Vector3[] vertices { get => (Vector3[])verts.Clone(); set => verts = (Vector3[])(value ?? new Vector3[0]).Clone(); }
@@ -55,10 +54,7 @@ namespace UnityEngine
             bounds = b;
         }
 
-        public void UploadMeshData(bool markNoLongerReadable)
-        {
-            if (markNoLongerReadable) isReadable = false;
-        }
+        public void UploadMeshData(bool markNoLongerReadable) { }
 
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices, bool hasLightmapData = false)
         {

@@ -32,14 +32,12 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        internal virtual Bounds LocalBounds => new Bounds();
     }
 
     public sealed class BoxCollider : Collider
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
-        internal override Bounds LocalBounds => new Bounds(center, size);
     }
 
     public class Collision

@@ -12,7 +12,6 @@ namespace UnityEngine
         internal static readonly List<Animator> animators = new List<Animator>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
-        internal static bool inStep;
 
         internal static void Created(Component c)
         {
@@ -24,7 +23,6 @@ namespace UnityEngine
 
         public static void Step(float deltaTime)
         {
-            inStep = true;
             Time.frameCount++;
             Time.unscaledDeltaTime = deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
@@ -67,7 +65,6 @@ namespace UnityEngine
             behaviours.RemoveAll(b => b.destroyed);
             animators.RemoveAll(a => a.destroyed);
             Input.EndFrame();
-            inStep = false;
         }
 
         static void Run(string message)
@@ -88,7 +85,6 @@ namespace UnityEngine
             animators.Clear();
             coroutines.Clear();
             destroyQueue.Clear();
-            inStep = false;
             Time.Reset();
             Input.Reset();
             Resources.Reset();

@@ -15,16 +15,12 @@ namespace UnityEngine
 
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
 
-        // The maximum is excluded unless it equals the minimum; reversed bounds give (max, min].
+        // The maximum is excluded; equal or reversed bounds give the minimum.
         public static int Range(int minInclusive, int maxExclusive)
         {
             if (minInclusive < maxExclusive)
             {
                 return rng.Next(minInclusive, maxExclusive);
-            }
-            if (minInclusive > maxExclusive)
-            {
-                return maxExclusive + 1 + (int)(rng.NextInt64((long)minInclusive - maxExclusive));
             }
             return minInclusive;
         }

@@ -47,19 +47,14 @@ namespace UnityEngine
         {
             dest.values = block == null ? new Dictionary<int, object>() : new Dictionary<int, object>(block);
         }
-
-        internal virtual Mesh RenderedMesh => null;
     }
 
     public class MeshRenderer : Renderer
     {
-        internal override Mesh RenderedMesh => GetComponent<MeshFilter>()?.sharedMesh;
     }
 
     public class SkinnedMeshRenderer : Renderer
     {
-        public Mesh sharedMesh { get; set; }
-        internal override Mesh RenderedMesh => sharedMesh;
     }
 
     public sealed class MeshFilter : Component

@@ -28,7 +28,7 @@ namespace UnityEngine.UI
         public float fadeDuration { get; set; }
     }
 
-    public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, ISelectHandler, IDeselectHandler
     {
         public static List<Selectable> allSelectables { get; } = new List<Selectable>();
 
@@ -48,22 +48,7 @@ namespace UnityEngine.UI
             }
         }
 
-        protected bool isPointerInside { get; set; }
-        protected bool isPointerDown { get; set; }
-
-        public virtual bool IsInteractable()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                CanvasGroup group = t.GetComponent<CanvasGroup>();
-                if (group != null && group.enabled)
-                {
-                    if (!group.interactable) return false;
-                    if (group.ignoreParentGroups) break;
-                }
-            }
-            return m_Interactable;
-        }
+        public virtual bool IsInteractable() => m_Interactable;
 
         protected override void OnEnable()
         {
@@ -103,39 +88,16 @@ namespace UnityEngine.UI
             if (eventData.button != PointerEventData.InputButton.Left) return;
             if (IsInteractable() && m_Navigation.mode != Navigation.Mode.None && EventSystem.current != null)
                 EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-            isPointerDown = true;
         }
 
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = false;
-        }
-
-        public virtual void OnPointerEnter(PointerEventData eventData) => isPointerInside = true;
-        public virtual void OnPointerExit(PointerEventData eventData) => isPointerInside = false;
         public virtual void OnSelect(BaseEventData eventData) { }
         public virtual void OnDeselect(BaseEventData eventData) { }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
-
-        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-        void Press()
-        {
-            if (!IsActive() || !IsInteractable()) return;
-            m_OnClick.Invoke();
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left) Press();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 
     public abstract class Graphic : UIBehaviour
@@ -144,25 +106,12 @@ namespace UnityEngine.UI
         public virtual Color color { get => m_Color; set => m_Color = value; }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-    }
-}
-
-namespace UnityEngine
-{
-    public sealed class CanvasGroup : Behaviour
-    {
-        public bool interactable { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 }
