@@ -312,9 +312,8 @@ public class Inventory
 		return Instance.GetItem("SelectedSlice" + sliceType);
 	}
 
-	// The farthest walk, the checkpoints of the current
-	// world; per holiday the opened gifts (bit i: gift i), the time of the next gift and whether all
-	// gifts were bought.
+	// The farthest walk, the checkpoints of the current world; per holiday the opened gifts (bit i:
+	// gift i), the time of the next gift and whether all gifts were bought.
 	public InventoryItem TotalDistanceReached { get { return GetItem("TotalDistanceReached"); } }
 	public InventoryItem CheckpointsInCurrentWorld { get { return GetItem("CheckpointsInCurrentWorld"); } }
 	public InventoryItem HolidayGiftsOpened { get { return GetItem("HolidayGiftsOpened"); } }
@@ -365,8 +364,8 @@ public class Inventory
 	public InventoryItem WinAPrizePurchaseCount { get { return GetItem("WinAPrizePurchaseCount"); } }
 	public InventoryItem WinAPrizeSeenCountSinceAvaiable { get { return GetItem("WinAPrizeSeenCountSinceAvaiable"); } }
 
-	// The badges owned, the end of a limited-time offer, and
-	// whether the buy button takes a purchase (the store answers each at once, so none is pending).
+	// The badges owned, the end of a limited-time offer, and whether the buy button takes a purchase
+	// (the store answers each at once, so none is pending).
 	public InventoryItem BadgeCount { get { return GetItem("BadgeCount"); } }
 	public SavedDate LimitedOfferEndTime = new SavedDate { name = "LimitedOfferEndTime" };
 	public bool IsLimitedOfferRunning { get { return LimitedOfferEndTime.HasBeenSet && !LimitedOfferEndTime.HasBeenPassed; } }
