@@ -61,6 +61,7 @@ public class ApngTests
         encoder.AddFrame(MakePng(4, 3, 120));
         encoder.AddFrame(MakePng(4, 3, 250));
         encoder.FPS = 10;
+        encoder.Repeat = 2;
         Assert.Equal(10, encoder.FPS);
         string path = Path.GetTempFileName();
         encoder.Save(path);
@@ -70,6 +71,7 @@ public class ApngTests
         var chunks = ReadChunks(file);
         Assert.Equal(new[] { "IHDR", "acTL", "fcTL", "IDAT", "fcTL", "fdAT", "fcTL", "fdAT", "IEND" }, chunks.ConvertAll(c => c.type));
         Assert.Equal(3u, APNG.ByteConverter.ToUInt32(chunks[1].data, 0));
+        Assert.Equal(2u, APNG.ByteConverter.ToUInt32(chunks[1].data, 4));
         var numbers = new List<uint>();
         foreach (var (type, data) in chunks)
             if (type == "fcTL" || type == "fdAT") numbers.Add(APNG.ByteConverter.ToUInt32(data, 0));

@@ -362,8 +362,9 @@ namespace APNG
                     System.Array.Copy(chunk, offset + 4 + 4 + 4, Data, 0, length);
                 }
 
-                var crc = CRC.Calculate(chunk, offset + 4, ChunkSize - 8);
-                var crcVal = ByteConverter.ToUInt32(chunk, (int)(offset + 4 + 4 + Length));
+                // The source chunk's length field places its CRC, for an IDAT as for an fdAT.
+                var crc = CRC.Calculate(chunk, offset + 4, (int)length + 4);
+                var crcVal = ByteConverter.ToUInt32(chunk, (int)(offset + 4 + 4 + length));
                 return crc == crcVal;
             }
 
@@ -486,6 +487,7 @@ namespace APNG
                 if (!m_header.TryCreate(pngData, offset))
                 {
                     UnityEngine.Debug.Log("APNG.Encoder : invalid header in png.");
+                    m_currSequence--; // the dropped frame's number is taken back
                     return;
                 }
                 offset += m_header.ChunkSize;
@@ -538,8 +540,7 @@ namespace APNG
         {
             // Must equal the number of fcTL chunks written below.
             m_animControl.NumFrames = (uint)m_frames.Count;
-            // Zero plays means the animation loops endlessly.
-            m_animControl.NumPlays = 0;
+            // NumPlays keeps Repeat; zero, the default, loops endlessly.
             using (FileStream fs = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.None))
             {
                 // Order matters: acTL must precede the first IDAT, and each fcTL precedes the data
