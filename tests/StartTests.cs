@@ -99,6 +99,9 @@ public class StartTests
         ScreenChangeReciever second = new ScreenChangeReciever();
         first.Register(() => a++);
         second.Register(() => b++);
+        // Walked first, a listener that leaves during its call stops no other.
+        ScreenChangeReciever leaving = new ScreenChangeReciever();
+        leaving.Register(() => leaving.UnRegister());
         HostScene.Step();
         Assert.Equal(0, a + b);
 

@@ -61,10 +61,11 @@ public class ScreenChangeReciever {
 		if(prevWidth != Screen.width || prevHeight != Screen.height) {
 			prevWidth = Screen.width;
 			prevHeight = Screen.height;
-			// A callback that unregisters its own instance ends this walk, since its Next becomes
-			// null.
-			for(ScreenChangeReciever c = Sentinel.Next; c != Sentinel; c = c.Next)
+			// Next is taken before each call, so a callback may unregister its own instance.
+			for(ScreenChangeReciever c = Sentinel.Next, next; c != Sentinel; c = next) {
+				next = c.Next;
 				c.Callback();
+			}
 			return true;
 		}
 		return false;
