@@ -71,6 +71,10 @@ public class MenusTests
     public void J24_OneGiftADayCoinsThenALaunchBuyAllUnpaidBack()
     {
         Game game = StartOnWorldSelect(NewSaveFile());
+        // Unregistered, the menu is still the scene's.
+        HolidayMenu menu = GameObject.Find("HolidayMenu").GetComponent<HolidayMenu>();
+        HolidayMenu.Instance = null;
+        Assert.Same(menu, HolidayMenu.Instance);
         HostCommands.Run("click HolidayEntrance");
         Assert.True(game.IsInHolidayMenu);
         HostCommands.Run("click HolidayBack");
@@ -103,5 +107,13 @@ public class MenusTests
         HostCommands.Run("click HolidayBuyAll");
         Assert.False(Inventory.Instance.Yodo1JanpanHolidayUnlocked.Bool);
         Assert.True(GameObject.Find("HolidayBuyAll") != null);
+
+        // At Christmas the menu hides the gifts opened at Christmas.
+        GameObject gift3 = GameObject.Find("HolidayGift3");
+        HolidayMenu.holidayType = HolidayMenu.HolidayType.CHRISTMAS;
+        Inventory.Instance.HolidayGiftsOpened.Value = 4;
+        menu.gameObject.SetActive(false);
+        menu.gameObject.SetActive(true);
+        Assert.False(gift3.activeSelf);
     }
 }

@@ -104,7 +104,11 @@ public class HolidayMenu : MonoBehaviour
 	private void updateAllGiftButtons()
 	{
 		Inventory inventory = Inventory.Instance;
-		if (holidayType == HolidayType.CHINESENEWYEAR) 
+		if (holidayType == HolidayType.CHRISTMAS)
+		{
+			SetGiftsOpened (inventory.HolidayGiftsOpened.Value);
+		}
+		else if (holidayType == HolidayType.CHINESENEWYEAR) 
 		{
 			SetGiftsOpened (inventory.Yodo1HolidayGiftsOpened.Value);
 		}
@@ -735,7 +739,7 @@ public class HolidayMenu : MonoBehaviour
 		{
 			if (inst == null)
 			{
-				inst = new HolidayMenu();
+				inst = FindObjectOfType<HolidayMenu>();
 			}
 			return inst;
 		}
