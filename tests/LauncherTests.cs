@@ -63,6 +63,9 @@ public class LauncherTests
         HostCommands.Run("click LauncherRetryBuyButton");
         RunLaunch(machine);
         HostCommands.Run("frames 90");
+        // The landed ragdoll settles by its velocities; its angular drag stays as it was.
+        foreach (CharacterRigidbody body in AllBodies.ForBiPed(BiPed.Instance))
+            Assert.Equal(0.05f, body.body.angularDrag);
         Assert.Equal(unlocks + 1, Inventory.Instance.CharacterUnlockCount.Value);
         Assert.Equal(50 + 20, Inventory.Instance.Coins.Value);
 

@@ -1459,7 +1459,7 @@ public class CharacterLauncherMachine : MonoBehaviour {
 					// ragdoll.
 					foreach (CharacterRigidbody body in AllBodies.ForBiPed (bi)) {
 						body.body.velocity *= 0.985f;
-						body.body.angularDrag *= 0.985f;
+						body.body.angularVelocity *= 0.985f;
 					}
 				}
 			}
