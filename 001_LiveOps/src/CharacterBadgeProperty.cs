@@ -23,7 +23,7 @@ public class CharacterBadgeProperty : ScriptableObject
         {
             if (instance == null)
             {
-                instance = Resources.Load<CharacterBadgeProperty>("Valdedor\\Config\\CharacterBadgeProperty");
+                instance = Resources.Load<CharacterBadgeProperty>("Valdedor/Config/CharacterBadgeProperty");
             }
             return instance;
         }

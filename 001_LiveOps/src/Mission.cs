@@ -30,7 +30,7 @@ public class Mission : MonoBehaviour
             {
                 // On first access it is built from the Resources prefab under Game's root
                 // transform. Awake then stores the instance.
-                s_instance = Instantiate(Resources.Load<GameObject>("Missions\\MissionSystem"), Game.Instance.rootTransform).GetComponent<Mission>();
+                s_instance = Instantiate(Resources.Load<GameObject>("Missions/MissionSystem"), Game.Instance.rootTransform).GetComponent<Mission>();
             }
             return s_instance;
         }

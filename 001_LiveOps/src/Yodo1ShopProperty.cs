@@ -302,7 +302,7 @@ public class Yodo1ShopProperty : ScriptableObject
         {
             if (instance == null)
             {
-                instance = Resources.Load<Yodo1ShopProperty>("Valdedor\\Config\\Yodo1ShopProperty");
+                instance = Resources.Load<Yodo1ShopProperty>("Valdedor/Config/Yodo1ShopProperty");
             }
             return instance;
         }
@@ -534,7 +534,7 @@ public class Yodo1ShopProperty : ScriptableObject
             {
                 Inventory.Instance.Coins.Value += info.count;
             }
-            else if (info.rewardId.StartsWith("c_"))
+            else if (info.rewardId.StartsWith("c_") || info.rewardId.StartsWith("packs."))
             {
                 HandleCharacterPurchase(info.rewardId);
             }
@@ -623,7 +623,7 @@ public class Yodo1ShopProperty : ScriptableObject
 
     private void AddShopUIPrefab()
     {
-        var shopSelectMenu = Resources.Load<GameObject>("Valdedor\\UI\\Shop\\ShopSelectMenu");
+        var shopSelectMenu = Resources.Load<GameObject>("Valdedor/UI/Shop/ShopSelectMenu");
         var temp = GameObject.Instantiate(shopSelectMenu);
         // worldPositionStays false keeps the prefab's local layout.
         // Game.Instance.yodo1ShopSelectMenu is overwritten with the new menu.
@@ -637,7 +637,7 @@ public class Yodo1ShopProperty : ScriptableObject
     /// </summary>
     private void AddShopButton()
     {
-        var shopButton = Resources.Load<GameObject>("Valdedor\\UI\\Shop\\ShopButton");
+        var shopButton = Resources.Load<GameObject>("Valdedor/UI/Shop/ShopButton");
         var tempButton = GameObject.Instantiate(shopButton);
         tempButton.transform.SetParent(Game.Instance.worldSelectMenu.buttonsContainer, false);
 

@@ -248,7 +248,7 @@ public class Yodo1ShopPropertyLiveOPS : Yodo1Singleton<Yodo1ShopPropertyLiveOPS>
             {
                 Inventory.Instance.Coins.Value += info.count;
             }
-            else if (info.rewardId.StartsWith("c_"))
+            else if (info.rewardId.StartsWith("c_") || info.rewardId.StartsWith("packs."))
             {
                 HandleCharacterPurchase(info.rewardId);
             }
@@ -358,7 +358,7 @@ public class Yodo1ShopPropertyLiveOPS : Yodo1Singleton<Yodo1ShopPropertyLiveOPS>
 
     private void AddShopUIPrefab()
     {
-        var shopSelectMenu = Resources.Load<GameObject>("Valdedor\\UI\\Shop\\ShopSelectMenu");
+        var shopSelectMenu = Resources.Load<GameObject>("Valdedor/UI/Shop/ShopSelectMenu");
         var temp = GameObject.Instantiate(shopSelectMenu);
         temp.transform.SetParent(Game.Instance.rootTransform, false);
         Game.Instance.yodo1ShopSelectMenu = temp.GetComponent<Yodo1ShopSelectMenu>();
@@ -366,7 +366,7 @@ public class Yodo1ShopPropertyLiveOPS : Yodo1Singleton<Yodo1ShopPropertyLiveOPS>
 
     private void AddShopButton()
     {
-        var shopButton = Resources.Load<GameObject>("Valdedor\\UI\\Shop\\ShopButton");
+        var shopButton = Resources.Load<GameObject>("Valdedor/UI/Shop/ShopButton");
         var tempButton = GameObject.Instantiate(shopButton);
         tempButton.transform.SetParent(Game.Instance.worldSelectMenu.buttonsContainer, false);
 

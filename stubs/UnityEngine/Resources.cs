@@ -41,7 +41,7 @@ namespace UnityEngine
             return null;
         }
 
-        static string Key(string path) => path.Replace('\\', '/').Trim('/').ToLowerInvariant();
+        static string Key(string path) => path.Trim('/').ToLowerInvariant();
 
         public static void Register(string path, Object asset) => registered[Key(path)] = asset;
 
