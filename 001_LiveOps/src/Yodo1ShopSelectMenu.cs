@@ -89,9 +89,9 @@ public class Yodo1ShopSelectMenu : MonoBehaviour
 		Yodo1Singleton<Yodo1ShopPropertyLiveOPS>.Instance.Dispose();
 		SortIapOrder();
 		currentSelectedShop = 0;
-		// A count of maxScrollIndex + 1 removes every existing preview before rebuilding from
+		// A count of MaxShopPreviews removes every existing preview before rebuilding from
 		// position 0.
-		AdjustPreviewObjects( maxScrollIndex + 1 );
+		AdjustPreviewObjects( MaxShopPreviews );
 	}
 
 	/// <summary>
@@ -372,7 +372,7 @@ public class Yodo1ShopSelectMenu : MonoBehaviour
 					if( badgeAnchor != null )
 					{
 						Vector3 pos = Vector3.zero;
-						Quaternion rot = Quaternion.Euler(shopView.localRotation.x, 0, shopView.localRotation.z);
+						Quaternion rot = Quaternion.Euler(shopView.localEulerAngles.x, 0, shopView.localEulerAngles.z);
 						Vector3 scale = Vector3.one;
 
 						// Slot 1 is the centred item, so its offset is 0.
@@ -420,7 +420,7 @@ public class Yodo1ShopSelectMenu : MonoBehaviour
 						info.shop.transform.rotation = rot;
 
 						float scaleValue = 0.6f;
-						scale = new Vector3( scaleValue, scaleValue, scaleValue );
+						scale *= scaleValue;
 						info.shop.transform.localScale = scale;
 					}
 				}

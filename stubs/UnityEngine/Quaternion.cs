@@ -32,10 +32,23 @@ namespace UnityEngine
         }
 
         // Unity's order: z, then x, then y (q = qy * qx * qz).
+
         public static Quaternion Euler(float x, float y, float z)
         {
             Quaternion qx = AngleAxis(x, Vector3.right), qy = AngleAxis(y, Vector3.up), qz = AngleAxis(z, Vector3.forward);
             return qy * qx * qz;
+        }
+
+        // Euler's inverse, each angle in 0..360.
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                float ex = MathF.Asin(Mathf.Clamp(-2f * (y * z - w * x), -1f, 1f));
+                float ey = MathF.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y));
+                float ez = MathF.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
+                return new Vector3((ex * Mathf.Rad2Deg + 360f) % 360f, (ey * Mathf.Rad2Deg + 360f) % 360f, (ez * Mathf.Rad2Deg + 360f) % 360f);
+            }
         }
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)

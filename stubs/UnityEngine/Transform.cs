@@ -16,6 +16,7 @@ namespace UnityEngine
 
         public Vector3 localPosition { get => localPos; set => localPos = value; }
         public Quaternion localRotation { get => localRot; set => localRot = value; }
+        public Vector3 localEulerAngles => localRot.eulerAngles;
         public Vector3 localScale { get => localScl; set => localScl = value; }
 
         public Vector3 position
