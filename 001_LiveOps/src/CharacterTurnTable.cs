@@ -1231,7 +1231,7 @@ public class CharacterTurnTable : MonoBehaviour {
 	{
 		if (!forceHideButtons && lockedCombinationIndexOfSuggestedPurchase == 0)
 		{
-			Game.Instance.IsInStickerEditor = false;
+			Game.Instance.IsInStickerEditor = true;
 		}
 	}
 
@@ -2289,7 +2289,7 @@ public class CharacterTurnTable : MonoBehaviour {
 							float differenceBetween = (selectionPosition2 + 0.5f)*distanceBetweenCharacters;
 							float differenceBetween2 = (selectionPosition2 - 0.5f)*distanceBetweenCharacters;
 
-							if (averageLeftEdge >= differenceBetween && averageLeftEdge <= differenceBetween2)
+							if (averageLeftEdge <= differenceBetween && averageLeftEdge >= differenceBetween2)
 							{
 								outlinedBackingBox = slot.backingBarColorBlock;
 							}
