@@ -79,7 +79,7 @@ public abstract class CharacterSliceProperties
     {
         foreach (var p in parg)
         {
-            if (this.GetBodiesList(false) == null) {
+            if (this.GetBodiesList(false) == null || !Array.Exists(bodies, body => body.name == p)) {
                 var entry = new Character.NamedBodyProperties();
                 entry.name = p;
                 bodies = Utils.Append(bodies, entry);
