@@ -32,7 +32,6 @@ namespace UnityEngine
         }
 
         // Unity's order: z, then x, then y (q = qy * qx * qz).
-
         public static Quaternion Euler(float x, float y, float z)
         {
             Quaternion qx = AngleAxis(x, Vector3.right), qy = AngleAxis(y, Vector3.up), qz = AngleAxis(z, Vector3.forward);
