@@ -35,7 +35,7 @@ namespace UnityEngine
         {
             for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
             {
-                string candidate = Path.Combine(dir.FullName, "001_LiveOps", "Resources");
+                string candidate = Path.Combine(dir.FullName, "Game", "Resources");
                 if (Directory.Exists(candidate)) return candidate;
             }
             return null;
