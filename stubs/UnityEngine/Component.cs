@@ -46,7 +46,7 @@ namespace UnityEngine
                 if (enabledValue == value) return;
                 enabledValue = value;
                 if (!IsAlive || !gameObject.activeInHierarchy) return;
-                if (value) EnabledChanged(true); else EnabledChanged(false);
+                EnabledChanged(value);
             }
         }
 
