@@ -119,8 +119,8 @@ namespace UnityEngine
             }
             foreach (Transform child in source.children)
             {
-                GameObject cc = CloneTree(child, map, pairs);
-                cc.transform.AttachTo(t, -1);
+                GameObject childCopy = CloneTree(child, map, pairs);
+                childCopy.transform.AttachTo(t, -1);
             }
             return to;
         }
@@ -176,9 +176,8 @@ namespace UnityEngine
             if (vt.IsValueType)
             {
                 if (!HasReferences(vt)) return true;
-                object boxed = value;
                 object copy = Activator.CreateInstance(vt);
-                CopyAll(boxed, copy, vt, map, depth + 1);
+                CopyAll(value, copy, vt, map, depth + 1);
                 result = copy;
                 return true;
             }
