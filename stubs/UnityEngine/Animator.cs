@@ -82,13 +82,12 @@ namespace UnityEngine
         static object SetPath(object target, string[] path, int index, float value)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            Type t = target.GetType();
             FieldInfo f = null;
             PropertyInfo p = null;
-            for (Type s = t; s != null && f == null && p == null; s = s.BaseType)
+            for (Type type = target.GetType(); type != null && f == null && p == null; type = type.BaseType)
             {
-                f = s.GetField(path[index], flags | BindingFlags.DeclaredOnly);
-                if (f == null) p = s.GetProperty(path[index], flags | BindingFlags.DeclaredOnly);
+                f = type.GetField(path[index], flags | BindingFlags.DeclaredOnly);
+                if (f == null) p = type.GetProperty(path[index], flags | BindingFlags.DeclaredOnly);
             }
             Type memberType = f?.FieldType ?? p?.PropertyType;
             if (memberType == null) return target;
