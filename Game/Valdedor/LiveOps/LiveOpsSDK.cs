@@ -11,7 +11,7 @@ namespace Valdedor.LiveOps
         private INetwork networkModule;
         private IAnalysis analysisModule;
 
-        private static LiveOpsSDK _gLiveOpsSDK = null;
+        private static LiveOpsSDK instance = null;
 
         public LiveOpsSDK()
         {
@@ -23,11 +23,11 @@ namespace Valdedor.LiveOps
             {
                 // Lazy creation with no lock, so two threads reaching this at once could each
                 // build an instance.
-                if (LiveOpsSDK._gLiveOpsSDK == null)
+                if (instance == null)
                 {
-                    LiveOpsSDK._gLiveOpsSDK = new LiveOpsSDK();
+                    instance = new LiveOpsSDK();
                 }
-                return LiveOpsSDK._gLiveOpsSDK;
+                return instance;
             }
         }
 
@@ -35,7 +35,7 @@ namespace Valdedor.LiveOps
         {
             get
             {
-                return this.networkModule;
+                return networkModule;
             }
         }
 
@@ -43,7 +43,7 @@ namespace Valdedor.LiveOps
         {
             get
             {
-                return this.analysisModule;
+                return analysisModule;
             }
         }
 
@@ -94,8 +94,8 @@ namespace Valdedor.LiveOps
                     // Cents are rounded in double arithmetic, e.g. 12.345 becomes 1234.5, then
                     // 1234 (Math.Round rounds halves to even), and is sent as 12.34 once cast back
                     // to float.
-                    int iValue = (int)(Math.Round(totalMoney * 100));
-                    data["totalMoney"] = (float)(Math.Round(iValue / 100.0, 2));
+                    int cents = (int)(Math.Round(totalMoney * 100));
+                    data["totalMoney"] = (float)(Math.Round(cents / 100.0, 2));
                 }
                 networkModule.RequestLiveOpsData("getVipEvent", data);
             }
