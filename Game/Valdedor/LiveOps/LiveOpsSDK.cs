@@ -66,7 +66,7 @@ namespace Valdedor.LiveOps
             {
                 // Null data means the request carries no parameters; results arrive through the
                 // delegate set with SetNormalDelegate.
-                networkModule.RequestLiveOpsData("getActiveEvent", null);
+                networkModule.RequestLiveOpsData(LiveOpsConstants.ACTION_API_GET_ACTIVE_EVENT, null);
             }
         }
 
@@ -74,7 +74,7 @@ namespace Valdedor.LiveOps
         {
             if (networkModule != null)
             {
-                networkModule.RequestLiveOpsData("getPermanentEvent", null);
+                networkModule.RequestLiveOpsData(LiveOpsConstants.ACTION_API_GET_PERMANENT_EVENT, null);
             }
         }
 
@@ -87,7 +87,7 @@ namespace Valdedor.LiveOps
                 {
                     // Rounds up to a whole amount, e.g. 12.01 becomes 13, and is stored as a
                     // double rather than a float.
-                    data["totalMoney"] = Math.Ceiling(totalMoney);
+                    data[LiveOpsConstants.SEND_DATA_VIP_TOTAL_MONEY] = Math.Ceiling(totalMoney);
                 }
                 else
                 {
@@ -95,9 +95,9 @@ namespace Valdedor.LiveOps
                     // 1234 (Math.Round rounds halves to even), and is sent as 12.34 once cast back
                     // to float.
                     int cents = (int)(Math.Round(totalMoney * 100));
-                    data["totalMoney"] = (float)(Math.Round(cents / 100.0, 2));
+                    data[LiveOpsConstants.SEND_DATA_VIP_TOTAL_MONEY] = (float)(Math.Round(cents / 100.0, 2));
                 }
-                networkModule.RequestLiveOpsData("getVipEvent", data);
+                networkModule.RequestLiveOpsData(LiveOpsConstants.ACTION_API_GET_VIP_EVENT, data);
             }
         }
 
@@ -105,7 +105,7 @@ namespace Valdedor.LiveOps
         {
             if(analysisModule!=null)
             {
-                analysisModule.CustomEvent("clickEvent", eventId, iapId, requestId);
+                analysisModule.CustomEvent(LiveOpsConstants.ACTION_API_CLICK_EVENT, eventId, iapId, requestId);
             }
         }
 
@@ -113,7 +113,7 @@ namespace Valdedor.LiveOps
         {
             if (analysisModule != null)
             {
-                analysisModule.CustomEvent("buyEvent", eventId, iapId, requestId);
+                analysisModule.CustomEvent(LiveOpsConstants.ACTION_API_BUY_EVENT, eventId, iapId, requestId);
             }
         }
 
