@@ -87,35 +87,35 @@ namespace Valdedor.LiveOps.Entity
         {
             // The cast throws InvalidCastException for any type other than this dictionary, so the
             // null check below only catches a null cast result.
-            Dictionary<string, System.Object> _dict = (Dictionary<string, System.Object>)data;
-            if (_dict == null) return false;
+            Dictionary<string, System.Object> fields = (Dictionary<string, System.Object>)data;
+            if (fields == null) return false;
 
             // Missing keys leave the field at its previous value, which is null on a fresh object;
             // a present key with a null value throws on ToString.
-            if (_dict.ContainsKey("item_key"))
+            if (fields.ContainsKey("item_key"))
             {
-                RewardKey = _dict["item_key"].ToString();
+                RewardKey = fields["item_key"].ToString();
             }
 
-            if (_dict.ContainsKey("item_type"))
+            if (fields.ContainsKey("item_type"))
             {
-                RewardTypeStr = _dict["item_type"].ToString();
+                RewardTypeStr = fields["item_type"].ToString();
             }
 
             // Reset before parsing so a missing, empty or unparsable count reads as zero rather
             // than a value left from an earlier Init.
             RewardCount = 0;
-            if (_dict.ContainsKey("item_count"))
+            if (fields.ContainsKey("item_count"))
             {
-                string _itemCount_str = _dict["item_count"].ToString();
+                string countText = fields["item_count"].ToString();
                 // The count is filtered through GetNumberStr first, and parsing is skipped when
                 // that leaves an empty string.
-                _itemCount_str = LiveOpsUtils.GetNumberStr(_itemCount_str);
-                if (!string.IsNullOrEmpty(_itemCount_str))
+                countText = LiveOpsUtils.GetNumberStr(countText);
+                if (!string.IsNullOrEmpty(countText))
                 {
                     // float.Parse uses the current culture and throws on text it cannot read,
                     // which Init does not catch.
-                    RewardCount = float.Parse(_itemCount_str);
+                    RewardCount = float.Parse(countText);
                 }
             }
 
@@ -133,11 +133,10 @@ namespace Valdedor.LiveOps.Entity
             // either way.
             if (data == null) return null;
 
-            LiveOpsRewardData _eventRewardEntity = new LiveOpsRewardData();
-            bool _isSuccessed = _eventRewardEntity.Init(data);
-            if (_isSuccessed)
+            LiveOpsRewardData rewardData = new LiveOpsRewardData();
+            if (rewardData.Init(data))
             {
-                return _eventRewardEntity;
+                return rewardData;
             }
             else
             {
