@@ -29,12 +29,12 @@ namespace Valdedor.LiveOps.Entity
             packageData.RewardDataList = new List<LiveOpsRewardData>();
             foreach (JsonElement reward in package.GetProperty("rewards").EnumerateArray())
             {
-                Dictionary<string, object> dict = new Dictionary<string, object>();
-                foreach (JsonProperty item in reward.EnumerateObject())
+                Dictionary<string, object> fields = new Dictionary<string, object>();
+                foreach (JsonProperty field in reward.EnumerateObject())
                 {
-                    dict[item.Name] = item.Value.ToString();
+                    fields[field.Name] = field.Value.ToString();
                 }
-                packageData.RewardDataList.Add(LiveOpsRewardData.Create(dict));
+                packageData.RewardDataList.Add(LiveOpsRewardData.Create(fields));
             }
             return packageData;
         }
