@@ -60,9 +60,9 @@ public class LiveOpsDelegateControllerBase
         {
             return string.Empty;
         }
-        foreach(var itemData in liveOpsData.LiveOpsPackageDataList)
+        foreach(var packageData in liveOpsData.LiveOpsPackageDataList)
         {
-            if (itemData.GameProductId.Equals(productId))
+            if (packageData.GameProductId.Equals(productId))
             {
                 return liveOpsData.EventId;
             }
@@ -73,9 +73,9 @@ public class LiveOpsDelegateControllerBase
     /// <summary>
     /// Only checks for null; subclasses can add stricter checks.
     /// </summary>
-    public virtual bool IsExistGameProductData(LiveOpsPackageData itemData)
+    public virtual bool IsExistGameProductData(LiveOpsPackageData packageData)
     {
-        if (itemData == null)
+        if (packageData == null)
         {
             return false;
         }
