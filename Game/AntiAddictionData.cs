@@ -26,7 +26,7 @@ public class  AntiAddictionData  {
     /// </summary>
     public bool Init(int code, string msg, string num, Yodo1U3dImpubicProtectConfig protectConfig) {
 
-        bool flag = false;
+        bool known = false;
         
         message = msg;
         errorCode = code;
@@ -51,7 +51,7 @@ public class  AntiAddictionData  {
 
                 describe = string.Format( Strings.antiIndulged_Times_2.Translation  , time);
 
-			    flag = true;
+			    known = true;
 
 			    break;
             //超过可游戏时间
@@ -59,14 +59,14 @@ public class  AntiAddictionData  {
                 describe =  string.Format( Strings.antiIndulged_Times_1.Translation  , protectConfig.GetPlayhourstemplete().TimeStart,
                     protectConfig.GetPlayhourstemplete().TimeEnd);
 
-                flag = true;
+                known = true;
 
 			    break;
             //一次购买金额大于10元
 		    case AntiAddctionConstants.BAN_PAY:
                 describe = Strings.antiIndulged_Buy_2.Translation;
 
-                flag = true;
+                known = true;
 
 			    break;
             //超过单次上限
@@ -75,7 +75,7 @@ public class  AntiAddictionData  {
                         protectConfig.GetPaymentTemplate().AmountMaxPer,
                         protectConfig.GetPaymentTemplate().AmountMaxTotal);
 
-                flag = true;
+                known = true;
 
 			    break;
             //超过累计上限
@@ -85,7 +85,7 @@ public class  AntiAddictionData  {
                     protectConfig.GetPaymentTemplate().AmountMaxPer,
                     protectConfig.GetPaymentTemplate().AmountMaxTotal);
 
-                flag = true;
+                known = true;
 
 			    break;
 		    default:
@@ -94,7 +94,7 @@ public class  AntiAddictionData  {
 			    break;
         }
 
-        return flag;
+        return known;
     }
 
     /// <summary>
