@@ -23,9 +23,9 @@ public static class Yodo1CurrentAnalytics
     public static void customEvent(string eventName, Dictionary<string, string> values)
     {
         Dictionary<string, object> eventData = new Dictionary<string, object>();
-        foreach (KeyValuePair<string, string> value in values)
+        foreach (KeyValuePair<string, string> entry in values)
         {
-            eventData[value.Key] = value.Value;
+            eventData[entry.Key] = entry.Value;
         }
         Analytics.CustomEvent(eventName, eventData);
     }
