@@ -241,9 +241,8 @@ public class Yodo1ShopSelectMenu : MonoBehaviour
 			// This eases toward the finger rather than snapping to it. 0.6^dt of the old position
 			// is kept, which is 0.36 at 60 fps (dt = 2).
 			listPosition = Mathf.Lerp( listPositionWhenTouchingStarted + (startTouchPos.x - localMousePos.x), listPosition, Mathf.Pow( 0.6f, dt ) );
-			float vel = ((listPosition - prevPos) / dt);
+			velocity = ((listPosition - prevPos) / dt);
 
-			velocity = vel;
 			velocities[0] = velocity;
 			// This shifts the history and sums it, so the release velocity is the mean of the last
 			// four frames. That smooths out a single jerky frame.
@@ -376,9 +375,9 @@ public class Yodo1ShopSelectMenu : MonoBehaviour
 						Vector3 scale = Vector3.one;
 
 						// Slot 1 is the centred item, so its offset is 0.
-						int shopOffsetY = i-1;
+						int slotOffset = i-1;
 						Layers.Layer layer = Layers.Default;
-						Vector3 scaledPosition = shopView.position+Vector3.right * (listPosition-shopOffsetY)*distanceBetweenShop;
+						Vector3 scaledPosition = shopView.position+Vector3.right * (listPosition-slotOffset)*distanceBetweenShop;
 
 						if( info.scaleInOnBody )
 						{
@@ -387,7 +386,7 @@ public class Yodo1ShopSelectMenu : MonoBehaviour
 							rot = badgeAnchor.rotation;
 							scale *= Game.GetDistanceForTimeHalfInverted( 1.0f-facadeT );
 						}
-						else if( shopOffsetY == 0 && !info.slideOffWithMenu )
+						else if( slotOffset == 0 && !info.slideOffWithMenu )
 						{
 							// As the menu opens, the centre preview blends from the body's badge
 							// anchor to its carousel spot. It stays on the Player layer until the
@@ -419,8 +418,7 @@ public class Yodo1ShopSelectMenu : MonoBehaviour
 						info.shop.transform.position = pos;
 						info.shop.transform.rotation = rot;
 
-						float scaleValue = 0.6f;
-						scale *= scaleValue;
+						scale *= 0.6f;
 						info.shop.transform.localScale = scale;
 					}
 				}
@@ -617,11 +615,11 @@ public class Yodo1ShopSelectMenu : MonoBehaviour
 		}
 	}
 
-	Yodo1ShopPreviewInfo CreateShopPreview( int idx )
+	Yodo1ShopPreviewInfo CreateShopPreview( int position )
 	{
-		if( idx >= 0 && idx <= maxScrollIndex )
+		if( position >= 0 && position <= maxScrollIndex )
 		{
-			return CreateShopPreview( GetYodo1ShopInfo( shopResortOrder[idx] ) );
+			return CreateShopPreview( GetYodo1ShopInfo( shopResortOrder[position] ) );
 		}
 		// Positions outside the list still get a slot with no shop. This keeps the three-slot
 		// layout intact, and Update skips these slots.
@@ -653,7 +651,7 @@ public class Yodo1ShopSelectMenu : MonoBehaviour
 			{
 				int giftCount = 0;
 				int badgeCount = 0;
-                string id = string.Empty;
+                string characterId = string.Empty;
 
 				foreach ( Yodo1ShopRewardInfo item in shopPreview.info.rewardInfos ) 
 				{
@@ -661,8 +659,8 @@ public class Yodo1ShopSelectMenu : MonoBehaviour
 					{
 						// rewardId must contain '_', because the part after the first underscore
 						// becomes the character id, prefixed with "c_".
-						id = item.rewardId.Split('_')[1];
-						string productId = "c_" + id;
+						characterId = item.rewardId.Split('_')[1];
+						string productId = "c_" + characterId;
 
                         // Single packs use one character slot, double packs fill Left then Right,
                         // and triple packs fill Left, Right and then InFront. Clothes beyond a
@@ -787,14 +785,14 @@ public class Yodo1ShopSelectMenu : MonoBehaviour
     /// Returns the carousel position of the pack with this product id, or position 0 if none
     /// matches.
     /// </summary>
-    int GetIapIndexForList( string _productId )
+    int GetIapIndexForList( string productId )
     {
         for(int i = 0; i < shopResortOrder.Length; i++)
         {
             Yodo1ShopInfoBase info = GetYodo1ShopInfo( shopResortOrder[i] );
             if( info != null )
             {
-                if( info.productId.Equals( _productId ) )
+                if( info.productId.Equals( productId ) )
                 {
                     return i;
                 }
