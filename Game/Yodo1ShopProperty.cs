@@ -258,8 +258,8 @@ public class Yodo1ShopInfoBase
                     string.Empty);
             if (name.Equals(badgeName))
             {
-                var obj = GameObject.Instantiate(badgeInfo.prefab, tf, false);
-                obj.layer = (int) Layers.Default;
+                var badge = GameObject.Instantiate(badgeInfo.prefab, tf, false);
+                badge.layer = (int) Layers.Default;
                 break;
             }
         }
@@ -624,11 +624,11 @@ public class Yodo1ShopProperty : ScriptableObject
     private void AddShopUIPrefab()
     {
         var shopSelectMenu = Resources.Load<GameObject>("Valdedor/UI/Shop/ShopSelectMenu");
-        var temp = GameObject.Instantiate(shopSelectMenu);
+        var menu = GameObject.Instantiate(shopSelectMenu);
         // worldPositionStays false keeps the prefab's local layout.
         // Game.Instance.yodo1ShopSelectMenu is overwritten with the new menu.
-        temp.transform.SetParent(Game.Instance.rootTransform, false);
-        Game.Instance.yodo1ShopSelectMenu = temp.GetComponent<Yodo1ShopSelectMenu>();
+        menu.transform.SetParent(Game.Instance.rootTransform, false);
+        Game.Instance.yodo1ShopSelectMenu = menu.GetComponent<Yodo1ShopSelectMenu>();
     }
 
     /// <summary>
@@ -638,13 +638,13 @@ public class Yodo1ShopProperty : ScriptableObject
     private void AddShopButton()
     {
         var shopButton = Resources.Load<GameObject>("Valdedor/UI/Shop/ShopButton");
-        var tempButton = GameObject.Instantiate(shopButton);
-        tempButton.transform.SetParent(Game.Instance.worldSelectMenu.buttonsContainer, false);
+        var button = GameObject.Instantiate(shopButton);
+        button.transform.SetParent(Game.Instance.worldSelectMenu.buttonsContainer, false);
 
-        tempButton = GameObject.Instantiate(shopButton);
-        tempButton.transform.SetParent(Game.Instance.mainButtons.bottomButtons, false);
+        button = GameObject.Instantiate(shopButton);
+        button.transform.SetParent(Game.Instance.mainButtons.bottomButtons, false);
 
-        tempButton = GameObject.Instantiate(shopButton);
-        tempButton.transform.SetParent(Game.Instance.characterTurnTable.bottomButtons.transform, false);
+        button = GameObject.Instantiate(shopButton);
+        button.transform.SetParent(Game.Instance.characterTurnTable.bottomButtons.transform, false);
     }
 }
