@@ -359,21 +359,21 @@ public class Yodo1ShopPropertyLiveOPS : Yodo1Singleton<Yodo1ShopPropertyLiveOPS>
     private void AddShopUIPrefab()
     {
         var shopSelectMenu = Resources.Load<GameObject>("Valdedor/UI/Shop/ShopSelectMenu");
-        var temp = GameObject.Instantiate(shopSelectMenu);
-        temp.transform.SetParent(Game.Instance.rootTransform, false);
-        Game.Instance.yodo1ShopSelectMenu = temp.GetComponent<Yodo1ShopSelectMenu>();
+        var menu = GameObject.Instantiate(shopSelectMenu);
+        menu.transform.SetParent(Game.Instance.rootTransform, false);
+        Game.Instance.yodo1ShopSelectMenu = menu.GetComponent<Yodo1ShopSelectMenu>();
     }
 
     private void AddShopButton()
     {
         var shopButton = Resources.Load<GameObject>("Valdedor/UI/Shop/ShopButton");
-        var tempButton = GameObject.Instantiate(shopButton);
-        tempButton.transform.SetParent(Game.Instance.worldSelectMenu.buttonsContainer, false);
+        var button = GameObject.Instantiate(shopButton);
+        button.transform.SetParent(Game.Instance.worldSelectMenu.buttonsContainer, false);
 
-        tempButton = GameObject.Instantiate(shopButton);
-        tempButton.transform.SetParent(Game.Instance.mainButtons.bottomButtons, false);
+        button = GameObject.Instantiate(shopButton);
+        button.transform.SetParent(Game.Instance.mainButtons.bottomButtons, false);
 
-        tempButton = GameObject.Instantiate(shopButton);
-        tempButton.transform.SetParent(Game.Instance.characterTurnTable.bottomButtons.transform, false);
+        button = GameObject.Instantiate(shopButton);
+        button.transform.SetParent(Game.Instance.characterTurnTable.bottomButtons.transform, false);
     }
 }
