@@ -2,7 +2,7 @@ using UnityEngine;
 using DalvozoAds;
 
 /// <summary>
-/// Inactive stub: nothing is ever reported available, so show calls never happen through this
+/// Inactive provider: nothing is ever reported available, so show calls never happen through this
 /// adapter.
 /// </summary>
 public class AdProvider_AppLovin : AdProvider

@@ -2,7 +2,7 @@ using UnityEngine;
 using DalvozoAds;
 
 /// <summary>
-/// Inactive stub: availability checks always return false and show calls do nothing.
+/// Inactive provider: availability checks always return false and show calls do nothing.
 /// </summary>
 public class AdProvider_HeyZap : AdProvider
 {
