@@ -11,22 +11,22 @@ public static class Utils
         return !string.IsNullOrEmpty(s);
     }
 
-    public static float MinAbsElement(UnityEngine.Vector3 v)
+    public static float MinAbsElement(Vector3 v)
     {
-        return UnityEngine.Mathf.Min(UnityEngine.Mathf.Min(UnityEngine.Mathf.Abs(v.x), UnityEngine.Mathf.Abs(v.y)), UnityEngine.Mathf.Abs(v.z));
+        return Mathf.Min(Mathf.Min(Mathf.Abs(v.x), Mathf.Abs(v.y)), Mathf.Abs(v.z));
     }
 
     // True when the point is in front of the camera and inside its view.
-    public static bool IsWorldPointInView(UnityEngine.Camera camera, UnityEngine.Vector3 point)
+    public static bool IsWorldPointInView(Camera camera, Vector3 point)
     {
-        UnityEngine.Vector3 v = camera.WorldToViewportPoint(point);
+        Vector3 v = camera.WorldToViewportPoint(point);
         return v.z > 0f && v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f;
     }
 
     // Moves current toward target by at most speed; downward by at most downSpeed unless it is negative.
     public static float MoveUnilateralTowards(float current, float target, float speed, float downSpeed)
     {
-        return UnityEngine.Mathf.MoveTowards(current, target, target < current && downSpeed >= 0f ? downSpeed : speed);
+        return Mathf.MoveTowards(current, target, target < current && downSpeed >= 0f ? downSpeed : speed);
     }
 
     public static void Swap<T>(ref T a, ref T b)
@@ -36,31 +36,31 @@ public static class Utils
         b = t;
     }
 
-    public static UnityEngine.Vector3 RotateAroundPoint(UnityEngine.Vector3 point, UnityEngine.Quaternion rotation, UnityEngine.Vector3 pivot)
+    public static Vector3 RotateAroundPoint(Vector3 point, Quaternion rotation, Vector3 pivot)
     {
         return pivot + rotation * (point - pivot);
     }
 
-    public static void SetLocalZPosition(this UnityEngine.Transform transform, float z)
+    public static void SetLocalZPosition(this Transform transform, float z)
     {
-        UnityEngine.Vector3 position = transform.localPosition;
+        Vector3 position = transform.localPosition;
         position.z = z;
         transform.localPosition = position;
     }
 
     public static int CeilToInt(this float f)
     {
-        return UnityEngine.Mathf.CeilToInt(f);
+        return Mathf.CeilToInt(f);
     }
 
     public static int RoundToInt(this float f)
     {
-        return UnityEngine.Mathf.RoundToInt(f);
+        return Mathf.RoundToInt(f);
     }
 
     public static int FloorToInt(this float f)
     {
-        return UnityEngine.Mathf.FloorToInt(f);
+        return Mathf.FloorToInt(f);
     }
 
     /// <summary>
@@ -71,7 +71,7 @@ public static class Utils
         return a == b ? 0f : (value - a) / (b - a);
     }
 
-    public static void PlayUI(this UnityEngine.AudioClip clip, float volume)
+    public static void PlayUI(this AudioClip clip, float volume)
     {
         MainCamera.PlaySound(clip, AudioMixerType.UI, volume);
     }
@@ -196,9 +196,9 @@ public static class Utils
         return list != null && list.Count > 0 ? list[list.Count - 1] : default(T);
     }
 
-    public static T GetClampedElementOrDefault<T>(this System.Collections.Generic.IList<T> list, int index)
+    public static T GetClampedElementOrDefault<T>(this IList<T> list, int index)
     {
-        return list.Count == 0 ? default(T) : list[UnityEngine.Mathf.Clamp(index, 0, list.Count - 1)];
+        return list.Count == 0 ? default(T) : list[Mathf.Clamp(index, 0, list.Count - 1)];
     }
 
     public static Vector3 GetTranslation(Matrix4x4 m)
