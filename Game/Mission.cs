@@ -203,7 +203,7 @@ public class Mission : MonoBehaviour
 
                     Game.Instance.thisGame.missionCompleted = true;
 
-                    Yodo1CurrentAnalytics.customEvent(Yodo1CurrentAnalytics.Yodo1Swrve_Missions, new System.Collections.Generic.Dictionary<string, string>() { { "Complete", "1" } });
+                    Yodo1CurrentAnalytics.customEvent(Yodo1CurrentAnalytics.Yodo1Swrve_Missions, new Dictionary<string, string>() { { "Complete", "1" } });
                     controller.Destroy();
                     controller = null;
                 }
