@@ -45,7 +45,7 @@ public class TranslationReference : ISerializationCallbackReceiver
 
     public string Translation
     {
-        get { return Translations.Instance.GetTranslation(StringIndex, global::Translations.SupportedLanguage.ChineseSimplified); }   
+        get { return Translations.Instance.GetTranslation(StringIndex, Translations.SupportedLanguage.ChineseSimplified); }   
     }
     
     public string GetTranslationForLanguage(Translations.SupportedLanguage lang)
