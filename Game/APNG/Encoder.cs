@@ -532,7 +532,7 @@ namespace APNG
             frame.m_frameControl.DelayDen = 1000; //animClock duration. though ms, not 1/100s
             // Dispose 1 clears the frame region to transparent black before the next frame.
             // BlendOp stays 0, so each frame replaces the region rather than compositing over it.
-            frame.m_frameControl.DisposeOp = (byte)1;
+            frame.m_frameControl.DisposeOp = 1;
             m_frames.Add(frame);
         }
 
