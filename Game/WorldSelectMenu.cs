@@ -168,7 +168,7 @@ public class WorldSelectMenu : MonoBehaviour
 	/// </summary>
 	static float GetFrictionForDt(float friction)
 	{
-		return Mathf.Pow(friction, Time.deltaTime * (60 * 1));
+		return Mathf.Pow(friction, Time.deltaTime * 60);
 	}
 
 	public void Start()
@@ -233,11 +233,11 @@ public class WorldSelectMenu : MonoBehaviour
 		float buttonOpacity = menuAmount;
 
         // Worlds beyond worldsLength are only reachable while the activity is running.
-        int worldCount1 = World.worldsLength;
+        int worldCount = World.worldsLength;
 
         if (Game.Instance.yodo1Control.isActiveActivity && !Game.Instance.yodo1Control.isAfterActivity())
         {
-            worldCount1 = World.worlds.Length;
+            worldCount = World.worlds.Length;
         }
 
 		// Gameplay starts only once every chunk of the reloaded world is loaded.
@@ -429,8 +429,7 @@ public class WorldSelectMenu : MonoBehaviour
 			// Follows the finger at 30% per frame. Velocity is averaged over the last four frames
 			// to steady the release fling.
 			listPosition = Mathf.Lerp(listPosition, listPositionWhenTouchingStarted + (startTouchPos.x - touchPos.x), 0.3f);
-			float v = (listPosition - previous) / dt;
-			velocity = v;
+			velocity = (listPosition - previous) / dt;
 			velocities[0] = velocity;
 			for (int i = velocities.Length - 1; i >= 1; --i)
 			{
@@ -501,7 +500,7 @@ public class WorldSelectMenu : MonoBehaviour
 			int worldToShift = 0;
 			// The selection is clamped to valid worlds. At an end the step is dropped and the
 			// fling halved instead.
-			worldToShift = Mathf.Clamp(currentSelectedWorld + worldChangeAmount, 0, worldCount1 - 1);
+			worldToShift = Mathf.Clamp(currentSelectedWorld + worldChangeAmount, 0, worldCount - 1);
 			worldChangeAmount = worldToShift - currentSelectedWorld;
 			currentSelectedWorld += worldChangeAmount;
 			if (worldChangeAmount != 0)
@@ -536,7 +535,7 @@ public class WorldSelectMenu : MonoBehaviour
 		{
 			needsSlowdown = true;
 		}
-		if (currentSelectedWorld >= worldCount1 - 1 && listPosition > 0)
+		if (currentSelectedWorld >= worldCount - 1 && listPosition > 0)
 		{
 			needsSlowdown = true;
 		}
@@ -548,7 +547,7 @@ public class WorldSelectMenu : MonoBehaviour
 
         if (worldChangeAmount != 0 || menuAmount > 0)
 		{
-			worldCounterText.SetActualText(string.Format("{0} / {1}", currentSelectedWorld + 1, worldCount1));
+			worldCounterText.SetActualText(string.Format("{0} / {1}", currentSelectedWorld + 1, worldCount));
 		}
 
 		if (worldChangeAmount != 0 && playButton != null)
@@ -583,8 +582,8 @@ public class WorldSelectMenu : MonoBehaviour
 			// The neighbour is drawn on the side the list is moving toward.
 			if (!Utils.IsAbout(listPosition, 0, 0.001f))
 			{
-				int dir3 = listPosition > 0 ? -1 : 1;
-				DrawWorld(currentSelectedWorld - dir3, Vector3.right * (listPosition + dir3) * distanceBetweenWorlds + offsetChallenge);
+				int neighbourSide = listPosition > 0 ? -1 : 1;
+				DrawWorld(currentSelectedWorld - neighbourSide, Vector3.right * (listPosition + neighbourSide) * distanceBetweenWorlds + offsetChallenge);
 			}
 
 			World currentWorld = Utils.GetClampedElementOrDefault(World.worlds, currentSelectedWorld);
@@ -686,9 +685,9 @@ public class WorldSelectMenu : MonoBehaviour
 			bool hasMoreRight = false;
 
 			hasMoreLeft = currentSelectedWorld > 0;
-			hasMoreRight = currentSelectedWorld < worldCount1 - 1;
+			hasMoreRight = currentSelectedWorld < worldCount - 1;
 
-			for (int i = currentSelectedWorld + 1; i < worldCount1; ++i)
+			for (int i = currentSelectedWorld + 1; i < worldCount; ++i)
 			{
 				World element = Utils.GetElementOrDefault(World.worlds, i);
 				if (element != null && element.ShouldShowNewIndicator)
@@ -730,8 +729,7 @@ public class WorldSelectMenu : MonoBehaviour
 			bottomInfo.position = Vector3.LerpUnclamped(bottomInfo.position, desiredCameraPosition, infoContainerUIOffset.z * 0.1f);
 			var offsetV = infoContainerUIOffset;
 			offsetV.z = 5;
-			var lookRotation = Quaternion.LookRotation(offsetV);
-			bottomInfo.localRotation = lookRotation;
+			bottomInfo.localRotation = Quaternion.LookRotation(offsetV);
 		}
 
         Yodo1ActivityControl.Instance.RefreshActivityCooldownTime();
@@ -783,10 +781,10 @@ public class WorldSelectMenu : MonoBehaviour
         }
 		else
 		{
-			string wordTypeName = currentWorld.worldType.ToString().ToLower();
+			string worldTypeName = currentWorld.worldType.ToString().ToLower();
 			foreach (var steppyiap in GlobalReferences.Instance.steppyiaps)
 			{
-				if (steppyiap != null && steppyiap.productID.Contains(wordTypeName))
+				if (steppyiap != null && steppyiap.productID.Contains(worldTypeName))
 				{
 					var product = Inventory.GetProduct(steppyiap.productID);
 					Inventory.Instance.PurchaseProduct(product, Yodo1BuyMapCallback);
