@@ -151,8 +151,8 @@ public class HolidayMenu : MonoBehaviour
 			// Whole days left until Jan 1 of next year, truncated. For example, Dec 24 at noon is
 			// 8.5 days away, which shows as 8.
 			DateTime endTime = new DateTime(UnbiasedTime.Now.Year + 1, 1, 1);
-			TimeSpan timeSinceStart = endTime - UnbiasedTime.Now;
-			TimeTillEventEnd.numberToInsert = (int)timeSinceStart.TotalDays;
+			TimeSpan timeUntilEnd = endTime - UnbiasedTime.Now;
+			TimeTillEventEnd.numberToInsert = (int)timeUntilEnd.TotalDays;
 		}
 		else
 		{
@@ -171,8 +171,8 @@ public class HolidayMenu : MonoBehaviour
 				// Convert.ToDateTime parses with the current culture and throws FormatException on
 				// a string it cannot parse.
 				DateTime endTime = Convert.ToDateTime(holidayTimeEnd);
-				TimeSpan timeSinceStart = endTime - UnbiasedTime.Now;
-				TimeTillEventEnd.numberToInsert = (int)timeSinceStart.TotalDays;
+				TimeSpan timeUntilEnd = endTime - UnbiasedTime.Now;
+				TimeTillEventEnd.numberToInsert = (int)timeUntilEnd.TotalDays;
 			}
 		}
 
@@ -527,24 +527,24 @@ public class HolidayMenu : MonoBehaviour
 			Inventory.Instance.HolidayUnlocked.Bool = true;
 		} else if(holidayType == HolidayType.CHINESENEWYEAR){
 			// "large" is reported when more than 3 gifts were still unopened at purchase time.
-			string flag = "cheap";
+			string purchaseSize = "cheap";
 			if (AllGifts.Count - GetNumberGiftsOpened ((int)Inventory.Instance.Yodo1HolidayGiftsOpened) > 3) {
-				flag = "large";
+				purchaseSize = "large";
 			}
 			var customEvent = Yodo1CurrentAnalytics.Yodo1Analytics_HolidayBuy;
 			var eventParamDict = new Dictionary<string,string>();
-			eventParamDict.Add (flag, "1");
+			eventParamDict.Add (purchaseSize, "1");
 			Yodo1CurrentAnalytics.customEvent (customEvent, eventParamDict);
 			Inventory.Instance.Yodo1HolidayUnlocked.Bool = true;
 			updateAllGiftButtons ();
 		}else{
-			string flag = "cheap";
+			string purchaseSize = "cheap";
 			if (AllGifts.Count - GetNumberGiftsOpened ((int)Inventory.Instance.Yodo1JanpanHolidayGiftsOpened) > 3) {
-				flag = "large";
+				purchaseSize = "large";
 			}
 			var customEvent = Yodo1CurrentAnalytics.Yodo1Analytics_HolidayBuy;
 			var eventParamDict = new Dictionary<string,string>();
-			eventParamDict.Add (flag, "1");
+			eventParamDict.Add (purchaseSize, "1");
 			Yodo1CurrentAnalytics.customEvent (customEvent, eventParamDict);
 			Inventory.Instance.Yodo1JanpanHolidayUnlocked.Bool = true;
 			updateAllGiftButtons ();
@@ -651,12 +651,12 @@ public class HolidayMenu : MonoBehaviour
 	/// <summary>
 	/// Counts the set bits. For 0b1011 this is 3, and 0 gives 0.
 	/// </summary>
-	private int GetNumberGiftsOpened(int items)
+	private int GetNumberGiftsOpened(int openedMask)
 	{
 		int numGifts = 0;
-		for (; items > 0; items >>= 1)
+		for (; openedMask > 0; openedMask >>= 1)
 		{
-			if ((items & 1) > 0)
+			if ((openedMask & 1) > 0)
 			{
 				++numGifts;
 			}
@@ -667,12 +667,12 @@ public class HolidayMenu : MonoBehaviour
 	/// <summary>
 	/// Hides the button for each set bit, so bit i corresponds to AllGiftButtons[i].
 	/// </summary>
-	private void SetGiftsOpened(int items)
+	private void SetGiftsOpened(int openedMask)
 	{
 		int index = 0;
-		for (; items > 0; items >>= 1)
+		for (; openedMask > 0; openedMask >>= 1)
 		{
-			if ((items & 1) > 0)
+			if ((openedMask & 1) > 0)
 			{
 				AllGiftButtons[index].gameObject.SetActive(false);
 			}
