@@ -5,17 +5,17 @@ using UnityEngine.EventSystems;
 [ExecuteInEditMode]
 public class MeshButton : UIBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISubmitHandler
 {
-	bool __interactable = true;
+	bool _interactable = true;
 	/// <summary>
 	/// The flag is also copied to the Selectable when one is set, so navigation sees the same
 	/// state.
 	/// </summary>
 	public bool interactable {
 		get {
-			return __interactable;
+			return _interactable;
 		}
 		set {
-			__interactable = value;
+			_interactable = value;
 			if ( selectable != null ) {
 				selectable.interactable = value;
 			}
@@ -307,14 +307,14 @@ public class MeshButton : UIBehaviour, IPointerClickHandler, IPointerDownHandler
 			return;
 		}
 		GlobalReferences glob = GlobalReferences.Instance;
-		Mesh photoDefaultIcon = icon;
+		Mesh drawnIcon = icon;
 		if ( androidIcon != null ) {
-			photoDefaultIcon = androidIcon;
+			drawnIcon = androidIcon;
 		}
 
 		// True when a press fell within the last 0.1 s as of the previous frame. Comparing it with
 		// the current window below plays each sound once, on the transition.
-		bool wasUp = timeSincePressed < 0.1f;
+		bool wasPressed = timeSincePressed < 0.1f;
 
 		timeSincePressed += Game.unscaledDeltaTime;
 		if ( isPressed ) {
@@ -324,12 +324,12 @@ public class MeshButton : UIBehaviour, IPointerClickHandler, IPointerDownHandler
 		// The goal is 1 only on TV input for an interactable, menu-activatable button in view.
 		// With an icon it alternates, 2 s on and 2 s off. At 3 per second a full change takes
 		// about 0.33 s, and a snap uses a step of 1.
-		float TVmenuButtonInAmountGoalValue = TVOSInputModule.current != null && interactable && canBeActivatedByMenuButton && IsInViewOfMainCamera && ( photoDefaultIcon == null || Game.unscaledTime % 4.0f < 2.0f ) ? 1 : 0;
+		float TVmenuButtonInAmountGoalValue = TVOSInputModule.current != null && interactable && canBeActivatedByMenuButton && IsInViewOfMainCamera && ( drawnIcon == null || Game.unscaledTime % 4.0f < 2.0f ) ? 1 : 0;
 		float TVmenuButtonInAmountSpeed = snapToTVMenuButtonInAmountNextFrame ? 1.0f : Game.unscaledDeltaTime * 3.0f;
 		TVmenuButtonInAmount = Utils.MoveUnilateralTowards( TVmenuButtonInAmount, TVmenuButtonInAmountGoalValue, TVmenuButtonInAmountSpeed, -1.0f );
 		snapToTVMenuButtonInAmountNextFrame = false;
 
-		bool isDisabled = !interactable;
+		bool notInteractable = !interactable;
 		if ( interactable ) {
 			bool keyDown = false;
 			// Escape goes through Game's escapePressed flag rather than Input.GetKeyDown.
@@ -346,12 +346,12 @@ public class MeshButton : UIBehaviour, IPointerClickHandler, IPointerDownHandler
 		if ( timeSincePressed < 0.1f ) {
 			// At 20 per second, going from 0 to fully pressed takes 0.05 s.
 			pressedAmount = Mathf.MoveTowards( pressedAmount, 1, Game.unscaledDeltaTime * 20 );
-			if ( !wasUp ) {
+			if ( !wasPressed ) {
 				MainCamera.PlaySound( glob.buttonDownSound, AudioMixerType.UI, 0.5f );
 			}
 		} else {
 			pressedAmount = Mathf.MoveTowards( pressedAmount, 0, Game.unscaledDeltaTime * 20 );
-			if ( wasUp ) {
+			if ( wasPressed ) {
 				MainCamera.PlaySound( glob.buttonUpSound, AudioMixerType.UI, 0.5f );
 			}
 		}
@@ -361,13 +361,13 @@ public class MeshButton : UIBehaviour, IPointerClickHandler, IPointerDownHandler
 
 		// Disabled with a scrolling texture, the texture stops scrolling. Without one, the button
 		// is drawn fully pressed in.
-		if ( isDisabled ) {
+		if ( notInteractable ) {
 			if ( scrollingTexture != null ) {
 				scrollSpeed = 0;
 			} else {
 				pressedFactor = 1;
 				timeSincePressed = 1;
-				wasUp = true;
+				wasPressed = true;
 			}
 		}
 
@@ -375,17 +375,17 @@ public class MeshButton : UIBehaviour, IPointerClickHandler, IPointerDownHandler
 
 		float innerScale = 1f;
 
-		Vector3 m_currentOffsetGoal = Vector3.zero;
+		Vector3 offsetGoal = Vector3.zero;
 		// A selected button on TV input leans toward the remote's movement and lifts by z 0.1,
 		// half as much while pressed. Each 60 Hz frame keeps half the old offset. Unselected
 		// buttons decay by 0.85 per 60 Hz frame.
 		if ( TVOSInputModule.current != null && EventSystem.current.currentSelectedGameObject == gameObject ) {
-			m_currentOffsetGoal = TVOSInputModule.current.uiMovementOffset * 0.3f;
-			m_currentOffsetGoal.z = 0.1f;
+			offsetGoal = TVOSInputModule.current.uiMovementOffset * 0.3f;
+			offsetGoal.z = 0.1f;
 			if ( isPressed ) {
-				m_currentOffsetGoal *= 0.5f;
+				offsetGoal *= 0.5f;
 			}
-			m_currentOffset = Vector3.Lerp( m_currentOffsetGoal, m_currentOffset, Mathf.Pow( 0.5f, Game.unscaledDeltaTime * 60.0f ) );
+			m_currentOffset = Vector3.Lerp( offsetGoal, m_currentOffset, Mathf.Pow( 0.5f, Game.unscaledDeltaTime * 60.0f ) );
 		} else {
 			m_currentOffset *= Mathf.Pow( 0.85f, Game.unscaledDeltaTime * 60.0f );
 		}
@@ -397,10 +397,10 @@ public class MeshButton : UIBehaviour, IPointerClickHandler, IPointerDownHandler
 		offsetToCamera.z = 2f;
 		Quaternion rotationToUser = Quaternion.LookRotation( offsetToCamera );
 
-		Vector3 center = MainCamera.InstancePos - transform.transform.TransformPoint( rect.center );
+		Vector3 toCamera = MainCamera.InstancePos - transform.TransformPoint( rect.center );
 		// offset.z is the fraction of the distance to the camera that the button moves toward it.
 		// The x/y part is then halved.
-		Vector3 offsetDist = transform.transform.InverseTransformVector( center * offset.z );
+		Vector3 offsetDist = transform.InverseTransformVector( toCamera * offset.z );
 		offset.z = 0;
 		offset *= 0.5f;
 		offset += offsetDist;
@@ -415,10 +415,10 @@ public class MeshButton : UIBehaviour, IPointerClickHandler, IPointerDownHandler
 		// Pure black (alpha ignored), which is the default for an unset field, means "use the
 		// global default colour".
 		if ( mc.r == 0 && mc.g == 0 && mc.b == 0 ) {
-			mc = this.isDisabled ? glob.disabledButtonColour : glob.defaultButtonColour;
+			mc = isDisabled ? glob.disabledButtonColour : glob.defaultButtonColour;
 		}
 		if ( bc.r == 0 && bc.g == 0 && bc.b == 0 ) {
-			bc = this.isDisabled ? glob.disabledButtonBorderColour : glob.defaultButtonBorderColour;
+			bc = isDisabled ? glob.disabledButtonBorderColour : glob.defaultButtonBorderColour;
 		}
 
 		if ( TVOSInputModule.current != null ) {
@@ -434,18 +434,18 @@ public class MeshButton : UIBehaviour, IPointerClickHandler, IPointerDownHandler
 		}
 
 		// The disabled look always uses the default border colour, overriding a custom one.
-		if ( this.isDisabled ) {
+		if ( isDisabled ) {
 			bc = glob.defaultButtonBorderColour;
 		}
 
-		bool shouldInvertColour = flashInvertColours && ( Game.unscaledTime % 1f ) >= 0.5f && !isDisabled;
+		bool shouldInvertColour = flashInvertColours && ( Game.unscaledTime % 1f ) >= 0.5f && !notInteractable;
 		if ( invertColours ) {
 			shouldInvertColour = true;
 		}
 
-		// The local isDisabled here only means not interactable. this.isDisabled also covers the
-		// toggle look.
-		if ( scrollingTexture == null && isDisabled ) {//Don't flash disabled buttons
+		// The local notInteractable only means not interactable. The isDisabled property also
+		// covers the toggle look.
+		if ( scrollingTexture == null && notInteractable ) {//Don't flash disabled buttons
 			shouldInvertColour = false;
 			bc = Color.Lerp( bc, mc, 0.5f );
 			baseContentColour = bc;
@@ -460,8 +460,8 @@ public class MeshButton : UIBehaviour, IPointerClickHandler, IPointerDownHandler
 			baseContentColour = bc;
 		}
 
-		Vector3 leftScale = new Vector3( circleSize, circleSize, zScale );
-		Vector3 rightScale = new Vector3( middleSize + 0.001f, circleSize, zScale );
+		Vector3 capScale = new Vector3( circleSize, circleSize, zScale );
+		Vector3 middleScale = new Vector3( middleSize + 0.001f, circleSize, zScale );
 
 		float zSize = 0f;
 		float depth = Mathf.Lerp( 1.0f, 0f, pressedFactor );
@@ -481,7 +481,7 @@ public class MeshButton : UIBehaviour, IPointerClickHandler, IPointerDownHandler
 				// Both branches pass 0 into the curve at amount 0.5, which is also where the TV
 				// menu icon is swapped in.
 				innerIconScale = Game.GetDistanceForTimeHalfInverted( Mathf.InverseLerp( 0.5f, 1.0f, TVmenuButtonInAmount ) );
-				photoDefaultIcon = glob.UIButtonTVOSMenu;
+				drawnIcon = glob.UIButtonTVOSMenu;
 				if ( innerTransform != null ) {
 					iconDistance = 1.5f;
 				}
@@ -495,17 +495,17 @@ public class MeshButton : UIBehaviour, IPointerClickHandler, IPointerDownHandler
 			// Width 6, circleSize 1 and distance 1 give x 2, and distance -1 gives x -2.
 			iconOffsetFromEdge = Mathf.Sign( iconDistance ) * rect.size.x * 0.5f - circleSize * iconDistance;
 		}
-		Matrix4x4 mtxIcon = mtxMain * Matrix4x4.TRS( new Vector3( iconOffsetFromEdge, 0, zSize - 0.01f ), Quaternion.identity, Vector3.Scale( new Vector3( innerIconScale, innerIconScale, 1 ), leftScale ) );
+		Matrix4x4 mtxIcon = mtxMain * Matrix4x4.TRS( new Vector3( iconOffsetFromEdge, 0, zSize - 0.01f ), Quaternion.identity, Vector3.Scale( new Vector3( innerIconScale, innerIconScale, 1 ), capScale ) );
 
-		Matrix4x4 mtxMiddle = mtxMain * Matrix4x4.TRS( new Vector3( 0, 0, zSize ), Quaternion.identity, rightScale );
+		Matrix4x4 mtxMiddle = mtxMain * Matrix4x4.TRS( new Vector3( 0, 0, zSize ), Quaternion.identity, middleScale );
 
-		Matrix4x4 mtxLeft = mtxMain * Matrix4x4.TRS( new Vector3( middleSize * -0.5f, 0, zSize ), Quaternion.identity, leftScale );
-		Matrix4x4 mtxRight = mtxMain * Matrix4x4.TRS( new Vector3( middleSize * 0.5f, 0, zSize ), Quaternion.identity, leftScale );
+		Matrix4x4 mtxLeft = mtxMain * Matrix4x4.TRS( new Vector3( middleSize * -0.5f, 0, zSize ), Quaternion.identity, capScale );
+		Matrix4x4 mtxRight = mtxMain * Matrix4x4.TRS( new Vector3( middleSize * 0.5f, 0, zSize ), Quaternion.identity, capScale );
 
 		// Borders move only half the press depth.
-		Matrix4x4 mtxMiddleBorder = mtxMain * Matrix4x4.TRS( new Vector3( 0, 0, zSize * 0.5f ), Quaternion.identity, rightScale );
-		Matrix4x4 mtxLeftBorder = mtxMain * Matrix4x4.TRS( new Vector3( middleSize * -0.5f, 0, zSize * 0.5f ), Quaternion.identity, leftScale );
-		Matrix4x4 mtxRightBorder = mtxMain * Matrix4x4.TRS( new Vector3( middleSize * 0.5f, 0, zSize * 0.5f ), Quaternion.identity, leftScale );
+		Matrix4x4 mtxMiddleBorder = mtxMain * Matrix4x4.TRS( new Vector3( 0, 0, zSize * 0.5f ), Quaternion.identity, middleScale );
+		Matrix4x4 mtxLeftBorder = mtxMain * Matrix4x4.TRS( new Vector3( middleSize * -0.5f, 0, zSize * 0.5f ), Quaternion.identity, capScale );
+		Matrix4x4 mtxRightBorder = mtxMain * Matrix4x4.TRS( new Vector3( middleSize * 0.5f, 0, zSize * 0.5f ), Quaternion.identity, capScale );
 
 		int layer = gameObject.layer;
 
@@ -538,11 +538,11 @@ public class MeshButton : UIBehaviour, IPointerClickHandler, IPointerDownHandler
 		// The two content roots are only swapped when both exist. The disabled look then hides the
 		// icon.
 		if ( innerTransform != null && disabledInnerTransform != null ) {
-			innerTransform.gameObject.SetActive( !isDisabled );
-			disabledInnerTransform.gameObject.SetActive( isDisabled );
+			innerTransform.gameObject.SetActive( !notInteractable );
+			disabledInnerTransform.gameObject.SetActive( notInteractable );
 
-			if ( isDisabled ) {
-				photoDefaultIcon = null;
+			if ( notInteractable ) {
+				drawnIcon = null;
 			}
 		}
 		if ( !dontDraw ) {
@@ -562,7 +562,7 @@ public class MeshButton : UIBehaviour, IPointerClickHandler, IPointerDownHandler
 
 					mainPropertyBlock.SetTexture( "_MainTex", scrollingTextureInverted );
 				} else {
-					if ( flashInvertColours && !isDisabled && scrollingTextureInverted != null ) {
+					if ( flashInvertColours && !notInteractable && scrollingTextureInverted != null ) {
 						bc = GlobalReferences.Instance.flashingButtonBorderColor;
 						baseContentColour = bc;
 					}
@@ -582,30 +582,30 @@ public class MeshButton : UIBehaviour, IPointerClickHandler, IPointerDownHandler
 			// scale is 0.
 			float offsetX = Time.time * scrollSpeed * 0.5f;
 			float offsetY = Time.time * scrollSpeed;
-			float coX = 0.6f;
-			mainPropertyBlock.SetVector( "_MainTex_ST", new Vector4( coX, coX, offsetX, offsetY ) );
+			float capTiling = 0.6f;
+			mainPropertyBlock.SetVector( "_MainTex_ST", new Vector4( capTiling, capTiling, offsetX, offsetY ) );
 
 			DrawMesh( layer, true, castShadowOnWorld, glob.UIButtonLeft, mtxLeft, mainPropertyBlock, recieveShadows );
 
 			// Middle tiling is scaled by its length, and the right cap is shifted by half of it so
 			// the pattern continues. Example: middleSize 4 and circleSize 1 give 2.4, with the
 			// right cap shifted by 1.2.
-			float coY = coX * middleSize / circleSize; ;
-			mainPropertyBlock.SetVector( "_MainTex_ST", new Vector4( coY, coX, offsetX, offsetY ) );
+			float middleTiling = capTiling * middleSize / circleSize;
+			mainPropertyBlock.SetVector( "_MainTex_ST", new Vector4( middleTiling, capTiling, offsetX, offsetY ) );
 			DrawMesh( layer, true, castShadowOnWorld, glob.UIButtonMiddle, mtxMiddle, mainPropertyBlock, recieveShadows );
 
-			mainPropertyBlock.SetVector( "_MainTex_ST", new Vector4( coX, coX, offsetX + ( coY ) * 0.5f, offsetY ) );
+			mainPropertyBlock.SetVector( "_MainTex_ST", new Vector4( capTiling, capTiling, offsetX + middleTiling * 0.5f, offsetY ) );
 			DrawMesh( layer, true, castShadowOnWorld, glob.UIButtonRight, mtxRight, mainPropertyBlock, recieveShadows );
 
 			// A disabled button with a scrolling texture is drawn without its border.
-			if ( !isDisabled || scrollingTexture == null ) {
+			if ( !notInteractable || scrollingTexture == null ) {
 				DrawMesh( layer, true, castShadowOnWorld, glob.UIButtonBorderMiddle, mtxMiddleBorder, borderPropertyBlock, recieveShadows );
 				DrawMesh( layer, true, castShadowOnWorld, glob.UIButtonBorderLeft, mtxLeftBorder, borderPropertyBlock, recieveShadows );
 				DrawMesh( layer, true, castShadowOnWorld, glob.UIButtonBorderRight, mtxRightBorder, borderPropertyBlock, recieveShadows );
 
 			}
-			if ( photoDefaultIcon != null ) {
-				DrawMesh( layer, false, castShadowOnWorld, photoDefaultIcon, mtxIcon, contentPropertyBlock, recieveShadows );
+			if ( drawnIcon != null ) {
+				DrawMesh( layer, false, castShadowOnWorld, drawnIcon, mtxIcon, contentPropertyBlock, recieveShadows );
 			}
 			if ( fontRenderers != null ) {
 				foreach ( FontRenderer fr in fontRenderers ) {
