@@ -101,9 +101,9 @@ public class Yodo1ActivityControl {
             // The icon alternates every 0.75 s on a 1.5 s cycle, and this only shows if the method
             // is called repeatedly. At 2.0 s the offset is 0.5, giving CharacterSelect; at 2.9 s
             // it is 1.4, giving PresentSingle.
-            float times = Game.unscaledTime;
-            float unitTimes = 1.5f;
-            float timeOffset  = times % unitTimes;
+            float time = Game.unscaledTime;
+            float cycleSeconds = 1.5f;
+            float timeOffset  = time % cycleSeconds;
             if( timeOffset >= 0.75f){
                 yodo1ActivityCostumesButton.icon = GlobalReferences.Instance.Yodo1ActivityPresentSingle;
             }else{
@@ -242,8 +242,8 @@ public class Yodo1ActivityControl {
                 parentObj = Game.Instance.rootTransform.Find("WorldSelectMenu/WorldSelectCanvas/CanvasSafeArea/BottomOffset/WorldInfo");
             }
 
-            GameObject obj = (Object.Instantiate(Resources.Load("Valdedor/Yodo1ActivityCooldown"), parentObj, false) as GameObject);
-            yodo1ActivityCooldownFR = obj.transform.Find("Text").GetComponent<FontRenderer>();
+            GameObject cooldownObj = (Object.Instantiate(Resources.Load("Valdedor/Yodo1ActivityCooldown"), parentObj, false) as GameObject);
+            yodo1ActivityCooldownFR = cooldownObj.transform.Find("Text").GetComponent<FontRenderer>();
             // The translation reference is kept so the format string is re-read on every refresh.
             yodo1ActivityCooldownText = yodo1ActivityCooldownFR.translationKey;
 
@@ -256,10 +256,10 @@ public class Yodo1ActivityControl {
                 bottomInfo = Game.Instance.rootTransform.Find("WorldSelectMenu/WorldSelectCanvas/CanvasSafeArea/BottomOffset/WorldInfo/WorldInfoContainer/BottomInfo");
             }
 
-            GameObject obj = (Object.Instantiate(Resources.Load("Valdedor/Yodo1ActivityPlayCount"), bottomInfo, false) as GameObject);
-            obj.transform.SetSiblingIndex (0);
-            yodo1ActivityPlayCountFR = obj.transform.Find("ActivityPlayCount").GetComponent<FontRenderer>();
-            yodo1ActivityPlayCountButton = obj.transform.Find("AdForPlayCount/Button").GetComponent<MeshButton>();
+            GameObject playCountObj = (Object.Instantiate(Resources.Load("Valdedor/Yodo1ActivityPlayCount"), bottomInfo, false) as GameObject);
+            playCountObj.transform.SetSiblingIndex (0);
+            yodo1ActivityPlayCountFR = playCountObj.transform.Find("ActivityPlayCount").GetComponent<FontRenderer>();
+            yodo1ActivityPlayCountButton = playCountObj.transform.Find("AdForPlayCount/Button").GetComponent<MeshButton>();
             // The listener is attached once, because this block runs only while the renderer is
             // still unset.
             yodo1ActivityPlayCountButton.onClick.AddListener( 
@@ -288,8 +288,7 @@ public class Yodo1ActivityControl {
         {
             yodo1ActivityCooldownFR.gameObject.SetActive( true );
 
-            string str = string.Format(yodo1ActivityCooldownText.Translation, FormattedTimeString( Game.Instance.yodo1Control.GetActivityCooldownTime() ) );
-            yodo1ActivityCooldownFR.SetActualText(str);
+            yodo1ActivityCooldownFR.SetActualText(string.Format(yodo1ActivityCooldownText.Translation, FormattedTimeString( Game.Instance.yodo1Control.GetActivityCooldownTime() ) ));
 
         } 
 
@@ -302,8 +301,8 @@ public class Yodo1ActivityControl {
             if(Inventory.Instance.Yodo1ActivityPlayCounts.Value<=0){
                 yodo1ActivityAdForPlayCountFR.transform.parent.gameObject.SetActive(true);
 
-                string wordng = string.Format( Strings.ActivityAdForPlayCount.Translation, Game.Instance.yodo1Control.activityPlayCount );
-                yodo1ActivityAdForPlayCountFR.SetActualText( wordng ); 
+                string countText = string.Format( Strings.ActivityAdForPlayCount.Translation, Game.Instance.yodo1Control.activityPlayCount );
+                yodo1ActivityAdForPlayCountFR.SetActualText( countText ); 
 
                 yodo1ActivityPlayCountFR.gameObject.SetActive(false);
 
@@ -335,8 +334,8 @@ public class Yodo1ActivityControl {
 
                 yodo1ActivityPlayCountFR.gameObject.SetActive(true);
 
-                string wordng = string.Format( Strings.ActivityPlayCount.Translation, Inventory.Instance.Yodo1ActivityPlayCounts.Value );
-                yodo1ActivityPlayCountFR.SetActualText( wordng );
+                string countText = string.Format( Strings.ActivityPlayCount.Translation, Inventory.Instance.Yodo1ActivityPlayCounts.Value );
+                yodo1ActivityPlayCountFR.SetActualText( countText );
             }
         } 
     }
@@ -400,11 +399,9 @@ public class Yodo1ActivityControl {
 
             // Adding 1 makes both configured bounds inclusive. Index 0 is the minimum and 1 the
             // maximum; 2 is used by revives and 3 is the reward base.
-            int randomSec = Random.Range( yodo1Control.activityBaseSec[0], yodo1Control.activityBaseSec[1]+1);
-            currentMissionInfo.secTarget = randomSec;
+            currentMissionInfo.secTarget = Random.Range( yodo1Control.activityBaseSec[0], yodo1Control.activityBaseSec[1]+1);
 
-            int randomSteps = Random.Range( yodo1Control.activityBaseStep[0], yodo1Control.activityBaseStep[1]+1);
-            currentMissionInfo.stepsTarget = randomSteps;
+            currentMissionInfo.stepsTarget = Random.Range( yodo1Control.activityBaseStep[0], yodo1Control.activityBaseStep[1]+1);
 
             // A smaller target earns more gifts. With activityBaseStep = {50, 80, 100, 120} and a
             // step target of 60, the reward is 120 - 60 = 60.
@@ -439,8 +436,7 @@ public class Yodo1ActivityControl {
     public string getCurrentMissionInfoStartStrRewards()
     {
         if(currentMissionInfo != null){
-            string str = string.Format( Strings.ActivityStartStr_Reward.Translation, currentMissionInfo.rewards );
-            return str;
+            return string.Format( Strings.ActivityStartStr_Reward.Translation, currentMissionInfo.rewards );
         }
 
         return string.Empty;
