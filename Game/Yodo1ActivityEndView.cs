@@ -76,26 +76,25 @@ public class Yodo1ActivityEndView : MonoBehaviour
 
         if(hightHeelledCount != null)
         {
-            int getCount = Yodo1ActivityControl.Instance.getCurrentPresentCounts();
+            int presentCount = Yodo1ActivityControl.Instance.getCurrentPresentCounts();
 
             // Decided before doubling, and doubling keeps the sign, so 3 becomes "+6" and the
             // highlight stays shown.
-            bool isWinOrShowedAdForDouble = getCount > 0;
+            bool isWinOrShowedAdForDouble = presentCount > 0;
             if (Yodo1AdManager.instance.isActivityDoublePresent) {
-                getCount *= 2;
+                presentCount *= 2;
             }
             // 需要游戏胜利或者 失败显示完毕复活界面才展示
             isShowWatchAdForDouble(isWinOrShowedAdForDouble && SteppyAds.IsIncentivisedAvailable());  // 刷新胜利界面 看广告 获取双倍奖励按钮显示状态
 
             // The free gift only applies when nothing was earned, the opposite case of the
             // double-ad button.
-            bool isFailedShowedAdForDouble = getCount <= 0;
-            bool gift = Inventory.CanOpenNextFreeGift;
-            isShowFreeGift(isFailedShowedAdForDouble && gift);     // 刷新失败界面 是否免费领取礼包按钮显示状态
+            bool isFailedShowedAdForDouble = presentCount <= 0;
+            isShowFreeGift(isFailedShowedAdForDouble && Inventory.CanOpenNextFreeGift);     // 刷新失败界面 是否免费领取礼包按钮显示状态
 
-            string showCountString = getCount.ToString();
+            string showCountString = presentCount.ToString();
             if (isWinOrShowedAdForDouble) {
-                showCountString = "+" + getCount.ToString();
+                showCountString = "+" + presentCount.ToString();
             }
             hightHeelledCount.SetActualText(showCountString);
             hightHeelledCount.transform.parent.gameObject.SetActive(isWinOrShowedAdForDouble);  // 设置高光部分的显隐性  
@@ -104,8 +103,7 @@ public class Yodo1ActivityEndView : MonoBehaviour
         if (this.acceptButton != null) {
             // Accept is disabled once no activity plays remain, but the remaining count is still
             // shown.
-            bool isCanPlay = Inventory.Instance.Yodo1ActivityPlayCounts.Value > 0;
-            acceptButton.interactable=isCanPlay;
+            acceptButton.interactable = Inventory.Instance.Yodo1ActivityPlayCounts.Value > 0;
             playCount.SetActualText(string.Format(Strings.ActivityPlayCount.Translation, Inventory.Instance.Yodo1ActivityPlayCounts.Value.ToString()));
         }
 
@@ -367,14 +365,14 @@ public class Yodo1ActivityEndView : MonoBehaviour
             // Rounds up and never shows 0 while time remains: 4.2 s shows 5, 0.3 s shows 1.
             int desiredCount = Mathf.Max(1, reviveMenuTimer.CeilToInt()); // 对复活倒计时进行向上取整 然后与1进行比较
 
-            int numericValue = reviveMenuCounter.customDesiredValue.RoundToInt();
-            if (desiredCount != numericValue)
+            int shownCount = reviveMenuCounter.customDesiredValue.RoundToInt();
+            if (desiredCount != shownCount)
             {
                 reviveMenuCounter.customDesiredValue = desiredCount;
 
                 // The tick sound plays only when the number goes down, not when showReviveMenu
                 // resets it up to 5.
-                if (desiredCount < numericValue)
+                if (desiredCount < shownCount)
                 {
                     Utils.PlayUI(GlobalReferences.Instance.reviveCountDownSound, 0.3f);
                 }
