@@ -268,9 +268,9 @@ public class Yodo1ActivityControl {
             yodo1ActivityAdForPlayCountFR = yodo1ActivityPlayCountButton.fontRenderers[0];
         }
 
-        // Counters appear only when world index 6 is selected. For any other world, both are
+        // Counters appear only when the activity world is selected. For any other world, both are
         // hidden and nothing else is updated.
-        if( Game.Instance.worldSelectMenu.currentSelectedWorld != 6){
+        if( Game.Instance.worldSelectMenu.currentSelectedWorld != (int)WorldType.Yodo1Activity){
             if ( yodo1ActivityCooldownFR!= null)
             {
                 yodo1ActivityCooldownFR.gameObject.SetActive(false);
