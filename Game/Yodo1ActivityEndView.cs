@@ -268,9 +268,9 @@ public class Yodo1ActivityEndView : MonoBehaviour
         if (reviveMenuCounter != null )
         {
             reviveMenuCounter.transform.parent.gameObject.SetActive(true);
-            // Starts at 5 to match totalReviveCountDownTime, so the first update frame does not
-            // play the tick sound.
-            reviveMenuCounter.customDesiredValue = 5; // 失败的起始倒计时设置为5s
+            // Starts at totalReviveCountDownTime, so the first update frame does not play the
+            // tick sound.
+            reviveMenuCounter.customDesiredValue = totalReviveCountDownTime; // 失败的起始倒计时设置为5s
             reviveMenuTimer = totalReviveCountDownTime;
             reviveMenuCounter.Reset();
 
