@@ -21,7 +21,7 @@ public class ActivityTests
     }
 
     [Fact]
-    public void J26_ActivityRunOutOfStepsReviveByAdEndPanelAndReplay()
+    public void ActivityRunOutOfStepsReviveByAdEndPanelAndReplay()
     {
         // The player loop logs a script's exception and goes on: the run must log none.
         TextWriter output = Console.Out;
@@ -89,7 +89,7 @@ public class ActivityTests
     }
 
     [Fact]
-    public void J26_AStepRunReachingItsGoalWithinBudgetIsWonWithPresentsThatTheAdDoubles()
+    public void AStepRunReachingItsGoalWithinBudgetIsWonWithPresentsThatTheAdDoubles()
     {
         Reset(NewSaveFile());
         Inventory.Instance.SelectedWorldType.Value = (int)WorldType.Yodo1Activity;
@@ -119,7 +119,7 @@ public class ActivityTests
     }
 
     [Fact]
-    public void J27_RewardedVideoThroughTheUnityPluginProvider()
+    public void RewardedVideoThroughTheUnityPluginProvider()
     {
         NewRun();
         List<string> events = new List<string>();

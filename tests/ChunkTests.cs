@@ -7,7 +7,7 @@ using static TestRun;
 public class ChunkTests
 {
     [Fact]
-    public void J19_ChunksAheadAreBuiltForPlayerAndOpponentsAndOneLeftBehindIsDestroyed()
+    public void ChunksAheadAreBuiltForPlayerAndOpponentsAndOneLeftBehindIsDestroyed()
     {
         Reset(NewSaveFile());
         Inventory.Instance.SelectedWorldType.Value = (int)WorldType.RaceTrack;

@@ -42,7 +42,7 @@ public class LauncherTests
     }
 
     [Fact]
-    public void J22_BuyUnlocksNewPartRepeatPaysCoinsTooPoorBuysNothingContinueEquips()
+    public void BuyUnlocksNewPartRepeatPaysCoinsTooPoorBuysNothingContinueEquips()
     {
         CharacterLauncherMachine machine = NewRun(250);
         HostCommands.Run("click LauncherBuyButton");
@@ -80,7 +80,7 @@ public class LauncherTests
     }
 
     [Fact]
-    public void J22_FreeLaunchTakesAndPaysNothingGiftLaunchSkipsTheSpinBackWaitsForTheLaunch()
+    public void FreeLaunchTakesAndPaysNothingGiftLaunchSkipsTheSpinBackWaitsForTheLaunch()
     {
         CharacterLauncherMachine machine = NewRun(40);
         UnlockEveryTile(machine);

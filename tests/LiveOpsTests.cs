@@ -40,7 +40,7 @@ public class LiveOpsTests : IDisposable
     }
 
     [Fact]
-    public void J2_PullActiveEvent_SuccessKeepsData_FailAndServerDownKeepOldData()
+    public void PullActiveEvent_SuccessKeepsData_FailAndServerDownKeepOldData()
     {
         TextWriter stdout = Console.Out;
         StringWriter log = new StringWriter();
@@ -66,7 +66,7 @@ public class LiveOpsTests : IDisposable
     }
 
     [Fact]
-    public void J3_PermanentAndVipRequests()
+    public void PermanentAndVipRequests()
     {
         List<(LiveOpsConstants.Event status, LiveOpsData data)> results = new List<(LiveOpsConstants.Event, LiveOpsData)>();
         LiveOpsSDK.Instance.SetPermanentDelegate((status, data) => results.Add((status, data)));
@@ -82,7 +82,7 @@ public class LiveOpsTests : IDisposable
     }
 
     [Fact]
-    public void J4_ClickAndBuyReportedOnlyForEventProducts()
+    public void ClickAndBuyReportedOnlyForEventProducts()
     {
         LiveOpsManager.Instance.PullLiveOpsData();
         LiveOpsManager.Instance.IAPClick(EventProduct);
@@ -99,7 +99,7 @@ public class LiveOpsTests : IDisposable
     }
 
     [Fact]
-    public void J5_RewardData()
+    public void RewardData()
     {
         LiveOpsRewardData reward = LiveOpsRewardData.Create(new Dictionary<string, object>
         {
@@ -110,7 +110,7 @@ public class LiveOpsTests : IDisposable
     }
 
     [Fact]
-    public void J6_DynamicSpriteNeedsMatchingMd5()
+    public void DynamicSpriteNeedsMatchingMd5()
     {
         Image image = new GameObject("picture").AddComponent<Image>();
         string url = server.Url + "picture.png";
@@ -121,7 +121,7 @@ public class LiveOpsTests : IDisposable
     }
 
     [Fact]
-    public void J9_AntiAddictionNotices()
+    public void AntiAddictionNotices()
     {
         Yodo1U3dImpubicProtectConfig config = new Yodo1U3dImpubicProtectConfig();
         config.playtime.Playtime = 5400;

@@ -23,7 +23,7 @@ public class MenusTests
     }
 
     [Fact]
-    public void J23_DragAndTapBrowseWorldsALockedOneStaysLockedUnpaidPlaySavesAndEntersGameplay()
+    public void DragAndTapBrowseWorldsALockedOneStaysLockedUnpaidPlaySavesAndEntersGameplay()
     {
         string save = NewSaveFile();
         Game game = StartOnWorldSelect(save);
@@ -68,7 +68,7 @@ public class MenusTests
     }
 
     [Fact]
-    public void J24_OneGiftADayCoinsThenALaunchBuyAllUnpaidBack()
+    public void OneGiftADayCoinsThenALaunchBuyAllUnpaidBack()
     {
         Game game = StartOnWorldSelect(NewSaveFile());
         // Unregistered, the menu is still the scene's.

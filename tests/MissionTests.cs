@@ -17,7 +17,7 @@ public class MissionTests
     }
 
     [Fact]
-    public void J20_TutorialsFirstStepsCompleteItTheActiveOneIsRestoredThenWeightedPicks()
+    public void TutorialsFirstStepsCompleteItTheActiveOneIsRestoredThenWeightedPicks()
     {
         string save = NewSaveFile();
         Game game = NewRun(save);

@@ -37,7 +37,7 @@ public class ScreenRulesTests
     }
 
     [Fact]
-    public void J22_AtTheDailyLaunchCapABuyIsRefusedWithCoinsToSpareAndANewDayStartsTheCountAgain()
+    public void AtTheDailyLaunchCapABuyIsRefusedWithCoinsToSpareAndANewDayStartsTheCountAgain()
     {
         string save = NewSaveFile();
         Game game = NewRun(save);
@@ -75,7 +75,7 @@ public class ScreenRulesTests
     }
 
     [Fact]
-    public void J26_WithNoPlaysLeftTheActivityWorldCannotBePlayedUntilTheNextDayGivesThePlaysAgain()
+    public void WithNoPlaysLeftTheActivityWorldCannotBePlayedUntilTheNextDayGivesThePlaysAgain()
     {
         string save = NewSaveFile();
         Game game = StartAtActivityWorld(save);
@@ -101,7 +101,7 @@ public class ScreenRulesTests
     }
 
     [Fact]
-    public void J23_OnceTheActivityIsOverItsSavedWorldFallsBackToSummerAndIsNoLongerListed()
+    public void OnceTheActivityIsOverItsSavedWorldFallsBackToSummerAndIsNoLongerListed()
     {
         Game game = StartAtActivityWorld(NewSaveFile(), () =>
             Game.Instance.yodo1Control.activityEndTime = UnbiasedTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));

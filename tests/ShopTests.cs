@@ -17,7 +17,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void J25_BrowseEveryPackByTapDragAndRemoteBuyingUnpaidGrantsNothingBackRestoresTheStateNoviceGift()
+    public void BrowseEveryPackByTapDragAndRemoteBuyingUnpaidGrantsNothingBackRestoresTheStateNoviceGift()
     {
         Game game = NewRun(NewSaveFile());
         StringWriter log = new StringWriter();
@@ -46,7 +46,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void J25_PaidPartAndPacksGrantCoinsPartsRevivesWorldsAndABadgeReviveButtonSpendsACapsule()
+    public void PaidPartAndPacksGrantCoinsPartsRevivesWorldsAndABadgeReviveButtonSpendsACapsule()
     {
         Game game = NewRun(NewSaveFile());
         CharacterProperties cat = CharacterProperties.GetCharacterProperties("Cat");

@@ -13,7 +13,7 @@ public class SmallPartsTests
     }
 
     [Fact]
-    public void J15_SoundTogglesFlipTheirItemsAndKeepThem()
+    public void SoundTogglesFlipTheirItemsAndKeepThem()
     {
         string save = NewSaveFile();
         NewRun(save);
@@ -53,7 +53,7 @@ public class SmallPartsTests
     }
 
     [Fact]
-    public void J15_ShopSwitchShowsTheOtherPagesButtonAndCallsBack()
+    public void ShopSwitchShowsTheOtherPagesButtonAndCallsBack()
     {
         NewRun(NewSaveFile());
         HostCommands.Run("state Yodo1ShopSelect");
@@ -74,7 +74,7 @@ public class SmallPartsTests
     }
 
     [Fact]
-    public void J14_SmallScreenParts()
+    public void SmallScreenParts()
     {
         Game game = NewRun(NewSaveFile());
         StretchableUIElement bar = game.characterTurnTable.GetComponentInChildren<StretchableUIElement>(true);
@@ -116,7 +116,7 @@ public class SmallPartsTests
     }
 
     [Fact]
-    public void J16_OnTVTheWorldSelectAndTheShopFocusTheirFirstButton()
+    public void OnTVTheWorldSelectAndTheShopFocusTheirFirstButton()
     {
         NewRun(NewSaveFile()).IsInWorldSelect = true;
         HostCommands.Run("frames 40");
@@ -144,7 +144,7 @@ public class SmallPartsTests
     }
 
     [Fact]
-    public void J10_WalkingFarEnoughUnlocksTheDistanceAchievementAndItsWorldWhenTheRunEnds()
+    public void WalkingFarEnoughUnlocksTheDistanceAchievementAndItsWorldWhenTheRunEnds()
     {
         NewRun(NewSaveFile());
         // A long walk before: one metre short of the requirement.

@@ -7,7 +7,7 @@ using static TestRun;
 public class StartTests
 {
     [Fact]
-    public void J7_SavedValuesComeBackInTheNextRun()
+    public void SavedValuesComeBackInTheNextRun()
     {
         string save = NewSaveFile();
         NewRun(save);
@@ -41,7 +41,7 @@ public class StartTests
     }
 
     [Fact]
-    public void J8_KeysGiveChineseTextEnglishOnRequestAndUnknownKeysTheFallback()
+    public void KeysGiveChineseTextEnglishOnRequestAndUnknownKeysTheFallback()
     {
         NewRun(NewSaveFile());
         Assert.Equal("剩余{0}天", new TranslationReference("LeftDays").Translation);
@@ -51,7 +51,7 @@ public class StartTests
     }
 
     [Fact]
-    public void J11_ACoinAndACheckpointWalkedOverCountAndReplayResetsTheRunsStats()
+    public void ACoinAndACheckpointWalkedOverCountAndReplayResetsTheRunsStats()
     {
         string save = NewSaveFile();
         Game game = NewRun(save);
@@ -79,7 +79,7 @@ public class StartTests
     }
 
     [Fact]
-    public void J12_GameplayTimeScaleFollowsRemoteSettings()
+    public void GameplayTimeScaleFollowsRemoteSettings()
     {
         NewRun(NewSaveFile());
         Assert.Equal(1f, SteppyRemoteSettings.gameplayTimeScale);
@@ -91,7 +91,7 @@ public class StartTests
     }
 
     [Fact]
-    public void J13_AScreenSizeChangeCallsEachListenerOnce()
+    public void AScreenSizeChangeCallsEachListenerOnce()
     {
         NewRun(NewSaveFile());
         int a = 0, b = 0;

@@ -18,7 +18,7 @@ public class TurntableTests
     }
 
     [Fact]
-    public void J21_RowsScrollAndSnapLockedPartAsksUnpaidPlaySavesBackRestoresGenderFlips()
+    public void RowsScrollAndSnapLockedPartAsksUnpaidPlaySavesBackRestoresGenderFlips()
     {
         string save = NewSaveFile();
         Game game = NewRun(save);

@@ -6,7 +6,7 @@ using static TestRun;
 public class WalkTests
 {
     [Fact]
-    public void J17_PartsLoadAndJoinALockedPartIsGreyAndTheHeadBlinks()
+    public void PartsLoadAndJoinALockedPartIsGreyAndTheHeadBlinks()
     {
         NewRun(NewSaveFile());
         BiPed legs = BiPed.Instance;
@@ -34,7 +34,7 @@ public class WalkTests
     }
 
     [Fact]
-    public void J18_HoldingLiftsAFootForwardLettingGoLandsItACleanStepScoresACrackKills()
+    public void HoldingLiftsAFootForwardLettingGoLandsItACleanStepScoresACrackKills()
     {
         NewRun(NewSaveFile());
         BiPed player = BiPed.Instance;
