@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static TestRun;
 
-// J26, J27: the timed activity and its ads, in the host's scene.
+// The timed activity and its ads, in the host's scene.
 public class ActivityTests
 {
     static void NewRun()

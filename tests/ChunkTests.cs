@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static TestRun;
 
-// J19, through the level the host's world lays ahead of the player.
+// The level's chunks, as the host's world lays them ahead of the player.
 public class ChunkTests
 {
     [Fact]

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static TestRun;
 
-// J22, through the prize machine in the host's scene with the random pick seeded: a bought launch
+// The prize machine, through the host's scene with the random pick seeded: a bought launch
 // takes 100 coins and unlocks a new part, a repeat pays the tile's coins, under 100 coins nothing
 // is bought; a free launch takes and pays nothing; the holiday gift's launch skips the spin; back
 // waits for the launch; continue equips the part and goes to world select.

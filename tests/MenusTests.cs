@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static TestRun;
 
-// J23 and J24, through the world select and the holiday menu in the host's scene.
+// The world select and the holiday menu, in the host's scene.
 public class MenusTests
 {
     // A start of the game on the given save file, on the world select as the program starts.

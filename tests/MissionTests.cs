@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static TestRun;
 
-// J20, through Mission in the host's scene: tutorials first, steps counted, the reward shown, the
+// The missions, in the host's scene: tutorials first, steps counted, the reward shown, the
 // mission kept over a restart, then weighted picks that skip the last five and excluded worlds.
 public class MissionTests
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static TestRun;
 
-// The rules J18 and J20 rest on, through the player's walk in the host's scene: the crack types,
+// The rules of play, through the player's walk in the host's scene: the crack types,
 // scoring and combos, a fall's effect on the mission; and the free gift's and the offer's dates.
 public class PlayRulesTests
 {

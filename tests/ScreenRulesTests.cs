@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static TestRun;
 
-// The rules under J22, J23 and J26 that their own tests do not reach: the prize machine's daily
+// The screens' rules that their own tests do not reach: the prize machine's daily
 // launch cap, the activity's plays of a day, and its world on the world select once it is over.
 public class ScreenRulesTests
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static TestRun;
 
-// J25 and the shop part of J16, through the gift shop in the host's scene.
+// The gift shop, browsed by touch and by the TV remote, in the host's scene.
 public class ShopTests
 {
     static string Shop(params string[] commands)

@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using Xunit;
 using static TestRun;
 
-// J10, J14, J15, J16: buttons, text and the small screen parts, in the host's scene.
+// Buttons, text and the small screen parts, in the host's scene.
 public class SmallPartsTests
 {
     static int Item(string name)

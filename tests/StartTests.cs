@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static TestRun;
 
-// J7, J8, J11, J12 and J13, through Game in the host's scene.
+// Saves, translations, a run's stats, remote settings and screen changes, through Game in the host's scene.
 public class StartTests
 {
     [Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static TestRun;
 
-// J21 and the row part of J16, through character select in the host's scene: Steppy fully
+// Character select and its rows on the TV remote, in the host's scene: Steppy fully
 // unlocked, Cat with its legs won (body and head locked), the others locked.
 public class TurntableTests
 {

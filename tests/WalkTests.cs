@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static TestRun;
 
-// J17 and J18, through the player's character in the host's scene.
+// The player's character and its walk, in the host's scene.
 public class WalkTests
 {
     [Fact]
