@@ -162,15 +162,15 @@ public class CharacterTurnTable : MonoBehaviour {
 						Mesh newActivityMesh = PCFFont.Instance.ReferenceMesh('!');
 						if (newActivityMesh != null && newIndicatorOnAmount > 0f)
 						{
-							Matrix4x4 scaleMat2 = Matrix4x4.TRS(-newActivityMesh.bounds.center, Quaternion.identity, Vector3.one);
-							Vector3 scaleToWorld2 = Game.Instance.mainButtons.GetScaleForInAmount(newIndicatorOnAmount) * 0.5f;
+							Matrix4x4 newActivityScaleMat = Matrix4x4.TRS(-newActivityMesh.bounds.center, Quaternion.identity, Vector3.one);
+							Vector3 newActivityScaleToWorld = Game.Instance.mainButtons.GetScaleForInAmount(newIndicatorOnAmount) * 0.5f;
 							// The shared property block is recoloured for the '!' marker, so the
 							// arrow colours are set again at the top of each call.
 							arrowFontColors.SetColor("_OutlineColor", GlobalReferences.Instance.coinCounterTextOutsideColor);
 							arrowFontColors.SetColor("_Color", GlobalReferences.Instance.coinCounterTextInsideColor);
 							// The marker sits 3 glyph units up and 3 sideways, on the side given
 							// by xFlip.
-							SceneRender.DrawMesh(newActivityMesh, matrix * Matrix4x4.TRS(new Vector3(3f * xFlip, 3f, 0), Quaternion.identity, scaleToWorld2) * scaleMat2, PCFFont.Instance.sharedMaterial, (int)Layers.UI, null, 0, arrowFontColors);
+							SceneRender.DrawMesh(newActivityMesh, matrix * Matrix4x4.TRS(new Vector3(3f * xFlip, 3f, 0), Quaternion.identity, newActivityScaleToWorld) * newActivityScaleMat, PCFFont.Instance.sharedMaterial, (int)Layers.UI, null, 0, arrowFontColors);
 						}
 					}
 				}
@@ -1505,9 +1505,9 @@ public class CharacterTurnTable : MonoBehaviour {
 		bool isDone = true;
 		// Joint state of rows 1 and 2 before this frame's slice update, compared afterwards to
 		// play the click in or out.
-		for (int sliceTypeIndex2 = 1; sliceTypeIndex2 < NumSliceTypes; sliceTypeIndex2++)
+		for (int sliceTypeIndex = 1; sliceTypeIndex < NumSliceTypes; sliceTypeIndex++)
 		{
-			CharacterSlice slice = GetSelectedSlice((CharacterSlice.Type)sliceTypeIndex2);
+			CharacterSlice slice = GetSelectedSlice((CharacterSlice.Type)sliceTypeIndex);
 			if (slice == null || slice.connectFromBody == null || !slice.connectFromBody.jointIsConnected)
 			{
 				isDone = false;
@@ -1545,9 +1545,9 @@ public class CharacterTurnTable : MonoBehaviour {
 		// Bounds change only at a new press or when all rows have arrived, never mid-flight.
 		if (justStartedInput || allSlicesAreAtFinalDestination)
 		{
-			for (int sliceTypeIndex2 = 0; sliceTypeIndex2 < NumSliceTypes; sliceTypeIndex2++)
+			for (int sliceTypeIndex = 0; sliceTypeIndex < NumSliceTypes; sliceTypeIndex++)
 			{
-				var scrollState = scrollStates[sliceTypeIndex2];
+				var scrollState = scrollStates[sliceTypeIndex];
 				scrollState.minScrollIndex = 0;
 				if (isPartiallyLockedCombination || firstSelectionIndexNonSeperatableSlices < 0)
 				{
@@ -1571,10 +1571,10 @@ public class CharacterTurnTable : MonoBehaviour {
 		// BackoutFromMenu finishes the exit.
 		if (scrollToPreviousSelectionAndExit)
 		{
-			for (int sliceTypeIndex3 = 0; sliceTypeIndex3 < NumSliceTypes; sliceTypeIndex3++)
+			for (int sliceTypeIndex = 0; sliceTypeIndex < NumSliceTypes; sliceTypeIndex++)
 			{
-				SliceScrollState scrollState = scrollStates[sliceTypeIndex3];
-				CharacterSliceProperties selectedProp = CharacterSliceProperties.GetPropertiesForCharacterAndType((int)scrollState.savedIndex, sliceTypeIndex3);
+				SliceScrollState scrollState = scrollStates[sliceTypeIndex];
+				CharacterSliceProperties selectedProp = CharacterSliceProperties.GetPropertiesForCharacterAndType((int)scrollState.savedIndex, sliceTypeIndex);
 				if (selectedProp != null)
 				{
 					scrollState.ScrollToSelectionIndex(selectedProp.unlockedIndex);
@@ -1589,9 +1589,9 @@ public class CharacterTurnTable : MonoBehaviour {
 			}
 		}
 		
-		for (int sliceTypeIndex4 = 0; sliceTypeIndex4 < NumSliceTypes; sliceTypeIndex4++)
+		for (int sliceTypeIndex = 0; sliceTypeIndex < NumSliceTypes; sliceTypeIndex++)
 		{
-			SliceScrollState scrollState = scrollStates[sliceTypeIndex4];
+			SliceScrollState scrollState = scrollStates[sliceTypeIndex];
 			int selectedIndex = scrollState.selectedIndex;
 			float listPositionBeforeUpdate = scrollState.listPosition;
 			int offsetSelectionIndex = InvalidWillLandAtSelectionOffset;
@@ -1599,13 +1599,13 @@ public class CharacterTurnTable : MonoBehaviour {
 			
 			// Row i owns the band centred at bottom + i × spacing. Example: row 1 covers
 			// 1.25..2.25 with the defaults.
-			float backingBarBoxNaturalYMin = bottomBackingLayerBoxHeight + distanceBetweenBackingLayerBoxes * (sliceTypeIndex4 - 0.5f);
-			float backingBarBoxNaturalYMax = bottomBackingLayerBoxHeight + distanceBetweenBackingLayerBoxes * (sliceTypeIndex4 + 0.5f);
-			if (sliceTypeIndex4 == 0)
+			float backingBarBoxNaturalYMin = bottomBackingLayerBoxHeight + distanceBetweenBackingLayerBoxes * (sliceTypeIndex - 0.5f);
+			float backingBarBoxNaturalYMax = bottomBackingLayerBoxHeight + distanceBetweenBackingLayerBoxes * (sliceTypeIndex + 0.5f);
+			if (sliceTypeIndex == 0)
 			{
 				backingBarBoxNaturalYMin = backingBarHeightBottom;
 			}
-			if (sliceTypeIndex4 == 2)
+			if (sliceTypeIndex == 2)
 			{
 				backingBarBoxNaturalYMax = backingBarHeightTop;
 			}
@@ -1613,7 +1613,7 @@ public class CharacterTurnTable : MonoBehaviour {
 
 			if (characterSelectInFrac == 0f && !Game.Instance.IsInCharacterSelect && !Game.Instance.IsInStickerEditor && !Game.Instance.IsInBadgeSelect)
 			{
-				CharacterSliceProperties savedSlice = CharacterSliceProperties.GetPropertiesForCharacterAndType((int)scrollState.savedIndex, sliceTypeIndex4);
+				CharacterSliceProperties savedSlice = CharacterSliceProperties.GetPropertiesForCharacterAndType((int)scrollState.savedIndex, sliceTypeIndex);
 				if (savedSlice != null)
 				{
 					var savedSliceUnlockedIndex = savedSlice.unlockedIndex;
@@ -1639,7 +1639,7 @@ public class CharacterTurnTable : MonoBehaviour {
 				CharacterSliceProperties selectedSlice = scrollState.selectedSlice;
 				if (selectedSlice == null || !selectedSlice.isUnlocked)
 				{
-					CharacterSliceProperties savedSlice = CharacterSliceProperties.GetPropertiesForCharacterAndType((int)scrollState.savedIndex, sliceTypeIndex4);
+					CharacterSliceProperties savedSlice = CharacterSliceProperties.GetPropertiesForCharacterAndType((int)scrollState.savedIndex, sliceTypeIndex);
 					if (savedSlice != null)
 					{
 						// In the sticker editor, a locked or missing selection is moved back to
@@ -1660,7 +1660,7 @@ public class CharacterTurnTable : MonoBehaviour {
 				{
 					if (mousePosition.y >= backingBarBoxNaturalYMin && mousePosition.y < backingBarBoxNaturalYMax)
 					{
-						lastMovedSliceType = sliceTypeIndex4;
+						lastMovedSliceType = sliceTypeIndex;
 						scrollState.inputDown = true;
 					}
 					// A press outside all bars, or any press while the combination is linked,
@@ -1719,9 +1719,9 @@ public class CharacterTurnTable : MonoBehaviour {
 			else
 			{
 				bool allAreInputDown = true;
-				for (int sliceTypeIndex5 = 0; sliceTypeIndex5 < NumSliceTypes; sliceTypeIndex5++)
+				for (int typeIndex = 0; typeIndex < NumSliceTypes; typeIndex++)
 				{
-					if (!scrollStates[sliceTypeIndex5].inputDown)
+					if (!scrollStates[typeIndex].inputDown)
 					{
 						allAreInputDown = false;
 					}
@@ -1749,11 +1749,11 @@ public class CharacterTurnTable : MonoBehaviour {
 					else
 					{
 						float longestVelocity = 0f;
-						for (int sliceTypeIndex7 = 0; sliceTypeIndex7 < NumSliceTypes; sliceTypeIndex7++)
+						for (int typeIndex = 0; typeIndex < NumSliceTypes; typeIndex++)
 						{
-							if (Utils.Abs(scrollStates[sliceTypeIndex7].velocity) > Utils.Abs(longestVelocity))
+							if (Utils.Abs(scrollStates[typeIndex].velocity) > Utils.Abs(longestVelocity))
 							{
-								longestVelocity = scrollStates[sliceTypeIndex7].velocity;
+								longestVelocity = scrollStates[typeIndex].velocity;
 							}
 						}
 						multiCharacterChange = Mathf.RoundToInt(scrollState.listPosition - longestVelocity * (1f/frictionLog));
@@ -1772,26 +1772,26 @@ public class CharacterTurnTable : MonoBehaviour {
 					if (multiCharacterChange < 0 || trueSign < 0)
 					{
 						scrollIndexAtPreferedType = int.MaxValue;
-						for (int sliceTypeIndex8 = 0; sliceTypeIndex8 < 3; sliceTypeIndex8++)
+						for (int typeIndex = 0; typeIndex < 3; typeIndex++)
 						{
-							scrollIndexAtPreferedType = Mathf.Min(scrollIndexAtPreferedType, scrollStates[sliceTypeIndex8].willLandAtIndex);
+							scrollIndexAtPreferedType = Mathf.Min(scrollIndexAtPreferedType, scrollStates[typeIndex].willLandAtIndex);
 						}
 					}
 					else if (multiCharacterChange > 0 || trueSign > 0)
 					{
 						scrollIndexAtPreferedType = int.MinValue;
-						for (int sliceTypeIndex9 = 0; sliceTypeIndex9 < 3; sliceTypeIndex9++)
+						for (int typeIndex = 0; typeIndex < 3; typeIndex++)
 						{
-							scrollIndexAtPreferedType = Mathf.Max(scrollIndexAtPreferedType, scrollStates[sliceTypeIndex9].willLandAtIndex);
+							scrollIndexAtPreferedType = Mathf.Max(scrollIndexAtPreferedType, scrollStates[typeIndex].willLandAtIndex);
 						}
 					}
 					scrollIndexAtPreferedType += multiCharacterChange;
 					// ScrollToSelectionIndex clears inputDown on every row, so the single-row
 					// release below is skipped for all of them this frame.
-					for (int sliceTypeIndex10 = 0; sliceTypeIndex10 < NumSliceTypes; sliceTypeIndex10++)
+					for (int typeIndex = 0; typeIndex < NumSliceTypes; typeIndex++)
 					{
-						scrollStates[sliceTypeIndex10].ScrollToSelectionIndex(scrollIndexAtPreferedType);
-						scrollStates[sliceTypeIndex10].lastMoveWasFromDrag = wasTouched;
+						scrollStates[typeIndex].ScrollToSelectionIndex(scrollIndexAtPreferedType);
+						scrollStates[typeIndex].lastMoveWasFromDrag = wasTouched;
 					}
 				}
 				// Single-row release: project where the row would stop, round to a whole slot,
@@ -1814,11 +1814,11 @@ public class CharacterTurnTable : MonoBehaviour {
 						else if (Utils.Abs(scrollState.listPosition) < 0.01f && !allAreInputDown)
 						{
 							int pressIndexInt = scroolToInt + scrollState.selectedIndex;
-							for (int sliceTypeIndex11 = 0; sliceTypeIndex11 < 3; sliceTypeIndex11++)
+							for (int otherTypeIndex = 0; otherTypeIndex < 3; otherTypeIndex++)
 							{
-								if (sliceTypeIndex11 != sliceTypeIndex4)
+								if (otherTypeIndex != sliceTypeIndex)
 								{
-									SliceScrollState otherState = scrollStates[sliceTypeIndex11];
+									SliceScrollState otherState = scrollStates[otherTypeIndex];
 									otherState.ScrollToSelectionIndex(pressIndexInt);
 								}
 							}
@@ -1960,9 +1960,9 @@ public class CharacterTurnTable : MonoBehaviour {
 		// Rows dragged together share the fractional part of their drag anchors. Each anchor keeps
 		// its whole slot and moves about 20% per 60 Hz frame towards the average fraction, so rows
 		// held together stay aligned.
-		for (int sliceTypeIndex_AAA = 0; sliceTypeIndex_AAA < NumSliceTypes; sliceTypeIndex_AAA++)
+		for (int sliceTypeIndex = 0; sliceTypeIndex < NumSliceTypes; sliceTypeIndex++)
 		{
-			SliceScrollState scrollStateHeldList = scrollStates[sliceTypeIndex_AAA];
+			SliceScrollState scrollStateHeldList = scrollStates[sliceTypeIndex];
 			if (scrollStateHeldList.inputDown && scrollStateHeldList.inputTaken)
 			{
 				totalHeld += scrollStateHeldList.listPositionWhenTouchingStarted - Mathf.Round(scrollStateHeldList.listPositionWhenTouchingStarted);
@@ -1973,9 +1973,9 @@ public class CharacterTurnTable : MonoBehaviour {
 		if (totalHeldInput > 0f)
 		{
 			float average = totalHeld / totalHeldInput;
-			for (int sliceTypeIndex_AAA = 0; sliceTypeIndex_AAA < NumSliceTypes; sliceTypeIndex_AAA++)
+			for (int sliceTypeIndex = 0; sliceTypeIndex < NumSliceTypes; sliceTypeIndex++)
 			{
-				SliceScrollState scrollStateHeldList = scrollStates[sliceTypeIndex_AAA];
+				SliceScrollState scrollStateHeldList = scrollStates[sliceTypeIndex];
 				if (scrollStateHeldList.inputDown && scrollStateHeldList.inputTaken)
 				{
 					scrollStateHeldList.listPositionWhenTouchingStarted = Mathf.Lerp(Mathf.Round(scrollStateHeldList.listPositionWhenTouchingStarted) + average, scrollStateHeldList.listPositionWhenTouchingStarted, GetFrictionForDt(0.8f));
@@ -1986,10 +1986,10 @@ public class CharacterTurnTable : MonoBehaviour {
 
 		
 		bool willHaveWitheredCharacters = true;
-		for (int sliceTypeIndex_AAA = 0; sliceTypeIndex_AAA < NumSliceTypes; sliceTypeIndex_AAA++)
+		for (int sliceTypeIndex = 0; sliceTypeIndex < NumSliceTypes; sliceTypeIndex++)
 		{
-			SliceScrollState scrollStateHeldList = scrollStates[sliceTypeIndex_AAA];
-			CharacterSlice slice = GetSliceBySelectedIndex(sliceTypeIndex_AAA, scrollStateHeldList.willLandAtIndex, genderTransitionAmount >= 0.5f, false);
+			SliceScrollState scrollStateHeldList = scrollStates[sliceTypeIndex];
+			CharacterSlice slice = GetSliceBySelectedIndex(sliceTypeIndex, scrollStateHeldList.willLandAtIndex, genderTransitionAmount >= 0.5f, false);
 			if (slice == null || slice.gameObject == null)
 			{
 				willHaveWitheredCharacters = false;
@@ -2019,7 +2019,7 @@ public class CharacterTurnTable : MonoBehaviour {
 					previousSelectionIndex = nextSelectionIndex = selectionIndex;
 				}
 
-				float genderTransitionAlpha2 = Game.GetDistanceForTime(genderTransitionAmount);
+				float genderTransitionAlpha = Game.GetDistanceForTime(genderTransitionAmount);
 
 				float backingBarBoxNaturalYBottom = bottomBackingLayerBoxHeight + (distanceBetweenBackingLayerBoxes - distanceBetweenLines * Game.GetDistanceForTime(desiredBackingBarPosition)) * sliceTypeIndex;
 				backingBarBoxNaturalYBottom += yShow;
@@ -2062,7 +2062,7 @@ public class CharacterTurnTable : MonoBehaviour {
 
 				// In the second half of the turn, backing boxes go through −180..0 instead of
 				// 180..360, so they finish at 0°. Example: alpha 0.75 gives −0.25, which is −45°.
-				float reverseGenderPerSlot = genderTransitionAlpha2;
+				float reverseGenderPerSlot = genderTransitionAlpha;
 				if (reverseGenderPerSlot > 0.5f){
 					reverseGenderPerSlot -= 1.0f;
 				}
@@ -2078,26 +2078,26 @@ public class CharacterTurnTable : MonoBehaviour {
 						Vector3 characterPosition = fromOffset + transform.position;
 						// Male starts at 0° and female at 180°, both turning by 180° × alpha. At
 						// alpha 1, female is at 360° and male at 180°.
-						Quaternion characterRotation = Quaternion.Euler(0f, 180f * (genderIndex + genderTransitionAlpha2), 0f);
+						Quaternion characterRotation = Quaternion.Euler(0f, 180f * (genderIndex + genderTransitionAlpha), 0f);
 						float speciesShowSetsFrac = characterSelectInFrac;
 
 						int relativeIndex = selectionIndex - offset;
 						bool isSelected = relativeIndex == 0;
 
-						float selectionPosition2 = scrollState.cappedListPosition;
-						selectionPosition2 += relativeIndex;
-						selectionPosition2 *= -1f;
+						float selectionPosition = scrollState.cappedListPosition;
+						selectionPosition += relativeIndex;
+						selectionPosition *= -1f;
 						
 						// From firstSelectionIndexNonSeperatableSlices on, every row uses the
 						// furthest position of all rows, so they move as one.
 						if (seperateAndExponent)
 						{
-							for (int sliceTypeIndex_ZZZZ = 0; sliceTypeIndex_ZZZZ < 3; sliceTypeIndex_ZZZZ++)
+							for (int typeIndex = 0; typeIndex < 3; typeIndex++)
 							{
-								float otherCappedListPosition = scrollStates[sliceTypeIndex_ZZZZ].cappedListPosition;
-								otherCappedListPosition += scrollStates[sliceTypeIndex_ZZZZ].selectedIndex - offset;
+								float otherCappedListPosition = scrollStates[typeIndex].cappedListPosition;
+								otherCappedListPosition += scrollStates[typeIndex].selectedIndex - offset;
 								otherCappedListPosition *= -1f;
-								selectionPosition2 = Mathf.Max(selectionPosition2, otherCappedListPosition);
+								selectionPosition = Mathf.Max(selectionPosition, otherCappedListPosition);
 							}
 						}
 						
@@ -2105,13 +2105,13 @@ public class CharacterTurnTable : MonoBehaviour {
 						{
 							speciesShowSetsFrac = 1f;
 							// The selected slot slides to the centre as the menu closes.
-							selectionPosition2 *= characterSelectInFrac;
+							selectionPosition *= characterSelectInFrac;
 						}
 	
 						// Shown within 1.8 slots of the centre; the selected slot is always shown.
-						bool shouldShowCharacter = speciesShowSetsFrac > 0f && Utils.Abs(selectionPosition2) < 1.8f || isSelected;
+						bool shouldShowCharacter = speciesShowSetsFrac > 0f && Utils.Abs(selectionPosition) < 1.8f || isSelected;
 						
-						if  ((genderIndex == 1 && genderTransitionAlpha2 < 0.15f) || (genderIndex == 0 && genderTransitionAlpha2 > 0.85f))
+						if  ((genderIndex == 1 && genderTransitionAlpha < 0.15f) || (genderIndex == 0 && genderTransitionAlpha > 0.85f))
 						{
 							shouldShowCharacter = false;
 						}
@@ -2155,7 +2155,7 @@ public class CharacterTurnTable : MonoBehaviour {
 								// beyond 0.5, and out at 4 per second.
 								bool isGoingToBeCenteredSlot = scrollState.willLandAtSelectionOffset == -relativeIndex && isSelected && isCenteredSlot;
 								
-								float additionalZoomedInAmount = Mathf.InverseLerp(0.5f, 0.01f, Utils.Abs(selectionPosition2));
+								float additionalZoomedInAmount = Mathf.InverseLerp(0.5f, 0.01f, Utils.Abs(selectionPosition));
 								if (inGenderSwitch)
 								{
 									isGoingToBeCenteredSlot = false;
@@ -2198,7 +2198,7 @@ public class CharacterTurnTable : MonoBehaviour {
 								slot.zoomedInAmount = Mathf.Min(slot.zoomedInAmount, 0.99f);
 							}
 
-							characterPosition += slicesAxisNormalized * selectionPosition2 * distanceBetweenCharacters;
+							characterPosition += slicesAxisNormalized * selectionPosition * distanceBetweenCharacters;
 	
 							Vector3 zoomedInPosition = characterPosition - outwardAxis * moveSelectedTowardsCameraDistance;
 							zoomedInPosition += Vector3.up * distanceBewteenBackLayers*sliceTypeIndex*Game.GetDistanceForTime(1f - (desiredBackingBarPosition));
@@ -2286,8 +2286,8 @@ public class CharacterTurnTable : MonoBehaviour {
 
 							slot.backingBarColorBlock.SetColor("_Color", slot.currentBackingBarColor);
 	
-							float differenceBetween = (selectionPosition2 + 0.5f)*distanceBetweenCharacters;
-							float differenceBetween2 = (selectionPosition2 - 0.5f)*distanceBetweenCharacters;
+							float differenceBetween = (selectionPosition + 0.5f)*distanceBetweenCharacters;
+							float differenceBetween2 = (selectionPosition - 0.5f)*distanceBetweenCharacters;
 
 							if (averageLeftEdge <= differenceBetween && averageLeftEdge >= differenceBetween2)
 							{
@@ -2543,14 +2543,14 @@ public class CharacterTurnTable : MonoBehaviour {
 					shownPurchasableDescriptionFont.gameObject.SetActive(false);
 				}
 				
-				float slidePosition4 = bestInfoState.cappedListPosition;
+				float slidePosition = bestInfoState.cappedListPosition;
 				if (scrollToPreviousSelectionAndExit)
 				{
-					slidePosition4 = 0;
+					slidePosition = 0;
 				}
 				// The info panel slides sideways with the row, two panel widths per slot.
-				characterInfoContainer.anchorMin = new Vector2(-2 * slidePosition4, 0);
-				characterInfoContainer.anchorMax = new Vector2(-2 * slidePosition4 + 1f, 1f);
+				characterInfoContainer.anchorMin = new Vector2(-2 * slidePosition, 0);
+				characterInfoContainer.anchorMax = new Vector2(-2 * slidePosition + 1f, 1f);
 			}
 			else
 			{
