@@ -699,15 +699,15 @@ public class CharacterTurnTable : MonoBehaviour {
 		int sliceTypeIndex = 0;
 		foreach (SliceScrollState sliceScrollState in scrollStates)
 		{
-			var selectedSliceType = GetSelectedSlice((CharacterSlice.Type)sliceTypeIndex);
-			if (selectedSliceType != null)
+			var selectedSlice = GetSelectedSlice((CharacterSlice.Type)sliceTypeIndex);
+			if (selectedSlice != null)
 			{
 				// Mission progress counts only actual changes.
-				if (sliceScrollState.savedIndex.Value != selectedSliceType.characterIndex)
+				if (sliceScrollState.savedIndex.Value != selectedSlice.characterIndex)
 				{
 					Yodo1MissionManager.Instance.MissionCountAdd(Yodo1Missions.MissionCountType.costumes);
 				}
-				sliceScrollState.savedIndex.Value = selectedSliceType.characterIndex;
+				sliceScrollState.savedIndex.Value = selectedSlice.characterIndex;
 			}
 			sliceTypeIndex++;
 		}
@@ -1502,7 +1502,7 @@ public class CharacterTurnTable : MonoBehaviour {
 
 		Quaternion currentRotation = Quaternion.identity;
 		
-		bool isDone = true;
+		bool allJointsWereConnected = true;
 		// Joint state of rows 1 and 2 before this frame's slice update, compared afterwards to
 		// play the click in or out.
 		for (int sliceTypeIndex = 1; sliceTypeIndex < NumSliceTypes; sliceTypeIndex++)
@@ -1510,24 +1510,24 @@ public class CharacterTurnTable : MonoBehaviour {
 			CharacterSlice slice = GetSelectedSlice((CharacterSlice.Type)sliceTypeIndex);
 			if (slice == null || slice.connectFromBody == null || !slice.connectFromBody.jointIsConnected)
 			{
-				isDone = false;
+				allJointsWereConnected = false;
 				break;
 			}
 		}
 		
-		int cInfo = 0;
-		int cInfoMax = GetNumCharactersToShowInList(out cInfo);
+		int numSlicesUnlocked = 0;
+		int numCharactersToShow = GetNumCharactersToShowInList(out numSlicesUnlocked);
 		
 		// Re-sorts when the number of listed characters changes, for example when an unlock makes
 		// a hidden character visible.
-		if (characterOrder.Length != cInfoMax)
+		if (characterOrder.Length != numCharactersToShow)
 		{
 			SortCharacterOrder();
 		}
 		
 		if (unlockCounterText != null)
 		{
-			unlockCounterText.numberToInsert = cInfo;
+			unlockCounterText.numberToInsert = numSlicesUnlocked;
 		}
 
 		bool isPartiallyLockedCombination = false;
@@ -2025,8 +2025,8 @@ public class CharacterTurnTable : MonoBehaviour {
 				backingBarBoxNaturalYBottom += yShow;
 				
 				MaterialPropertyBlock outlinedBackingBox = null;
-				float averageLeftEdge = 0f;
-				float averageRightEdge = 0f;
+				float markerCentre = 0f;
+				float markerWidth = 0f;
 
 				if (characterSelectInFrac > 0f && characterOrder.Length > 0)
 				{
@@ -2051,13 +2051,13 @@ public class CharacterTurnTable : MonoBehaviour {
 					}
 
 					// Scroll-position marker. (selected + offset) / (N − 1) is mapped into [0.5/N,
-					// 1 − 0.5/N] across the span, and averageRightEdge is 1/N of that span.
+					// 1 − 0.5/N] across the span, and markerWidth is 1/N of that span.
 					// Example: 5 characters at index 2 give the middle.
 					numberOfFracsInALine = Mathf.LerpUnclamped(oneFractionalValue * 0.5f, 1f - oneFractionalValue * 0.5f, numberOfFracsInALine);
 					
-					averageLeftEdge = Mathf.Lerp(extraSeperationWhenLeaving, extraSeperationWhenLeavingRight, numberOfFracsInALine);
+					markerCentre = Mathf.Lerp(extraSeperationWhenLeaving, extraSeperationWhenLeavingRight, numberOfFracsInALine);
 					
-					averageRightEdge = (extraSeperationWhenLeavingRight - extraSeperationWhenLeaving) * oneFractionalValue;
+					markerWidth = (extraSeperationWhenLeavingRight - extraSeperationWhenLeaving) * oneFractionalValue;
 				}
 
 				// In the second half of the turn, backing boxes go through −180..0 instead of
@@ -2071,9 +2071,9 @@ public class CharacterTurnTable : MonoBehaviour {
 				// hidden while the turn is under 0.15, male ones over 0.85.
 				for (int genderIndex = 0; genderIndex < 2; genderIndex++)
 				{
-					for (int offset = previousSelectionIndex; shouldUpdateSets && offset <= nextSelectionIndex; offset++)
+					for (int slotIndex = previousSelectionIndex; shouldUpdateSets && slotIndex <= nextSelectionIndex; slotIndex++)
 					{
-						bool seperateAndExponent = firstSelectionIndexNonSeperatableSlices >= 0 && offset >= firstSelectionIndexNonSeperatableSlices;
+						bool seperateAndExponent = firstSelectionIndexNonSeperatableSlices >= 0 && slotIndex >= firstSelectionIndexNonSeperatableSlices;
 						
 						Vector3 characterPosition = fromOffset + transform.position;
 						// Male starts at 0° and female at 180°, both turning by 180° × alpha. At
@@ -2081,7 +2081,7 @@ public class CharacterTurnTable : MonoBehaviour {
 						Quaternion characterRotation = Quaternion.Euler(0f, 180f * (genderIndex + genderTransitionAlpha), 0f);
 						float speciesShowSetsFrac = characterSelectInFrac;
 
-						int relativeIndex = selectionIndex - offset;
+						int relativeIndex = selectionIndex - slotIndex;
 						bool isSelected = relativeIndex == 0;
 
 						float selectionPosition = scrollState.cappedListPosition;
@@ -2095,7 +2095,7 @@ public class CharacterTurnTable : MonoBehaviour {
 							for (int typeIndex = 0; typeIndex < 3; typeIndex++)
 							{
 								float otherCappedListPosition = scrollStates[typeIndex].cappedListPosition;
-								otherCappedListPosition += scrollStates[typeIndex].selectedIndex - offset;
+								otherCappedListPosition += scrollStates[typeIndex].selectedIndex - slotIndex;
 								otherCappedListPosition *= -1f;
 								selectionPosition = Mathf.Max(selectionPosition, otherCappedListPosition);
 							}
@@ -2116,7 +2116,7 @@ public class CharacterTurnTable : MonoBehaviour {
 							shouldShowCharacter = false;
 						}
 
-						CharacterSlice slot = GetSliceBySelectedIndex(sliceTypeIndex, offset, genderIndex == 0 ? false : true, shouldShowCharacter);
+						CharacterSlice slot = GetSliceBySelectedIndex(sliceTypeIndex, slotIndex, genderIndex == 0 ? false : true, shouldShowCharacter);
 
 						if (shouldShowCharacter)
 						{
@@ -2286,10 +2286,10 @@ public class CharacterTurnTable : MonoBehaviour {
 
 							slot.backingBarColorBlock.SetColor("_Color", slot.currentBackingBarColor);
 	
-							float differenceBetween = (selectionPosition + 0.5f)*distanceBetweenCharacters;
-							float differenceBetween2 = (selectionPosition - 0.5f)*distanceBetweenCharacters;
+							float slotMaxEdge = (selectionPosition + 0.5f)*distanceBetweenCharacters;
+							float slotMinEdge = (selectionPosition - 0.5f)*distanceBetweenCharacters;
 
-							if (averageLeftEdge <= differenceBetween && averageLeftEdge >= differenceBetween2)
+							if (markerCentre <= slotMaxEdge && markerCentre >= slotMinEdge)
 							{
 								outlinedBackingBox = slot.backingBarColorBlock;
 							}
@@ -2360,7 +2360,7 @@ public class CharacterTurnTable : MonoBehaviour {
 							{
 								backingBarBoxNaturalYMax -= extraUIBackingBarSize;
 							}
-							DrawBox(rarityFontColor, sliceTypeIndex, differenceBetween + extraUIBackingBarSize - uiOffsetInXY.x, differenceBetween2 - extraUIBackingBarSize - uiOffsetInXY.x, backingBarBoxNaturalYMin + uiOffsetInXY.y, backingBarBoxNaturalYMax + uiOffsetInXY.y, turnTableZOffset, currentRotation, Quaternion.Euler(0f, 180f * reverseGenderPerSlot, 0f), slot.backingBarColorBlock, origin);
+							DrawBox(rarityFontColor, sliceTypeIndex, slotMaxEdge + extraUIBackingBarSize - uiOffsetInXY.x, slotMinEdge - extraUIBackingBarSize - uiOffsetInXY.x, backingBarBoxNaturalYMin + uiOffsetInXY.y, backingBarBoxNaturalYMax + uiOffsetInXY.y, turnTableZOffset, currentRotation, Quaternion.Euler(0f, 180f * reverseGenderPerSlot, 0f), slot.backingBarColorBlock, origin);
 							
 						}
 					}
@@ -2368,24 +2368,24 @@ public class CharacterTurnTable : MonoBehaviour {
 				// The marker is drawn as two thin strips along the bar's top and bottom edges.
 				if (characterSelectInFrac > 0f && outlinedBackingBox != null)
 				{
-					float differenceBetweenFinal = averageLeftEdge - averageRightEdge*0.5f;
-					float differenceBetweenFinal2 = averageLeftEdge + averageRightEdge*0.5f;
+					float markerMinEdge = markerCentre - markerWidth*0.5f;
+					float markerMaxEdge = markerCentre + markerWidth*0.5f;
 					
 					Vector3 extraPosition = Vector3.forward*(turnTableZOffset - 0.05f);
 
-					DrawBox(Color.white, sliceTypeIndex, differenceBetweenFinal, differenceBetweenFinal2, backingBarBoxNaturalYBottom + distanceBetweenBackingLayerBoxes * 0.5f - distanceBetweenLines * 0.5f, backingBarBoxNaturalYBottom + distanceBetweenBackingLayerBoxes * 0.5f, turnTableZOffset, Quaternion.Euler(0f, 180f * reverseGenderPerSlot, 0f), Quaternion.identity, outlinedBackingBox, extraPosition);
+					DrawBox(Color.white, sliceTypeIndex, markerMinEdge, markerMaxEdge, backingBarBoxNaturalYBottom + distanceBetweenBackingLayerBoxes * 0.5f - distanceBetweenLines * 0.5f, backingBarBoxNaturalYBottom + distanceBetweenBackingLayerBoxes * 0.5f, turnTableZOffset, Quaternion.Euler(0f, 180f * reverseGenderPerSlot, 0f), Quaternion.identity, outlinedBackingBox, extraPosition);
 					
-					DrawBox(Color.white, sliceTypeIndex, differenceBetweenFinal, differenceBetweenFinal2, backingBarBoxNaturalYBottom - distanceBetweenBackingLayerBoxes * 0.5f, backingBarBoxNaturalYBottom - distanceBetweenBackingLayerBoxes * 0.5f + distanceBetweenLines * 0.5f, turnTableZOffset, Quaternion.Euler(0f, 180f * reverseGenderPerSlot, 0f), Quaternion.identity, outlinedBackingBox, extraPosition);
+					DrawBox(Color.white, sliceTypeIndex, markerMinEdge, markerMaxEdge, backingBarBoxNaturalYBottom - distanceBetweenBackingLayerBoxes * 0.5f, backingBarBoxNaturalYBottom - distanceBetweenBackingLayerBoxes * 0.5f + distanceBetweenLines * 0.5f, turnTableZOffset, Quaternion.Euler(0f, 180f * reverseGenderPerSlot, 0f), Quaternion.identity, outlinedBackingBox, extraPosition);
 				}
 			}
 		}
 
-		bool allUnlocked = true;
+		bool allAreTapPressed = true;
 		for (int sliceTypeIndex = 0; sliceTypeIndex < 3; sliceTypeIndex++)
 		{
 			if (!scrollStates[sliceTypeIndex].isValidTapPress)
 			{
-				allUnlocked = false;
+				allAreTapPressed = false;
 			}
 		}
 
@@ -2401,8 +2401,8 @@ public class CharacterTurnTable : MonoBehaviour {
 
 		// Set arrows show as pressed only when all rows were tapped more than half a slot to that
 		// side.
-		bool currentArrowState = allUnlocked && scrollStates[0].startTouchPos.x < -0.5f;
-		bool currentArrowState2 = allUnlocked && scrollStates[0].startTouchPos.x > 0.5f;
+		bool isLeftSetArrowPressed = allAreTapPressed && scrollStates[0].startTouchPos.x < -0.5f;
+		bool isRightSetArrowPressed = allAreTapPressed && scrollStates[0].startTouchPos.x > 0.5f;
 
 		bool hasPrev = !willAllLandOnSlicesFromTheSameCharacter || scrollStates[0].selectedIndex > scrollStates[0].minScrollIndex;
 		bool hasNext = !willAllLandOnSlicesFromTheSameCharacter || scrollStates[0].selectedIndex < scrollStates[0].maxScrollIndex;
@@ -2412,8 +2412,8 @@ public class CharacterTurnTable : MonoBehaviour {
 			hasNext = false;
 		}
 
-		UpdateAndDrawArrow(leftSetArrowPos.position, leftSetArrowState, currentArrowState, true, hasPrev, setArrowScale);
-		UpdateAndDrawArrow(rightSetArrowPos.position, rightSetArrowState, currentArrowState2, false, hasNext, setArrowScale);
+		UpdateAndDrawArrow(leftSetArrowPos.position, leftSetArrowState, isLeftSetArrowPressed, true, hasPrev, setArrowScale);
+		UpdateAndDrawArrow(rightSetArrowPos.position, rightSetArrowState, isRightSetArrowPressed, false, hasNext, setArrowScale);
 
 		float pressTouchDistance = 0f;
 		if (TVOSInputModule.current != null && TVOSInputModule.current.IsButtonPushPressed)
@@ -2471,7 +2471,7 @@ public class CharacterTurnTable : MonoBehaviour {
 				var showForCombinationIndex = lockedCombinationIndexOfSuggestedPurchase;
 				var showForCombinationIndexForTypes = showForCombinationIndex;
 
-				var cantLocalised = !character.canBeUnlockedInLauncher;
+				var cantBeUnlocked = !character.canBeUnlockedInLauncher;
 				
 				if (Game.isTV)
 				{
@@ -2485,15 +2485,15 @@ public class CharacterTurnTable : MonoBehaviour {
 						}
 						else
 						{
-							cantLocalised = false;
+							cantBeUnlocked = false;
 						}
 					}
 
 					shownPurchasableSliceTypesFont.gameObject.SetActive(showForCombinationIndexForTypes > 0);
 					
-					TranslationReference cantBeUnlockedReference = cantLocalised ? cantBeUnlockedTranslation : sliceTypeComboStrings.GetElementOrDefault(showForCombinationIndexForTypes);
+					TranslationReference cantBeUnlockedReference = cantBeUnlocked ? cantBeUnlockedTranslation : sliceTypeComboStrings.GetElementOrDefault(showForCombinationIndexForTypes);
 					
-					string cantBeUnlocalisedString = cantBeUnlockedReference == null ? string.Empty : cantBeUnlockedReference.Translation;
+					string purchasableTypesText = cantBeUnlockedReference == null ? string.Empty : cantBeUnlockedReference.Translation;
 					
 					if (showForCombinationIndex > 0)
 					{
@@ -2506,13 +2506,13 @@ public class CharacterTurnTable : MonoBehaviour {
 							if (!allAreAtSameSelection)
 							{
 								localisedPrice = null;
-								cantBeUnlocalisedString = "!";
+								purchasableTypesText = "!";
 							}
 						}
 						
 						if (Utils.IsNotNullOrEmpty(localisedPrice))
 						{
-							cantBeUnlocalisedString += " (" + localisedPrice + ")";
+							purchasableTypesText += " (" + localisedPrice + ")";
 						}
 						shownPurchasableSliceTypesFont.color = (!isFlashingPurchase) ? Color.white : premiumColor;
 						shownPurchasableSliceTypesFont.outlineColor = (isFlashingPurchase) ? Color.white : premiumColor;
@@ -2523,12 +2523,12 @@ public class CharacterTurnTable : MonoBehaviour {
 						shownPurchasableSliceTypesFont.color = Color.white;
 						shownPurchasableSliceTypesFont.outlineColor = Color.black;
 					}
-					shownPurchasableSliceTypesFont.SetActualText(cantBeUnlocalisedString);
+					shownPurchasableSliceTypesFont.SetActualText(purchasableTypesText);
 				}
 				else
 				{
 					shownPurchasableSliceTypesFont.gameObject.SetActive((showForCombinationIndex > 0));
-					shownPurchasableSliceTypesFont.translationKey = cantLocalised ? cantBeUnlockedTranslation : sliceTypeComboStrings.GetElementOrDefault(showForCombinationIndex);
+					shownPurchasableSliceTypesFont.translationKey = cantBeUnlocked ? cantBeUnlockedTranslation : sliceTypeComboStrings.GetElementOrDefault(showForCombinationIndex);
 				}
 				
 
@@ -2604,9 +2604,9 @@ public class CharacterTurnTable : MonoBehaviour {
 			FontRenderer firstFont = buyButton.fontRenderers.GetElementOrDefault(0);
 			buyButton.invertColours = false;
 			CharacterSliceProperties selectProp = scrollStates[sliceToShowInfoFor].selectableSlices.GetElementOrDefault(suggestedPurchasableSelectionIndex);
-			bool lmaoProp = false;
-			var headProp = GetSelectedSlice(CharacterSlice.Type.Body).properties;
-			badgeSelectButton.interactable = headProp != null ? headProp.isUnlocked : false;
+			bool showLimitedOfferTag = false;
+			var bodyProp = GetSelectedSlice(CharacterSlice.Type.Body).properties;
+			badgeSelectButton.interactable = bodyProp != null ? bodyProp.isUnlocked : false;
 			if (selectProp != null && lockedCombinationIndexOfSuggestedPurchase > 0)
 			{
 				bool hasPremiumProductName = Utils.IsNotNullOrEmpty(selectProp.characterProperties.premiumProductName);
@@ -2634,7 +2634,7 @@ public class CharacterTurnTable : MonoBehaviour {
 					localisedPrice = selectProp.characterProperties.GetLocalizedPriceForLockedCombination(lockedCombinationIndexOfSuggestedPurchase);
 					if (Utils.IsNotNullOrEmpty(localisedPrice) && Inventory.Instance.IsLimitedOfferRunning && selectProp.characterProperties.IsLimitedOfferRunningForLockedCombination(lockedCombinationIndexOfSuggestedPurchase))
 					{
-						lmaoProp = true;
+						showLimitedOfferTag = true;
 					}
 				}
 				if (firstFont != null && Utils.IsNotNullOrEmpty(localisedPrice))
@@ -2667,7 +2667,7 @@ public class CharacterTurnTable : MonoBehaviour {
 				{
 					// Flashes the badge button when badges are owned and this character has none
 					// selected (-1).
-					badgeSelectButton.flashInvertColours = headProp.characterProperties.selectedBadgeItem.Value == -1;
+					badgeSelectButton.flashInvertColours = bodyProp.characterProperties.selectedBadgeItem.Value == -1;
 				}
 				else
 				{
@@ -2675,7 +2675,7 @@ public class CharacterTurnTable : MonoBehaviour {
 				}
 			}
 
-			limitedOfferTag.gameObject.SetActive(lmaoProp);
+			limitedOfferTag.gameObject.SetActive(showLimitedOfferTag);
 		}
 
 		// The buy-button flash keeps counting only while a buyable selection is settled; otherwise
@@ -2685,27 +2685,27 @@ public class CharacterTurnTable : MonoBehaviour {
 			purchasableFlashingTimer = 0f;
 		}
 
-		bool allUnlocked2 = true;
+		bool allJointsConnected = true;
 		for (int sliceTypeIndex = 1; sliceTypeIndex < 3; sliceTypeIndex++)
 		{
 			CharacterSlice slice = GetSelectedSlice((CharacterSlice.Type)sliceTypeIndex);
 			if (slice == null || slice.connectFromBody == null || !slice.connectFromBody.jointIsConnected)
 			{
-				allUnlocked2 = false;
+				allJointsConnected = false;
 				break;
 			}
 		}
 
 		// Plays a sound on each connect or disconnect. The first connect after entering the menu
 		// only arms hasDoneInitialClickIn, so only later ones are heard.
-		if (allUnlocked2 != isDone)
+		if (allJointsConnected != allJointsWereConnected)
 		{
 			if (hasDoneInitialClickIn && doTouchControl)
 			{
 				lastPlayedClickOutAtTime = Game.unscaledTime;
-				Utils.PlayUI(allUnlocked2 ? clickInSound : clickOutSound, 0.7f);
+				Utils.PlayUI(allJointsConnected ? clickInSound : clickOutSound, 0.7f);
 			}
-			if (!hasDoneInitialClickIn && allUnlocked2)
+			if (!hasDoneInitialClickIn && allJointsConnected)
 			{
 				hasDoneInitialClickIn = true;
 			}
@@ -2716,31 +2716,31 @@ public class CharacterTurnTable : MonoBehaviour {
 
 	private void UpdateAndDrawArrow(Vector3 arrowPos, SliceScrollState state, bool left)
 	{
-		bool allUnlocked = true;
+		bool allAreTapPressed = true;
 		for (int sliceTypeIndex = 0; sliceTypeIndex < 3; sliceTypeIndex++)
 		{
 			if (!scrollStates[sliceTypeIndex].isValidTapPress)
 			{
-				allUnlocked = false;
+				allAreTapPressed = false;
 			}
 		}
 
 		float xFlip = -Utils.Sign(left);
 
 		ArrowState arrowState = left ? state.leftArrowState : state.rightArrowState;
-		bool targetArrowState = left ? state.selectedIndex > 0 : state.selectedIndex < state.maxScrollIndex;
+		bool showArrow = left ? state.selectedIndex > 0 : state.selectedIndex < state.maxScrollIndex;
 		// A row arrow shows as pressed only when this row alone was tapped more than half a slot
 		// to its side.
-		bool currentArrowState = !allUnlocked && state.isValidTapPress && state.startTouchPos.x * xFlip > 0.5f;
+		bool isPressed = !allAreTapPressed && state.isValidTapPress && state.startTouchPos.x * xFlip > 0.5f;
 		
 		if (TVOSInputModule.current != null && !Utils.IsCurrentlySelected(state.uiSelectable))
 		{
-			targetArrowState = false;
+			showArrow = false;
 		}
 
 		arrowPos.x = distanceBetweenCharacters * xFlip * relativeArrowX;
 
-		UpdateAndDrawArrow(arrowPos, arrowState, currentArrowState, left, targetArrowState, sliceArrowScale);
+		UpdateAndDrawArrow(arrowPos, arrowState, isPressed, left, showArrow, sliceArrowScale);
 	}
 	
 	void UpdateAndDrawArrow(Vector3 arrowPos, ArrowState arrowState, bool isPressed, bool left, bool showArrow, float scale)
