@@ -390,7 +390,7 @@ public class CharacterTurnTable : MonoBehaviour {
 		}
 	}
 
-	[System.NonSerialized]
+	[NonSerialized]
 	public int lastMovedSliceType;
 	
 	public int lastSliceTypeWithAnyVelocity;
@@ -439,8 +439,7 @@ public class CharacterTurnTable : MonoBehaviour {
 	{
 		get
 		{
-			Vector3 cameraPosition = slicesCameraPosition;
-			return cameraPosition + origin;
+			return slicesCameraPosition + origin;
 		}
 	}
 
@@ -545,7 +544,7 @@ public class CharacterTurnTable : MonoBehaviour {
 				int showInfoFor = sliceToShowInfoFor;
 				if (!scrollStates[showInfoFor].isSelectedUnlocked)
 				{
-					combinationIndex = 1 << (int)showInfoFor;
+					combinationIndex = 1 << showInfoFor;
 				}
 			}
 			else
@@ -556,7 +555,7 @@ public class CharacterTurnTable : MonoBehaviour {
 				{
 					if (scrollStates[sliceTypeIndex].selectedIndex == suggestedIndex && !scrollStates[sliceTypeIndex].isSelectedUnlocked)
 					{
-						combinationIndex |= 1 << (int)sliceTypeIndex;
+						combinationIndex |= 1 << sliceTypeIndex;
 					}
 				}
 			}
@@ -873,7 +872,7 @@ public class CharacterTurnTable : MonoBehaviour {
 				// type names from the highest bit down. Example: combination 5 gives
 				// SliceTypeCombo_ + name of type 2 + name of type 0.
 				const int numCombos = 1 << NumSliceTypes;
-				var sliceTypes = System.Enum.GetNames(typeof(CharacterSlice.Type));
+				var sliceTypes = Enum.GetNames(typeof(CharacterSlice.Type));
 				_sliceTypeComboStrings = new TranslationReference[numCombos];
 				// the 0th combination means nothing locked. there is no string for this one
 				for (int combinationIndex = 1; combinationIndex < numCombos; combinationIndex++)
@@ -1327,8 +1326,7 @@ public class CharacterTurnTable : MonoBehaviour {
 
 	static Vector3 GetOutwardAxis(Vector3 acrossAxis)
 	{
-		Vector3 result = Vector3.Cross(acrossAxis.normalized, Vector3.up);
-		return result;
+		return Vector3.Cross(acrossAxis.normalized, Vector3.up);
 	}
 
 	static float GetFrictionForDt(float friction)
@@ -1763,7 +1761,7 @@ public class CharacterTurnTable : MonoBehaviour {
 						}
 					}
 					
-					int scrollIndexAtPreferedType = scrollStates.GetClampedElementOrDefault((int)sliceToShowInfoFor).selectedIndex;
+					int scrollIndexAtPreferedType = scrollStates.GetClampedElementOrDefault(sliceToShowInfoFor).selectedIndex;
 					
 					// Moving towards lower indices, the rows gather at the lowest index any of
 					// them will land on; moving higher, at the highest. The step is then added.
@@ -2265,7 +2263,7 @@ public class CharacterTurnTable : MonoBehaviour {
 											backingBarColor = Color.Lerp(Color.red, backingBarColor, 0.2f);
 										}
 									}
-									else if ((lockedCombinationIndexOfSuggestedPurchase & 1 << (int)sliceTypeIndex) != 0 && !isFlashingPurchase)
+									else if ((lockedCombinationIndexOfSuggestedPurchase & 1 << sliceTypeIndex) != 0 && !isFlashingPurchase)
 									{
 										backingBarColor = hasPremiumProductName ? suggestedPremiumPurchaseBackingColor : suggestedPurchaseBackingColor;
 									}
@@ -2309,7 +2307,7 @@ public class CharacterTurnTable : MonoBehaviour {
 									// purchase, 0.001 on a locked one.
 									tryToSelect = slot.properties.isUnlocked ? 1.5f : 0.001f;
 								}
-								else if ((lockedCombinationIndexOfSuggestedPurchase & 1 << (int)sliceTypeIndex) != 0)
+								else if ((lockedCombinationIndexOfSuggestedPurchase & 1 << sliceTypeIndex) != 0)
 								{
 									tryToSelect = 0.5f;
 								}
@@ -2326,7 +2324,7 @@ public class CharacterTurnTable : MonoBehaviour {
 									{
 										uiOffsetToSet.z = tryToSelect;
 									}
-									slot.uiSelectionOffset = Vector3.Lerp(uiOffsetToSet, slot.uiSelectionOffset, UnityEngine.Mathf.Pow(0.5f, Game.unscaledDeltaTime * 60));
+									slot.uiSelectionOffset = Vector3.Lerp(uiOffsetToSet, slot.uiSelectionOffset, Mathf.Pow(0.5f, Game.unscaledDeltaTime * 60));
 								}
 								else
 								{
@@ -2430,7 +2428,7 @@ public class CharacterTurnTable : MonoBehaviour {
 				{
 					uiOffsetToSet.z = pressTouchDistance;
 				}
-				infoContainerUIOffset = Vector3.Lerp(uiOffsetToSet, infoContainerUIOffset, UnityEngine.Mathf.Pow(0.5f, Game.unscaledDeltaTime * 60));
+				infoContainerUIOffset = Vector3.Lerp(uiOffsetToSet, infoContainerUIOffset, Mathf.Pow(0.5f, Game.unscaledDeltaTime * 60));
 			}
 			else
 			{
@@ -2456,7 +2454,7 @@ public class CharacterTurnTable : MonoBehaviour {
 				}
 			}
 
-			SliceScrollState bestInfoState = scrollStates.GetElementOrDefault((int)sliceToShowInfoFor);
+			SliceScrollState bestInfoState = scrollStates.GetElementOrDefault(sliceToShowInfoFor);
 			if (bestInfoState != null)
 			{
 				characterInfoContainer.gameObject.SetActive(true);
@@ -2477,7 +2475,7 @@ public class CharacterTurnTable : MonoBehaviour {
 				{
 					if (!Utils.IsCurrentlySelected(uiSetsSelectable))
 					{
-						showForCombinationIndexForTypes = 1 << (int)sliceToShowInfoFor;
+						showForCombinationIndexForTypes = 1 << sliceToShowInfoFor;
 						if (Utils.IsNotNullOrEmpty(character.premiumProductName) && allAreAtSameSelection && showForCombinationIndex > 0)
 						{
 							// 7 sets all three bits, so the whole character is priced.
@@ -2762,10 +2760,9 @@ public class CharacterTurnTable : MonoBehaviour {
 		CharacterSlice selectedLeg = GetSelectedSlice(CharacterSlice.Type.Legs);
 		BiPed biPed = selectedLeg as BiPed;
 		// Extra acceleration on the selected legs' biped bodies, independent of mass.
-		Vector3 op = gravity;
 		foreach (CharacterRigidbody body in AllBodies.ForBiPed(biPed))
 		{
-			body.body.AddForce(op, ForceMode.Acceleration);
+			body.body.AddForce(gravity, ForceMode.Acceleration);
 		}
 
 		using (ProfilerBlock.Start("CharacterSlice.UpdateBodyProperties"))
