@@ -1062,34 +1062,34 @@ public class CharacterTurnTable : MonoBehaviour {
 
 		if (startOnFirstMostLockedCharacter)
 		{
-			List<int> lookingAt = new List<int>();
+			List<int> candidates = new List<int>();
 			bool hasUnlockedStart = false;
 			for (int indexToCheck = characterOrder.Length - 1; indexToCheck >= 0; indexToCheck--)
 			{
 				CharacterProperties character = CharacterProperties.GetCharacterProperties(characterOrder[indexToCheck]);
 				if (character != null)
 				{
-					bool correct = false;
+					bool isCandidate = false;
 					if (character.numSlicesUnlocked == 0)
 					{
-						correct = true;
+						isCandidate = true;
 					}
 					// this is really ugly - we select the first character after one without any slices unlocked, no matter how many "possibly unlocked but not 3 stickers" there are 
 					// i couldnt think of a good way to collect them all to select a random one if we couldnt find a fully locked one otherwise that also worked with the premium ordering stuff
-					else if (lookingAt.Count == 0 || hasUnlockedStart)
+					else if (candidates.Count == 0 || hasUnlockedStart)
 					{
 						hasUnlockedStart = true;
-						correct = true;
+						isCandidate = true;
 					}
-					if (correct && character.IsLimitedOfferRunningForLockedCombination(character.lockedCombinationIndex))
+					if (isCandidate && character.IsLimitedOfferRunningForLockedCombination(character.lockedCombinationIndex))
 					{
-						lookingAt.Add(indexToCheck);
+						candidates.Add(indexToCheck);
 					}
 				}
 			}
-			if (lookingAt.Count > 0)
+			if (candidates.Count > 0)
 			{
-				int chosenIndex = lookingAt.RandomElement();
+				int chosenIndex = candidates.RandomElement();
 				for (int sliceTypeIndex = 0; sliceTypeIndex < scrollStates.Length; sliceTypeIndex++)
 				{
 					scrollStates[sliceTypeIndex].selectedIndex = chosenIndex;
