@@ -393,8 +393,8 @@ public abstract class CharacterSlice
 						// pose rather than snapping.
 						Vector3 distFromDesired = body.body.position - (currentBasePosition + currentBaseRotation * body.initialPosition);
 						Vector3 initialBodyPos = desiredPosition + desiredRotation * body.initialPosition + distFromDesired * factor;
-						Quaternion deltaRotationnn = Utils.RotationBetween(currentBaseRotation * body.initialRotation, body.body.rotation);
-						Quaternion initialBodyRot = desiredRotation * body.initialRotation * Quaternion.Slerp(Quaternion.identity, deltaRotationnn, factor);
+						Quaternion rotationFromDesired = Utils.RotationBetween(currentBaseRotation * body.initialRotation, body.body.rotation);
+						Quaternion initialBodyRot = desiredRotation * body.initialRotation * Quaternion.Slerp(Quaternion.identity, rotationFromDesired, factor);
 						body.transform.position = initialBodyPos;
 						body.transform.rotation = initialBodyRot;
 						body.body.MovePosition(initialBodyPos);
@@ -624,8 +624,7 @@ public abstract class CharacterSlice
 			{
 				// The joint is connected only while both this slice and the one below are fully
 				// zoomed in.
-				bool be = zoomedInAmount == 1 && matchingSlice != null && matchingSlice.zoomedInAmount == 1;
-				connectFromBody.jointIsConnected = be;
+				connectFromBody.jointIsConnected = zoomedInAmount == 1 && matchingSlice != null && matchingSlice.zoomedInAmount == 1;
 			}
 		}
 	}
@@ -700,7 +699,7 @@ public abstract class CharacterSlice
 			CharacterTurnTable tt = CharacterTurnTable.Instance;
 			bool isSuggestedSlice = tt.GetSelectedSlice(type) == this && tt.GetSliceBySelectedIndex((int)type, tt.suggestedPurchasableSelectionIndex, beFemale, false) == this;
 			// A bitmask with one bit per slice type: Legs 1, Body 2, Head 4.
-			bool isPartOfSuggestedCombination = (tt.lockedCombinationIndexOfSuggestedPurchase & ((int)1 << (int)type)) != 0;
+			bool isPartOfSuggestedCombination = (tt.lockedCombinationIndexOfSuggestedPurchase & (1 << (int)type)) != 0;
 			// The suggested purchasable slice shows its real materials and greys only while the
 			// purchase flashes. Every other locked bystander slice is always grey.
 			if (isSuggestedSlice && isPartOfSuggestedCombination)
