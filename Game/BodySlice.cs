@@ -16,15 +16,15 @@ public class BodySlice : CharacterSlice
     if (newContainer.name == "Shoulders")
     {
       // Shoulders is where child slices attach.
-      this.connectChildrenWithBody = newContainer;
-      this.Shoulders = newContainer;
+      connectChildrenWithBody = newContainer;
+      Shoulders = newContainer;
     }
     if (newContainer.name == "Belly")
-      this.connectFromBody = newContainer;
+      connectFromBody = newContainer;
     if (newContainer.name == "ForearmL")
-      this.ForearmL = newContainer;
+      ForearmL = newContainer;
     if (newContainer.name == "ForearmR")
-      this.ForearmR = newContainer;
+      ForearmR = newContainer;
   }
 
   /// <summary>
@@ -33,9 +33,9 @@ public class BodySlice : CharacterSlice
   /// </summary>
   public Transform FindBadge()
   {
-    // Comparing as UnityEngine.Object makes destroyed objects count as null.
-    if ((UnityEngine.Object) this.gameObject != (UnityEngine.Object) null && (UnityEngine.Object) this.badgeTransform == (UnityEngine.Object) null)
-      this.badgeTransform = Utils.FindDescendant(this.gameObject.transform, "Badge");
-    return this.badgeTransform;
+    // UnityEngine.Object's == makes destroyed objects count as null.
+    if (gameObject != null && badgeTransform == null)
+      badgeTransform = Utils.FindDescendant(gameObject.transform, "Badge");
+    return badgeTransform;
   }
 }
