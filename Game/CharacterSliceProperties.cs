@@ -75,13 +75,13 @@ public abstract class CharacterSliceProperties
         return properties;
     }
 
-    public void EnsureBodies(params string[] parg)
+    public void EnsureBodies(params string[] bodyNames)
     {
-        foreach (var p in parg)
+        foreach (var bodyName in bodyNames)
         {
-            if (this.GetBodiesList(false) == null || !Array.Exists(bodies, body => body.name == p)) {
+            if (this.GetBodiesList(false) == null || !Array.Exists(bodies, body => body.name == bodyName)) {
                 var entry = new Character.NamedBodyProperties();
-                entry.name = p;
+                entry.name = bodyName;
                 bodies = Utils.Append(bodies, entry);
             }
         }
