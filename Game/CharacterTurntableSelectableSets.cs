@@ -33,12 +33,12 @@ public class CharacterTurntableSelectableSets : Selectable,
 			}
 			if (preventMove)
 			{
-				var wla = scrollState.willLandAtIndex +
+				var targetIndex = scrollState.willLandAtIndex +
 					(axisData.moveDir == MoveDirection.Right ? 1 : -1);
-				scrollState.ScrollToSelectionIndex(wla);
+				scrollState.ScrollToSelectionIndex(targetIndex);
 				for (int i = 1; i < 3; i++)
 				{
-					CharacterTurnTable.Instance.scrollStates[i].ScrollToSelectionIndex(wla);
+					CharacterTurnTable.Instance.scrollStates[i].ScrollToSelectionIndex(targetIndex);
 				}
 				axisData.Use();
 			}
