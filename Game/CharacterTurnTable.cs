@@ -1055,7 +1055,7 @@ public class CharacterTurnTable : MonoBehaviour {
 		{
 			// Each listed character has three parts, so the counter reads unlocked parts out of
 			// characters × 3. Example: {0}/30 for 10 characters.
-			unlockCounterText.SetActualText("{0}/"+(characterOrder.Length * 3));
+			unlockCounterText.SetActualText("{0}/"+(characterOrder.Length * NumSliceTypes));
 			unlockCounterText.numberToInsert = numUnlocks;
 		}
 
@@ -1770,7 +1770,7 @@ public class CharacterTurnTable : MonoBehaviour {
 					if (multiCharacterChange < 0 || trueSign < 0)
 					{
 						scrollIndexAtPreferedType = int.MaxValue;
-						for (int typeIndex = 0; typeIndex < 3; typeIndex++)
+						for (int typeIndex = 0; typeIndex < NumSliceTypes; typeIndex++)
 						{
 							scrollIndexAtPreferedType = Mathf.Min(scrollIndexAtPreferedType, scrollStates[typeIndex].willLandAtIndex);
 						}
@@ -1778,7 +1778,7 @@ public class CharacterTurnTable : MonoBehaviour {
 					else if (multiCharacterChange > 0 || trueSign > 0)
 					{
 						scrollIndexAtPreferedType = int.MinValue;
-						for (int typeIndex = 0; typeIndex < 3; typeIndex++)
+						for (int typeIndex = 0; typeIndex < NumSliceTypes; typeIndex++)
 						{
 							scrollIndexAtPreferedType = Mathf.Max(scrollIndexAtPreferedType, scrollStates[typeIndex].willLandAtIndex);
 						}
@@ -1812,7 +1812,7 @@ public class CharacterTurnTable : MonoBehaviour {
 						else if (Utils.Abs(scrollState.listPosition) < 0.01f && !allAreInputDown)
 						{
 							int pressIndexInt = scroolToInt + scrollState.selectedIndex;
-							for (int otherTypeIndex = 0; otherTypeIndex < 3; otherTypeIndex++)
+							for (int otherTypeIndex = 0; otherTypeIndex < NumSliceTypes; otherTypeIndex++)
 							{
 								if (otherTypeIndex != sliceTypeIndex)
 								{
@@ -1996,7 +1996,7 @@ public class CharacterTurnTable : MonoBehaviour {
 
 		using (ProfilerBlock.Start("Create and Position Charactes"))
 		{
-			for (int sliceTypeIndex = 0; sliceTypeIndex < 3; sliceTypeIndex++)
+			for (int sliceTypeIndex = 0; sliceTypeIndex < NumSliceTypes; sliceTypeIndex++)
 			{
 				SliceScrollState scrollState = scrollStates[sliceTypeIndex];
 	
@@ -2090,7 +2090,7 @@ public class CharacterTurnTable : MonoBehaviour {
 						// furthest position of all rows, so they move as one.
 						if (seperateAndExponent)
 						{
-							for (int typeIndex = 0; typeIndex < 3; typeIndex++)
+							for (int typeIndex = 0; typeIndex < NumSliceTypes; typeIndex++)
 							{
 								float otherCappedListPosition = scrollStates[typeIndex].cappedListPosition;
 								otherCappedListPosition += scrollStates[typeIndex].selectedIndex - slotIndex;
@@ -2379,7 +2379,7 @@ public class CharacterTurnTable : MonoBehaviour {
 		}
 
 		bool allAreTapPressed = true;
-		for (int sliceTypeIndex = 0; sliceTypeIndex < 3; sliceTypeIndex++)
+		for (int sliceTypeIndex = 0; sliceTypeIndex < NumSliceTypes; sliceTypeIndex++)
 		{
 			if (!scrollStates[sliceTypeIndex].isValidTapPress)
 			{
@@ -2387,7 +2387,7 @@ public class CharacterTurnTable : MonoBehaviour {
 			}
 		}
 
-		for (int sliceTypeIndex = 0; sliceTypeIndex < 3; sliceTypeIndex++)
+		for (int sliceTypeIndex = 0; sliceTypeIndex < NumSliceTypes; sliceTypeIndex++)
 		{
 			SliceScrollState scrollState = scrollStates[sliceTypeIndex];
 			Vector3 arrowPos = Vector3.zero;
@@ -2684,7 +2684,7 @@ public class CharacterTurnTable : MonoBehaviour {
 		}
 
 		bool allJointsConnected = true;
-		for (int sliceTypeIndex = 1; sliceTypeIndex < 3; sliceTypeIndex++)
+		for (int sliceTypeIndex = 1; sliceTypeIndex < NumSliceTypes; sliceTypeIndex++)
 		{
 			CharacterSlice slice = GetSelectedSlice((CharacterSlice.Type)sliceTypeIndex);
 			if (slice == null || slice.connectFromBody == null || !slice.connectFromBody.jointIsConnected)
@@ -2715,7 +2715,7 @@ public class CharacterTurnTable : MonoBehaviour {
 	private void UpdateAndDrawArrow(Vector3 arrowPos, SliceScrollState state, bool left)
 	{
 		bool allAreTapPressed = true;
-		for (int sliceTypeIndex = 0; sliceTypeIndex < 3; sliceTypeIndex++)
+		for (int sliceTypeIndex = 0; sliceTypeIndex < NumSliceTypes; sliceTypeIndex++)
 		{
 			if (!scrollStates[sliceTypeIndex].isValidTapPress)
 			{

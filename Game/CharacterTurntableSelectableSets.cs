@@ -36,7 +36,7 @@ public class CharacterTurntableSelectableSets : Selectable,
 				var targetIndex = scrollState.willLandAtIndex +
 					(axisData.moveDir == MoveDirection.Right ? 1 : -1);
 				scrollState.ScrollToSelectionIndex(targetIndex);
-				for (int i = 1; i < 3; i++)
+				for (int i = 1; i < CharacterTurnTable.NumSliceTypes; i++)
 				{
 					CharacterTurnTable.Instance.scrollStates[i].ScrollToSelectionIndex(targetIndex);
 				}
