@@ -173,10 +173,10 @@ public class PersistentLevelChunk
 		CrackList crackList = null;
 		for (int i = 0; i < crackLists.Count; i++)
 		{
-			CrackList elementOrDefault = Utils.GetElementOrDefault(crackLists, i);
-			if (elementOrDefault.ground == ground)
+			CrackList candidate = Utils.GetElementOrDefault(crackLists, i);
+			if (candidate.ground == ground)
 			{
-				crackList = elementOrDefault;
+				crackList = candidate;
 				break;
 			}
 		}
@@ -218,10 +218,10 @@ public class PersistentLevelChunk
 			if (crack.customObject != null)
 			{
 				AddMesh(crack.customObject.GetComponent<MeshFilter>().sharedMesh, crack.localChunkTransformMatrix, 0, crack.customObject.GetComponent<MeshRenderer>().sharedMaterial, noShadowsCast: false, noShadowsRecieved: false);
-				BoxCollider component = crack.customObject.GetComponent<BoxCollider>();
+				BoxCollider rootBox = crack.customObject.GetComponent<BoxCollider>();
 				// The root box becomes the crack's collision. Child boxes are added but not stored
 				// on the crack.
-				crack.collision = BoxManager.Instance.AddBox(boxes, Layers.Ground.Index, "PathCollision", crack.localChunkTransformMatrix, component.center, component.size, 0f);
+				crack.collision = BoxManager.Instance.AddBox(boxes, Layers.Ground.Index, "PathCollision", crack.localChunkTransformMatrix, rootBox.center, rootBox.size, 0f);
 				crack.customObject.GetComponentsInChildren(boxCollidersArray);
 				for (int i = 0; i < boxCollidersArray.Count; i++)
 				{
@@ -250,18 +250,18 @@ public class PersistentLevelChunk
 			}
 			if (crack.crackType == Crack.CrackType.EXPLOSIVE)
 			{
-				Vector3 position2 = new Vector3(0f, 0.0625f - crack.scale.y * 0.5f, (crack.minPos + crack.maxPos) * 0.5f);
-				Vector3 scale2 = new Vector3(crack.width, crack.scale.y, crack.maxPos - crack.minPos);
-				BoxManager.Instance.AddBox(boxes, Layers.Ground.Index, "PathCollision", Matrix4x4.identity, position2, scale2, 0f);
+				Vector3 explosivePosition = new Vector3(0f, 0.0625f - crack.scale.y * 0.5f, (crack.minPos + crack.maxPos) * 0.5f);
+				Vector3 explosiveScale = new Vector3(crack.width, crack.scale.y, crack.maxPos - crack.minPos);
+				BoxManager.Instance.AddBox(boxes, Layers.Ground.Index, "PathCollision", Matrix4x4.identity, explosivePosition, explosiveScale, 0f);
 			}
 			if (crack.obstacle != null)
 			{
 				GameObject visual = crack.obstacle.info.visual;
 				if (visual != null)
 				{
-					Vector3 position3 = new Vector3(0f, 0.0625f, crack.localStartPoint - (crack.maxPos - crack.minPos) * 0.5f);
+					Vector3 visualPosition = new Vector3(0f, 0.0625f, crack.localStartPoint - (crack.maxPos - crack.minPos) * 0.5f);
 					GameObject gameObject = UnityEngine.Object.Instantiate(visual);
-					Utils.SetLocalTransformMatrix(gameObject.transform, Matrix4x4.TRS(position3, Quaternion.identity, Vector3.one));
+					Utils.SetLocalTransformMatrix(gameObject.transform, Matrix4x4.TRS(visualPosition, Quaternion.identity, Vector3.one));
 					gameObject.transform.SetParent(dynamicObjects, worldPositionStays: false);
 					gameObject.SetActive(value: true);
 					crack.obstacle.visual = gameObject;
@@ -289,7 +289,7 @@ public class PersistentLevelChunk
 	/// </summary>
 	public bool CreateNextItem(out bool definatelyStopProcessingForThisFrame)
 	{
-		World instance = World.Instance;
+		World world = World.Instance;
 		definatelyStopProcessingForThisFrame = false;
 		if (isFullyCreated)
 		{
@@ -328,24 +328,24 @@ public class PersistentLevelChunk
 				CrackList crackListForGround = GetCrackListForGround(Ground.MainPlayerInstance);
 				if (crackListForGround != null)
 				{
-					Crack lastCrack2 = crackListForGround.lastCrack;
+					Crack lastCrack = crackListForGround.lastCrack;
 					for (Crack crack = crackListForGround.firstCrack; crack != null; crack = crack.nextCrack)
 					{
-						if (crack.isFirstCrackOfCheckpoint && Game.Instance.GetDistanceForWorldPosition(crack.maxPos + 0.01f) >= instance.disableCheckpointSpawnsBeforeDistance)
+						if (crack.isFirstCrackOfCheckpoint && Game.Instance.GetDistanceForWorldPosition(crack.maxPos + 0.01f) >= world.disableCheckpointSpawnsBeforeDistance)
 						{
-							TaggedAsset taggedAsset = TaggedAssets.Instance.FindAssetMatchingTag(0f, instance.checkpointAsset, null);
-							GameObject gameObject2 = taggedAsset.InstantiateAsset() as GameObject;
-							if (gameObject2 != null)
+							TaggedAsset taggedAsset = TaggedAssets.Instance.FindAssetMatchingTag(0f, world.checkpointAsset, null);
+							GameObject checkpoint = taggedAsset.InstantiateAsset() as GameObject;
+							if (checkpoint != null)
 							{
-								gameObject2.transform.localPosition = Vector3.forward * crack.localStartPoint + instance.checkpointOffset;
-								gameObject2.transform.localRotation = Quaternion.identity;
-								gameObject2.transform.localScale = Vector3.one;
-								gameObject2.transform.SetParent(dynamicObjects, worldPositionStays: false);
-								gameObject2.SetActive(value: true);
+								checkpoint.transform.localPosition = Vector3.forward * crack.localStartPoint + world.checkpointOffset;
+								checkpoint.transform.localRotation = Quaternion.identity;
+								checkpoint.transform.localScale = Vector3.one;
+								checkpoint.transform.SetParent(dynamicObjects, worldPositionStays: false);
+								checkpoint.SetActive(value: true);
 								definatelyStopProcessingForThisFrame = true;
 							}
 						}
-						if (crack == lastCrack2)
+						if (crack == lastCrack)
 						{
 							break;
 						}
@@ -356,47 +356,47 @@ public class PersistentLevelChunk
 		}
 		// True when the node must be a live instance, either dynamic or carrying a component that
 		// cannot be baked. Its children are then never visited.
-		bool flag = false;
+		bool mustInstantiate = false;
 		// This is a struct copy. Changes reach the array only through the write-back before the
 		// push; on the pop path the slot is reset instead.
-		CreationStack creationStack = this.creationStack[currentStackDepth];
-		if (creationStack.assetToLoad != null && creationStack.asset == null)
+		CreationStack frame = creationStack[currentStackDepth];
+		if (frame.assetToLoad != null && frame.asset == null)
 		{
-			if (!creationStack.assetToLoad.canInstantiate)
+			if (!frame.assetToLoad.canInstantiate)
 			{
 				// Not ready yet. Returning true without popping retries the same frame on the next
 				// call.
 				return true;
 			}
-			if (creationStack.assetToLoad.isDynamic)
+			if (frame.assetToLoad.isDynamic)
 			{
-				flag = true;
-				if (creationStack.assetToLoad.InstantiateAsset() is GameObject gameObject3)
+				mustInstantiate = true;
+				if (frame.assetToLoad.InstantiateAsset() is GameObject dynamicInstance)
 				{
-					gameObject3.transform.localPosition = Utils.GetTranslation(creationStack.transform);
-					gameObject3.transform.localRotation = Utils.GetRotation(creationStack.transform);
-					gameObject3.transform.localScale = Utils.GetScale(creationStack.transform);
-					gameObject3.transform.SetParent(dynamicObjects, worldPositionStays: false);
-					gameObject3.SetActive(value: true);
+					dynamicInstance.transform.localPosition = Utils.GetTranslation(frame.transform);
+					dynamicInstance.transform.localRotation = Utils.GetRotation(frame.transform);
+					dynamicInstance.transform.localScale = Utils.GetScale(frame.transform);
+					dynamicInstance.transform.SetParent(dynamicObjects, worldPositionStays: false);
+					dynamicInstance.SetActive(value: true);
 					definatelyStopProcessingForThisFrame = true;
 				}
 			}
 			else
 			{
-				creationStack.asset = (creationStack.assetToLoad.loadedAsset as GameObject).transform;
+				frame.asset = (frame.assetToLoad.loadedAsset as GameObject).transform;
 			}
 		}
 		MeshRenderer meshRenderer = null;
-		Mesh mesh2 = null;
+		Mesh nodeMesh = null;
 		TaggedAssetIdentifierRestrictions taggedAssetIdentifierRestrictions = null;
 		StaticLOD staticLOD = null;
 		// Records the tag count before this node adds its own restrictions, so popping the node
 		// discards them.
-		creationStack.restrictedTagsCount = restrictedTags.count;
-		if (!flag)
+		frame.restrictedTagsCount = restrictedTags.count;
+		if (!mustInstantiate)
 		{
 			componentsArray.Clear();
-			creationStack.asset.GetComponents(typeof(Component), componentsArray);
+			frame.asset.GetComponents(typeof(Component), componentsArray);
 			for (int i = 0; i < componentsArray.Count; i++)
 			{
 				Component component = componentsArray[i];
@@ -406,14 +406,14 @@ public class PersistentLevelChunk
 					// A maxTransformDepth of 0 or less means the loader applies at any depth.
 					if (taggedAssetLoader.maxTransformDepth <= 0 || currentStackDepth < taggedAssetLoader.maxTransformDepth)
 					{
-						creationStack.assetLoader = taggedAssetLoader;
+						frame.assetLoader = taggedAssetLoader;
 					}
 					continue;
 				}
 				if (component is MeshFilter)
 				{
 					MeshFilter meshFilter = (MeshFilter)component;
-					mesh2 = meshFilter.sharedMesh;
+					nodeMesh = meshFilter.sharedMesh;
 					continue;
 				}
 				if (component is MeshRenderer)
@@ -424,8 +424,7 @@ public class PersistentLevelChunk
 				if (component is TaggedAssetIdentifierRestrictions)
 				{
 					taggedAssetIdentifierRestrictions = (TaggedAssetIdentifierRestrictions)component;
-					TaggedAssetIdentifierRestrictions.TagRestriction[] array = taggedAssetIdentifierRestrictions.ensureIdentifiersAreSameForTags;
-					foreach (TaggedAssetIdentifierRestrictions.TagRestriction tagRestriction in array)
+					foreach (TaggedAssetIdentifierRestrictions.TagRestriction tagRestriction in taggedAssetIdentifierRestrictions.ensureIdentifiersAreSameForTags)
 					{
 						restrictedTags.AddPair(new RestrictedTagIdentifiers.Pair
 						{
@@ -438,8 +437,7 @@ public class PersistentLevelChunk
 				}
 				if (component is StaticLOD)
 				{
-					StaticLOD staticLOD2 = (StaticLOD)component;
-					staticLOD = staticLOD2;
+					staticLOD = (StaticLOD)component;
 					continue;
 				}
 				if (component is BoxCollider)
@@ -449,7 +447,7 @@ public class PersistentLevelChunk
 					// only from the pavers.
 					if (!boxCollider.gameObject.tag.Equals("PathCollision"))
 					{
-						BoxManager.Instance.AddBox(boxes, creationStack.asset.gameObject.layer, creationStack.asset.gameObject.tag, creationStack.transform, boxCollider.center, boxCollider.size, 8f);
+						BoxManager.Instance.AddBox(boxes, frame.asset.gameObject.layer, frame.asset.gameObject.tag, frame.transform, boxCollider.center, boxCollider.size, 8f);
 					}
 					else
 					{
@@ -460,52 +458,52 @@ public class PersistentLevelChunk
 				if (component is PavementPlacer)
 				{
 					PavementPlacer pavementPlacer = (PavementPlacer)component;
-					Random random = rand;
+					Random mainPathRand = rand;
 					if (World.Instance.worldType == WorldType.RaceTrack)
 					{
 						// On race tracks the main path takes one value from rand to seed its own
 						// generator. However many pavers are laid, rand advances by exactly one.
 						int seed = rand.Next();
-						random = new Random(seed);
+						mainPathRand = new Random(seed);
 						int desiredOpponentCount = SteppyChallenges.DesiredOpponentCount;
 						if (desiredOpponentCount > 0)
 						{
 							SteppyChallenges.ChallengeInfo.Opponent[] opponents = SteppyChallenges.currentChallengeInfo.opponents;
 							for (int j = 0; j < desiredOpponentCount; j++)
 							{
-								SteppyChallenges.ChallengeInfo.Opponent elementOrDefault = Utils.GetElementOrDefault(opponents, j);
+								SteppyChallenges.ChallengeInfo.Opponent opponent = Utils.GetElementOrDefault(opponents, j);
 								// Integer division gives the chunk index for the opponent's start.
 								// For example, 250 / 100 gives 2. Opponent pavers are seeded from
 								// that index's fresh generator, not from rand. An index of 0 lays
 								// no pavers for that opponent.
-								int num = elementOrDefault.startingDistance / Game.LengthPerChunk;
+								int opponentChunkIndex = opponent.startingDistance / Game.LengthPerChunk;
 								if (opponents == null)
 								{
-									num = chunkIndex;
+									opponentChunkIndex = chunkIndex;
 								}
-								if (num > 0)
+								if (opponentChunkIndex > 0)
 								{
-									Random freshRandForChunkIndex = PersistentLevelChunkPlacer.GetFreshRandForChunkIndex(num);
+									Random freshRandForChunkIndex = PersistentLevelChunkPlacer.GetFreshRandForChunkIndex(opponentChunkIndex);
 									Utils.NextUnilateral(freshRandForChunkIndex);
 									Random randForPavers = new Random(freshRandForChunkIndex.Next());
 									// Each opponent's lane is shifted further on -x. j = 0 gives
 									// -offset, and j = 1 gives -2 × offset.
-									PlacePavers(randForPavers, pavementPlacer, (0f - World.Instance.opponentPlayerOffset) * (float)(j + 1), Game.Instance.opponentPlayerGrounds[j], ref creationStack, ref definatelyStopProcessingForThisFrame);
+									PlacePavers(randForPavers, pavementPlacer, (0f - World.Instance.opponentPlayerOffset) * (float)(j + 1), Game.Instance.opponentPlayerGrounds[j], ref frame, ref definatelyStopProcessingForThisFrame);
 								}
 							}
 						}
 					}
-					PlacePavers(random, pavementPlacer, 0f, Ground.MainPlayerInstance, ref creationStack, ref definatelyStopProcessingForThisFrame);
+					PlacePavers(mainPathRand, pavementPlacer, 0f, Ground.MainPlayerInstance, ref frame, ref definatelyStopProcessingForThisFrame);
 					continue;
 				}
 				if (component is MissionLandmark)
 				{
 					MissionLandmark missionLandmark = (MissionLandmark)component;
-					GameObject gameObject4 = new GameObject("Landmark", typeof(MissionLandmark));
-					Utils.SetLocalTransformMatrix(gameObject4.transform, creationStack.transform);
-					gameObject4.transform.SetParent(dynamicObjects, worldPositionStays: false);
-					gameObject4.SetActive(value: true);
-					gameObject4.GetComponent<MissionLandmark>().Setup(missionLandmark.missionTag);
+					GameObject landmark = new GameObject("Landmark", typeof(MissionLandmark));
+					Utils.SetLocalTransformMatrix(landmark.transform, frame.transform);
+					landmark.transform.SetParent(dynamicObjects, worldPositionStays: false);
+					landmark.SetActive(value: true);
+					landmark.GetComponent<MissionLandmark>().Setup(missionLandmark.missionTag);
 					definatelyStopProcessingForThisFrame = true;
 					continue;
 				}
@@ -513,93 +511,93 @@ public class PersistentLevelChunk
 				// instead of merged into baked meshes.
 				if (!(component is Transform) && !(component is PoolableAsset) && !(component is RandomisedLevelComponent))
 				{
-					flag = true;
+					mustInstantiate = true;
 				}
 			}
 		}
-		if (staticLOD != null && mesh2 != null)
+		if (staticLOD != null && nodeMesh != null)
 		{
-			Vector3 vector = Vector3.zero;
-			if (mesh2 != null)
+			Vector3 meshCenter = Vector3.zero;
+			if (nodeMesh != null)
 			{
-				vector = mesh2.bounds.center;
+				meshCenter = nodeMesh.bounds.center;
 			}
 			// The LOD index grows by one every 20 units toward -x. For example, x = -40 gives 2,
 			// clamped into the lods array.
-			float num2 = creationStack.transform.MultiplyPoint(vector).x / -20f;
-			Mesh clampedElementOrDefault = Utils.GetClampedElementOrDefault(staticLOD.lods, Utils.RoundToInt(num2));
-			if (clampedElementOrDefault != null)
+			float lodIndex = frame.transform.MultiplyPoint(meshCenter).x / -20f;
+			Mesh lodMesh = Utils.GetClampedElementOrDefault(staticLOD.lods, Utils.RoundToInt(lodIndex));
+			if (lodMesh != null)
 			{
-				mesh2 = clampedElementOrDefault;
+				nodeMesh = lodMesh;
 			}
 		}
-		if (!flag)
+		if (!mustInstantiate)
 		{
-			if (mesh2 != null && meshRenderer != null)
+			if (nodeMesh != null && meshRenderer != null)
 			{
-				for (int k = 0; k < mesh2.subMeshCount; k++)
+				for (int k = 0; k < nodeMesh.subMeshCount; k++)
 				{
-					AddMesh(mesh2, creationStack.transform, k, Utils.GetClampedElementOrDefault(meshRenderer.sharedMaterials, k), meshRenderer.shadowCastingMode == UnityEngine.Rendering.ShadowCastingMode.Off, !meshRenderer.receiveShadows);
+					AddMesh(nodeMesh, frame.transform, k, Utils.GetClampedElementOrDefault(meshRenderer.sharedMaterials, k), meshRenderer.shadowCastingMode == UnityEngine.Rendering.ShadowCastingMode.Off, !meshRenderer.receiveShadows);
 				}
 			}
 		}
-		else if (creationStack.asset != null)
+		else if (frame.asset != null)
 		{
-			GameObject gameObject5 = UnityEngine.Object.Instantiate(creationStack.asset.gameObject);
-			Utils.SetLocalTransformMatrix(gameObject5.transform, creationStack.transform);
-			gameObject5.transform.SetParent(dynamicObjects, worldPositionStays: false);
-			gameObject5.SetActive(value: true);
+			GameObject copy = UnityEngine.Object.Instantiate(frame.asset.gameObject);
+			Utils.SetLocalTransformMatrix(copy.transform, frame.transform);
+			copy.transform.SetParent(dynamicObjects, worldPositionStays: false);
+			copy.SetActive(value: true);
 			definatelyStopProcessingForThisFrame = true;
 		}
 		while (true)
 		{
-			// Pop finished frames. A frame is done when all its children are tried, when flag says
+			// Pop finished frames. A frame is done when all its children are tried, when mustInstantiate says
 			// the object was copied whole so its children are not walked, or when the stack is
 			// near its 128-entry limit so the push below stays in bounds. Restoring
 			// restrictedTags.count drops any tag restrictions added inside the subtree.
-			while (creationStack.childrenMade >= creationStack.numChildrenToMake || flag || currentStackDepth > this.creationStack.Length - 2)
+			while (frame.childrenMade >= frame.numChildrenToMake || mustInstantiate || currentStackDepth > creationStack.Length - 2)
 			{
-				flag = false;
-				restrictedTags.count = creationStack.restrictedTagsCount;
-				this.creationStack[currentStackDepth] = default(CreationStack);
+				mustInstantiate = false;
+				restrictedTags.count = frame.restrictedTagsCount;
+				creationStack[currentStackDepth] = default(CreationStack);
 				currentStackDepth--;
 				if (currentStackDepth < 0)
 				{
 					isFullyCreated = true;
 					return true;
 				}
-				creationStack = this.creationStack[currentStackDepth];
+				frame = creationStack[currentStackDepth];
 			}
-			CreationStack creationStack2 = default(CreationStack);
-			int childrenMade = creationStack.childrenMade;
-			creationStack.childrenMade++;
-			if (creationStack.assetLoader != null)
+			CreationStack childFrame = default(CreationStack);
+			int childrenMade = frame.childrenMade;
+			frame.childrenMade++;
+			if (frame.assetLoader != null)
 			{
 				if (childrenMade == 0)
 				{
 					// With forceAtLeastOne, one child index is picked up front to spawn whatever
 					// its SpawnState says. Otherwise -1 means no child is forced.
-					creationStack.forceLoadOnChild = ((!creationStack.assetLoader.forceAtLeastOne) ? (-1) : rand.Next(0, creationStack.numChildrenToMake));
+					frame.forceLoadOnChild = ((!frame.assetLoader.forceAtLeastOne) ? (-1) : rand.Next(0, frame.numChildrenToMake));
 				}
-				Transform asset = creationStack.asset;
-				TaggedAssetLoader assetLoader = creationStack.assetLoader;
+				Transform asset = frame.asset;
+				TaggedAssetLoader assetLoader = frame.assetLoader;
 				// Indices past the real child count yield a null child.
 				Transform child = ((childrenMade >= asset.childCount) ? null : asset.GetChild(childrenMade));
 				Matrix4x4 localTransformMatrix = Utils.GetLocalTransformMatrix(child);
 				TaggedAssetLoader.SpawnState spawnState = assetLoader.GetSpawnState(rand);
 				localTransformMatrix *= Matrix4x4.TRS(spawnState.offset, Quaternion.identity, spawnState.scale);
-				localTransformMatrix = creationStack.transform * localTransformMatrix;
-				if (creationStack.assetLoader.minScaleThreshold > 0f && Utils.MinAbsElement(Utils.GetScale(localTransformMatrix)) < creationStack.assetLoader.minScaleThreshold)
+				localTransformMatrix = frame.transform * localTransformMatrix;
+				if (frame.assetLoader.minScaleThreshold > 0f && Utils.MinAbsElement(Utils.GetScale(localTransformMatrix)) < frame.assetLoader.minScaleThreshold)
 				{
 					spawnState.spawn = false;
 					// A forced child that falls below minScaleThreshold loses its forcing, so a
 					// loader can still end up spawning nothing.
-					if (creationStack.forceLoadOnChild == childrenMade)
+					if (frame.forceLoadOnChild == childrenMade)
 					{
-						creationStack.forceLoadOnChild = -1;
+						frame.forceLoadOnChild = -1;
 					}
 				}
-				if (spawnState.spawn || creationStack.forceLoadOnChild == childrenMade)
+				if (spawnState.spawn || frame.forceLoadOnChild == childrenMade)
 				{
 					// Spawns placed beyond z = 7.5 take the end environment's tag restrictions,
 					// and all others take the start environment's.
@@ -636,29 +634,29 @@ public class PersistentLevelChunk
 								break;
 							}
 						}
-						creationStack2.transform = localTransformMatrix;
-						creationStack2.assetToLoad = taggedAsset;
+						childFrame.transform = localTransformMatrix;
+						childFrame.assetToLoad = taggedAsset;
 					}
 				}
-				if (creationStack2.assetToLoad == null)
+				if (childFrame.assetToLoad == null)
 				{
 					continue;
 				}
 			}
 			else
 			{
-				creationStack2.asset = creationStack.asset.GetChild(childrenMade);
-				if (creationStack2.asset != null && !creationStack2.asset.gameObject.activeSelf)
+				childFrame.asset = frame.asset.GetChild(childrenMade);
+				if (childFrame.asset != null && !childFrame.asset.gameObject.activeSelf)
 				{
 					continue;
 				}
-				creationStack2.transform = creationStack.transform * Utils.GetLocalTransformMatrix(creationStack2.asset);
+				childFrame.transform = frame.transform * Utils.GetLocalTransformMatrix(childFrame.asset);
 			}
 			// Write the parent back with its updated childrenMade, then push the child. Only one
 			// node is processed per call.
-			this.creationStack[currentStackDepth] = creationStack;
+			creationStack[currentStackDepth] = frame;
 			currentStackDepth++;
-			this.creationStack[currentStackDepth] = creationStack2;
+			creationStack[currentStackDepth] = childFrame;
 			return true;
 		}
 	}
@@ -668,10 +666,10 @@ public class PersistentLevelChunk
 		// x picks one of three columns 12 units wide toward -x. For example, x = -30 gives
 		// floor(2.5) = 2. z picks one of five rows, each a fifth of a chunk long. Values outside
 		// are clamped to the edge cells.
-		int num = Mathf.Clamp(Mathf.FloorToInt((0f - pos.x) / 12f), 0, 2);
-		int num2 = Mathf.Clamp(Mathf.FloorToInt(pos.z / (Game.LengthPerChunk / 5f)), 0, 4);
+		int column = Mathf.Clamp(Mathf.FloorToInt((0f - pos.x) / 12f), 0, 2);
+		int row = Mathf.Clamp(Mathf.FloorToInt(pos.z / (Game.LengthPerChunk / 5f)), 0, 4);
 		// Columns past the first have casting and receiving shadows turned off.
-		if (num > 0)
+		if (column > 0)
 		{
 			noShadowsCast = true;
 			noShadowsRecieved = true;
@@ -684,21 +682,21 @@ public class PersistentLevelChunk
 		{
 			BakedMesh bakedMesh = bakedMeshes[i];
 			// A batch is shared only when cell, material and both shadow flags all match.
-			if (bakedMesh.xPos == num && bakedMesh.yPos == num2 && bakedMesh.material == mat && bakedMesh.noShadowsCast == noShadowsCast && bakedMesh.noShadowsRecieved == noShadowsRecieved)
+			if (bakedMesh.xPos == column && bakedMesh.yPos == row && bakedMesh.material == mat && bakedMesh.noShadowsCast == noShadowsCast && bakedMesh.noShadowsRecieved == noShadowsRecieved)
 			{
 				return bakedMesh;
 			}
 		}
-		BakedMesh bakedMesh2 = new BakedMesh
+		BakedMesh newBakedMesh = new BakedMesh
 		{
-			xPos = num,
-			yPos = num2,
+			xPos = column,
+			yPos = row,
 			material = mat,
 			noShadowsCast = noShadowsCast,
 			noShadowsRecieved = noShadowsRecieved
 		};
-		bakedMeshes.Add(bakedMesh2);
-		return bakedMesh2;
+		bakedMeshes.Add(newBakedMesh);
+		return newBakedMesh;
 	}
 
 	public void Destroy()
@@ -718,36 +716,36 @@ public class PersistentLevelChunk
 		bakedMeshes.Clear();
 		// Iterates from the end so indices stay valid if releasing a box removes it from this
 		// parent.
-		for (int num = boxes.transform.childCount - 1; num >= 0; num--)
+		for (int i = boxes.transform.childCount - 1; i >= 0; i--)
 		{
-			BoxManager.Instance.ReleaseBox(boxes.transform.GetChild(num));
+			BoxManager.Instance.ReleaseBox(boxes.transform.GetChild(i));
 		}
-		for (int num2 = dynamicObjects.transform.childCount - 1; num2 >= 0; num2--)
+		for (int i = dynamicObjects.transform.childCount - 1; i >= 0; i--)
 		{
-			Utils.DestroyObject(dynamicObjects.GetChild(num2), true);
+			Utils.DestroyObject(dynamicObjects.GetChild(i), true);
 		}
 		for (int j = 0; j < crackLists.Count; j++)
 		{
-			CrackList elementOrDefault = Utils.GetElementOrDefault(crackLists, j);
-			if (elementOrDefault.firstCrack == null || elementOrDefault.lastCrack == null)
+			CrackList crackList = Utils.GetElementOrDefault(crackLists, j);
+			if (crackList.firstCrack == null || crackList.lastCrack == null)
 			{
 				continue;
 			}
-			Crack crack = elementOrDefault.firstCrack;
+			Crack crack = crackList.firstCrack;
 			while (crack != null)
 			{
 				// Reads the next link before destroying the crack. The walk stops at lastCrack so
 				// cracks outside this list are left alone.
 				Crack nextCrack = crack.nextCrack;
 				Crack.Destroy(crack);
-				if (crack == elementOrDefault.lastCrack)
+				if (crack == crackList.lastCrack)
 				{
 					break;
 				}
 				crack = nextCrack;
 			}
-			elementOrDefault.firstCrack = null;
-			elementOrDefault.lastCrack = null;
+			crackList.firstCrack = null;
+			crackList.lastCrack = null;
 		}
 		crackLists.Clear();
 		Utils.DestroyObject(baseTransform.gameObject, true);
