@@ -429,11 +429,11 @@ public class Foot
 			
 			currentVelocity.y -= biPed.movementProperties.downSpeed * deltaTime;
 			
-			Quaternion botherTargetRotation = defaultRotation;
+			Quaternion targetRotation = defaultRotation;
 			float spreadDistance = Mathf.Clamp(distance / (averageLegLength * biPed.movementProperties.spreadLengthOfFullAngle), -1, 1);
-			botherTargetRotation *= Quaternion.AngleAxis(-biPed.movementProperties.footAngleWhenFullyStretched * spreadDistance, new Vector3(1, 0, 0));
+			targetRotation *= Quaternion.AngleAxis(-biPed.movementProperties.footAngleWhenFullyStretched * spreadDistance, new Vector3(1, 0, 0));
 			
-			currentFrame.rotation = Quaternion.Slerp(currentFrame.rotation, botherTargetRotation, GetRotationChangeRate(deltaTime));
+			currentFrame.rotation = Quaternion.Slerp(currentFrame.rotation, targetRotation, GetRotationChangeRate(deltaTime));
 			
 			currentFrame.position += currentVelocity * deltaTime;
 			
@@ -630,8 +630,8 @@ public class Foot
 			//Rotate the base position around the contact sphere to keep the foot attached to the ground, and to roll the ankle over for a stomping movement
 			if (isAttachedToGround) {
 				
-				bool heelIsLower = destinationToePos.y < destinationHeelPos.y;
-				bool nowHeelIsLower = tippyToePos.y < heelPos.y;
+				bool toeWasLower = destinationToePos.y < destinationHeelPos.y;
+				bool toeIsLower = tippyToePos.y < heelPos.y;
 				
 				//Don't move up or down while we're attached to the ground!
 				currentVelocity.y = 0;
@@ -668,10 +668,10 @@ public class Foot
 				// ground.
 				Crack crack = null;
 				if (ground != null)
-					crack = ground.CrackOverlapping(nowHeelIsLower ? tippyToePos.z : heelPos.z);
+					crack = ground.CrackOverlapping(toeIsLower ? tippyToePos.z : heelPos.z);
 				
 				//Rotate the feet if we should to make them cross the crack
-				bool shouldApplyRotationStraightAway = crack == null && (nowHeelIsLower != heelIsLower || Quaternion.Angle(__currentRotation, defaultRotation) < 10);
+				bool shouldApplyRotationStraightAway = crack == null && (toeIsLower != toeWasLower || Quaternion.Angle(__currentRotation, defaultRotation) < 10);
 				// Web cracks, and feet that are near their default rotation or have just rocked
 				// from heel to toe, are rechecked against the whole sole length.
 				shouldApplyRotationStraightAway |= crack != null && crack.crackType == Crack.CrackType.WEB;
@@ -809,7 +809,7 @@ public class Foot
 		if (isAttachedToGround) {
 			// True when within 5° of the default rotation. In that case both the heel and toe
 			// sounds play together.
-			bool extremeAngle = Quaternion.Angle(__currentRotation, defaultRotation) < 5;
+			bool nearDefaultRotation = Quaternion.Angle(__currentRotation, defaultRotation) < 5;
 			
 			LegsSliceProperties properties = biPed.properties;
 			
@@ -839,7 +839,7 @@ public class Foot
 				if (!hasPlayedHeelSound) {
 					// Each sound plays at most once per landing. The flags are re-armed only when
 					// the foot lifts.
-					if (heelIsLower || extremeAngle) {
+					if (heelIsLower || nearDefaultRotation) {
 						RandomSoundCollection soundCollection = null;
 						// The paver override plays through World and leaves soundCollection null,
 						// so the generic sounds are skipped.
@@ -862,7 +862,7 @@ public class Foot
 				}
 				
 				if (!hasPlayedToeSound) {
-					if (!heelIsLower || extremeAngle) {
+					if (!heelIsLower || nearDefaultRotation) {
 						RandomSoundCollection soundCollection = null;
 						if (properties.allowWorldOverrideSounds && footLandedOn != null && World.Instance.paverSounds.HasCustom(footLandedOn)) {
 							World.Instance.paverSounds.PlayToe(footLandedOn);
@@ -968,7 +968,7 @@ public class Foot
 	public float StuckPercentage ()
 	{
 		// 33 ticks counts as fully stuck. For example, a timer of 33 gives 1.
-		return (float)stuckToGroundTimer / 33f;
+		return stuckToGroundTimer / 33f;
 	}
 	
 	public bool CanUnstick (float force)
