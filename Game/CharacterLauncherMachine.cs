@@ -578,9 +578,9 @@ public class CharacterLauncherMachine : MonoBehaviour {
 				break;
 			}
 		}
-		CharacterSliceProperties prop2 = GetPropsForTile (desiredLandingTile);
-		if (prop2 != null) {
-			prop2.Unlock ();
+		CharacterSliceProperties prizeProp = GetPropsForTile (desiredLandingTile);
+		if (prizeProp != null) {
+			prizeProp.Unlock ();
 		}
 	}
 
@@ -740,18 +740,18 @@ public class CharacterLauncherMachine : MonoBehaviour {
 			int tileIndex = tileIgnoreChangGuo[ii];
 			if (index < maxValues[ii] || ii == tileIgnoreChangGuo.Count - 1) {
 				desiredLandingTile = tileIndex;
-				LaunchType launchType2 = GetLaunchTypeForTile (tileIndex);
+				LaunchType launchType = GetLaunchTypeForTile (tileIndex);
 				string rarityString = string.Empty;
 				// Only rarities 1 to 3 have a label. Higher rarities send no Get event.
-				if (launchType2.rarity == 1)
+				if (launchType.rarity == 1)
 				{
 					rarityString = "Common";
 				}
-				else if (launchType2.rarity == 2)
+				else if (launchType.rarity == 2)
 				{
 					rarityString = "Uncommon";
 				}
-				else if(launchType2.rarity == 3)
+				else if(launchType.rarity == 3)
 				{
 					rarityString = "Rare";
 				}
@@ -759,12 +759,12 @@ public class CharacterLauncherMachine : MonoBehaviour {
 					Yodo1CurrentAnalytics.customEvent(Yodo1CurrentAnalytics.Yodo1Swrve_Gacha, new Dictionary<string,string>(){{"Get", rarityString}});
 				}
 
-				CharacterSliceProperties prop2 = GetPropsForTile (desiredLandingTile);
-				if (prop2 != null) {
-					string characterName = prop2.characterProperties.baseProductName + "_" + prop2.TypeName;
+				CharacterSliceProperties prizeProp = GetPropsForTile (desiredLandingTile);
+				if (prizeProp != null) {
+					string characterName = prizeProp.characterProperties.baseProductName + "_" + prizeProp.TypeName;
 					Yodo1CurrentAnalytics.customEvent(Yodo1CurrentAnalytics.Yodo1Swrve_FreeUlock, new Dictionary<string,string>(){{Yodo1CurrentAnalytics.Yodo1Swrve_FreeUlock, characterName}});
 				}
-				int indexOfWedgeType = Utils.IndexOf (launchTypes, launchType2);
+				int indexOfWedgeType = Utils.IndexOf (launchTypes, launchType);
 				
 				int turn = willLandOnSelection / launchTypes.Length;
 				willLandOnSelection = turn * launchTypes.Length + indexOfWedgeType;
@@ -1139,7 +1139,7 @@ public class CharacterLauncherMachine : MonoBehaviour {
 		
 		int tileAtCamera = GetTileForPosition (MainCamera.InstancePos.z);
 		
-		GlobalReferences ge = GlobalReferences.Instance;
+		GlobalReferences globalReferences = GlobalReferences.Instance;
 		
 		Vector3 moveVec = Vector3.right * 50f * amountOut;
 		
@@ -1217,7 +1217,7 @@ public class CharacterLauncherMachine : MonoBehaviour {
 					
 					Matrix4x4 mat = Matrix4x4.TRS (position + Vector3.up * 0.0625f * 2f, Quaternion.identity, new Vector3 (tileWidth, 0.125f, distancePerTile - 0.0625f));
 					
-					Material materialToRender = ge.defaultMaterial;
+					Material materialToRender = globalReferences.defaultMaterial;
 					
 					MaterialPropertyBlock propertyBlockForRender = greyPropertyBlock;
 					
@@ -1293,8 +1293,7 @@ public class CharacterLauncherMachine : MonoBehaviour {
 			if (chosenLaunchType != null) {
 				duration = chosenLaunchType.airFlyLength;
 			}
-			float amount = Time.time.InverseLerp (hitPlayerAtTime, hitPlayerAtTime + duration);
-			return amount;
+			return Time.time.InverseLerp (hitPlayerAtTime, hitPlayerAtTime + duration);
 		}
 	}
 	void FixedUpdate () {
