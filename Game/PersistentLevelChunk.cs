@@ -191,13 +191,13 @@ public class PersistentLevelChunk
 		return crackList;
 	}
 
-	private void PlacePavers(Random randForPavers, PavementPlacer asPavementPlacer, float xOffset, Ground ground, ref CreationStack stack, ref bool definatelyStopProcessingForThisFrame)
+	private void PlacePavers(Random randForPavers, PavementPlacer pavementPlacer, float xOffset, Ground ground, ref CreationStack stack, ref bool definatelyStopProcessingForThisFrame)
 	{
 		Crack firstCrack = null;
 		Crack lastCrack = null;
 		Vector3 translation = Utils.GetTranslation(stack.transform);
 		CrackList crackListForGround = GetCrackListForGround(ground);
-		asPavementPlacer.CreateCracks(randForPavers, ground, baseTransform, translation.z, xOffset, out firstCrack, out lastCrack);
+		pavementPlacer.CreateCracks(randForPavers, ground, baseTransform, translation.z, xOffset, out firstCrack, out lastCrack);
 		for (Crack crack = firstCrack; crack != null; crack = crack.nextCrack)
 		{
 			// Cracks from repeated calls on the same ground widen one range kept by lowest and
@@ -239,8 +239,8 @@ public class PersistentLevelChunk
 				crack.collision = BoxManager.Instance.AddBox(boxes, Layers.Ground.Index, "PathCollision", Matrix4x4.identity, position, scale, 0f);
 				if (!crack.isSelfDrawn)
 				{
-					crack.customPaverColorIndex = asPavementPlacer.pavementMeshIndex;
-					AddMesh(GlobalReferences.Instance.PavementMesh[asPavementPlacer.pavementMeshIndex], crack.localChunkTransformMatrix, 0, null, noShadowsCast: false, noShadowsRecieved: false);
+					crack.customPaverColorIndex = pavementPlacer.pavementMeshIndex;
+					AddMesh(GlobalReferences.Instance.PavementMesh[pavementPlacer.pavementMeshIndex], crack.localChunkTransformMatrix, 0, null, noShadowsCast: false, noShadowsRecieved: false);
 				}
 			}
 			if (crack.customSound != null)
@@ -488,7 +488,7 @@ public class PersistentLevelChunk
 									Random randForPavers = new Random(freshRandForChunkIndex.Next());
 									// Each opponent's lane is shifted further on -x. j = 0 gives
 									// -offset, and j = 1 gives -2 × offset.
-									PlacePavers(randForPavers, pavementPlacer, (0f - World.Instance.opponentPlayerOffset) * (float)(j + 1), Game.Instance.opponentPlayerGrounds[j], ref frame, ref definatelyStopProcessingForThisFrame);
+									PlacePavers(randForPavers, pavementPlacer, (0f - World.Instance.opponentPlayerOffset) * (j + 1), Game.Instance.opponentPlayerGrounds[j], ref frame, ref definatelyStopProcessingForThisFrame);
 								}
 							}
 						}
